@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class GSMessageOnLogin : IScreen
+{    
+    [SerializeField] UILabel _headerLabel;
+    [SerializeField] UILabel _bodyLabel;
+
+    public void Start()
+    {
+        // The text is read once in Start and is not updated while the screen stays open.
+        _headerLabel.text = JcConnectionHelper.InGamePopup.Header;
+        _bodyLabel.text = JcConnectionHelper.InGamePopup.Body;
+    }
+}

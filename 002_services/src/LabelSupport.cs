@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no code; it serves only as a component attached to objects.
+/// </summary>
+public class LabelSupport : MonoBehaviour
+{
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+/// <summary>
+/// Reports signed-in and cloud save as always on; subclasses override IsSignIn with the real state.
+/// </summary>
+public class SocialBaseTricolor : SocialBase
+{
+	public override bool IsSignIn()
+	{
+		return true;
+	}
+	
+	public override string Name()
+	{
+		return "SocialBaseTricolor";
+	}
+	
+	public override bool IsCloudSaveEnabled()
+	{
+		return true;
+	}
+
+    protected override void Awake()
+    {
+        base.Awake();
+        GSGroupSaveManager.Init();
+    }
+
+	public override IEnumerator SaveToCloud(bool force)
+	{
+		// Cleared before the upload starts, so a save requested during the upload sets it again
+		// and runs after it.
+		needSave = false;
+		yield return GSGroupSaveManager.SaveToCloud(force);
+	}
+
+	public override IEnumerator LoadFromCloud(bool force = false)
+	{
+		// Cloud loading does nothing at this level.
+		yield break;
+	}
+}
