@@ -1,0 +1,1 @@
+namespace Thrift.Protocol { public interface TBase {} public interface TAbstractBase {} }
