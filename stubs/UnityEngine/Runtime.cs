@@ -1,0 +1,167 @@
+// Stand-in for Unity's Time, Debug, Application, Screen and SystemInfo.
+using System;
+using System.IO;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        static float frameTime, fixedClock, unscaled, unscaledDelta, scaledDelta, levelLoadTime;
+        static bool inFixedStep;
+
+        public static float timeScale { get; set; } = 1f;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static int frameCount { get; private set; }
+        public static float time { get { return inFixedStep ? fixedClock : frameTime; } }
+        public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : scaledDelta; } }
+        public static float fixedTime { get { return fixedClock; } }
+        public static float unscaledTime { get { return unscaled; } }
+        public static float unscaledDeltaTime { get { return unscaledDelta; } }
+        public static float realtimeSinceStartup { get { return unscaled; } }
+        public static float timeSinceLevelLoad { get { return frameTime - levelLoadTime; } }
+
+        internal static void ResetClock()
+        {
+            frameTime = fixedClock = unscaled = unscaledDelta = scaledDelta = levelLoadTime = 0f;
+            frameCount = 0;
+            timeScale = 1f;
+            fixedDeltaTime = 0.02f;
+            inFixedStep = false;
+        }
+        internal static void BeginFrame()
+        {
+            frameCount++;
+            unscaledDelta = Engine.FrameSeconds;
+            scaledDelta = Engine.FrameSeconds * timeScale;
+            unscaled += unscaledDelta;
+            frameTime += scaledDelta;
+        }
+        internal static bool NextFixedStep()
+        {
+            if (fixedDeltaTime <= 0f || fixedClock + fixedDeltaTime > frameTime + 1e-6f) return false;
+            fixedClock += fixedDeltaTime;
+            inFixedStep = true;
+            return true;
+        }
+        internal static void EndFixedSteps() { inFixedStep = false; }
+        internal static void LevelLoaded() { levelLoadTime = frameTime; }
+    }
+
+    public static class Debug
+    {
+        static readonly object gate = new object();
+
+        static void Write(string kind, object message)
+        {
+            var text = (message == null ? "Null" : message.ToString()).Replace("\r", "").Replace("\n", " | ");
+            lock (gate) Engine.Log.WriteLine(kind + text);
+        }
+        public static void Log(object message) { Write("", message); }
+        public static void Log(object message, Object context) { Write("", message); }
+        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
+        public static void LogWarning(object message) { Write("Warning: ", message); }
+        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
+        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
+        public static void LogError(object message) { Write("Error: ", message); }
+        public static void LogError(object message, Object context) { Write("Error: ", message); }
+        public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
+        public static void LogException(Exception exception) { LogException(exception, null); }
+        public static void LogException(Exception exception, Object context)
+        {
+            var trace = exception.StackTrace ?? "";
+            var nl = trace.IndexOf('\n');
+            Write("Exception: ", exception.GetType().FullName + ": " + exception.Message + " " + (nl < 0 ? trace : trace.Substring(0, nl)).Trim());
+        }
+    }
+
+    public static class Application
+    {
+        public static string persistentDataPath { get { Directory.CreateDirectory(Engine.PersistentDataPath); return Engine.PersistentDataPath; } }
+        public static bool isEditor { get { return false; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static string bundleIdentifier { get { return Engine.BundleIdentifier; } }
+        public static NetworkReachability internetReachability { get { return Engine.InternetReachability; } }
+
+        public static void OpenURL(string url) { Console.Out.WriteLine("OpenURL " + url); }
+
+        // Sends OnApplicationQuit, saves PlayerPrefs and sets Engine.Quitting; the host then stops stepping.
+        public static void Quit()
+        {
+            if (Engine.Quitting) return;
+            Engine.Quitting = true;
+            Engine.Broadcast("OnApplicationQuit", null);
+            PlayerPrefs.Save();
+        }
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
+        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, tvOS = 31
+    }
+
+    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+
+    public static class Screen
+    {
+        public static int width { get { return 1280; } }
+        public static int height { get { return 720; } }
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceName { get { return Environment.MachineName; } }
+        public static string graphicsDeviceName { get { return "Null Device"; } }
+        public static int graphicsMemorySize { get { return 0; } }
+        public static int systemMemorySize
+        {
+            get
+            {
+                const string info = "/proc/meminfo";
+                if (File.Exists(info))
+                    foreach (var line in File.ReadAllLines(info))
+                        if (line.StartsWith("MemTotal:")) return (int)(long.Parse(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[1]) / 1024);
+                return 0;
+            }
+        }
+
+        // A stable id kept in the data folder, made on first use.
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                var path = Path.Combine(Application.persistentDataPath, "device-id");
+                if (File.Exists(path)) return File.ReadAllText(path).Trim();
+                var id = Guid.NewGuid().ToString("N");
+                File.WriteAllText(path, id);
+                return id;
+            }
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    // Input as the host feeds it (Engine.SetMouse); no touches, no joysticks.
+    public static class Input
+    {
+        static Vector3 mouse;
+        static bool mouseDown;
+
+        public static Vector3 mousePosition { get { return mouse; } }
+        public static bool GetMouseButton(int button) { return button == 0 && mouseDown; }
+        public static Touch[] touches { get { return new Touch[0]; } }
+        public static int touchCount { get { return 0; } }
+        public static string[] GetJoystickNames() { return new string[0]; }
+
+        internal static void Set(Vector3 position, bool down) { mouse = position; mouseDown = down; }
+        internal static void Clear() { Set(Vector3.zero, false); }
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+    }
+}
