@@ -47,16 +47,23 @@ namespace ThriftGen
                 }
                 if (errors > 0)
                     return 1;
+                // Stale files go; unchanged files keep their time stamp so the compiler can skip them.
+                HashSet<string> wanted = new HashSet<string>(files.Keys.Select(k => Path.GetFullPath(Path.Combine(outDir, k))));
                 if (Directory.Exists(outDir))
                     foreach (string old in Directory.GetFiles(outDir, "*.cs", SearchOption.AllDirectories))
-                        File.Delete(old);
+                        if (!wanted.Contains(Path.GetFullPath(old)))
+                            File.Delete(old);
+                int changed = 0;
                 foreach (KeyValuePair<string, string> f in files)
                 {
                     string path = Path.Combine(outDir, f.Key);
+                    if (File.Exists(path) && File.ReadAllText(path) == f.Value)
+                        continue;
+                    changed++;
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                     File.WriteAllText(path, f.Value, new UTF8Encoding(false));
                 }
-                Console.WriteLine("ThriftGen: " + files.Count + " files written to " + outDir);
+                Console.WriteLine("ThriftGen: " + files.Count + " files in " + outDir + ", " + changed + " written");
                 return 0;
             }
             catch (GenException e)
