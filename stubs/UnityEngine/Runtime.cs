@@ -165,3 +165,9 @@ namespace UnityEngine
         public Vector2 position { get; set; }
     }
 }
+
+namespace UnityEngine
+{
+    // Unity's key codes (the ones the scripts name).
+    public enum KeyCode { None = 0, Escape = 27, JoystickButton0 = 330 }
+}
