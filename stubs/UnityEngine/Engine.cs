@@ -66,6 +66,7 @@ namespace UnityEngine
         public static void Step()
         {
             Time.BeginFrame();
+            Input.BeginFrame();
             RunStarts();
             while (Time.NextFixedStep())
             {
@@ -112,6 +113,8 @@ namespace UnityEngine
 
         // The mouse as Input reports it (screen pixels, left button).
         public static void SetMouse(Vector3 position, bool pressed) { Input.Set(position, pressed); }
+        // Input.GetKeyDown(key) holds during the next frame.
+        public static void PressKey(KeyCode key) { Input.Press(key); }
 
         public static void SetFocus(bool focus) { Broadcast("OnApplicationFocus", focus); }
         public static void SetPause(bool pause) { Broadcast("OnApplicationPause", pause); }

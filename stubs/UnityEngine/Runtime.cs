@@ -143,11 +143,12 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    // Input as the host feeds it (Engine.SetMouse); no touches, no joysticks.
+    // Input as the host feeds it (Engine.SetMouse, Engine.PressKey); no touches, no joysticks.
     public static class Input
     {
         static Vector3 mouse;
         static bool mouseDown;
+        static readonly System.Collections.Generic.HashSet<KeyCode> pressed = new System.Collections.Generic.HashSet<KeyCode>(), down = new System.Collections.Generic.HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get { return mouse; } }
         public static bool GetMouseButton(int button) { return button == 0 && mouseDown; }
@@ -155,8 +156,13 @@ namespace UnityEngine
         public static int touchCount { get { return 0; } }
         public static string[] GetJoystickNames() { return new string[0]; }
 
-        internal static void Set(Vector3 position, bool down) { mouse = position; mouseDown = down; }
-        internal static void Clear() { Set(Vector3.zero, false); }
+        // A key pressed by the host is "down" during the next frame.
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+
+        internal static void Set(Vector3 position, bool button) { mouse = position; mouseDown = button; }
+        internal static void Press(KeyCode key) { pressed.Add(key); }
+        internal static void BeginFrame() { down.Clear(); down.UnionWith(pressed); pressed.Clear(); }
+        internal static void Clear() { Set(Vector3.zero, false); pressed.Clear(); down.Clear(); }
     }
 
     public struct Touch
