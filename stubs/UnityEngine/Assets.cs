@@ -6,14 +6,13 @@ namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type)
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+        internal static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.Created();
             return so;
         }
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(string className) { return CreateInstance(Resources.FindType(className, typeof(ScriptableObject))); }
 
         internal void Created()
         {
@@ -28,42 +27,30 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
+        internal TextAsset() : this(new byte[0]) { }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { return Encoding.UTF8.GetString(data); } }
         public byte[] bytes { get { return data; } }
         public override string ToString() { return text; }
     }
 
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
+    public class Texture : Object { }
 
-    // Pixels are kept as Color32; EncodeToPNG writes a real PNG of them.
+    // A blank texture: 2x2 transparent pixels; EncodeToPNG writes a real PNG of them.
     public class Texture2D : Texture
     {
-        Color32[] pixels;
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-            pixels = new Color32[width * height];
-        }
-        internal Texture2D() : this(2, 2) { }
+        readonly int width = 2, height = 2;
+        readonly Color32[] pixels = new Color32[4];
         public byte[] EncodeToPNG() { return Png.Encode(width, height, pixels); }
     }
 
-    public sealed class AudioClip : Object
-    {
-        public float length { get { return 0f; } }
-    }
+    public sealed class AudioClip : Object { }
 
     public sealed class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
         public int[] triangles { get; set; } = new int[0];
+        public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
     }
 }

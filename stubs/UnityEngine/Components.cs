@@ -8,10 +8,9 @@ namespace UnityEngine
         public float length { get; set; }
     }
 
-    // Plays a clip for its length (a blank clip is 0 s long, so it ends at once).
-    public sealed class Animation : Behaviour, IEnumerable<AnimationClip>
+    // Plays its clip for the clip's length (a blank clip is 0 s long, so it ends at once).
+    public sealed class Animation : Behaviour
     {
-        readonly List<AnimationClip> clips = new List<AnimationClip>();
         AnimationClip playing;
         float endTime;
 
@@ -21,16 +20,12 @@ namespace UnityEngine
         public bool Play() { return clip != null && Play(clip.name); }
         public bool Play(string animation)
         {
-            var c = clip != null && clip.name == animation ? clip : clips.Find(x => x.name == animation);
-            if (c == null) { Debug.LogError("The animation state " + animation + " could not be played because it couldn't be found!"); return false; }
-            playing = c;
-            endTime = Time.time + c.length;
+            if (clip == null || clip.name != animation) { Debug.LogError("The animation state " + animation + " could not be played because it couldn't be found!"); return false; }
+            playing = clip;
+            endTime = Time.time + clip.length;
             return true;
         }
         public void Stop() { playing = null; }
-        public void AddClip(AnimationClip c, string newName) { c.name = newName; clips.Add(c); }
-        public IEnumerator<AnimationClip> GetEnumerator() { return clips.GetEnumerator(); }
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return clips.GetEnumerator(); }
     }
 
     // Holds its parameters; no state machine runs.
@@ -39,18 +34,14 @@ namespace UnityEngine
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
         public void SetTrigger(string name) { parameters[name] = true; }
         public void ResetTrigger(string name) { parameters.Remove(name); }
-        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
-        public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
     }
 
+    [System.Serializable]
     public struct Keyframe
     {
         public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
-        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
     }
 
     // Hermite curve through its keys, clamped at the ends.
@@ -58,7 +49,6 @@ namespace UnityEngine
     public class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public float Evaluate(float t)
         {
             if (keys.Length == 0) return 0f;
@@ -76,25 +66,38 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
+        public bool orthographic { get; set; }
+        public float orthographicSize { get; set; } = 5f;
+        public float fieldOfView { get; set; } = 60f;
+
+        // Viewport (0..1, z = distance ahead) to world, through the camera's transform (scale ignored).
+        public Vector3 ViewportToWorldPoint(Vector3 p)
+        {
+            float aspect = (float)Screen.width / Screen.height;
+            float half = orthographic ? orthographicSize : (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * p.z;
+            var local = new Vector3((p.x * 2f - 1f) * half * aspect, (p.y * 2f - 1f) * half, p.z);
+            return transform.position + transform.rotation * local;
+        }
+
         // The first enabled camera tagged "MainCamera".
         public static Camera main
         {
             get
             {
                 foreach (var c in FindObjectsOfType<Camera>())
-                    if (c.enabled && c.CompareTag("MainCamera")) return c;
+                    if (c.enabled && c.gameObject.tag == "MainCamera") return c;
                 return null;
             }
         }
     }
 
+    // There is no audio device: Play makes no sound.
     public sealed class AudioSource : Behaviour
     {
-        float endTime = -1f;
         public AudioClip clip { get; set; }
-        public bool isPlaying { get { return clip != null && Time.time < endTime; } }
-        public void Play() { endTime = Time.time + (clip != null ? clip.length : 0f); }
-        public void Stop() { endTime = -1f; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public void Play() { }
     }
 
     public class Material : Object
@@ -106,7 +109,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; } = new Material();
-        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
     }
 
     public class ParticleSystemRenderer : Renderer { }

@@ -10,8 +10,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal float resumeAt;
@@ -54,20 +52,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
@@ -76,12 +60,6 @@ namespace UnityEngine
         public virtual float progress { get { return isDone ? 1f : progressValue; } }
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
-        internal void Complete()
-        {
-            done = true;
-            completed?.Invoke(this);
-        }
     }
 
     internal static class Coroutines
@@ -91,7 +69,7 @@ namespace UnityEngine
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, root = routine };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             owner.coroutines.Add(c);
             running.Add(c);
@@ -108,7 +86,7 @@ namespace UnityEngine
                 var top = c.stack.Peek();
                 bool more;
                 try { more = top.MoveNext(); }
-                catch (Exception e) { Debug.LogException(e, c.owner); Finish(c); return; }
+                catch (Exception e) { Debug.LogException(e); Finish(c); return; }
                 if (c.done) return;
                 if (!more) { c.stack.Pop(); continue; }
                 var y = top.Current;

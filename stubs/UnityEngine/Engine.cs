@@ -125,12 +125,6 @@ namespace UnityEngine
                 if (!mb.destroyed && mb.isActiveAndEnabled) Send(mb, message, arg);
         }
 
-        internal static void Register(GameObject go)
-        {
-            go.sceneHandle = SceneManagement.SceneManager.ActiveHandle;
-            objects.Add(go);
-        }
-
         static void RunStarts()
         {
             for (int round = 0; round < 100; round++)
@@ -179,11 +173,11 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Debug.LogException(e.InnerException ?? e, mb);
+                Debug.LogException(e.InnerException ?? e);
             }
             catch (ArgumentException e)
             {
-                Debug.LogException(e, mb);
+                Debug.LogException(e);
             }
             return null;
         }
@@ -196,12 +190,11 @@ namespace UnityEngine
             return Invoke(mb, m, arg);
         }
 
-        internal static void SendMessage(IEnumerable<GameObject> targets, string name, object value, SendMessageOptions options)
+        // Every script on an active object that has the method gets it, enabled or not.
+        internal static void SendMessage(GameObject go, string name, object value, SendMessageOptions options)
         {
             bool received = false;
-            foreach (var go in targets.ToArray())
-            {
-                if (go.destroyed || !go.activeInHierarchy) continue;
+            if (!go.destroyed && go.activeInHierarchy)
                 foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray())
                 {
                     var m = FindMethod(mb.GetType(), name);
@@ -209,7 +202,6 @@ namespace UnityEngine
                     received = true;
                     Invoke(mb, m, value);
                 }
-            }
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + name + " has no receiver!");
         }

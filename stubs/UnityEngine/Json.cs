@@ -43,21 +43,19 @@ namespace UnityEngine
             MissingMemberHandling = MissingMemberHandling.Ignore,
         };
 
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj, bool prettyPrint = false)
         {
             if (obj == null) return "";
             return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
         }
 
-        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-        public static object FromJson(string json, Type type)
+        public static T FromJson<T>(string json)
         {
-            if (string.IsNullOrEmpty(json)) return null;
-            if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            var obj = Cloner.New(type);
+            if (string.IsNullOrEmpty(json)) return default(T);
+            if (typeof(Object).IsAssignableFrom(typeof(T))) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + typeof(T).Name + ".'");
+            var obj = Cloner.New(typeof(T));
             JsonConvert.PopulateObject(json, obj, settings);
-            return obj;
+            return (T)obj;
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)

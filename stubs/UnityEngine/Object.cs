@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get { return objectName ?? ""; } set { objectName = value; } }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return instanceId; }
         public override int GetHashCode() { return instanceId; }
@@ -51,7 +50,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Engine.QueueDestroy(obj, t); }
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -61,28 +59,23 @@ namespace UnityEngine
             go.dontDestroyOnLoad = true;
         }
 
-        public static Object FindObjectOfType(Type type)
+        // Objects and components of active objects in the scene.
+        public static T FindObjectOfType<T>() where T : Object
         {
-            var all = FindObjectsOfType(type);
+            var all = FindObjectsOfType<T>();
             return all.Length > 0 ? all[0] : null;
         }
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-
-        public static Object[] FindObjectsOfType(Type type)
+        public static T[] FindObjectsOfType<T>() where T : Object
         {
-            var found = new List<Object>();
+            var found = new List<T>();
             foreach (var go in Engine.objects.ToArray())
             {
                 if (go.destroyed || !go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) found.Add(go);
+                if (go is T) found.Add(go as T);
                 foreach (var c in go.components)
-                    if (type.IsInstanceOfType(c)) found.Add(c);
+                    if (c is T) found.Add(c as T);
             }
             return found.ToArray();
         }
-        public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

@@ -40,31 +40,22 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
     }
 
-    public class BoxCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
-    }
+    public class BoxCollider : Collider { }
 
     public class Collision
     {
         public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
-        public Vector3 relativeVelocity { get; set; }
-        public Collider collider { get; set; }
-        public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
     }
 
     public struct ContactPoint
     {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
+        public Collider otherCollider { get; set; }
     }
 
     // Editor drawing: nothing is drawn.
     public static class Gizmos
     {
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
-        public static Color color { get; set; } = Color.white;
         public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }

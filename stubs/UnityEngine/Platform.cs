@@ -15,11 +15,10 @@ namespace UnityEngine
     }
 
     // There is no Java VM off Android: making one throws, as the callers expect of a missing plugin.
-    public class AndroidJavaClass : IDisposable
+    public class AndroidJavaClass
     {
         public AndroidJavaClass(string className) { throw new NotSupportedException("AndroidJavaClass " + className + ": no Java VM on this platform"); }
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-        public void Dispose() { }
     }
 }

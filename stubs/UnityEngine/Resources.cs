@@ -35,7 +35,7 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets()
         {
             var op = new AsyncOperation();
-            op.Complete();
+            op.done = true;
             return op;
         }
 

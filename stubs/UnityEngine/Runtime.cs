@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float frameTime, fixedClock, unscaled, unscaledDelta, scaledDelta, levelLoadTime;
+        static float frameTime, fixedClock, unscaled, unscaledDelta, scaledDelta;
         static bool inFixedStep;
 
         public static float timeScale { get; set; } = 1f;
@@ -15,15 +15,13 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static float time { get { return inFixedStep ? fixedClock : frameTime; } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : scaledDelta; } }
-        public static float fixedTime { get { return fixedClock; } }
         public static float unscaledTime { get { return unscaled; } }
         public static float unscaledDeltaTime { get { return unscaledDelta; } }
         public static float realtimeSinceStartup { get { return unscaled; } }
-        public static float timeSinceLevelLoad { get { return frameTime - levelLoadTime; } }
 
         internal static void ResetClock()
         {
-            frameTime = fixedClock = unscaled = unscaledDelta = scaledDelta = levelLoadTime = 0f;
+            frameTime = fixedClock = unscaled = unscaledDelta = scaledDelta = 0f;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
@@ -45,7 +43,6 @@ namespace UnityEngine
             return true;
         }
         internal static void EndFixedSteps() { inFixedStep = false; }
-        internal static void LevelLoaded() { levelLoadTime = frameTime; }
     }
 
     public static class Debug
@@ -59,15 +56,11 @@ namespace UnityEngine
         }
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
-        public static void LogException(Exception exception) { LogException(exception, null); }
-        public static void LogException(Exception exception, Object context)
+        public static void LogException(Exception exception)
         {
             var trace = exception.StackTrace ?? "";
             var nl = trace.IndexOf('\n');
@@ -95,11 +88,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, tvOS = 31
-    }
+    public enum RuntimePlatform { Android = 11, LinuxPlayer = 13 }
 
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
@@ -153,7 +142,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return mouse; } }
         public static bool GetMouseButton(int button) { return button == 0 && mouseDown; }
         public static Touch[] touches { get { return new Touch[0]; } }
-        public static int touchCount { get { return 0; } }
         public static string[] GetJoystickNames() { return new string[0]; }
 
         // A key pressed by the host is "down" during the next frame.
@@ -167,7 +155,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
     }
 }
