@@ -21,7 +21,7 @@ namespace UnityEngine
         public static string ResourcesPath { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
         // Builds the named scene's root objects (fill placeholders, then activate); returns false if it knows no such scene.
         public static Func<string, bool> SceneBuilder { get; set; }
-        // Scene names in build order, for SceneManager.LoadScene(int) and Scene.buildIndex.
+        // Scene names in build order: the level index OnLevelWasLoaded gets; when not empty, only these load.
         public static List<string> BuildScenes { get; } = new List<string>();
         public static TextWriter Log { get; set; } = Console.Error;
         public static bool Quitting { get; internal set; }
