@@ -164,7 +164,7 @@ namespace UnityEngine
             {
                 var t = f.FieldType;
                 if (!typeof(Object).IsAssignableFrom(t)) { f.SetValue(mb, Deserialized(f.GetValue(mb), t, 0)); continue; }
-                if (t.IsAbstract || (Object)f.GetValue(mb) != null) continue;
+                if (t.IsAbstract || t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || (Object)f.GetValue(mb) != null) continue;
                 var blank = Blank(t, f.Name, mb.transform);
                 if (blank != null) f.SetValue(mb, blank);
             }
