@@ -238,10 +238,12 @@ public class GameEvents : UnityEngine.MonoBehaviour
 		TutorialRace1Finish,
 
 		AccountCreate,			// NOLOC
+		RaceLoseAi,				// NOLOC
+		RaceLoseBurnout,		// NOLOC
 
 		/// <summary>
 		/// Pinned so this block keeps fixed values however the block above grows. That block
-		/// currently ends at AccountCreate = 205.
+		/// currently ends at RaceLoseBurnout = 207.
 		/// </summary>
 		PotentialPurchase = 249,// NOLOC
 		BlackMarketVideoAds,	// NOLOC

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Kind of resource a loading step handles; Data carries the name or path for it.
 /// </summary>
-public enum LoadItemType { Prefab, ModelType, Config, Dialogs}
+public enum LoadItemType { Prefab, ModelType, Config, Dialogs, Scene, ServerConnect}
 
 public class LoadItem
 {

@@ -256,7 +256,12 @@ public class Money
 	/// Statistics are recorded before the balance check, so an attempt the player cannot afford is
 	/// still counted.
 	/// </summary>
-	public bool SpendIt(SpendType spendType, string eventSufix=null, int ammount=1)
+	public bool SpendIt(SpendType spendType, int firstMsid)
+	{
+		return SpendIt(spendType, null, firstMsid);
+	}
+
+	public bool SpendIt(SpendType spendType, string eventSufix=null, int count=1)
 	{
 		int spendRealPrem;
 		int spendRealComm;
@@ -267,7 +272,7 @@ public class Money
 		{
 			AllAchievements.OnSpendMoney(this, spendType);
 			// The amounts are cast to int here, so fractional parts are dropped in the event.
-			EmitGSEvents(spendType, eventSufix, (int)common, (int)premium, ammount);
+			EmitGSEvents(spendType, eventSufix, (int)common, (int)premium, count);
 		    return true;
 		}
         return false;

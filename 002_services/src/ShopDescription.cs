@@ -197,8 +197,8 @@ public class ShopDescription : MonoBehaviour {
     }
   }
 
-  public static float GetPriceByItemFloat(PurchasableVirtualItem item, out string currency) {
-    MarketItem marketItem = GetMarketByItem(item);
+  public static float GetPriceByItemFloat(PurchasableVirtualItem expectedItem, out string currency) {
+    MarketItem marketItem = GetMarketByItem(expectedItem);
     if (marketItem == null) {
       currency = string.Empty;
       return 0f;

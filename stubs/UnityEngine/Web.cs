@@ -10,15 +10,39 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         internal byte[] bytes;
+        public byte[] data { get { return bytes; } }
         public string text { get { return bytes == null ? null : System.Text.Encoding.UTF8.GetString(bytes); } }
+    }
+
+    public class DownloadHandlerBuffer : DownloadHandler
+    {
+    }
+
+    public class UploadHandler
+    {
+        internal byte[] bytes;
+    }
+
+    public class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data) { bytes = data; }
     }
 
     public class UnityWebRequest
     {
         readonly string url;
+        readonly string method = "GET";
+        readonly UploadHandler uploadHandler;
         volatile bool done;
 
         UnityWebRequest(string url) { this.url = url; }
+        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
+        {
+            this.url = url;
+            this.method = method;
+            this.downloadHandler = downloadHandler ?? new DownloadHandler();
+            this.uploadHandler = uploadHandler;
+        }
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri); }
 
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
@@ -42,7 +66,14 @@ namespace UnityEngine.Networking
             try
             {
                 WebResponse resp;
-                try { resp = WebRequest.Create(url).GetResponse(); }
+                var req = WebRequest.Create(url);
+                req.Method = method;
+                if (uploadHandler != null && uploadHandler.bytes != null)
+                {
+                    req.ContentType = "application/octet-stream";
+                    using (var body = req.GetRequestStream()) body.Write(uploadHandler.bytes, 0, uploadHandler.bytes.Length);
+                }
+                try { resp = req.GetResponse(); }
                 catch (WebException e) when (e.Response is HttpWebResponse) { resp = e.Response; }
                 using (resp)
                 {
