@@ -133,7 +133,7 @@ public class GSChangeAccountScreen : IScreen
             md5Response = getMd5Result;
         });
         if (md5Response != null && md5Response.Result == SaveServiceResult.Success &&
-            GSGroupSaveUploader.SubmitedMD5Cache == md5Response.MD5)
+            NorviDexSaveUploader.SubmitedMD5Cache == md5Response.MD5)
         {
             ScreenController.instance.PopScreen(1);
         }
@@ -347,7 +347,7 @@ public class GSChangeAccountScreen : IScreen
         }
         HideLoading();
 
-        GSGroupGameEvents.LogEvent(GameEvents.Event.AccountCreate, response.Result == SendLoginToConfirmResult.SUCCESS);
+        NorviDexGameEvents.LogEvent(GameEvents.Event.AccountCreate, response.Result == SendLoginToConfirmResult.SUCCESS);
 
         // Only a success result leads to the confirmation screen; any other result leaves this
         // screen open with a warning.

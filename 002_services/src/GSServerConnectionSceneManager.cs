@@ -129,7 +129,7 @@ public class GSServerConnectionSceneManager : MonoBehaviour
             yield break;
         }
 
-        yield return GSGroupSaveManager.InitSaveData();
+        yield return NorviDexSaveManager.InitSaveData();
 
         if (_needShowingConfirmEmailScreen)
         {
@@ -173,7 +173,7 @@ public class GSServerConnectionSceneManager : MonoBehaviour
         {
             SloMoManager.Set(Race.Instance, 0f);
         }
-        yield return new WaitForEndOfFrame();
+        yield return new WaitForEndOfFrame();    ScreenController.instance.PushScreen<GSMessageOnLogin>(true, true);
     }
 
     /// <summary>

@@ -293,7 +293,7 @@ public class JcConnectionHelper : MonoBehaviour
 #region Login generation
     public static string GetDefaultLogin()
     {
-        return string.Format("{0}{1}", GuidUtil.GetNewGuidString(), "@player.example");
+        return string.Format("{0}{1}", GuidUtil.GetNewGuidString(), JcLogin.FakeLoginPostfix);
     }
     public static string GetDefaultPass()
     {

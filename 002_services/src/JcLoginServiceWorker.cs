@@ -135,6 +135,8 @@ public class JcLoginServiceWorker : JcLoginServiceWorkerAbstract
         {
             Thread.Sleep(10);
             result = JcLoginServiceManager.Login(login, password);
+            if (result != null)
+                JcConnectionHelper.InGamePopup = result.InGamePopup;
             if (result != null && result.LoginResult == LoginServiceResult.UseConfirmedLogin)
             {
                 ConfirmedLoginForUse = result.ConfirmedLogin;

@@ -552,7 +552,7 @@ public class ShopDescription : MonoBehaviour {
 
       int amount = (product.common > 0) ? product.common : product.premium;
       var pGs = GetPurchaseEvenGS(amount, price);
-      GSGroupGameEvents.LogEventRich(product.packEvent.ToString(), pGs);
+      NorviDexGameEvents.LogEventRich(product.packEvent.ToString(), pGs);
     }
 
     Tuple<OnPurchaseGood, OnPurchaseError> callbacks = null;
@@ -579,7 +579,7 @@ public class ShopDescription : MonoBehaviour {
       var uGsData = new Dictionary<string, string>();
       uGsData["Package"] = "unknown";
       uGsData["Reason"] = "invalid_entry";
-      GSGroupGameEvents.LogEventRich(GameEvents.Event.АddMoneyPackFail.ToString(), uGsData);
+      NorviDexGameEvents.LogEventRich(GameEvents.Event.АddMoneyPackFail.ToString(), uGsData);
       return false;
     }
 
@@ -624,7 +624,7 @@ public class ShopDescription : MonoBehaviour {
 
       var gs = GetPurchaseEvenGS((int)mpack.currencyAmount, price);
       GameEvents.Push(mpack.packEvent, purchaseEvents, false);
-      GSGroupGameEvents.LogEventRich(mpack.packEvent.ToString(), gs);
+      NorviDexGameEvents.LogEventRich(mpack.packEvent.ToString(), gs);
 
       var uniq_event = GameEvents.CanPushUniq(GameEvents.Event.AddMoneyPack_1T, GameEvents.Event.AddMoneyPack_2T);
       if (uniq_event != GameEvents.Event.Last) {

@@ -26,7 +26,7 @@ public class SocialBaseTricolor : SocialBase
     protected override void Awake()
     {
         base.Awake();
-        GSGroupSaveManager.Init();
+        NorviDexSaveManager.Init();
     }
 
 	public override IEnumerator SaveToCloud(bool force)
@@ -34,7 +34,7 @@ public class SocialBaseTricolor : SocialBase
 		// Cleared before the upload starts, so a save requested during the upload sets it again
 		// and runs after it.
 		needSave = false;
-		yield return GSGroupSaveManager.SaveToCloud(force);
+		yield return NorviDexSaveManager.SaveToCloud(force);
 	}
 
 	public override IEnumerator LoadFromCloud(bool force = false)

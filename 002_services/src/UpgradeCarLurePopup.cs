@@ -101,14 +101,14 @@ public class UpgradeCarLurePopup : IScreen {
 
 		// Marked as shown so the lure button will not auto-open the popup again.
 		data.wasShowed = true;
-		GSGroupGameEvents.LogEvent("OfferShow", true);
+		NorviDexGameEvents.LogEvent("OfferShow", true);
 	}
 
     void ByuOffer()
     {
         if(data.TryBuyOffer())
         {
-            GSGroupGameEvents.LogEvent("OfferBuy", true);
+            NorviDexGameEvents.LogEvent("OfferBuy", true);
             PopMe();
         }
     }
@@ -117,6 +117,6 @@ public class UpgradeCarLurePopup : IScreen {
     /// Only logs the event; the popup itself is not closed here.
     /// </summary>
     private void onLaterClick() {
-        GSGroupGameEvents.LogEvent("OfferCloseNotBuy", true);
+        NorviDexGameEvents.LogEvent("OfferCloseNotBuy", true);
     }
 }
