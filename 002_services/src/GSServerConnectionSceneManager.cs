@@ -173,7 +173,8 @@ public class GSServerConnectionSceneManager : MonoBehaviour
         {
             SloMoManager.Set(Race.Instance, 0f);
         }
-        yield return new WaitForEndOfFrame();    ScreenController.instance.PushScreen<GSMessageOnLogin>(true, true);
+        yield return new WaitForEndOfFrame();
+        ScreenController.instance.PushScreen<GSMessageOnLogin>(true, true);
     }
 
     /// <summary>
