@@ -111,6 +111,12 @@ namespace UnityEngine
         // Gives every MonoBehaviour under root blank stand-ins for its null serialized references (one level).
         public static void FillPlaceholders(GameObject root) { Placeholders.Fill(root); }
 
+        // Prefab content the host knows: Resources.Load asks it by path before making a blank placeholder;
+        // it returns a template made with NewPrefab (children parented under it), or null.
+        public static Func<string, GameObject> PrefabBuilder { get; set; }
+        // A prefab template: never in the scene, never runs; Instantiate clones it.
+        public static GameObject NewPrefab(string name) { return new GameObject(name, true); }
+
         // The mouse as Input reports it (screen pixels, left button).
         public static void SetMouse(Vector3 position, bool pressed) { Input.Set(position, pressed); }
         // Input.GetKeyDown(key) holds during the next frame.

@@ -65,9 +65,13 @@ namespace UnityEngine
             if (type == typeof(TextAsset) || typeof(ScriptableObject).IsAssignableFrom(type)) return null;
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var prefab = new GameObject(name, true);
+                var prefab = Engine.PrefabBuilder == null ? null : Engine.PrefabBuilder(path);
                 var component = typeof(Component).IsAssignableFrom(type) ? type : FindType(name, typeof(Component));
-                if (component != null && !component.IsAbstract) prefab.AddComponent(component);
+                if (prefab == null)
+                {
+                    prefab = new GameObject(name, true);
+                    if (component != null && !component.IsAbstract) prefab.AddComponent(component);
+                }
                 Placeholders.Fill(prefab);
                 return typeof(Component).IsAssignableFrom(type) ? (Object)prefab.GetComponent(type) : prefab;
             }
