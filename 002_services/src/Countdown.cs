@@ -1,0 +1,6 @@
+/// <summary>
+/// Race stage of the start countdown.
+/// </summary>
+public class Countdown : StageBase
+{
+}

@@ -1,0 +1,6 @@
+public enum GSChangeAccountScreenMode
+{
+    ChangeAccount,
+    TiedAccount,
+    CreateNewAccount,
+}

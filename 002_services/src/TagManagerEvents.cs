@@ -1,0 +1,10 @@
+/// <summary>
+/// Screen views for the tag manager.
+/// </summary>
+public class TagManagerEvents : SingletonMonoBehaviour<TagManagerEvents>
+{
+    public static void LogScreen(string screenEvent)
+    {
+        TagManager.PushEvent(screenEvent);
+    }
+}

@@ -1,0 +1,4 @@
+public class UpgradeScreen : IScreen
+{
+    public UpgradeCategorySelector upgradeCategorySelector;
+}

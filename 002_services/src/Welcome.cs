@@ -1,0 +1,6 @@
+/// <summary>
+/// Race stage before the countdown.
+/// </summary>
+public class Welcome : StageBase
+{
+}
