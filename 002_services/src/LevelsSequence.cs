@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The levels of one chapter and mode in play order. The chapter opens once the required sequence
+/// is completed.
+/// </summary>
+public class LevelsSequence : MonoBehaviour
+{
+    public enum RaceEventMode
+    {
+        Story,
+        Division
+    }
+
+    public RaceEventMode mode;
+    public int chapter = 1;
+    public string chapterName;
+    public string description;
+    public List<LevelData> levelsSequence = new List<LevelData>();
+    public LevelsSequence requiredSequence;
+    public bool hidden;
+    /// <summary>
+    /// Keeps the last level playable after the chapter is completed.
+    /// </summary>
+    public bool enableLastLevel;
+    public GameEvents.Event onComplete = GameEvents.Event.Last;
+    public List<RaceEventMode> reportProgressOnComplete = new List<RaceEventMode>();
+
+    static bool IsWon(LevelData level)
+    {
+        NetworkModel.LevelStats stats;
+        return Settings.Instance.profile.Stats.TryGetValue(level.name, out stats) && stats.IsWon;
+    }
+
+    public List<LevelData> GetCompletedLevels()
+    {
+        return levelsSequence.FindAll(IsWon);
+    }
+
+    public bool ChapterIsCompleted()
+    {
+        return levelsSequence.TrueForAll(IsWon);
+    }
+
+    public bool ChapterIsAvailable(bool ignoreHiddenState = false)
+    {
+        return (ignoreHiddenState || !hidden) && (requiredSequence == null || requiredSequence.ChapterIsCompleted());
+    }
+
+    /// <summary>
+    /// The first level not won yet of the difficulty (Nothing: any); once all are won, the last one.
+    /// </summary>
+    public LevelData LastAvailableLevel(LevelData.Difficulty difficulty)
+    {
+        List<LevelData> levels = levelsSequence.FindAll(l => difficulty == LevelData.Difficulty.Nothing || l.difficulty == difficulty);
+        LevelData level = levels.Find(l => !IsWon(l));
+        return level != null || levels.Count == 0 ? level : levels[levels.Count - 1];
+    }
+}

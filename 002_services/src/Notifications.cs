@@ -1,0 +1,19 @@
+using System;
+
+public static class Notifications
+{
+    /// <summary>
+    /// Seconds since 1970 by the clock the device user cannot set.
+    /// </summary>
+    public static float GetGlobalTime()
+    {
+        return (float)(UnbiasedTime.Instance.Now().ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds;
+    }
+
+    /// <summary>
+    /// Local notifications carry texts of the selected language; this platform shows none.
+    /// </summary>
+    public static void SetNotificationTranslations()
+    {
+    }
+}
