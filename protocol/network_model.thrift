@@ -176,9 +176,17 @@ struct Options {
   2: bool soundEnabled
 }
 
+// An upgrade card the player holds (car class, upgrade category, grade as their enum ints).
+struct UpgradeCard {
+  1: i32 carClass,
+  2: i32 category,
+  3: i32 grade
+}
+
 // Inventory.
 struct Inventory {
-  1: i32 additionalGasSlots
+  1: i32 additionalGasSlots,
+  2: list<UpgradeCard> upgradeCards
 }
 
 // The player's profile.

@@ -1,77 +1,24 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text.RegularExpressions;
 using com.selsario.services;
-using ServerStandIn;
 using Xunit;
 
 public class ServerTests
 {
-    // The game's login manager against the server stand-in, started in-process on free ports.
+    // The game's login manager against the server stand-in: registration, login, and a wrong password refused.
     [Fact]
     public void LoginManagerRegistersLogsInAndIsRefusedAWrongPassword()
     {
-        string resources = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));
-        CopyWithFreePorts(FindResources(), resources);
-        UnityEngine.Engine.ResourcesPath = resources;
-        GameServer server = new GameServer();
-        server.Start(resources);
-        try
-        {
-            JcLoginServiceManager.Init();
-            LoginServiceResponse registered = JcLoginServiceManager.Registration("racer@player.example", "secret", "Racer");
-            JcLoginServiceManager.Disconnect();
-            LoginServiceResponse loggedIn = JcLoginServiceManager.Login("racer@player.example", "secret");
-            JcLoginServiceManager.Disconnect();
-            LoginServiceResponse refused = JcLoginServiceManager.Login("racer@player.example", "wrong");
-            JcLoginServiceManager.Disconnect();
+        TestServer.Start();
+        JcLoginServiceManager.Init();
+        LoginServiceResponse registered = JcLoginServiceManager.Registration("racer@player.example", "secret", "Racer");
+        JcLoginServiceManager.Disconnect();
+        LoginServiceResponse loggedIn = JcLoginServiceManager.Login("racer@player.example", "secret");
+        JcLoginServiceManager.Disconnect();
+        LoginServiceResponse refused = JcLoginServiceManager.Login("racer@player.example", "wrong");
+        JcLoginServiceManager.Disconnect();
 
-            Assert.Equal(LoginServiceResult.Success, registered.LoginResult);
-            Assert.Equal(LoginServiceResult.Success, loggedIn.LoginResult);
-            Assert.Equal(registered.UUID, loggedIn.UUID);
-            Assert.Equal(LoginServiceResult.NotCorrectUserNameOrPassword, refused.LoginResult);
-        }
-        finally
-        {
-            server.Stop();
-            Directory.Delete(resources, true);
-        }
-    }
-
-    static string FindResources()
-    {
-        for (DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
-            if (File.Exists(Path.Combine(d.FullName, "Resources", "ServerStandIn.json")))
-                return Path.Combine(d.FullName, "Resources");
-        throw new DirectoryNotFoundException("Resources");
-    }
-
-    // Every port in the settings (URLs on 127.0.0.1 and *Port fields) moved to a free one, the same port to the same one.
-    static void CopyWithFreePorts(string from, string to)
-    {
-        Dictionary<string, string> ports = new Dictionary<string, string>();
-        foreach (string file in Directory.GetFiles(from, "*.json", SearchOption.AllDirectories))
-        {
-            string text = Regex.Replace(File.ReadAllText(file), @"(127\.0\.0\.1:|Port"":\s*)(\d+)", m => m.Groups[1].Value + FreePort(ports, m.Groups[2].Value));
-            string target = Path.Combine(to, file.Substring(from.Length + 1));
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.WriteAllText(target, text);
-        }
-    }
-
-    static string FreePort(Dictionary<string, string> ports, string port)
-    {
-        string free;
-        if (!ports.TryGetValue(port, out free))
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            ports[port] = free = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
-            listener.Stop();
-        }
-        return free;
+        Assert.Equal(LoginServiceResult.Success, registered.LoginResult);
+        Assert.Equal(LoginServiceResult.Success, loggedIn.LoginResult);
+        Assert.Equal(registered.UUID, loggedIn.UUID);
+        Assert.Equal(LoginServiceResult.NotCorrectUserNameOrPassword, refused.LoginResult);
     }
 }

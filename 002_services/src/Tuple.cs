@@ -134,3 +134,16 @@ public class Tuple<T1, T2, T3, T4>
 		_4 = t4;
 	}
 }
+
+public static class Tuple
+{
+	public static Tuple<T1, T2> Create<T1, T2>(T1 t1, T2 t2)
+	{
+		return new Tuple<T1, T2>(t1, t2);
+	}
+
+	public static Tuple<T1, T2, T3> Create<T1, T2, T3>(T1 t1, T2 t2, T3 t3)
+	{
+		return new Tuple<T1, T2, T3>(t1, t2, t3);
+	}
+}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's built-in components used by the scripts: Animation, Animator, AnimationCurve, Camera, AudioSource, Renderer, MeshFilter.
+// Stand-in for Unity's built-in components used by the scripts: Animation, Animator, AnimationCurve, Camera, AudioSource, AudioListener, Renderer, MeshFilter.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -89,6 +89,12 @@ namespace UnityEngine
                 return null;
             }
         }
+    }
+
+    // The master volume: kept, as there is no audio device to apply it to.
+    public static class AudioListener
+    {
+        public static float volume { get; set; } = 1f;
     }
 
     // There is no audio device: Play makes no sound.

@@ -82,6 +82,7 @@ namespace UnityEngine
             Coroutines.Resume(Coroutines.Phase.EndOfFrame);
             RunDestroyQueue();
             SceneManagement.SceneManager.ProcessPending();
+            RunDestroyQueue(); // what the new scene's Awake destroyed goes before its first frame
             if (Paced)
             {
                 var ahead = Time.unscaledTime - clock.Elapsed.TotalSeconds;

@@ -1,0 +1,172 @@
+// The start: sets the data folder and Resources/, runs the engine stand-in's frame loop, loads the
+// first scene (ConnectToServer) and takes a person's typed commands, one per line.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+namespace Player
+{
+    static class Program
+    {
+        const string Help = "commands: frames N | wait SECONDS | screens | show | click PATH | type PATH TEXT | toggle PATH | push ScreenType | scene NAME | quit";
+
+        static string lastScene, lastScreens;
+
+        static int Main(string[] args)
+        {
+            string data = "player-data", resources = null;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--data") data = args[i + 1];
+                else if (args[i] == "--resources") resources = args[i + 1];
+            }
+            Engine.Reset();
+            Engine.PersistentDataPath = System.IO.Path.GetFullPath(data);
+            Engine.ResourcesPath = resources ?? FindResources();
+            Engine.Log = Console.Out;
+            Engine.Paced = true;
+            Engine.BuildScenes.AddRange(Scenes.Names);
+            Engine.SceneBuilder = Scenes.Build;
+            Engine.PrefabBuilder = Scenes.Prefab;
+            Directory.CreateDirectory(Engine.PersistentDataPath);
+            Console.WriteLine("data " + Engine.PersistentDataPath);
+            Console.WriteLine(Help);
+
+            SceneManager.LoadScene("ConnectToServer");
+            Engine.Step();
+            Report();
+
+            if (Console.IsInputRedirected)
+            {
+                // A pipe or a file: the commands run in order, and time passes only through frames/wait.
+                string line;
+                while (!Engine.Quitting && (line = Console.ReadLine()) != null)
+                    Run(line);
+            }
+            else
+            {
+                // A terminal: the game runs in real time while the reader thread waits for a line.
+                var lines = new BlockingCollection<string>();
+                new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+                while (!Engine.Quitting && !lines.IsCompleted)
+                {
+                    string line;
+                    if (lines.TryTake(out line)) Run(line);
+                    else { Engine.Step(); Report(); }
+                }
+            }
+            if (!Engine.Quitting) Application.Quit();
+            PlayerPrefs.Save();
+            return 0;
+        }
+
+        static void Run(string line)
+        {
+            var words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return;
+            Console.WriteLine("> " + line.Trim());
+            try
+            {
+                switch (words[0])
+                {
+                    case "frames": Engine.Step(int.Parse(words[1])); break;
+                    case "wait": Engine.Wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
+                    case "screens": lastScreens = null; break;
+                    case "show": Show(); break;
+                    case "click": Find(line.Trim().Substring(6)).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); Engine.Step(); break;
+                    case "type": Find(words[1]).GetComponent<UIInput>().value = words.Length > 2 ? words[2] : ""; Engine.Step(); break;
+                    case "toggle": Find(line.Trim().Substring(7)).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); Engine.Step(); break;
+                    case "push": Push(words[1]); Engine.Step(); break;
+                    case "scene": SceneManager.LoadScene(words[1]); Engine.Step(); break;
+                    case "quit": Application.Quit(); break;
+                    default: Console.WriteLine(Help); break;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+            }
+            Report();
+        }
+
+        // Prints what changed since the last report: the scene and the screen stack.
+        static void Report()
+        {
+            var scene = SceneManager.GetActiveScene().name;
+            if (scene != lastScene) Console.WriteLine("scene " + (lastScene = scene));
+            var screens = Screens();
+            if (screens != lastScreens) Console.WriteLine("screens " + (lastScreens = screens));
+        }
+
+        // The active screens (IScreen objects), the top one last; and whether the career is active.
+        static string Screens()
+        {
+            var sb = new StringBuilder();
+            var controller = ScreenController.instance;
+            var top = controller ? controller.current : null;
+            foreach (var screen in Object.FindObjectsOfType<IScreen>().Where(s => s.gameObject.activeInHierarchy && s != top))
+                sb.Append(PathOf(screen.transform)).Append(" | ");
+            sb.Append(top ? PathOf(top.transform) + " (top)" : "(no screen)");
+            sb.Append(!Career.instance ? "; no career" : Career.instance.gameObject.activeInHierarchy ? "; career active" : "; career inactive");
+            return sb.ToString();
+        }
+
+        // The top screen's (or, with none, the scene's) labels, inputs, toggles and buttons with their paths.
+        static void Show()
+        {
+            var controller = ScreenController.instance;
+            var top = controller ? controller.current : null;
+            IEnumerable<Transform> roots = top ? new[] { top.transform } : Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.activeInHierarchy);
+            foreach (var root in roots)
+                foreach (var t in root.GetComponentsInChildren<Transform>(true).Where(t => t.gameObject.activeInHierarchy))
+                {
+                    var label = t.GetComponent<UILabel>();
+                    if (label) Console.WriteLine("  label  " + PathOf(t) + " = \"" + label.text + "\"");
+                    var input = t.GetComponent<UIInput>();
+                    if (input) Console.WriteLine("  input  " + PathOf(t) + " = \"" + input.value + "\"");
+                    var toggle = t.GetComponent<UIToggle>();
+                    if (toggle) Console.WriteLine("  toggle " + PathOf(t) + " = " + toggle.value);
+                    var button = t.GetComponent<UIButton>();
+                    if (button) Console.WriteLine("  button " + PathOf(t) + (button.isEnabled ? "" : " (disabled)"));
+                }
+        }
+
+        static void Push(string typeName)
+        {
+            var type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).First(t => t.Name == typeName && typeof(IScreen).IsAssignableFrom(t));
+            var push = typeof(ScreenController).GetMethods().First(m => m.Name == "PushScreen" && m.IsGenericMethod);
+            push.MakeGenericMethod(type).Invoke(ScreenController.instance, push.GetParameters().Select(p => p.HasDefaultValue ? p.DefaultValue : (object)true).ToArray());
+        }
+
+        static GameObject Find(string path)
+        {
+            var names = path.Split('/');
+            var t = Object.FindObjectsOfType<Transform>().FirstOrDefault(r => r.parent == null && r.name == names[0]);
+            for (int i = 1; t != null && i < names.Length; i++)
+                t = t.Find(names[i]);
+            if (t == null) throw new ArgumentException("no object at " + path);
+            return t.gameObject;
+        }
+
+        static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
+
+        // The Resources/ folder of the project: the nearest one above the program's folder.
+        static string FindResources()
+        {
+            for (var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
+                if (Directory.Exists(System.IO.Path.Combine(d.FullName, "Resources")))
+                    return System.IO.Path.Combine(d.FullName, "Resources");
+            return "Resources";
+        }
+    }
+}

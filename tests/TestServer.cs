@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using ServerStandIn;
+
+// The game-server stand-in, started once in this process on free ports, with the client's settings
+// (Resources/ copied, every port moved) set as the engine's Resources folder.
+static class TestServer
+{
+    public static GameServer Server;
+    static string resources;
+
+    public static GameServer Start()
+    {
+        if (Server == null)
+        {
+            resources = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));
+            CopyWithFreePorts(FindResources(), resources);
+            Server = new GameServer();
+            Server.Start(resources);
+        }
+        UnityEngine.Engine.ResourcesPath = resources;
+        return Server;
+    }
+
+    static string FindResources()
+    {
+        for (DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
+            if (File.Exists(Path.Combine(d.FullName, "Resources", "ServerStandIn.json")))
+                return Path.Combine(d.FullName, "Resources");
+        throw new DirectoryNotFoundException("Resources");
+    }
+
+    // Every port in the settings (URLs on 127.0.0.1 and *Port fields) moved to a free one, the same port to the same one.
+    static void CopyWithFreePorts(string from, string to)
+    {
+        Dictionary<string, string> ports = new Dictionary<string, string>();
+        foreach (string file in Directory.GetFiles(from, "*.json", SearchOption.AllDirectories))
+        {
+            string text = Regex.Replace(File.ReadAllText(file), @"(127\.0\.0\.1:|Port"":\s*)(\d+)", m => m.Groups[1].Value + FreePort(ports, m.Groups[2].Value));
+            string target = Path.Combine(to, file.Substring(from.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.WriteAllText(target, text);
+        }
+    }
+
+    static string FreePort(Dictionary<string, string> ports, string port)
+    {
+        string free;
+        if (!ports.TryGetValue(port, out free))
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            ports[port] = free = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            listener.Stop();
+        }
+        return free;
+    }
+}
