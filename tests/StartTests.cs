@@ -1,31 +1,113 @@
+using System;
+using System.Diagnostics;
 using System.IO;
-using System.Linq;
+using System.Text;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
+// The start as users run it: the player program (mono player.exe) against the server stand-in.
 public class StartTests
 {
-    // The start as the player runs it: scene ConnectToServer with a new player registers a guest account
-    // on the server, logs in and activates the career.
+    // A new player: a guest account is registered on the server, logged in, and the career activates.
     [Fact]
-    public void ConnectSceneRegistersAGuestAndActivatesTheCareer()
+    public void NewPlayerRegistersAGuestAndActivatesTheCareer()
     {
         var server = TestServer.Start();
-        Engine.Reset();
-        Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "start-test-" + System.Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Engine.PersistentDataPath);
-        Engine.Paced = true;
-        Engine.BuildScenes.Clear();
-        Engine.BuildScenes.AddRange(Player.Scenes.Names);
-        Engine.SceneBuilder = Player.Scenes.Build;
-        Engine.PrefabBuilder = Player.Scenes.Prefab;
+        using (var player = new PlayerProcess(TestServer.Resources))
+        {
+            player.Send("wait 6");
+            player.Send("screens");
 
-        SceneManager.LoadScene("ConnectToServer");
-        bool careerActive = Engine.RunUntil(() => Career.instance && Career.instance.gameObject.activeInHierarchy, 30);
+            Assert.Contains("; career active", player.ReadUntil("career active"));
+            Assert.Contains(server.Accounts.ByLogin.Keys, login => login.EndsWith(JcLogin.FakeLoginPostfix));
+        }
+    }
 
-        Assert.True(careerActive);
-        Assert.True(JcLoginServiceWorker.IsConnected);
-        Assert.Contains(server.Accounts.ByLogin.Values, a => a.Uuid == JcConnectionHelper.JcUUID && a.Login.EndsWith(JcLogin.FakeLoginPostfix));
+    // A stored login that is not a guest's, with a wrong password: the account screen asks again.
+    [Fact]
+    public void WrongStoredPasswordShowsTheAccountScreen()
+    {
+        TestServer.Start();
+        using (var player = new PlayerProcess(TestServer.Resources, "racer@mail.example", "wrong-password"))
+        {
+            player.Send("wait 4");
+            player.Send("screens");
+
+            Assert.Contains("UIRoot/GSChangeAccountScreen (top); no career", player.ReadUntil("GSChangeAccountScreen"));
+        }
+    }
+
+    // No server: the connection-error popup; its retry reconnects once the server is up.
+    [Fact]
+    public void ConnectionErrorRetryReconnectsOnceTheServerIsUp()
+    {
+        string resources = TestServer.CopyWithFreePorts();
+        using (var player = new PlayerProcess(resources))
+        {
+            player.Send("wait 4");
+            Assert.Contains("UIRoot/GSConnectionErrorScreen (top)", player.ReadUntil("GSConnectionErrorScreen"));
+
+            var server = new ServerStandIn.GameServer();
+            server.Start(resources);
+            try
+            {
+                player.Send("click UIRoot/GSConnectionErrorScreen/buttonRetry");
+                player.Send("wait 6");
+                player.Send("screens");
+                Assert.Contains("; career active", player.ReadUntil("career active"));
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+    }
+
+    // The player program with its own data folder (optionally holding a stored login), fed line by line.
+    class PlayerProcess : IDisposable
+    {
+        readonly Process process;
+        readonly StringBuilder output = new StringBuilder();
+
+        public PlayerProcess(string resources, string login = null, string password = null)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
+            if (login != null)
+            {
+                Engine.Reset();
+                Engine.PersistentDataPath = data;
+                JcConnectionHelper.ChangeLoginAndPassword(login, password);
+                PlayerPrefs.Save();
+            }
+            var start = new ProcessStartInfo("mono", string.Format("\"{0}\" --data \"{1}\" --resources \"{2}\"", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "player.exe"), data, resources))
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            };
+            process = Process.Start(start);
+            process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.BeginOutputReadLine();
+            process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine("ERR " + e.Data); };
+            process.BeginErrorReadLine();
+        }
+
+        public void Send(string line)
+        {
+            process.StandardInput.WriteLine(line);
+        }
+
+        // Everything printed so far, once it holds the text (or after 30 s).
+        public string ReadUntil(string text)
+        {
+            for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 30; System.Threading.Thread.Sleep(100))
+                lock (output)
+                    if (output.ToString().Contains(text)) break;
+            lock (output) return output.ToString();
+        }
+
+        public void Dispose()
+        {
+            process.StandardInput.Close();
+            if (!process.WaitForExit(10000)) process.Kill();
+        }
     }
 }

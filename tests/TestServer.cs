@@ -11,19 +11,26 @@ using ServerStandIn;
 static class TestServer
 {
     public static GameServer Server;
-    static string resources;
+    public static string Resources;
 
     public static GameServer Start()
     {
         if (Server == null)
         {
-            resources = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));
-            CopyWithFreePorts(FindResources(), resources);
+            Resources = CopyWithFreePorts();
             Server = new GameServer();
-            Server.Start(resources);
+            Server.Start(Resources);
         }
-        UnityEngine.Engine.ResourcesPath = resources;
+        UnityEngine.Engine.ResourcesPath = Resources;
         return Server;
+    }
+
+    // A copy of Resources/ in a temp folder with every port moved to a free one.
+    public static string CopyWithFreePorts()
+    {
+        string to = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));
+        CopyWithFreePorts(FindResources(), to);
+        return to;
     }
 
     static string FindResources()
@@ -51,12 +58,16 @@ static class TestServer
     {
         string free;
         if (!ports.TryGetValue(port, out free))
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            ports[port] = free = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
-            listener.Stop();
-        }
+            ports[port] = free = FreePort().ToString();
         return free;
+    }
+
+    public static int FreePort()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 }
