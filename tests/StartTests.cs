@@ -63,6 +63,51 @@ public class StartTests
         }
     }
 
+    // A banned account: the banned popup, and no career.
+    [Fact]
+    public void BannedAccountShowsTheBannedScreen()
+    {
+        var server = TestServer.Start();
+        JcLoginServiceManager.Init();
+        JcLoginServiceManager.Registration("banned@mail.example", "password1", "Banned");
+        JcLoginServiceManager.Disconnect();
+        server.Ban("banned@mail.example", "cheating", 3600);
+        using (var player = new PlayerProcess(TestServer.Resources, "banned@mail.example", "password1"))
+        {
+            player.Send("wait 4");
+            player.Send("screens");
+
+            Assert.Contains("UIRoot/GSBannedScreen (top); no career", player.ReadUntil("GSBannedScreen"));
+        }
+    }
+
+    // A client older than the server accepts: the version-expired message, and confirming it quits.
+    [Fact]
+    public void ExpiredClientVersionShowsTheMessageAndQuits()
+    {
+        string resources = TestServer.CopyWithFreePorts();
+        var settings = ServerStandIn.ServerSettings.Load(resources);
+        settings.minClientVersion = long.MaxValue;
+        var server = new ServerStandIn.GameServer();
+        server.Start(settings);
+        try
+        {
+            using (var player = new PlayerProcess(resources))
+            {
+                player.Send("wait 4");
+                player.Send("show");
+                Assert.Contains("label  UIRoot/MsgBox/label = \"This version of the game is out of date", player.ReadUntil("MsgBox/label"));
+
+                player.Send("click UIRoot/MsgBox/button");
+                Assert.True(player.Exited());
+            }
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
     // The player program with its own data folder (optionally holding a stored login), fed line by line.
     class PlayerProcess : IDisposable
     {
@@ -102,6 +147,11 @@ public class StartTests
                 lock (output)
                     if (output.ToString().Contains(text)) break;
             lock (output) return output.ToString();
+        }
+
+        public bool Exited()
+        {
+            return process.WaitForExit(30000);
         }
 
         public void Dispose()
