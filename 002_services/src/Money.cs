@@ -252,15 +252,15 @@ public class Money
 		}
 	}
 
-	/// <summary>
-	/// Statistics are recorded before the balance check, so an attempt the player cannot afford is
-	/// still counted.
-	/// </summary>
 	public bool SpendIt(SpendType spendType, int firstMsid)
 	{
 		return SpendIt(spendType, null, firstMsid);
 	}
 
+	/// <summary>
+	/// Statistics are recorded before the balance check, so an attempt the player cannot afford is
+	/// still counted.
+	/// </summary>
 	public bool SpendIt(SpendType spendType, string eventSufix=null, int count=1)
 	{
 		int spendRealPrem;
