@@ -1,5 +1,3 @@
-using System;
-
 public static class Notifications
 {
     /// <summary>
@@ -7,7 +5,7 @@ public static class Notifications
     /// </summary>
     public static float GetGlobalTime()
     {
-        return (float)(UnbiasedTime.Instance.Now().ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds;
+        return (float)(UnbiasedTime.Instance.Now().ToMilisecondsTimestamp() / 1000.0);
     }
 
     /// <summary>
