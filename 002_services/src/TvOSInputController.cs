@@ -7,11 +7,11 @@ public class TvOSInputController : MonoBehaviour
 {
     public bool enableInput;
 
-    private TvOSNavigation selected;
-
+    /// <summary>
+    /// The selection lives in NGUI's selected object; the controller keeps nothing to reset.
+    /// </summary>
     public void ResetController()
     {
-        selected = null;
     }
 
     /// <summary>
@@ -21,7 +21,6 @@ public class TvOSInputController : MonoBehaviour
     {
         if (!enableInput && !force)
             return;
-        selected = navigation;
         UICamera.selectedObject = navigation != null ? navigation.gameObject : null;
     }
 }
