@@ -80,9 +80,9 @@ namespace Player
                     case "wait": Engine.Wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "screens": lastScreens = null; break;
                     case "show": Show(); break;
-                    case "click": Find(line.Trim().Substring(6)).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); Engine.Step(); break;
+                    case "click":
+                    case "toggle": Find(line.Trim().Substring(words[0].Length + 1)).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); Engine.Step(); break;
                     case "type": Find(words[1]).GetComponent<UIInput>().value = words.Length > 2 ? words[2] : ""; Engine.Step(); break;
-                    case "toggle": Find(line.Trim().Substring(7)).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); Engine.Step(); break;
                     case "push": Push(words[1]); Engine.Step(); break;
                     case "scene": SceneManager.LoadScene(words[1]); Engine.Step(); break;
                     case "quit": Application.Quit(); break;
