@@ -15,9 +15,9 @@ namespace Player
 {
     static class Program
     {
-        const string Help = "commands: frames N | wait SECONDS | screens | show | click PATH | type PATH TEXT | toggle PATH | push ScreenType | scene NAME | quit";
+        const string Help = "commands: frames N | wait SECONDS | screens | show | click PATH | press PATH | release PATH | type PATH TEXT | toggle PATH | push ScreenType | scene NAME | quit";
 
-        static string lastScene, lastScreens;
+        static string lastScene, lastScreens, lastStages;
 
         static int Main(string[] args)
         {
@@ -81,7 +81,9 @@ namespace Player
                     case "screens": lastScreens = null; break;
                     case "show": Show(); break;
                     case "click":
-                    case "toggle": Find(line.Trim().Substring(words[0].Length + 1)).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); Engine.Step(); break;
+                    case "toggle": Click(Find(Rest(line, words))); Engine.Step(); break;
+                    case "press":
+                    case "release": Press(Find(Rest(line, words)), words[0] == "press"); Engine.Step(); break;
                     case "type": Find(words[1]).GetComponent<UIInput>().value = words.Length > 2 ? words[2] : ""; Engine.Step(); break;
                     case "push": Push(words[1]); Engine.Step(); break;
                     case "scene": SceneManager.LoadScene(words[1]); Engine.Step(); break;
@@ -96,11 +98,34 @@ namespace Player
             Report();
         }
 
-        // Prints what changed since the last report: the scene and the screen stack.
+        // The line after its command word: a path, which may hold spaces.
+        static string Rest(string line, string[] words)
+        {
+            return line.Trim().Substring(words[0].Length + 1);
+        }
+
+        // NGUI's touch: an object whose collider is off takes none. A click is a press, a release, then OnClick.
+        static void Press(GameObject go, bool pressed)
+        {
+            var collider = go.GetComponent<Collider>();
+            if (collider != null && !collider.enabled) throw new ArgumentException(go.name + " takes no touch now");
+            go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
+        }
+
+        static void Click(GameObject go)
+        {
+            Press(go, true);
+            Press(go, false);
+            go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        }
+
+        // Prints what changed since the last report: the scene, the race's stages and the screen stack.
         static void Report()
         {
             var scene = SceneManager.GetActiveScene().name;
             if (scene != lastScene) Console.WriteLine("scene " + (lastScene = scene));
+            var stages = string.Join(", ", StagesManager.CurrentStages().Select(s => s.name));
+            if (stages != lastStages) Console.WriteLine("stage " + (lastStages = stages));
             var screens = Screens();
             if (screens != lastScreens) Console.WriteLine("screens " + (lastScreens = screens));
         }
@@ -118,9 +143,14 @@ namespace Player
             return sb.ToString();
         }
 
-        // The top screen's (or, with none, the scene's) labels, inputs, toggles and buttons with their paths.
+        // The race's cars as the screen shows them; the top screen's (or, with none, the scene's) labels,
+        // inputs, toggles, buttons and playing animations with their paths.
         static void Show()
         {
+            if (Race.Instance)
+                foreach (var car in Race.Instance.cars)
+                    Console.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "  car    {0} ({1}): gear {2}, {3:0} rpm, {4:0} km/h, {5:0}% of the track{6}",
+                        car.name, car.carName, car.pelvaLix.gear, car.pelvaLix.rpm, car.pelvaLix.speedKMH, TrackControl.Instance.GetProgress(car) * 100f, car.finished ? ", finished" : ""));
             var controller = ScreenController.instance;
             var top = controller ? controller.current : null;
             IEnumerable<Transform> roots = top ? new[] { top.transform } : Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.activeInHierarchy);
@@ -135,6 +165,8 @@ namespace Player
                     if (toggle) Console.WriteLine("  toggle " + PathOf(t) + " = " + toggle.value);
                     var button = t.GetComponent<UIButton>();
                     if (button) Console.WriteLine("  button " + PathOf(t) + (button.isEnabled ? "" : " (disabled)"));
+                    var animation = t.GetComponent<Animation>();
+                    if (animation && animation.isPlaying) Console.WriteLine("  playing " + PathOf(t));
                 }
         }
 

@@ -1,6 +1,8 @@
 // The host's table of scene and prefab content: what each scene or prefab name that the game loads
 // carries (which game components on which objects, and only the field values a job needs). In Unity
 // this comes from the scene and prefab files; everything else is a blank placeholder.
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Player
@@ -8,7 +10,7 @@ namespace Player
     public static class Scenes
     {
         public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage" };
-        static readonly System.Collections.Generic.List<GameObject> roots = new System.Collections.Generic.List<GameObject>();
+        static readonly List<GameObject> roots = new List<GameObject>();
 
         // Builds the named scene's root objects: inactive, placeholders filled, then activated.
         public static bool Build(string scene)
@@ -25,8 +27,12 @@ namespace Player
                     Set(manager.GetComponent<GSServerConnectionSceneManager>(), "ClientVersionExpiredMsg", "This version of the game is out of date. Please update it.");
                     break;
                 case "Loading":
+                    Camera();
+                    break;
                 case "Tutorial":
                     Camera();
+                    Root("UIRoot", typeof(ScreenController)).GetComponent<ScreenController>().startScreen = "HudParts";
+                    RaceScene();
                     break;
                 case "Garage":
                     Camera();
@@ -53,6 +59,12 @@ namespace Player
                 case "Settings":
                     prefab.AddComponent<Settings>().startCar = "hatch_s1";
                     return prefab;
+                case "HudParts":
+                    Hud(prefab);
+                    return prefab;
+                case "PauseScreen":
+                    PauseScreen(prefab);
+                    return prefab;
                 default:
                     return null;
             }
@@ -69,9 +81,97 @@ namespace Player
             firstTutorial.transform.SetParent(career.transform);
             var level = firstTutorial.AddComponent<LevelData>();
             level.sceneName = "Tutorial";
+            level.raceType = LevelData.RaceType.RACE_1_4_MILE;
+            level.opponentData.Add(new LevelData.OpponentCar { car = "coupe_s2", Time = 17f });
+            level.prize = 5000f;
             career.AddComponent<TutorialFirst>().firstTutorial = level;
             Engine.FillPlaceholders(career);
+            level.levelsSequence = null; // the first tutorial is in no sequence
             return career;
+        }
+
+        // A drag race: the race with its stages, a quarter-mile track, the person's car and one opponent.
+        static void RaceScene()
+        {
+            var stages = Child(Root("Race", typeof(Race), typeof(RaceStats), typeof(WinConditionalController)), "Stages", typeof(StagesManager));
+            foreach (var stage in new[] { typeof(Welcome), typeof(Countdown), typeof(RaceStage), typeof(FinishStage) })
+                Child(stages, stage.Name, stage).SetActive(false);
+            var track = Root("Track", typeof(TrackControl)).GetComponent<TrackControl>();
+            track.finish.localPosition = new Vector3(0f, 0f, 0.25f * CarDragRace.mileToMeter);
+            var player = RaceCar("player", -2f, typeof(RaceStatsEventController)).GetComponent<CarDragRace>();
+            player.isPlayerCar = true;
+            player.GetComponent<CarUpgradeData>().nitroCount = 1;
+            RaceCar("opponent1", 2f, typeof(CarAI));
+        }
+
+        static GameObject RaceCar(string name, float x, Type driver)
+        {
+            var car = Root(name, typeof(PelvaLix.Car), typeof(CarDragRace), typeof(CarRpmInterpolator), typeof(CarUpgradeData), typeof(FakeCarPhysic), driver);
+            car.transform.position = new Vector3(x, 0f, 0f);
+            return car;
+        }
+
+        // The race HUD: the gas, launch and gear-up buttons, nitro, the race time, the progress strip, the
+        // launch and shift messages, and the pause button.
+        static void Hud(GameObject hud)
+        {
+            hud.AddComponent<HudParts>();
+            var show = hud.AddComponent<HUDControlsShow>();
+            show.controls = new List<HUDControlsShow.ControlInfo>();
+            foreach (var control in new[] { Race.Controls.GAS, Race.Controls.LAUNCH, Race.Controls.GEAR_UP })
+            {
+                var button = Child(hud, control.ToString(), typeof(HUDControlButton), typeof(UIButton), typeof(BoxCollider));
+                button.GetComponent<HUDControlButton>().control = control;
+                show.controls.Add(new HUDControlsShow.ControlInfo { target = button.transform, controlType = { control } });
+            }
+            var nitroShow = hud.AddComponent<HUDControlShow>();
+            nitroShow.target = Child(hud, "NITRO", typeof(NitroButton), typeof(UIButton), typeof(BoxCollider)).transform;
+            nitroShow.controlType = Race.Controls.NITRO;
+            hud.AddComponent<JoystickButton>();
+            var time = Child(hud, "Time", typeof(RaceTimeGroup)).GetComponent<RaceTimeGroup>();
+            var progress = Child(hud, "Progress", typeof(RaceProgressMeter)).GetComponent<RaceProgressMeter>();
+            progress.playerMark = new List<GameObject> { Child(progress.gameObject, "PlayerMark") };
+            progress.opponentMark = new List<GameObject> { Child(progress.gameObject, "OpponentMark") };
+            var messages = Child(hud, "Messages", typeof(Messages));
+            Engine.FillPlaceholders(hud);
+
+            time.raceTimeLabel.AddComponent<RaceTimeLabel>();
+            time.raceTimeLimitLabel.AddComponent<Animation>();
+            time.raceTimeLimitLabel.AddComponent<RaceTimeLimitLabel>();
+            foreach (Transform message in messages.transform)
+                message.gameObject.AddComponent<Animation>().clip = new AnimationClip { name = message.name, length = 1.5f };
+            var pause = hud.GetComponentInChildren<ActionButton>(true);
+            pause.action = ActionButton.ActionType.PushScreen;
+            pause.actionArgument = "PauseScreen";
+            pause.gameObject.AddComponent<UIButton>();
+            pause.gameObject.AddComponent<BoxCollider>();
+            Engine.FillPlaceholders(hud);
+        }
+
+        // Resume goes back to the race; leave loads the garage; the buttons the screen turns on and off
+        // carry the Animator it sets.
+        static void PauseScreen(GameObject screen)
+        {
+            screen.AddComponent<global::PauseScreen>();
+            Engine.FillPlaceholders(screen);
+            foreach (var button in screen.GetComponentsInChildren<UIButton>(true))
+            {
+                button.gameObject.AddComponent<Animator>();
+                button.gameObject.AddComponent<BoxCollider>();
+            }
+            var leave = screen.transform.Find("exitButton").gameObject.AddComponent<ActionButton>();
+            leave.actionArgument = "Garage";
+            Child(screen, "resumeButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
+        }
+
+        // A child of a scene object being built, or of a prefab.
+        static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            var go = roots.Contains(parent.transform.root.gameObject) ? new GameObject(name) : Engine.NewPrefab(name);
+            go.transform.SetParent(parent.transform, false);
+            foreach (var component in components)
+                go.AddComponent(component);
+            return go;
         }
 
         static void Camera()
@@ -80,11 +180,12 @@ namespace Player
             camera.tag = "MainCamera";
         }
 
-        static GameObject Root(string name, System.Type component)
+        static GameObject Root(string name, params Type[] components)
         {
             var go = new GameObject(name);
             go.SetActive(false);
-            go.AddComponent(component);
+            foreach (var component in components)
+                go.AddComponent(component);
             Engine.FillPlaceholders(go);
             roots.Add(go);
             return go;

@@ -5,11 +5,41 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Scene changes and the server connection, each going through the loading screen.
+/// A button's action, run on its click while the component is enabled: load the scene, push the
+/// screen its argument names, or go back to the screen below. Also the scene changes and the server
+/// connection, each going through the loading screen.
 /// </summary>
 public class ActionButton : MonoBehaviour
 {
+    public enum ActionType
+    {
+        LoadScene,
+        PushScreen,
+        PopScreen
+    }
+
     public const string defaultLoadingScreen = "LoadingScreen";
+
+    public ActionType action;
+    public string actionArgument;
+
+    void OnClick()
+    {
+        if (!enabled)
+            return;
+        switch (action)
+        {
+            case ActionType.LoadScene:
+                LoadScene(actionArgument);
+                break;
+            case ActionType.PushScreen:
+                ScreenController.instance.PushScreen(actionArgument);
+                break;
+            case ActionType.PopScreen:
+                ScreenController.instance.PopScreen();
+                break;
+        }
+    }
 
     public static IEnumerator TryConnectToServer(Action<LoginServiceResult> onLoginResult, IEnumerator afterLoginRoutine)
     {

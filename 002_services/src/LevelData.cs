@@ -13,6 +13,23 @@ public class LevelData : MonoBehaviour
         Default
     }
 
+    public enum RaceType
+    {
+        Drag,
+        BurnOut,
+        RACE_1_4_MILE
+    }
+
+    /// <summary>
+    /// An opponent of the level: the car it drives and its time over the race's distance.
+    /// </summary>
+    [Serializable]
+    public class OpponentCar
+    {
+        public string car;
+        public float Time;
+    }
+
     public enum Difficulty
     {
         Nothing,
@@ -61,10 +78,57 @@ public class LevelData : MonoBehaviour
     public InfoCarData.CarClass carClass;
     public Comics.PersonList personOnMap;
     public bool restartable = true;
+    public RaceType raceType;
+    public List<OpponentCar> opponentData = new List<OpponentCar>();
+    /// <summary>
+    /// The sequence this level is played in, if any.
+    /// </summary>
+    public LevelsSequence levelsSequence;
+    /// <summary>
+    /// The money a won race pays.
+    /// </summary>
+    public float prize;
 
     public bool IsRestartable()
     {
         return restartable;
+    }
+
+    /// <summary>
+    /// The time to beat: the fastest opponent's, 0 without opponents.
+    /// </summary>
+    public float CurrentRaceBaseTime()
+    {
+        float time = 0f;
+        foreach (OpponentCar opponent in opponentData)
+        {
+            if (time == 0f || opponent.Time < time)
+                time = opponent.Time;
+        }
+        return time;
+    }
+
+    /// <summary>
+    /// A race of this level ended: a win counts in the profile's stats and pays the prize. The
+    /// profile is saved.
+    /// </summary>
+    public void SaveResult(bool win)
+    {
+        Dictionary<string, NetworkModel.LevelStats> stats = Settings.Instance.profile.Stats;
+        NetworkModel.LevelStats stat;
+        if (!stats.TryGetValue(name, out stat))
+        {
+            stat = new NetworkModel.LevelStats();
+            stat.LevelName = name;
+            stats.Add(name, stat);
+        }
+        if (win)
+        {
+            stat.IsWon = true;
+            stat.WinCount++;
+            Money.AddIt(new Money(prize, 0));
+        }
+        Settings.Instance.SaveProfile();
     }
 
     /// <summary>

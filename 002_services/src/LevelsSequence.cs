@@ -7,10 +7,19 @@ using UnityEngine;
 /// </summary>
 public class LevelsSequence : MonoBehaviour
 {
+    /// <summary>
+    /// In the order of the rows of GameEvents.modeEvents.
+    /// </summary>
     public enum RaceEventMode
     {
         Story,
-        Division
+        Division,
+        StreetRaces,
+        ProStreet,
+        Underground,
+        DailyRaces,
+        StoryBoss,
+        OnlineLadder
     }
 
     public RaceEventMode mode;

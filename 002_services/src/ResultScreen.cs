@@ -1,3 +1,36 @@
+using UnityEngine;
+
+/// <summary>
+/// The race's result: won or lost, the person's time and the prize; its button goes to the garage.
+/// </summary>
 public class ResultScreen : IScreen
 {
+    [SerializeField] private UILabel resultLabel;
+    [SerializeField] private UILabel timeLabel;
+    [SerializeField] private UILabel prizeLabel;
+    [SerializeField] private UIButton garageButton;
+
+    /// <summary>
+    /// Whether the race was won.
+    /// </summary>
+    public bool raceResult { get; private set; }
+
+    /// <summary>
+    /// Set once the result is shown.
+    /// </summary>
+    public bool activated { get; private set; }
+
+    void Awake()
+    {
+        garageButton.onClick.Add(new EventDelegate(() => ActionButton.LoadGarage()));
+    }
+
+    public void Show(bool win, float time, float prize)
+    {
+        raceResult = win;
+        resultLabel.text = win ? "YOU WIN" : "YOU LOSE";
+        timeLabel.text = time.ToString("0.00") + " s";
+        prizeLabel.text = Money.ToStringCommon(prize);
+        activated = true;
+    }
 }

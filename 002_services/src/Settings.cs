@@ -204,6 +204,15 @@ public class Settings : MonoBehaviour
         SaveProfile();
     }
 
+    /// <summary>
+    /// A story boss was beaten: the career may go on to the next chapter.
+    /// </summary>
+    public void OnBossWin()
+    {
+        if (Career.instance)
+            Career.instance.Restart();
+    }
+
     public void SaveProfile()
     {
         if (savingDisabled || profile == null)

@@ -6,4 +6,24 @@ using UnityEngine;
 /// </summary>
 public class StageBase : MonoBehaviour
 {
+    /// <summary>
+    /// What a car does during a race that the HUD tells about.
+    /// </summary>
+    public enum StageEvent
+    {
+        GoodLaunch,
+        PerfectLaunch,
+        GoodShift,
+        PerfectShift,
+        RevShift,
+        NearMiss
+    }
+
+    /// <summary>
+    /// Ends this stage and starts the next one.
+    /// </summary>
+    protected void Next()
+    {
+        StagesManager.instance.NextStage(this);
+    }
 }

@@ -2,15 +2,28 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Holds a race's stages as children; the active ones are the current stages.
+/// Holds a race's stages as children, run one after another in their order from the first; the
+/// active ones are the current stages. It also hands the cars' race events to their processors.
 /// </summary>
 public class StagesManager : MonoBehaviour
 {
+    /// <summary>
+    /// Returns true when it has used up the event, so the later processors do not get it.
+    /// </summary>
+    public delegate bool EventProcessor(CarDragRace car, StageBase.StageEvent e);
+
     public static StagesManager instance;
+
+    readonly Dictionary<StageBase.StageEvent, List<EventProcessor>> processors = new Dictionary<StageBase.StageEvent, List<EventProcessor>>();
 
     void Awake()
     {
         instance = this;
+    }
+
+    void Start()
+    {
+        transform.GetChild(0).gameObject.SetActive(true);
     }
 
     void OnDestroy()
@@ -22,5 +35,34 @@ public class StagesManager : MonoBehaviour
     public static List<StageBase> CurrentStages()
     {
         return instance ? new List<StageBase>(instance.GetComponentsInChildren<StageBase>()) : new List<StageBase>();
+    }
+
+    public void NextStage(StageBase stage)
+    {
+        int next = stage.transform.GetSiblingIndex() + 1;
+        stage.gameObject.SetActive(false);
+        if (next < transform.childCount)
+            transform.GetChild(next).gameObject.SetActive(true);
+    }
+
+    public static void SetupProcessor(EventProcessor processor, StageBase.StageEvent e)
+    {
+        List<EventProcessor> list;
+        if (!instance.processors.TryGetValue(e, out list))
+            instance.processors[e] = list = new List<EventProcessor>();
+        list.Add(processor);
+    }
+
+    public static void PushEvent(CarDragRace car, StageBase.StageEvent e)
+    {
+        List<EventProcessor> list;
+        if (instance && instance.processors.TryGetValue(e, out list))
+        {
+            foreach (EventProcessor processor in list.ToArray())
+            {
+                if (processor(car, e))
+                    break;
+            }
+        }
     }
 }

@@ -23,10 +23,29 @@ public class Tournament : MonoBehaviour
             expires.Remove(type);
             return true;
         }
+
+        /// <summary>
+        /// The boosters still running, e.g. "Nitromethane,VPBooster"; empty with none.
+        /// </summary>
+        public string AsString()
+        {
+            List<string> running = new List<string>();
+            foreach (BoosterData.Type type in new List<BoosterData.Type>(expires.Keys))
+            {
+                if (!CheckForExpire(type))
+                    running.Add(type.ToString());
+            }
+            return string.Join(",", running.ToArray());
+        }
     }
 
     public static Tournament current;
     public static Boosters _boosters = new Boosters();
+
+    public Boosters boosters
+    {
+        get { return _boosters; }
+    }
 
     void OnEnable()
     {
@@ -37,5 +56,14 @@ public class Tournament : MonoBehaviour
     {
         if (current == this)
             current = null;
+    }
+
+    /// <summary>
+    /// The rounds of this tournament played through: its wins recorded in the profile.
+    /// </summary>
+    public int RoundPlayed()
+    {
+        NetworkModel.TournamentStats stats;
+        return Settings.Instance.profile.Tournaments.TryGetValue(name, out stats) ? stats.Wins : 0;
     }
 }

@@ -1,7 +1,7 @@
 // Host face of the engine stand-in. NOT a Unity type: it does the part of Unity's player that the host
 // (the player program or a test) drives. Reset, then set the folders and SceneBuilder, build objects
 // (inactive, FillPlaceholders, then SetActive(true)), then Step/Wait/RunUntil to run frames.
-// One frame: Start, FixedUpdate(s), Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines,
+// One frame: Start, FixedUpdate(s) each with its physics step, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines,
 // delayed Destroy, pending scene load. Time advances 1/60 s per frame (scaled by Time.timeScale).
 using System;
 using System.Collections.Generic;
@@ -71,6 +71,7 @@ namespace UnityEngine
             while (Time.NextFixedStep())
             {
                 ForEachRunning("FixedUpdate");
+                Rigidbody.Integrate(Time.fixedDeltaTime);
                 Coroutines.Resume(Coroutines.Phase.FixedUpdate);
             }
             Time.EndFixedSteps();

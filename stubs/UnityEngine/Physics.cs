@@ -1,4 +1,5 @@
-// Stand-in for Unity's physics components: Rigidbody (a data holder; forces change its velocities), colliders, Collision, Gizmos.
+// Stand-in for Unity's physics components: Rigidbody (forces change its velocities; each physics step moves it by its
+// velocity, with no gravity, rotation or collisions), colliders, Collision, Gizmos.
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
@@ -25,6 +26,16 @@ namespace UnityEngine
                 default: return v;
             }
         }
+        // The physics step after FixedUpdate: every active body moves by its velocity.
+        internal static void Integrate(float dt)
+        {
+            foreach (var go in Engine.objects.ToArray())
+            {
+                var body = go.activeInHierarchy ? go.GetComponent<Rigidbody>() : null;
+                if (body != null) body.position += body.velocity * dt;
+            }
+        }
+
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += Change(force, mass, mode); }
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {

@@ -15,7 +15,9 @@ namespace UnityEngine
 
         public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
         public int childCount { get { return children.Count; } }
+        public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
         public Transform GetChild(int index) { return children[index]; }
+        public int GetSiblingIndex() { return parent == null ? 0 : parent.children.IndexOf(this); }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         public void SetParent(Transform parent) { SetParent(parent, true); }

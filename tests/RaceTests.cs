@@ -1,0 +1,195 @@
+using System;
+using System.IO;
+using Thrift.Transport;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// A drag race as the player program runs it: the race scene of the host's table, driven through the
+// HUD's buttons.
+public class RaceTests
+{
+    // The race scene of a level, with a new profile and the store as the connect scene leaves them.
+    static LevelData LoadRace(string levelName)
+    {
+        Engine.Reset();
+        Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "race-test-" + Guid.NewGuid().ToString("N"));
+        Engine.ResourcesPath = TestServer.FindResources();
+        Engine.SceneBuilder = Player.Scenes.Build;
+        Engine.PrefabBuilder = Player.Scenes.Prefab;
+        var shop = new GameObject("Shop");
+        shop.SetActive(false);
+        shop.AddComponent<ShopDescription>();
+        Engine.FillPlaceholders(shop);
+        shop.SetActive(true);
+
+        var level = new GameObject(levelName).AddComponent<LevelData>();
+        UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
+        level.sceneName = "Tutorial";
+        level.opponentData.Add(new LevelData.OpponentCar { car = "coupe_s2", Time = 17f });
+        level.prize = 5000f;
+        Settings.Instance.levelData = level;
+        SceneManager.LoadScene("Tutorial");
+        Assert.True(Engine.RunUntil(() => ScreenController.instance && ScreenController.instance.IsTop<HudParts>(), 5f));
+        return level;
+    }
+
+    static GameObject Hud(string path)
+    {
+        return ScreenController.instance.transform.Find(path).gameObject;
+    }
+
+    static void Press(string button, bool pressed)
+    {
+        Hud("HudParts/" + button).SendMessage("OnPress", pressed);
+        Engine.Step();
+    }
+
+    static void Click(string path)
+    {
+        Hud(path).SendMessage("OnClick");
+        Engine.Step();
+    }
+
+    static bool Stage<T>() where T : StageBase
+    {
+        return StagesManager.CurrentStages().Exists(s => s is T);
+    }
+
+    static CarDragRace Car(string name)
+    {
+        return CarDragRace.holder.Resolve(name);
+    }
+
+    // Gas held, the launch at the start signal (or in the stage given) and each gear up in the perfect window.
+    static void DriveWell(Func<bool> launchStage = null)
+    {
+        Press("GAS", true);
+        Assert.True(Engine.RunUntil(launchStage ?? Stage<RaceStage>, 10f));
+        Press("LAUNCH", true);
+        Assert.True(Engine.RunUntil(() =>
+        {
+            if (Car("player").rpmInterpolator.GetActionGrade() == CarRpmInterpolator.ExtGrade.Perfect)
+                Press("GEAR_UP", true);
+            return Car("player").finished;
+        }, 30f));
+    }
+
+    static string Result()
+    {
+        Assert.True(Engine.RunUntil(() => ScreenController.instance.IsTop<ResultScreen>(), 40f));
+        return Hud("ResultScreen/resultLabel").GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void TheFirstOverTheFinishWinsAndTheWinIsSavedInTheProfile()
+    {
+        LevelData level = LoadRace("Tutorial1");
+        Assert.True(Engine.RunUntil(Stage<Countdown>, 10f));
+
+        DriveWell();
+
+        Assert.Equal("YOU WIN", Result());
+        Assert.Equal(1, RaceStats.Instance.GetCarStats("player").place);
+        Assert.Equal(2, RaceStats.Instance.GetCarStats("opponent1").place);
+        Assert.Equal("$ 5,000", Hud("ResultScreen/prizeLabel").GetComponent<UILabel>().text);
+        var saved = TMemoryBuffer.DeSerialize<NetworkModel.Profile>(File.ReadAllBytes(Path.Combine(Engine.PersistentDataPath, "profile")));
+        Assert.True(saved.Stats[level.name].IsWon);
+        Assert.Equal(1, saved.Stats[level.name].WinCount);
+        Assert.Equal(5000, (int)Settings.Instance.fund.common);
+
+        Click("ResultScreen/garageButton");
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Garage", 20f));
+    }
+
+    [Fact]
+    public void APersonWhoDoesNothingLosesToTheOpponent()
+    {
+        LevelData level = LoadRace("Tutorial1");
+
+        Assert.Equal("YOU LOSE", Result());
+        Assert.Equal(1, RaceStats.Instance.GetCarStats("opponent1").place);
+        Assert.Equal(0, RaceStats.Instance.GetCarStats("player").place);
+        Assert.False(Settings.Instance.profile.Stats[level.name].IsWon);
+    }
+
+    [Fact]
+    public void ALaunchBeforeTheStartSignalLosesEvenFirstOverTheFinish()
+    {
+        LoadRace("Tutorial1");
+
+        DriveWell(Stage<Countdown>);
+
+        Assert.Equal("YOU LOSE", Result());
+        Assert.True(Car("player").isFalseStart);
+        Assert.Equal(1, RaceStats.Instance.GetCarStats("player").place);
+    }
+
+    [Fact]
+    public void TheHudShowsTheEnabledControlsTheTimeAndTheShiftMessages()
+    {
+        LoadRace("Tutorial1");
+        Assert.True(Engine.RunUntil(Stage<RaceStage>, 10f));
+        Race.Instance.enabledControls.Remove(Race.Controls.LAUNCH);
+        Engine.Step();
+
+        Assert.False(Hud("HudParts/LAUNCH").activeSelf);
+        Press("LAUNCH", true);
+        Assert.True(Car("player").onStart);
+
+        Race.Instance.enabledControls.Add(Race.Controls.LAUNCH);
+        Press("GAS", true);
+        Engine.Step();
+        Assert.True(Hud("HudParts/LAUNCH").activeSelf);
+        Press("LAUNCH", true);
+        Assert.True(Engine.RunUntil(() => Car("player").rpmInterpolator.GetActionGrade() == CarRpmInterpolator.ExtGrade.Perfect, 10f));
+        Press("GEAR_UP", true);
+        Assert.True(Hud("HudParts/Messages/perfectShiftMessage").GetComponent<Animation>().isPlaying);
+
+        Engine.Wait(1f);
+        Func<string, int> digit = name => int.Parse(Hud("HudParts/Time/raceTimeLabel/" + name).GetComponent<UILabel>().text);
+        float shown = digit("secondsLblH") * 10 + digit("secondsLblL") + digit("centisecondsLblH") * 0.1f + digit("centisecondsLblL") * 0.01f;
+        Assert.InRange(RaceStats.Instance.GetCarStats("player").raceTime - shown, 0f, 0.05f);
+
+        // The car's one nitro charge: the button spends it and then hides its parts.
+        Press("NITRO", true);
+        Assert.True(Car("player").IsNitroChargeActive);
+        Engine.Wait(2.5f);
+        Assert.False(Car("player").IsNitroChargeActive);
+        Assert.False(Hud("HudParts/NITRO").GetComponent<Collider>().enabled);
+    }
+
+    [Fact]
+    public void PauseStopsTheRaceAndResumeGoesOn()
+    {
+        LoadRace("Tutorial1");
+        Assert.True(Engine.RunUntil(Stage<RaceStage>, 10f));
+        Engine.Wait(2f);
+        Click("HudParts/pauseBtn");
+        float at = Car("opponent1").transform.position.z;
+
+        Engine.Step(60);
+
+        Assert.True(ScreenController.instance.IsTop<PauseScreen>());
+        Assert.Equal(at, Car("opponent1").transform.position.z);
+        Assert.False(Hud("PauseScreen/exitButton").GetComponent<UIButton>().isEnabled);
+        Click("PauseScreen/resumeButton");
+        Engine.Step(10);
+        Assert.True(ScreenController.instance.IsTop<HudParts>());
+        Assert.True(Car("opponent1").transform.position.z > at);
+    }
+
+    [Fact]
+    public void LeavingAPausedLevelRaceLoadsTheGarageWithTimeRunning()
+    {
+        LoadRace("Story1").sceneName = "Drag";
+        Assert.True(Engine.RunUntil(Stage<RaceStage>, 10f));
+        Click("HudParts/pauseBtn");
+        Assert.True(Hud("PauseScreen/exitButton").GetComponent<UIButton>().isEnabled);
+
+        Click("PauseScreen/exitButton");
+
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Garage", 20f));
+        Assert.Equal(1f, Time.timeScale);
+    }
+}
