@@ -3,6 +3,7 @@
 // this comes from the scene and prefab files; everything else is a blank placeholder.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Player
@@ -30,8 +31,11 @@ namespace Player
                     Camera();
                     break;
                 case "Tutorial":
-                    Camera();
-                    Root("UIRoot", typeof(ScreenController)).GetComponent<ScreenController>().startScreen = "HudParts";
+                    Camera().AddComponent<PostProcessor>();
+                    var ui = Root("UIRoot", typeof(ScreenController));
+                    ui.GetComponent<ScreenController>().startScreen = "HudParts";
+                    Child(ui, "CarInfoDesk", typeof(CarInfoDesk));
+                    Engine.FillPlaceholders(ui);
                     RaceScene();
                     break;
                 case "Garage":
@@ -65,6 +69,9 @@ namespace Player
                 case "PauseScreen":
                     PauseScreen(prefab);
                     return prefab;
+                case "MenuTips":
+                    MenuTips(prefab);
+                    return prefab;
                 default:
                     return null;
             }
@@ -82,9 +89,13 @@ namespace Player
             var level = firstTutorial.AddComponent<LevelData>();
             level.sceneName = "Tutorial";
             level.raceType = LevelData.RaceType.RACE_1_4_MILE;
+            level.startType = LevelData.StartType.Launch;
             level.opponentData.Add(new LevelData.OpponentCar { car = "coupe_s2", Time = 17f });
             level.prize = 5000f;
             career.AddComponent<TutorialFirst>().firstTutorial = level;
+            career.AddComponent<TutorialBurnout>();
+            career.AddComponent<TutorialLaunch>().blackWhitePostProcess = new PostProcessorParams { saturation = 0f };
+            career.AddComponent<TutorialReactionTime>();
             Engine.FillPlaceholders(career);
             level.levelsSequence = null; // the first tutorial is in no sequence
             return career;
@@ -94,8 +105,16 @@ namespace Player
         static void RaceScene()
         {
             var stages = Child(Root("Race", typeof(Race), typeof(RaceStats), typeof(WinConditionalController)), "Stages", typeof(StagesManager));
-            foreach (var stage in new[] { typeof(Welcome), typeof(Countdown), typeof(RaceStage), typeof(FinishStage) })
-                Child(stages, stage.Name, stage).SetActive(false);
+            var controls = new[] { Race.Controls.GAS, Race.Controls.LAUNCH, Race.Controls.GEAR_UP, Race.Controls.NITRO };
+            int[] count = { 1, 2, 4, 0 };
+            var kinds = new[] { typeof(Welcome), typeof(Countdown), typeof(RaceStage), typeof(FinishStage) };
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                var stage = Child(stages, kinds[i].Name, kinds[i]);
+                stage.SetActive(false);
+                stage.GetComponent<StageBase>().controls.AddRange(controls.Take(count[i]));
+            }
+            Child(stages.transform.GetChild(0).gameObject, "TrafficLightFlyover", typeof(CutSceneCameraFlyover));
             var track = Root("Track", typeof(TrackControl)).GetComponent<TrackControl>();
             track.finish.localPosition = new Vector3(0f, 0f, 0.25f * CarDragRace.mileToMeter);
             var player = RaceCar("player", -2f, typeof(RaceStatsEventController)).GetComponent<CarDragRace>();
@@ -165,6 +184,18 @@ namespace Player
         }
 
         // A child of a scene object being built, or of a prefab.
+        // A tip of every kind: its text and the zone that closes it.
+        static void MenuTips(GameObject screen)
+        {
+            var tips = screen.AddComponent<global::MenuTips>();
+            foreach (global::MenuTips.TipType type in Enum.GetValues(typeof(global::MenuTips.TipType)))
+            {
+                var root = Child(screen, type.ToString(), typeof(UILabel));
+                root.GetComponent<UILabel>().text = type.ToString();
+                tips.tips.Add(new global::MenuTips.MenuTip { type = type, root = root, hitZone = Child(root, "hitZone", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>() });
+            }
+        }
+
         static GameObject Child(GameObject parent, string name, params Type[] components)
         {
             var go = roots.Contains(parent.transform.root.gameObject) ? new GameObject(name) : Engine.NewPrefab(name);
@@ -174,10 +205,11 @@ namespace Player
             return go;
         }
 
-        static void Camera()
+        static GameObject Camera()
         {
             var camera = Root("MainCamera", typeof(UnityEngine.Camera));
             camera.tag = "MainCamera";
+            return camera;
         }
 
         static GameObject Root(string name, params Type[] components)

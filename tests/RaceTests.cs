@@ -61,15 +61,17 @@ public class RaceTests
         return CarDragRace.holder.Resolve(name);
     }
 
-    // Gas held, the launch at the start signal (or in the stage given) and each gear up in the perfect window.
+    // Gas held, the launch at the start signal (or in the stage given) and each gear up from the perfect window on.
     static void DriveWell(Func<bool> launchStage = null)
     {
         Press("GAS", true);
         Assert.True(Engine.RunUntil(launchStage ?? Stage<RaceStage>, 10f));
+        Engine.Step(); // the HUD shows the stage's buttons
         Press("LAUNCH", true);
         Assert.True(Engine.RunUntil(() =>
         {
-            if (Car("player").rpmInterpolator.GetActionGrade() == CarRpmInterpolator.ExtGrade.Perfect)
+            var car = Car("player").pelvaLix;
+            if (Car("player").rpmInterpolator.GetActionGrade() >= CarRpmInterpolator.ExtGrade.Perfect && car.speedKMH > 5f && !car.isShifting)
                 Press("GEAR_UP", true);
             return Car("player").finished;
         }, 30f));

@@ -13,6 +13,12 @@ public class LevelData : MonoBehaviour
         Default
     }
 
+    public enum StartType
+    {
+        Default,
+        Launch
+    }
+
     public enum RaceType
     {
         Drag,
@@ -79,6 +85,7 @@ public class LevelData : MonoBehaviour
     public Comics.PersonList personOnMap;
     public bool restartable = true;
     public RaceType raceType;
+    public StartType startType;
     public List<OpponentCar> opponentData = new List<OpponentCar>();
     /// <summary>
     /// The sequence this level is played in, if any.

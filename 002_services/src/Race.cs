@@ -35,7 +35,10 @@ public class Race : MonoBehaviour
     public static Race Instance { get; private set; }
 
     public RaceType raceType;
-    public ControlList enabledControls = new ControlList { Controls.GAS, Controls.LAUNCH, Controls.GEAR_UP, Controls.NITRO };
+    /// <summary>
+    /// Those of the current stage, less what a lesson takes away.
+    /// </summary>
+    public ControlList enabledControls = new ControlList();
 
     /// <summary>
     /// The cars in the race, each added by itself.
@@ -47,6 +50,11 @@ public class Race : MonoBehaviour
     /// A test drive rather than a career race.
     /// </summary>
     public bool testRace;
+
+    /// <summary>
+    /// The launch lesson runs in this race.
+    /// </summary>
+    public bool TutorUndergroundLaunch;
 
     void Awake()
     {

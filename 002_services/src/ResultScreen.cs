@@ -20,6 +20,11 @@ public class ResultScreen : IScreen
     /// </summary>
     public bool activated { get; private set; }
 
+    /// <summary>
+    /// Whether the race began with a launch.
+    /// </summary>
+    public bool isLaunch { get; private set; }
+
     void Awake()
     {
         garageButton.onClick.Add(new EventDelegate(() => ActionButton.LoadGarage()));
@@ -28,9 +33,15 @@ public class ResultScreen : IScreen
     public void Show(bool win, float time, float prize)
     {
         raceResult = win;
+        isLaunch = Settings.Instance.levelData && Settings.Instance.levelData.startType == LevelData.StartType.Launch;
         resultLabel.text = win ? "YOU WIN" : "YOU LOSE";
         timeLabel.text = time.ToString("0.00") + " s";
         prizeLabel.text = Money.ToStringCommon(prize);
         activated = true;
+    }
+
+    public void SetInput(bool accept)
+    {
+        input.inputAccept = accept;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -18,6 +19,11 @@ public class StageBase : MonoBehaviour
         RevShift,
         NearMiss
     }
+
+    /// <summary>
+    /// The race controls the person has while this stage runs.
+    /// </summary>
+    public List<Race.Controls> controls = new List<Race.Controls>();
 
     /// <summary>
     /// Ends this stage and starts the next one.

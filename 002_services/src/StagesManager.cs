@@ -23,7 +23,17 @@ public class StagesManager : MonoBehaviour
 
     void Start()
     {
-        transform.GetChild(0).gameObject.SetActive(true);
+        Begin(transform.GetChild(0));
+    }
+
+    /// <summary>
+    /// The race's controls become the stage's before it starts.
+    /// </summary>
+    static void Begin(Transform stage)
+    {
+        Race.Instance.enabledControls.Clear();
+        Race.Instance.enabledControls.AddRange(stage.GetComponent<StageBase>().controls);
+        stage.gameObject.SetActive(true);
     }
 
     void OnDestroy()
@@ -42,7 +52,7 @@ public class StagesManager : MonoBehaviour
         int next = stage.transform.GetSiblingIndex() + 1;
         stage.gameObject.SetActive(false);
         if (next < transform.childCount)
-            transform.GetChild(next).gameObject.SetActive(true);
+            Begin(transform.GetChild(next));
     }
 
     public static void SetupProcessor(EventProcessor processor, StageBase.StageEvent e)

@@ -40,6 +40,8 @@ public class Tournament : MonoBehaviour
     }
 
     public static Tournament current;
+
+    public TournamentData tournamentData;
     public static Boosters _boosters = new Boosters();
 
     public Boosters boosters

@@ -82,7 +82,7 @@ namespace UnityEngine
         {
             while (!c.done)
             {
-                if (c.stack.Count == 0) { Finish(c); return; }
+                if (c.stack.Count == 0) { Finish(c); ResumeWaiting(c); return; }
                 var top = c.stack.Peek();
                 bool more;
                 try { more = top.MoveNext(); }
@@ -97,6 +97,17 @@ namespace UnityEngine
                 var w = y as WaitForSeconds;
                 if (w != null) c.resumeAt = Time.time + w.seconds;
                 return;
+            }
+        }
+
+        // As in Unity, a coroutine that waits on one that has run to its end goes on in the same frame.
+        static void ResumeWaiting(Coroutine finished)
+        {
+            foreach (var c in running.ToArray())
+            {
+                if (c.done || c.wait != finished) continue;
+                c.wait = null;
+                Advance(c);
             }
         }
 
