@@ -14,7 +14,7 @@ public class RaceTests
     {
         Engine.Reset();
         Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "race-test-" + Guid.NewGuid().ToString("N"));
-        Engine.ResourcesPath = TestServer.FindResources();
+        TestServer.Start(); // the settings that point every service at the server stand-in
         Engine.SceneBuilder = Player.Scenes.Build;
         Engine.PrefabBuilder = Player.Scenes.Prefab;
         var shop = new GameObject("Shop");

@@ -33,7 +33,7 @@ static class TestServer
         return to;
     }
 
-    public static string FindResources()
+    static string FindResources()
     {
         for (DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
             if (File.Exists(Path.Combine(d.FullName, "Resources", "ServerStandIn.json")))
