@@ -79,7 +79,7 @@ namespace Player
 
         // The career: the game's progress object, whose first tutorial loads once it is active. The prefab
         // is saved inactive: the connect scene activates it after login.
-        static GameObject CareerPrefab()
+        public static GameObject CareerPrefab()
         {
             var career = Engine.NewPrefab("Career");
             career.SetActive(false);
@@ -88,7 +88,6 @@ namespace Player
             firstTutorial.transform.SetParent(career.transform);
             var level = firstTutorial.AddComponent<LevelData>();
             level.sceneName = "Tutorial";
-            level.raceType = LevelData.RaceType.RACE_1_4_MILE;
             level.startType = LevelData.StartType.Launch;
             level.opponentData.Add(new LevelData.OpponentCar { car = "coupe_s2", Time = 17f });
             level.prize = 5000f;

@@ -12,6 +12,34 @@ public class RaceTests
     // The race scene of a level, with a new profile and the store as the connect scene leaves them.
     static LevelData LoadRace(string levelName)
     {
+        return LoadRace(() =>
+        {
+            var level = new GameObject(levelName).AddComponent<LevelData>();
+            UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
+            level.sceneName = "Tutorial";
+            level.opponentData.Add(new LevelData.OpponentCar { car = "coupe_s2", Time = 17f });
+            level.prize = 5000f;
+            return level;
+        });
+    }
+
+    // The first tutorial race of the player's career, with the career's lessons, or a quarter-mile race.
+    static LevelData LoadFirstTutorial(params string[] tipsShowed)
+    {
+        return LoadRace(() =>
+        {
+            Settings.Instance.profile.CareerData.TipsShowed.AddRange(tipsShowed);
+            var career = UnityEngine.Object.Instantiate(Player.Scenes.CareerPrefab());
+            career.SetActive(true);
+            LevelData level = career.GetComponent<TutorialFirst>().firstTutorial;
+            if (tipsShowed.Length > 0)
+                level.raceType = LevelData.RaceType.RACE_1_4_MILE;
+            return level;
+        });
+    }
+
+    static LevelData LoadRace(Func<LevelData> makeLevel)
+    {
         Engine.Reset();
         Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "race-test-" + Guid.NewGuid().ToString("N"));
         TestServer.Start(); // the settings that point every service at the server stand-in
@@ -23,15 +51,22 @@ public class RaceTests
         Engine.FillPlaceholders(shop);
         shop.SetActive(true);
 
-        var level = new GameObject(levelName).AddComponent<LevelData>();
-        UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
-        level.sceneName = "Tutorial";
-        level.opponentData.Add(new LevelData.OpponentCar { car = "coupe_s2", Time = 17f });
-        level.prize = 5000f;
+        LevelData level = makeLevel();
         Settings.Instance.levelData = level;
-        SceneManager.LoadScene("Tutorial");
-        Assert.True(Engine.RunUntil(() => ScreenController.instance && ScreenController.instance.IsTop<HudParts>(), 5f));
+        SceneManager.LoadScene(level.sceneName);
+        Assert.True(Engine.RunUntil(() => ScreenController.instance && (ScreenController.instance.IsTop<HudParts>() || ScreenController.instance.IsTop<MenuTips>()), 5f));
         return level;
+    }
+
+    static MenuTips.TipType Tip()
+    {
+        var tips = ScreenController.instance.GetScreen<MenuTips>(false);
+        return ScreenController.instance.IsTop<MenuTips>() ? tips.currentTipType : MenuTips.TipType.None;
+    }
+
+    static int Count(string tip)
+    {
+        return Settings.Instance.profile.CareerData.TipsShowed.FindAll(t => t == tip).Count;
     }
 
     static GameObject Hud(string path)
@@ -39,8 +74,10 @@ public class RaceTests
         return ScreenController.instance.transform.Find(path).gameObject;
     }
 
+    // A frame to see the HUD as it is now, then the press.
     static void Press(string button, bool pressed)
     {
+        Engine.Step();
         Hud("HudParts/" + button).SendMessage("OnPress", pressed);
         Engine.Step();
     }
@@ -66,7 +103,6 @@ public class RaceTests
     {
         Press("GAS", true);
         Assert.True(Engine.RunUntil(launchStage ?? Stage<RaceStage>, 10f));
-        Engine.Step(); // the HUD shows the stage's buttons
         Press("LAUNCH", true);
         Assert.True(Engine.RunUntil(() =>
         {
@@ -79,7 +115,7 @@ public class RaceTests
 
     static string Result()
     {
-        Assert.True(Engine.RunUntil(() => ScreenController.instance.IsTop<ResultScreen>(), 40f));
+        Assert.True(Engine.RunUntil(() => ScreenController.instance.ScreenInStack<ResultScreen>(), 40f));
         return Hud("ResultScreen/resultLabel").GetComponent<UILabel>().text;
     }
 
@@ -101,7 +137,7 @@ public class RaceTests
         Assert.Equal(5000, (int)Settings.Instance.fund.common);
 
         Click("ResultScreen/garageButton");
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Garage", 20f));
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Garage" && !LoadingScreen.loadingInProgress, 20f));
     }
 
     [Fact]
@@ -191,7 +227,89 @@ public class RaceTests
 
         Click("PauseScreen/exitButton");
 
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Garage", 20f));
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Garage" && !LoadingScreen.loadingInProgress, 20f));
         Assert.Equal(1f, Time.timeScale);
+    }
+
+    // The launch lesson: only the gas while its tip is up, no launch in the countdown, and time stopped
+    // at the start signal until the person launches; each tip counts as shown.
+    [Fact]
+    public void TheLaunchLessonLeadsThroughTheStartAndCountsItsTips()
+    {
+        LoadFirstTutorial();
+        Assert.True(Engine.RunUntil(() => Tip() == MenuTips.TipType.LaunchButtonStart, 10f));
+        Assert.Equal(new[] { Race.Controls.GAS }, Race.Instance.enabledControls.ToArray());
+        Assert.Single(PostProcessor.instance.pushed);
+
+        Press("GAS", true);
+        Assert.True(Engine.RunUntil(() => Tip() == MenuTips.TipType.LaunchButtonCountDown, 2f));
+        Assert.DoesNotContain(Race.Controls.LAUNCH, Race.Instance.enabledControls);
+        Assert.Empty(PostProcessor.instance.pushed);
+
+        Assert.True(Engine.RunUntil(Stage<RaceStage>, 5f));
+        Engine.Wait(0.6f);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(MenuTips.TipType.LaunchButtonPress, Tip());
+        Press("LAUNCH", true);
+        Engine.Step();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(ScreenController.instance.IsTop<HudParts>());
+        foreach (var tip in new[] { "LaunchButtonStart", "LaunchButtonCountDown", "LaunchButtonPress" })
+            Assert.Equal(1, Count(tip));
+    }
+
+    // Each launch tip shown twice: the lesson leaves the race alone.
+    [Fact]
+    public void TheLaunchTipsComeNoMoreOnceEachWasShownTwice()
+    {
+        LoadFirstTutorial("LaunchButtonStart", "LaunchButtonStart", "LaunchButtonCountDown", "LaunchButtonCountDown", "LaunchButtonPress", "LaunchButtonPress", "WheelBurned", "WheelBurned");
+        Press("GAS", true);
+        Assert.True(Engine.RunUntil(Stage<Countdown>, 10f));
+        Engine.Step();
+        Assert.Contains(Race.Controls.LAUNCH, Race.Instance.enabledControls);
+        Assert.True(Engine.RunUntil(Stage<RaceStage>, 5f));
+        Engine.Wait(1f);
+
+        Assert.Equal(1f, Time.timeScale);
+        Assert.NotEqual(MenuTips.TipType.LaunchButtonPress, Tip());
+        Assert.Equal(2, Count("LaunchButtonPress"));
+    }
+
+    // The burnout lesson of a quarter-mile race: its tip at the welcome, and tyres warmed by the gas held
+    // before the start count once.
+    [Fact]
+    public void TheBurnoutLessonCountsAStartWithWarmTyres()
+    {
+        LoadFirstTutorial("LaunchButtonStart", "LaunchButtonStart", "LaunchButtonCountDown", "LaunchButtonCountDown", "LaunchButtonPress", "LaunchButtonPress");
+        Assert.True(Engine.RunUntil(() => Tip() == MenuTips.TipType.WheelHeating, 2f));
+        Press("GAS", true);
+
+        Assert.True(Engine.RunUntil(Stage<RaceStage>, 10f));
+        Engine.Step();
+
+        System.IO.File.WriteAllText("/tmp/dbg.txt", Car("player").GetComponent<FakeCarPhysic>().wheelTerm + " " + Car("player").pelvaLix.accelerate + " " + Count("WheelBurned"));
+        Assert.True(Car("player").GetComponent<FakeCarPhysic>().wheelTerm >= 0.5f);
+        Assert.Equal(1, Count("WheelBurned"));
+        Assert.NotEqual(MenuTips.TipType.WheelHeating, Tip());
+    }
+
+    // In a tournament, a launch race lost by a slower reaction than the opponent's shows its tip on the
+    // result screen, which takes input again.
+    [Fact]
+    public void ASlowerReactionInALostTournamentRaceShowsTheReactionTip()
+    {
+        LoadFirstTutorial("LaunchButtonStart", "LaunchButtonStart", "LaunchButtonCountDown", "LaunchButtonCountDown", "LaunchButtonPress", "LaunchButtonPress", "WheelBurned", "WheelBurned");
+        var tournament = new GameObject("Tournament");
+        tournament.AddComponent<Tournament>().tournamentData = tournament.AddComponent<TournamentData>();
+        tournament.GetComponent<TournamentData>().freeRestart = 1;
+        Assert.True(Engine.RunUntil(Stage<RaceStage>, 10f));
+        Engine.Wait(1f);
+        Press("GAS", true);
+        Press("LAUNCH", true);
+
+        Assert.Equal("YOU LOSE", Result());
+        Assert.True(Engine.RunUntil(() => Tip() == MenuTips.TipType.ReactionTime, 2f));
+        Assert.True(RaceStats.Instance.GetCarStats("player").reactionTime > RaceStats.Instance.GetCarStats("opponent1").reactionTime);
+        Assert.True(Hud("ResultScreen").GetComponent<ScreenController.ScreenInput>().inputAccept);
     }
 }

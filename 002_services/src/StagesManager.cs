@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Holds a race's stages as children, run one after another in their order from the first; the
-/// active ones are the current stages. It also hands the cars' race events to their processors.
+/// Holds a race's stages as children, run one after another in their order from the first, each
+/// from the frame after the one before ended; the active ones are the current stages. It also hands
+/// the cars' race events to their processors.
 /// </summary>
 public class StagesManager : MonoBehaviour
 {
@@ -15,6 +16,7 @@ public class StagesManager : MonoBehaviour
     public static StagesManager instance;
 
     readonly Dictionary<StageBase.StageEvent, List<EventProcessor>> processors = new Dictionary<StageBase.StageEvent, List<EventProcessor>>();
+    Transform next;
 
     void Awake()
     {
@@ -23,13 +25,22 @@ public class StagesManager : MonoBehaviour
 
     void Start()
     {
-        Begin(transform.GetChild(0));
+        next = transform.GetChild(0);
+    }
+
+    void Update()
+    {
+        if (next)
+        {
+            Begin(next);
+            next = null;
+        }
     }
 
     /// <summary>
     /// The race's controls become the stage's before it starts.
     /// </summary>
-    static void Begin(Transform stage)
+    void Begin(Transform stage)
     {
         Race.Instance.enabledControls.Clear();
         Race.Instance.enabledControls.AddRange(stage.GetComponent<StageBase>().controls);
@@ -49,10 +60,10 @@ public class StagesManager : MonoBehaviour
 
     public void NextStage(StageBase stage)
     {
-        int next = stage.transform.GetSiblingIndex() + 1;
+        int index = stage.transform.GetSiblingIndex() + 1;
         stage.gameObject.SetActive(false);
-        if (next < transform.childCount)
-            Begin(transform.GetChild(next));
+        if (index < transform.childCount)
+            next = transform.GetChild(index);
     }
 
     public static void SetupProcessor(EventProcessor processor, StageBase.StageEvent e)

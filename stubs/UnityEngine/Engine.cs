@@ -42,8 +42,10 @@ namespace UnityEngine
         // Destroys everything and clears time, scenes, coroutines, input and the PlayerPrefs cache (for tests).
         public static void Reset()
         {
-            foreach (var go in objects.ToArray())
-                if (go.transform.parent == null) DestroyNow(go);
+            // What an OnDisable or OnDestroy makes while the rest goes is destroyed in the next round.
+            for (int round = 0; round < 10 && objects.Count > 0; round++)
+                foreach (var go in objects.ToArray())
+                    if (go.transform.parent == null) DestroyNow(go);
             objects.Clear();
             behaviours.Clear();
             destroyQueue.Clear();
