@@ -19,4 +19,12 @@ public class PlaySound2 : MonoBehaviour
         source.volume = volume;
         source.Play();
     }
+
+    /// <summary>
+    /// Plays the clip for a press made from code, such as an on-screen keyboard key.
+    /// </summary>
+    public void OnClick()
+    {
+        OnPress(true);
+    }
 }
