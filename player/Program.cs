@@ -22,10 +22,13 @@ namespace Player
         static int Main(string[] args)
         {
             string data = "player-data", resources = null;
-            for (int i = 0; i + 1 < args.Length; i += 2)
+            for (int i = 0; i < args.Length; i++)
             {
-                if (args[i] == "--data") data = args[i + 1];
-                else if (args[i] == "--resources") resources = args[i + 1];
+                if (args[i] == "--tv") Settings.TvVersion = true; // the TV build
+                else if (i + 1 == args.Length) break;
+                else if (args[i] == "--data") data = args[++i];
+                else if (args[i] == "--resources") resources = args[++i];
+                else if (args[i] == "--signin") { var name = args[++i]; GooglePlayGames.PlayGamesPlatform.SignInUser(name, name); } // a Play Games player signed in on this device
             }
             Engine.Reset();
             Engine.PersistentDataPath = System.IO.Path.GetFullPath(data);

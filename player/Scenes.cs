@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Player
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage" };
         static readonly List<GameObject> roots = new List<GameObject>();
@@ -34,13 +34,16 @@ namespace Player
                     Camera().AddComponent<PostProcessor>();
                     var ui = Root("UIRoot", typeof(ScreenController));
                     ui.GetComponent<ScreenController>().startScreen = "HudParts";
-                    Child(ui, "CarInfoDesk", typeof(CarInfoDesk));
+                    InfoDesk(ui);
                     Engine.FillPlaceholders(ui);
                     RaceScene();
                     break;
                 case "Garage":
                     Camera();
-                    Root("UIRoot", typeof(ScreenController)).GetComponent<ScreenController>().startScreen = "GarageMenu";
+                    var garageUi = Root("UIRoot");
+                    InfoDesk(garageUi); // made first, so the top bar hears of the garage screen pushed at the start
+                    garageUi.AddComponent<ScreenController>().startScreen = "GarageMenu";
+                    Root("Garage", typeof(GarageInitializer));
                     break;
                 default:
                     return false;
@@ -71,6 +74,24 @@ namespace Player
                     return prefab;
                 case "MenuTips":
                     MenuTips(prefab);
+                    return prefab;
+                case "OptionsScreen":
+                    Options(prefab);
+                    return prefab;
+                case "GSChangeAccountScreen":
+                    ChangeAccount(prefab);
+                    return prefab;
+                case "GSRestorePasswordScreen":
+                    RestorePassword(prefab);
+                    return prefab;
+                case "GSConfirmMailScreen":
+                    ConfirmMail(prefab);
+                    return prefab;
+                case "SaveDataConflictScreen":
+                    SaveConflict(prefab);
+                    return prefab;
+                case "GSOnScreenKeyboard":
+                    Keyboard(prefab);
                     return prefab;
                 default:
                     return null;
@@ -180,6 +201,7 @@ namespace Player
             var leave = screen.transform.Find("exitButton").gameObject.AddComponent<ActionButton>();
             leave.actionArgument = "Garage";
             Child(screen, "resumeButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
+            PauseSettings(screen);
         }
 
         // A child of a scene object being built, or of a prefab.

@@ -56,8 +56,9 @@ public class NorviDexSaveManager : MonoBehaviour
     }
 
     /// <summary>
-    /// With no save on the server, the local profile is uploaded as the first save; otherwise the
-    /// server save replaces the local profile without a prompt.
+    /// With no save on the server, the local profile is uploaded as the first save. A save of
+    /// another device or profile is left to the social platform, which asks the person which one
+    /// wins; otherwise the server save replaces the local profile without a prompt.
     /// </summary>
     public static IEnumerator InitSaveData()
     {
@@ -73,6 +74,10 @@ public class NorviDexSaveManager : MonoBehaviour
         if (saveLoader.save == null)
         {            
             yield return SaveToCloud(true);
+        }
+        else if (SocialHelper.instance && SocialHelper.instance.SaveDataMismatches(saveLoader.save))
+        {
+            SocialHelper.instance.LoadFromCloud();
         }
         else
         {

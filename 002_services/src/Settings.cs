@@ -22,10 +22,13 @@ public class Settings : MonoBehaviour
     /// </summary>
     public const int customPresetId = 100;
 
+    /// <summary>
+    /// The TV build (remote, on-screen keyboard); a host that runs the TV build turns it on.
+    /// </summary>
 #if UNITY_TVOS
-    public static readonly bool TvVersion = true;
+    public static bool TvVersion = true;
 #else
-    public static readonly bool TvVersion = false;
+    public static bool TvVersion = false;
 #endif
 
     public static bool SplitScreen;

@@ -37,9 +37,18 @@ public class SocialBaseTricolor : SocialBase
 		yield return NorviDexSaveManager.SaveToCloud(force);
 	}
 
+	/// <summary>
+	/// The cloud is the game's save service, so there is nothing to load before the login. Its save
+	/// goes to CheckAndSetProfile: forced it replaces the profile, else another device's or
+	/// profile's save asks the person.
+	/// </summary>
 	public override IEnumerator LoadFromCloud(bool force = false)
 	{
-		// Cloud loading does nothing at this level.
-		yield break;
+		if (!JcLoginServiceWorker.IsConnected)
+			yield break;
+		NorviDexSaveLoader loader = new NorviDexSaveLoader();
+		yield return loader;
+		if (loader.save != null)
+			yield return StartCoroutine(CheckAndSetProfile(loader.save, false, force));
 	}
 }

@@ -158,6 +158,17 @@ public class SocialHelper : MonoBehaviour
 		StartProcess(ForceSignIn());
 	}
 
+	public bool SaveDataMismatches(NetworkModel.GoogleSave save)
+	{
+		return platform.SaveDataMismatches(save);
+	}
+
+	public void LoadFromCloud()
+	{
+		Debug.Log ("Social: platform.LoadFromCloud");
+		StartProcess (platform.LoadFromCloud(false));
+	}
+
 	public void SaveToCloud()
 	{
 		Debug.Log ("Social: SaveToCloud");

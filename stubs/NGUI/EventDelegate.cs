@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+// Serialized as NGUI's: a prefab's target and method name are copied by Instantiate, a code callback is not.
+[System.Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
@@ -10,8 +12,8 @@ public class EventDelegate
     public bool oneShot;
 
     Callback mCallback;
-    MonoBehaviour mTarget;
-    string mMethodName;
+    [SerializeField] MonoBehaviour mTarget;
+    [SerializeField] string mMethodName;
 
     public EventDelegate(Callback call) { mCallback = call; }
 

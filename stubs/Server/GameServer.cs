@@ -19,6 +19,7 @@ namespace ServerStandIn
 
         public long minClientVersion;
         public string championshipUrl;
+        public InGamePopup inGamePopup;     // shown to the client after each login, if set
         public string supportAddr = "127.0.0.1";
         public int supportPort;
         public int championshipDays = 7;
@@ -78,13 +79,13 @@ namespace ServerStandIn
             SaveHandler save = new SaveHandler(Accounts);
             MailHandler mail = new MailHandler(Accounts);
 
-            tcpHosts.Add(new TcpHost(settings.loginPort, TcpHost.Thrift(() => new LoginService.Processor(new LoginHandler(Accounts, settings.minClientVersion)))));
+            tcpHosts.Add(new TcpHost(settings.loginPort, TcpHost.Thrift(() => new LoginService.Processor(new LoginHandler(Accounts, settings.minClientVersion, settings.inGamePopup)))));
             tcpHosts.Add(new TcpHost(settings.savePort, TcpHost.Thrift(() => new SaveService.Processor(save))));
             tcpHosts.Add(new TcpHost(settings.mailPort, TcpHost.Thrift(() => new MailService.Processor(mail))));
             tcpHosts.Add(new TcpHost(settings.supportPort, support.Serve));
 
             http = new HttpHost();
-            http.AddService(settings.loginHttpUrl, () => new LoginService.Processor(new LoginHandler(Accounts, settings.minClientVersion)));
+            http.AddService(settings.loginHttpUrl, () => new LoginService.Processor(new LoginHandler(Accounts, settings.minClientVersion, settings.inGamePopup)));
             http.AddService(settings.saveHttpUrl, () => new SaveService.Processor(save));
             http.AddService(settings.mailHttpUrl, () => new MailService.Processor(mail));
             http.AddService(settings.championshipUrl, () => new ChampionshipService.Processor(championship));

@@ -9,12 +9,14 @@ namespace ServerStandIn
     {
         readonly Accounts accounts;
         readonly long minClientVersion;
+        readonly InGamePopup popup;
         Session session;
 
-        public LoginHandler(Accounts accounts, long minClientVersion)
+        public LoginHandler(Accounts accounts, long minClientVersion, InGamePopup popup)
         {
             this.accounts = accounts;
             this.minClientVersion = minClientVersion;
+            this.popup = popup;
         }
 
         static LoginServiceResponse Answer(LoginServiceResult result)
@@ -152,7 +154,9 @@ namespace ServerStandIn
             string token = Guid.NewGuid().ToString("N");
             session = new Session { Account = account, Login = account.Login };
             accounts.ByToken[token] = session;
-            return Success(account, token);
+            LoginServiceResponse response = Success(account, token);
+            if (popup != null) response.InGamePopup = popup;
+            return response;
         }
 
         static LoginServiceResponse Success(Account account, string token)
