@@ -27,7 +27,7 @@ namespace Player
         {
             foreach (var type in new[] { SettingSetter.SettingType.SoundEnabled, SettingSetter.SettingType.MusicEnabled })
             {
-                var setter = Child(screen, type.ToString(), typeof(UIToggle), typeof(BoxCollider), typeof(SettingSetter)).GetComponent<SettingSetter>();
+                var setter = Child(screen, type.ToString(), typeof(SettingSetter), typeof(UIToggle), typeof(BoxCollider)).GetComponent<SettingSetter>();
                 setter.settingType = type;
                 setter.toggle = setter.GetComponent<UIToggle>();
                 setter.toggle.onChange.Add(new EventDelegate(setter, "OnStateChanged"));
@@ -97,7 +97,18 @@ namespace Player
             Set(template, "userIsNotExist", "NO ACCOUNT WITH THIS EMAIL");
             Set(template, "error", "AN UNEXPECTED ERROR HAS OCCURRED");
             messages.SetValue(restore, template);
+            foreach (var name in new[] { "_warningLabel", "_emailInput", "_buttonRestore", "_buttonCancelInRestore" })
+                screen.transform.Find(name).SetParent(screen.transform.Find("_restoreContainer"), false);
+            foreach (var name in new[] { "_successLabel", "_buttonCancelInSuccess" })
+                screen.transform.Find(name).SetParent(screen.transform.Find("_successContainer"), false);
             Gamepad(screen);
+        }
+
+        // A message the person closes: registration complete, the server's message after login.
+        static void Closable(GameObject screen, Type type)
+        {
+            screen.AddComponent(type);
+            Child(screen, "closeButton", typeof(UIButton), typeof(ActionButton)).GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
         }
 
         // The address waiting for confirmation and a button that opens its mail site.

@@ -84,6 +84,14 @@ namespace Player
                 case "GSRestorePasswordScreen":
                     RestorePassword(prefab);
                     return prefab;
+                case "DialogBox":
+                    Set(prefab.AddComponent<DialogBox>(), "_doneButtonTextDefault", "OK");
+                    Set(prefab.GetComponent<DialogBox>(), "_cancelButtonTextDefault", "CANCEL");
+                    return prefab;
+                case "GSRegistrationCompleteScreen":
+                case "GSMessageOnLogin":
+                    Closable(prefab, Type.GetType(path + ", Assembly-CSharp"));
+                    return prefab;
                 case "GSConfirmMailScreen":
                     ConfirmMail(prefab);
                     return prefab;

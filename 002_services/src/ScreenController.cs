@@ -211,13 +211,15 @@ public class ScreenController : MonoBehaviour
     }
 
     /// <summary>
-    /// destroyPrevScreen takes the screen's earlier place in the stack away, so it comes back on top.
+    /// The current screen stays in the stack under the new one; transition is the screens' animation,
+    /// which this build does not play. destroyPrevScreen takes the screen's earlier place in the
+    /// stack away, so it comes back on top.
     /// </summary>
     public T PushScreen<T>(bool transition = true, bool showInAdvance = false, bool destroyPrevScreen = false) where T : IScreen
     {
         T screen = GetScreen<T>();
         if (screen != null)
-            Push(screen, transition, showInAdvance, false, destroyPrevScreen);
+            Push(screen, true, showInAdvance, false, destroyPrevScreen);
         return screen;
     }
 

@@ -30,10 +30,12 @@ public class UIToggle : MonoBehaviour
 
     void OnDisable() { list.Remove(this); }
 
+    /// <summary>As NGUI's: the starting state is set as a change, so onChange hears it.</summary>
     void Start()
     {
-        mIsActive = startsActive;
+        mIsActive = !startsActive;
         mStarted = true;
+        Set(startsActive);
     }
 
     /// <summary>A click flips the toggle, but does not turn off the chosen one of a group unless optionCanBeNone.</summary>
