@@ -22,7 +22,9 @@ namespace Player
                     Camera();
                     Root("UIRoot", typeof(ScreenController));
                     Root("Shop", typeof(ShopDescription));
-                    Root("Social", typeof(SocialHelper));
+                    Root("Social", typeof(SocialHelper), typeof(AllAchievements)).GetComponent<AllAchievements>().spendAchievements.AddRange(new[] {
+                        new AllAchievements.SpendAchievement { id = "spend_cash", amount = 100000 },
+                        new AllAchievements.SpendAchievement { id = "spend_gold", premium = true, amount = 1000 } });
                     var manager = Root("ConnectToServer", typeof(GSServerConnectionSceneManager));
                     Set(manager.GetComponent<GSServerConnectionSceneManager>(), "CareerPrefab", CareerPrefab());
                     Set(manager.GetComponent<GSServerConnectionSceneManager>(), "ClientVersionExpiredMsg", "This version of the game is out of date. Please update it.");
@@ -76,6 +78,7 @@ namespace Player
                     MenuTips(prefab);
                     return prefab;
                 case "OptionsScreen":
+                case "GSOptionsScreen":
                     Options(prefab);
                     return prefab;
                 case "GSChangeAccountScreen":

@@ -11,4 +11,12 @@ public class GSMessageOnLogin : IScreen
         _headerLabel.text = JcConnectionHelper.InGamePopup.Header;
         _bodyLabel.text = JcConnectionHelper.InGamePopup.Body;
     }
+
+    public override void OnPop()
+    {
+        // The race was stopped while the message shows; it goes on at normal speed.
+        if (Race.Instance)
+            SloMoManager.Set(Race.Instance, 1f, true);
+        base.OnPop();
+    }
 }
