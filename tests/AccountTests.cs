@@ -68,7 +68,7 @@ public class AccountTests
 
     // In this process: the connect scene with the championship service (where the account's e-mail is
     // sent for confirmation) pointed at the server stand-in, up to the career's first race.
-    static ServerStandIn.GameServer StartGame(string data)
+    internal static ServerStandIn.GameServer StartGame(string data)
     {
         Engine.Reset();
         Engine.PersistentDataPath = data;
@@ -85,7 +85,7 @@ public class AccountTests
     }
 
     // Frames until the condition holds, for up to 20 s of real time (the login pings on its own thread).
-    static bool RunUntil(Func<bool> condition)
+    internal static bool RunUntil(Func<bool> condition)
     {
         for (var clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 20; System.Threading.Thread.Sleep(10))
         {

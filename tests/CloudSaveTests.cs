@@ -70,4 +70,30 @@ public class CloudSaveTests
             Assert.DoesNotContain("SaveDataConflictScreen", third.Do(Garage.Concat(new[] { "screens" }).ToArray()));
         }
     }
+
+    // Signed in to Play Games (its first sign-in links the profile), spending reports each spending
+    // achievement's share reached to the platform.
+    [Fact]
+    public void SignedInSpendingReportsAchievementProgress()
+    {
+        var log = new StringWriter();
+        var output = UnityEngine.Engine.Log;
+        GooglePlayGames.PlayGamesPlatform.SignInUser("racer", "Racer");
+        try
+        {
+            AccountTests.StartGame(Path.Combine(Path.GetTempPath(), "social-test-" + System.Guid.NewGuid().ToString("N")));
+            UnityEngine.Engine.Log = log;
+            Money.ResetBalance(0, 0, 0, 50000);
+
+            Assert.True(new Money(20000, 0).SpendIt(Money.SpendType.Blueprint));
+
+            Assert.True(AccountTests.RunUntil(() => log.ToString().Contains("achievement spend_cash progress 20")));
+            Assert.Contains("achievement spend_gold progress 0", log.ToString());
+        }
+        finally
+        {
+            UnityEngine.Engine.Log = output;
+            GooglePlayGames.PlayGamesPlatform.SignInUser(null, null);
+        }
+    }
 }
