@@ -15,19 +15,21 @@ namespace Player
 {
     static class Program
     {
-        const string Help = "commands: frames N | wait SECONDS | screens | show | click PATH | press PATH | release PATH | type PATH TEXT | toggle PATH | push ScreenType | scene NAME | quit";
+        const string Help = "commands: frames N | wait SECONDS | screens | show | click PATH | press PATH | release PATH | type PATH TEXT | toggle PATH | push ScreenType | scene NAME | network on|off | quit";
 
         static string lastScene, lastScreens, lastStages;
 
         static int Main(string[] args)
         {
-            string data = "player-data", resources = null;
+            string data = "player-data", resources = null, platform = null;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--data") data = args[i + 1];
                 else if (args[i] == "--resources") resources = args[i + 1];
+                else if (args[i] == "--platform") platform = args[i + 1];
             }
             Engine.Reset();
+            if (platform != null) Engine.Platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), platform);
             Engine.PersistentDataPath = System.IO.Path.GetFullPath(data);
             Engine.ResourcesPath = resources ?? FindResources();
             Engine.Log = Console.Out;
@@ -87,6 +89,7 @@ namespace Player
                     case "type": Find(words[1]).GetComponent<UIInput>().value = words.Length > 2 ? words[2] : ""; Engine.Step(); break;
                     case "push": Push(words[1]); Engine.Step(); break;
                     case "scene": SceneManager.LoadScene(words[1]); Engine.Step(); break;
+                    case "network": Engine.InternetReachability = words[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; break;
                     case "quit": Application.Quit(); break;
                     default: Console.WriteLine(Help); break;
                 }

@@ -10,7 +10,7 @@ namespace Player
 {
     public static class Scenes
     {
-        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage" };
+        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage", "download", "ODR", "Start" };
         static readonly List<GameObject> roots = new List<GameObject>();
 
         // Builds the named scene's root objects: inactive, placeholders filled, then activated.
@@ -18,6 +18,19 @@ namespace Player
         {
             switch (scene)
             {
+                // The mobile builds' gates before the connect scene: the expansion files (Android) and the
+                // on-demand resources (iOS), whose loader lives on to fetch the bundles of later scenes.
+                case "download":
+                    Camera();
+                    Set(Root("ObbDownload", typeof(ObbDownloadImpl)).GetComponent<ObbDownloadImpl>(), "nextScene", "ConnectToServer");
+                    break;
+                case "ODR":
+                    Camera();
+                    var odr = Root("ODRLoader", typeof(AssetBundleLoader), typeof(ODRLoader)).transform;
+                    odr.Find("msgTxt").SetParent(odr.Find("errorRoot"), false);
+                    odr.Find("retryBtn").SetParent(odr.Find("errorRoot"), false);
+                    break;
+                case "Start": // the on-demand resources' connect scene
                 case "ConnectToServer":
                     Camera();
                     Root("UIRoot", typeof(ScreenController));
@@ -34,7 +47,8 @@ namespace Player
                     Camera().AddComponent<PostProcessor>();
                     var ui = Root("UIRoot", typeof(ScreenController));
                     ui.GetComponent<ScreenController>().startScreen = "HudParts";
-                    Child(ui, "CarInfoDesk", typeof(CarInfoDesk));
+                    var desk = Child(ui, "TopInfoDesk", typeof(PrefabLink)).GetComponent<PrefabLink>();
+                    Set(desk, "AlternativePrefabs", new List<PrefabLinkByAlternativeEvent> { new PrefabLinkByAlternativeEvent { AlternativeEvent = AlternativeEvent.Tricolor, PrefabLink = Resources.Load<GameObject>("TRICOLOR_TopInfoDesk") } });
                     Engine.FillPlaceholders(ui);
                     RaceScene();
                     break;
@@ -62,6 +76,12 @@ namespace Player
                     return prefab;
                 case "Settings":
                     prefab.AddComponent<Settings>().startCar = "hatch_s1";
+                    prefab.AddComponent<GoogleAnalyticsEvents>();
+                    prefab.AddComponent<FirebaseEvents>();
+                    prefab.AddComponent<InfoEvents>();
+                    return prefab;
+                case "TRICOLOR_TopInfoDesk":
+                    prefab.AddComponent<CarInfoDesk>();
                     return prefab;
                 case "HudParts":
                     Hud(prefab);

@@ -10,7 +10,7 @@ using Xunit;
 public class RaceTests
 {
     // The race scene of a level, with a new profile and the store as the connect scene leaves them.
-    static LevelData LoadRace(string levelName)
+    internal static LevelData LoadRace(string levelName)
     {
         return LoadRace(() =>
         {
@@ -75,7 +75,7 @@ public class RaceTests
     }
 
     // A frame to see the HUD as it is now, then the press.
-    static void Press(string button, bool pressed)
+    internal static void Press(string button, bool pressed)
     {
         Engine.Step();
         Hud("HudParts/" + button).SendMessage("OnPress", pressed);
@@ -88,7 +88,7 @@ public class RaceTests
         Engine.Step();
     }
 
-    static bool Stage<T>() where T : StageBase
+    internal static bool Stage<T>() where T : StageBase
     {
         return StagesManager.CurrentStages().Exists(s => s is T);
     }

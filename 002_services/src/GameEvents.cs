@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
 /// Holds the event catalogue, the profile's per-event counters and a booster-expiry poller. The
@@ -407,20 +408,54 @@ public class GameEvents : UnityEngine.MonoBehaviour
 
 	public static bool Push(Event evt, bool forceCheckUnique)
 	{
-		return true;
+		return Send(evt, forceCheckUnique, new Dictionary<string, string>());
 	}
 
 	public static bool Push(Event evt, params string[] evtParams)
 	{
-		return true;
+		return Send(evt, false, Params(evtParams));
 	}
 
 	public static void Push(Event evt, System.Collections.Generic.List<Tuple<string, string>> evtParams, bool forceCheckUnique = false)
 	{
+		var dict = new Dictionary<string, string>();
+		foreach (var param in evtParams)
+		{
+			dict[param._1] = param._2;
+		}
+		Send(evt, forceCheckUnique, dict);
 	}
 
 	public static void Push(Event evt, bool forceCheckUnique, params string[] evtParams)
 	{
+		Send(evt, forceCheckUnique, Params(evtParams));
+	}
+
+	/// <summary>
+	/// Parameters come as name, value, name, value...
+	/// </summary>
+	private static Dictionary<string, string> Params(string[] evtParams)
+	{
+		var dict = new Dictionary<string, string>();
+		for (int i = 0; i + 1 < evtParams.Length; i += 2)
+		{
+			dict[evtParams[i]] = evtParams[i + 1];
+		}
+		return dict;
+	}
+
+	/// <summary>
+	/// Counts the event and sends it with its parameters to Google Analytics; a unique event that is
+	/// already counted is not sent again.
+	/// </summary>
+	private static bool Send(Event evt, bool forceCheckUnique, Dictionary<string, string> evtParams)
+	{
+		if (!Process(evt, forceCheckUnique))
+		{
+			return false;
+		}
+		GoogleAnalyticsEvents.LogEvent(evt.ToString(), evtParams);
+		return true;
 	}
 
 	public static void PushSequence(Event start, Event end, Event required, params string[] evtParams)

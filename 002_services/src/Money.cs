@@ -271,6 +271,7 @@ public class Money
 		if (SpendIt(this, out spendRealPrem, out spendRealComm))
 		{
 			AllAchievements.OnSpendMoney(this, spendType);
+			EmitFlurryEvents(spendType, spendRealPrem, spendRealComm);
 			// The amounts are cast to int here, so fractional parts are dropped in the event.
 			EmitGSEvents(spendType, eventSufix, (int)common, (int)premium, count);
 		    return true;

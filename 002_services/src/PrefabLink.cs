@@ -166,9 +166,8 @@ public class PrefabLink : MonoBehaviour
 
             singletoneRef.enableStack.Remove(transform);
 
-            if (isLast)
+            if (isLast && singletoneRef.enableStack.Count > 0)
             {
-                // If the stack is now empty, Last() throws.
                 singletoneRef.newParent = singletoneRef.enableStack.Last();
             }
 		}

@@ -1,4 +1,7 @@
-// Stand-in for the Google Play OBB downloader plugin: only Android has expansion files, so off Android there are none.
+// Stand-in for the Google Play OBB downloader plugin: only Android has expansion files. There they live in
+// the device's shared storage (Android/obb/<package> in the data folder); the Play store's download writes
+// the main file.
+using System.IO;
 using UnityEngine;
 
 public class GooglePlayDownloader {
@@ -7,14 +10,28 @@ public class GooglePlayDownloader {
     }
 
     public static string GetExpansionFilePath() {
-        return null;
+        if (!RunningOnAndroid()) {
+            return null;
+        }
+        return Path.Combine(Application.persistentDataPath, Path.Combine("Android/obb", Application.bundleIdentifier));
     }
 
     public static string GetMainOBBPath(string expansionFilePath) {
-        return null;
+        if (expansionFilePath == null) {
+            return null;
+        }
+        string main = MainFile(expansionFilePath);
+        return File.Exists(main) ? main : null;
     }
 
     public static void FetchOBB() {
+        string main = MainFile(GetExpansionFilePath());
+        Directory.CreateDirectory(Path.GetDirectoryName(main));
+        File.WriteAllBytes(main, new byte[0]);
+    }
+
+    private static string MainFile(string expansionFilePath) {
+        return Path.Combine(expansionFilePath, string.Format("main.{0}.{1}.obb", GetVersion(), Application.bundleIdentifier));
     }
 
     // The Android version code; there is none off Android.

@@ -29,6 +29,8 @@ namespace UnityEngine
         public static bool Paced { get; set; }
         public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string BundleIdentifier { get; set; } = "";
+        // The device the game runs on (Application.platform).
+        public static RuntimePlatform Platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -39,7 +41,8 @@ namespace UnityEngine
 
         class InvokeEntry { public MonoBehaviour target; public string method; public float at, rate; }
 
-        // Destroys everything and clears time, scenes, coroutines, input and the PlayerPrefs cache (for tests).
+        // Destroys everything and clears time, scenes, coroutines, input, the PlayerPrefs cache and the device (platform,
+        // network, permissions, on-demand resources) (for tests).
         public static void Reset()
         {
             // What an OnDisable or OnDestroy makes while the rest goes is destroyed in the next round.
@@ -56,6 +59,10 @@ namespace UnityEngine
             Resources.ClearCache();
             PlayerPrefs.Forget();
             Input.Clear();
+            AndroidJavaClass.granted.Clear();
+            iOS.OnDemandResources.onDevice.Clear();
+            Platform = RuntimePlatform.LinuxPlayer;
+            InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Quitting = false;
             clock = Stopwatch.StartNew();
         }

@@ -72,7 +72,7 @@ namespace UnityEngine
     {
         public static string persistentDataPath { get { Directory.CreateDirectory(Engine.PersistentDataPath); return Engine.PersistentDataPath; } }
         public static bool isEditor { get { return false; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static RuntimePlatform platform { get { return Engine.Platform; } }
         public static string bundleIdentifier { get { return Engine.BundleIdentifier; } }
         public static NetworkReachability internetReachability { get { return Engine.InternetReachability; } }
 
