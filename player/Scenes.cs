@@ -47,6 +47,7 @@ namespace Player
                     Camera().AddComponent<PostProcessor>();
                     var ui = Root("UIRoot", typeof(ScreenController));
                     ui.GetComponent<ScreenController>().startScreen = "HudParts";
+                    // The info desk comes through its link, as the Tricolor one.
                     var desk = Child(ui, "TopInfoDesk", typeof(PrefabLink)).GetComponent<PrefabLink>();
                     Set(desk, "AlternativePrefabs", new List<PrefabLinkByAlternativeEvent> { new PrefabLinkByAlternativeEvent { AlternativeEvent = AlternativeEvent.Tricolor, PrefabLink = Resources.Load<GameObject>("TRICOLOR_TopInfoDesk") } });
                     Engine.FillPlaceholders(ui);
@@ -76,9 +77,11 @@ namespace Player
                     return prefab;
                 case "Settings":
                     prefab.AddComponent<Settings>().startCar = "hatch_s1";
+                    // The analytics, on the object that lasts across scenes.
                     prefab.AddComponent<GoogleAnalyticsEvents>();
                     prefab.AddComponent<FirebaseEvents>();
                     prefab.AddComponent<InfoEvents>();
+                    prefab.AddComponent<FacebookManager>();
                     return prefab;
                 case "TRICOLOR_TopInfoDesk":
                     prefab.AddComponent<CarInfoDesk>();

@@ -34,6 +34,7 @@ public class AnalyticsTests
         string printed = Log();
         Assert.Contains("GoogleAnalytics v100 user  session False: event HardwareInfo UserAction Device=Null Device;", printed);
         Assert.Contains("event RaceStartChapter UserAction GameMode=Story;Chapter=1;Fuel=10; 100", printed);
+        Assert.Contains("FB app event StoryStartRace1_Chapter1  value=success", printed);
         Assert.Contains("FirebaseAnalytics event StoryStartRace1_Chapter1 value=value=success", printed);
     }
 
