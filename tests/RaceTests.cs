@@ -287,7 +287,6 @@ public class RaceTests
         Assert.True(Engine.RunUntil(Stage<RaceStage>, 10f));
         Engine.Step();
 
-        System.IO.File.WriteAllText("/tmp/dbg.txt", Car("player").GetComponent<FakeCarPhysic>().wheelTerm + " " + Car("player").pelvaLix.accelerate + " " + Count("WheelBurned"));
         Assert.True(Car("player").GetComponent<FakeCarPhysic>().wheelTerm >= 0.5f);
         Assert.Equal(1, Count("WheelBurned"));
         Assert.NotEqual(MenuTips.TipType.WheelHeating, Tip());
