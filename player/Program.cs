@@ -143,8 +143,8 @@ namespace Player
             return sb.ToString();
         }
 
-        // The race's cars as the screen shows them; the top screen's (or, with none, the scene's) labels,
-        // inputs, toggles, buttons and playing animations with their paths.
+        // The race's cars as the screen shows them; the top screen's and the info desk's (or, with no
+        // screen, the scene's) labels, inputs, toggles, buttons and playing animations with their paths.
         static void Show()
         {
             if (Race.Instance)
@@ -154,6 +154,8 @@ namespace Player
             var controller = ScreenController.instance;
             var top = controller ? controller.current : null;
             IEnumerable<Transform> roots = top ? new[] { top.transform } : Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.activeInHierarchy);
+            if (top && CarInfoDesk.Instance && CarInfoDesk.Instance.gameObject.activeInHierarchy)
+                roots = roots.Concat(new[] { CarInfoDesk.Instance.transform });
             foreach (var root in roots)
                 foreach (var t in root.GetComponentsInChildren<Transform>(true).Where(t => t.gameObject.activeInHierarchy))
                 {

@@ -21,8 +21,9 @@ namespace Player
                 case "ConnectToServer":
                     Camera();
                     Root("UIRoot", typeof(ScreenController));
-                    Root("Shop", typeof(ShopDescription));
+                    var shop = Root("Shop", typeof(ShopDescription));
                     Root("Social", typeof(SocialHelper));
+                    Offers(shop);
                     var manager = Root("ConnectToServer", typeof(GSServerConnectionSceneManager));
                     Set(manager.GetComponent<GSServerConnectionSceneManager>(), "CareerPrefab", CareerPrefab());
                     Set(manager.GetComponent<GSServerConnectionSceneManager>(), "ClientVersionExpiredMsg", "This version of the game is out of date. Please update it.");
@@ -39,8 +40,11 @@ namespace Player
                     RaceScene();
                     break;
                 case "Garage":
-                    Camera();
-                    Root("UIRoot", typeof(ScreenController)).GetComponent<ScreenController>().startScreen = "GarageMenu";
+                    Camera().AddComponent<ScreenFade>();
+                    var garageUi = Root("UIRoot", typeof(ScreenController));
+                    garageUi.GetComponent<ScreenController>().startScreen = "GarageMenu";
+                    InfoDesk(garageUi);
+                    Garage();
                     break;
                 default:
                     return false;
@@ -72,6 +76,17 @@ namespace Player
                 case "MenuTips":
                     MenuTips(prefab);
                     return prefab;
+                case "GarageMenu":
+                    GarageMenu(prefab);
+                    return prefab;
+                case "ShopMenu":
+                    ShopMenu(prefab);
+                    return prefab;
+                case "NewCarUpgradePopup":
+                case "GetRaceTypeCarScreen":
+                case "UpgradeCarLurePopup":
+                    Popup(prefab, path);
+                    return prefab;
                 default:
                     return null;
             }
@@ -98,6 +113,118 @@ namespace Player
             Engine.FillPlaceholders(career);
             level.levelsSequence = null; // the first tutorial is in no sequence
             return career;
+        }
+
+        // The offers, across scenes: the upgrade offer for a car that comes in, whose lure is a product of
+        // the shop; the popup of a car won or bought.
+        static void Offers(GameObject shop)
+        {
+            var product = Child(shop, "OfferUpgradeCarLure", typeof(ShopProduct)).GetComponent<ShopProduct>();
+            product.productMarketId = "offer_upgrade_car_lure";
+            product.packName = "Upgrade like the best car";
+            product.defaultPrice = 4.99f;
+            Set(shop.GetComponent<ShopDescription>(), "products", new List<ShopProduct> { product });
+            var offers = Root("Offers", typeof(OfferManager), typeof(GetRaceTypeCarListener));
+            var lure = offers.GetComponent<OfferManager>().offerUpgradeCarLure;
+            lure.product = product;
+            lure.addMoney = new Money(10000, 20);
+        }
+
+        // The garage: its scene with the three cameras the shop switches (centre, left, right) and the
+        // shop's two car places; the info desk over the screens.
+        static void Garage()
+        {
+            var root = Root("Root", typeof(GarageInitializer));
+            var garage = Child(root, "Garage");
+            var cameras = new List<GarageFreeViewCameraController>();
+            foreach (var name in new[] { "CameraCenter", "CameraLeft", "CameraRight" })
+                cameras.Add(Child(garage, name, typeof(GarageFreeViewCameraController)).GetComponent<GarageFreeViewCameraController>());
+            root.GetComponent<GarageInitializer>().sceneData.Add(new GarageInitializer.SceneData { scene = garage, cameraControllers = cameras });
+            Child(garage, "CarShower", typeof(CarShowerTwoCars));
+            Engine.FillPlaceholders(root);
+        }
+
+        // The top bar: money, premium and extra fuel, the bank buttons, the gas button (the gas popup)
+        // and the back button (none on the garage).
+        static void InfoDesk(GameObject ui)
+        {
+            var desk = Child(ui, "CarInfoDesk", typeof(CarInfoDesk));
+            foreach (PlayerDataLabel.Type type in Enum.GetValues(typeof(PlayerDataLabel.Type)))
+            {
+                var label = Child(desk, type.ToString(), typeof(PlayerDataLabel), typeof(UILabel));
+                label.GetComponent<PlayerDataLabel>().type = type;
+                label.GetComponent<PlayerDataLabel>().labels.Add(label.GetComponent<UILabel>());
+            }
+            Engine.FillPlaceholders(ui);
+            var info = desk.GetComponent<CarInfoDesk>();
+            Set(info, "screensWithoutBackButton", new List<string> { "GarageMenu" });
+            Set(info.bankButton.gameObject.AddComponent<AddMoney>(), "type", Money.Type.Premium);
+            Set(info.bankCommonButton.gameObject.AddComponent<AddMoney>(), "type", Money.Type.Common);
+            Button(info.backButton.gameObject, ActionButton.ActionType.PopScreen);
+            Button(desk.transform.Find("gasButton").gameObject, ActionButton.ActionType.PushScreen, "GasPopup");
+        }
+
+        // The garage's buttons: the car list, the shop, and the upgrade offer's button while it runs.
+        static void GarageMenu(GameObject menu)
+        {
+            menu.AddComponent<global::GarageMenu>();
+            var lure = Child(menu, "upgradeCarLure", typeof(UpgradeCarLureButton)).GetComponent<UpgradeCarLureButton>();
+            lure.allowedScreens.Add("GarageMenu");
+            lure.screensForShowPopup.Add("GarageMenu");
+            Engine.FillPlaceholders(menu);
+            Button(Child(menu, "carsButton", typeof(UIButton)), ActionButton.ActionType.PushScreen, "CarListScreen");
+            Button(menu.transform.Find("shopButton").gameObject, ActionButton.ActionType.PushScreen, "ShopMenu");
+            lure.button.gameObject.AddComponent<BoxCollider>();
+        }
+
+        // The shop: a class filter toggle per class (All first), the street colour and race preset
+        // toggles with their tint, the blueprint buttons and counts, the black market buttons' pins.
+        static void ShopMenu(GameObject screen)
+        {
+            var shop = screen.AddComponent<global::ShopMenu>();
+            Engine.FillPlaceholders(screen);
+            foreach (var carClass in new[] { InfoCarData.CarClass.All, InfoCarData.CarClass.Chapter1, InfoCarData.CarClass.Chapter2, InfoCarData.CarClass.Chapter3, InfoCarData.CarClass.Chapter4, InfoCarData.CarClass.Chapter5, InfoCarData.CarClass.Chapter6 })
+            {
+                var toggle = Child(shop.classFilter.gameObject, carClass.ToString(), typeof(UIToggle), typeof(BoxCollider)).GetComponent<UIToggle>();
+                toggle.group = 1;
+                shop.classFilter.toggles.Add(toggle);
+                shop.carClasses.Add(new global::ShopMenu.CarClassToggle { toggle = toggle, carClass = carClass });
+            }
+            foreach (var selector in new[] { shop.carColorMobile, shop.carRacePresetMobile })
+                for (int i = 0; i < 6; i++)
+                    selector.toggles.Add(Child(selector.gameObject, "preset" + i, typeof(UIToggle), typeof(UISprite), typeof(AnimatedColor)).GetComponent<UIToggle>());
+            foreach (var pin in new[] { shop.blackMarketStreet, shop.blackMarketRace })
+            {
+                pin.AddComponent<UISprite>();
+                pin.AddComponent<MapPinShop>();
+            }
+            foreach (var button in new[] { shop.blueprintGetRace, shop.blueprintUpgradeRace, shop.blueprintGetStreet })
+                button.AddComponent<UIButton>();
+            foreach (var panel in new[] { shop.blueprintPanelStreet, shop.blueprintPanelRace })
+                Child(panel, "count", typeof(UILabel));
+            foreach (var button in new[] { shop.buyButtonCommon, shop.buyButtonPremium, shop.leftTapZone, shop.rightTapZone })
+                button.gameObject.AddComponent<BoxCollider>();
+            Engine.FillPlaceholders(screen);
+        }
+
+        // A popup closed by its own button (cancel, ok, later); the lure's popup also has its buy button.
+        static void Popup(GameObject screen, string type)
+        {
+            var popup = (IScreen)screen.AddComponent(Type.GetType(type + ", Assembly-CSharp"));
+            Engine.FillPlaceholders(screen);
+            var lure = popup as global::UpgradeCarLurePopup;
+            if (lure != null)
+                lure.getButtons = new[] { Child(screen, "getButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>() };
+            var close = popup is NewCarUpgradePopup ? ((NewCarUpgradePopup)popup).cancelBtn.gameObject : lure != null ? lure.laterButton.gameObject : Child(screen, "okButton", typeof(UIButton));
+            Button(close, ActionButton.ActionType.PopScreen);
+        }
+
+        static void Button(GameObject button, ActionButton.ActionType action, string argument = null)
+        {
+            var actionButton = button.AddComponent<ActionButton>();
+            actionButton.action = action;
+            actionButton.actionArgument = argument;
+            button.AddComponent<BoxCollider>();
         }
 
         // A drag race: the race with its stages, a quarter-mile track, the person's car and one opponent.

@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The cars a menu lists, with one of them selected. A new list keeps the selected car when it is
-/// still listed, and selects the first car otherwise.
+/// still listed, and selects the first car otherwise. Each listed car is an item to click, named
+/// after the car: a click selects it, then tells onClick.
 /// </summary>
 public class CarList : MonoBehaviour {
     public class CarData {
@@ -14,6 +16,10 @@ public class CarList : MonoBehaviour {
 
         public CarData(string name) {
             this.name = name;
+        }
+
+        public CarData(string name, int presetId) : this(name) {
+            this.presetId = presetId;
         }
 
         public InfoCarData.CarInfo info {
@@ -35,7 +41,19 @@ public class CarList : MonoBehaviour {
         }
     }
 
+    public event Action onClick;
+    /// <summary>
+    /// Run whenever another car gets selected.
+    /// </summary>
+    public List<EventDelegate> selectedCarDelegates = new List<EventDelegate>();
+    /// <summary>
+    /// Set when the list was left for the shop, so coming back keeps the list where it was.
+    /// </summary>
+    [NonSerialized]
+    public bool clickedOnShop;
+
     List<CarData> _cars = new List<CarData>();
+    CarData _currentCar;
 
     public List<CarData> cars {
         get { return _cars; }
@@ -43,10 +61,20 @@ public class CarList : MonoBehaviour {
             var selected = currentCar == null ? null : value.Find(c => c.name == currentCar.name);
             _cars = value;
             currentCar = selected ?? (value.Count > 0 ? value[0] : null);
+            ShowItems();
         }
     }
 
-    public CarData currentCar { get; private set; }
+    public CarData currentCar {
+        get { return _currentCar; }
+        private set {
+            if (value == _currentCar) {
+                return;
+            }
+            _currentCar = value;
+            EventDelegate.Execute(selectedCarDelegates);
+        }
+    }
 
     /// <summary>
     /// Keeps the selection when no listed car has that name.
@@ -58,11 +86,42 @@ public class CarList : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// As SelectCar, and the selected car takes the preset unless it is negative.
+    /// </summary>
+    public void SelectCar(string carName, int presetId) {
+        SelectCar(carName);
+        if (presetId >= 0 && currentCar != null && currentCar.name == carName) {
+            currentCar.presetId = presetId;
+        }
+    }
+
     public void SetPaintIdx(int idx) {
         if (currentCar == null) {
             return;
         }
         currentCar.presetIdx = idx;
         currentCar.presetId = currentCar.paintData.Presets[idx].Id;
+    }
+
+    void ShowItems() {
+        foreach (Transform item in transform) {
+            Destroy(item.gameObject);
+        }
+        foreach (var car in _cars) {
+            var item = new GameObject(car.name);
+            item.transform.SetParent(transform, false);
+            item.AddComponent<UILabel>().text = car.info.fullName;
+            item.AddComponent<BoxCollider>();
+            var clicked = car;
+            item.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => OnItemClick(clicked)));
+        }
+    }
+
+    void OnItemClick(CarData car) {
+        currentCar = car;
+        if (onClick != null) {
+            onClick();
+        }
     }
 }

@@ -148,6 +148,7 @@ public class GarageMenu : IScreen {
 		// Repaint waits until a car shower can be resolved, since it may not exist yet when the
 		// garage activates.
 		StartCoroutine(WaitForCarShower());
+		StartCoroutine(ShowNewFameLevel());
 		if(Settings.Instance.IsRatingUpdating)
 		{
 			StartCoroutine (WaitForUpgrade ());
@@ -201,6 +202,15 @@ public class GarageMenu : IScreen {
 		}
 		
 		Repaint();
+	}
+
+	IEnumerator ShowNewFameLevel() {
+		// A frame later, once the garage is up: a fame level not paid yet shows its rewards.
+		yield return null;
+
+		if (Fame.instance.HasRewards) {
+			ScreenController.instance.PushPopup<NewFameLevel>();
+		}
 	}
 
 	IEnumerator WaitForUpgrade () {

@@ -21,6 +21,11 @@ public class InfoCarData : ScriptableObject {
         All = 100
     }
 
+    public enum CarModification {
+        Street,
+        Race
+    }
+
     public enum UnlockFlag {
         None = 0,
         UsingBlueprints = 1,
@@ -36,13 +41,32 @@ public class InfoCarData : ScriptableObject {
         public float pricePremium;
         public UnlockFlag unlockFlag;
         public int blueprintParts;
+        // Rating of the stock car, before upgrades.
+        public float rating;
     }
 
     /// <summary>
     /// Car thumbnails made during a scene; they are dropped when the scene unloads.
     /// </summary>
     public class CarThumbnails {
+        const int width = 256, height = 128;
+
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
+        /// <summary>
+        /// The picture of a car in a paint preset, made once per car and preset; it is blank, as no
+        /// camera draws the car into it.
+        /// </summary>
+        public void GetThumbnailForCar(string carId, int presetId, Action<Texture> onReady) {
+            var key = carId + "_" + presetId;
+            Texture texture;
+            if (!textures.TryGetValue(key, out texture)) {
+                texture = new Texture2D(width, height);
+                texture.name = key;
+                textures[key] = texture;
+            }
+            onReady(texture);
+        }
 
         public void OnLevelUnload() {
             foreach (var texture in textures.Values) {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// An upgrade card reward; the random kinds draw their category, and UpgradeCardRandom also its
-/// grade, when the card is made.
+/// An upgrade card reward, or a money reward; the random kinds draw their category, and
+/// UpgradeCardRandom also its grade, when the card is made.
 /// </summary>
 [Serializable]
 public class Reward
@@ -12,7 +12,8 @@ public class Reward
     {
         UpgradeCard,
         UpgradeCardRandom,
-        UpgradeCardRandomCategory
+        UpgradeCardRandomCategory,
+        Money
     }
 
     static readonly UpgradeData2.UpgradeCategory[] categories =
@@ -31,6 +32,7 @@ public class Reward
     public UpgradeData2.UpgradeCategory upgradeCategory;
     public UpgradeData2.UpgradeGrade upgradeGrade;
     public int priority;
+    public Money money = new Money();
 
     public Reward()
     {
@@ -39,6 +41,17 @@ public class Reward
     public Reward(Type type)
     {
         this.type = type;
+    }
+
+    /// <summary>
+    /// The money of all the rewards together.
+    /// </summary>
+    public static Money GetSumReward(List<Reward> rewards)
+    {
+        Money sum = new Money();
+        foreach (Reward reward in rewards)
+            sum += reward.money;
+        return sum;
     }
 
     /// <summary>

@@ -17,6 +17,7 @@ public class ScreenController : MonoBehaviour
         ShopBuyRace,
         ShopBuyStreet,
         ShopBuyWithBlueprintsOnly,
+        OfferUpgradeCarLikeBestCar,
     }
 
     /// <summary>
@@ -343,6 +344,15 @@ public class ScreenController : MonoBehaviour
     public void ShowBank(Transition2Bank transition, Money price)
     {
         BankScreen.Transition = transition.ToString();
+        PushScreen<BankScreen>(true);
+    }
+
+    /// <summary>
+    /// The bank, opened from the screen the transition names, for money of the type.
+    /// </summary>
+    public void ShowBank(string transition, Money.Type type)
+    {
+        BankScreen.Transition = transition;
         PushScreen<BankScreen>(true);
     }
 }

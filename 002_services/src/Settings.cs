@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -48,6 +49,19 @@ public class Settings : MonoBehaviour
     public LevelData levelData;
 
     public event Action OnSave;
+    /// <summary>
+    /// A car came into the profile, or an owned one became its race version; they get its model.
+    /// </summary>
+    public event Action<string> OnAddCar;
+    public event Action<string> OnUpgradeCarToRace;
+
+    /// <summary>
+    /// Kinds of a car's drag times, as DragTime.TypeTime lists them.
+    /// </summary>
+    public enum TimeType
+    {
+        Basic
+    }
 
     public bool IsRatingUpdating { get; private set; }
 
@@ -129,19 +143,26 @@ public class Settings : MonoBehaviour
         p.Options.MusicEnabled = true;
         if (!string.IsNullOrEmpty(startCar))
         {
-            p.Cars.Add(NewCar(startCar, 0, false));
+            p.Cars.Add(NewCar(startCar, 0, UpgradeData2.UpgradeGrade.Nothing, false));
             p.CurrentCar = startCar;
         }
         return p;
     }
 
-    static Car NewCar(string model, int presetId, bool raceMod)
+    /// <summary>
+    /// A car with every part of the given grade, rated by them.
+    /// </summary>
+    static Car NewCar(string model, int presetId, UpgradeData2.UpgradeGrade installUpgrades, bool raceMod)
     {
         Car car = new Car();
         car.Model = model;
         car.PaintId = presetId;
-        car.Upgrades = new Upgrades();
-        car.Upgrades.RaceMod = raceMod;
+        UpgradeData2.UpgradeList upgrades = new UpgradeData2.UpgradeList();
+        upgrades.raceMod = raceMod;
+        foreach (UpgradeData2.UpgradeCategory category in Enum.GetValues(typeof(UpgradeData2.UpgradeCategory)))
+            upgrades[category] = installUpgrades;
+        car.Upgrades = upgrades.ToNetworkModel();
+        car.Rating = CarRating.GetRating(model, upgrades);
         car.DragTimes = new List<DragTime>();
         return car;
     }
@@ -312,15 +333,16 @@ public class Settings : MonoBehaviour
 
     /// <summary>
     /// Adds an owned car unless it is owned already; the first car also becomes the current one.
-    /// The saved upgrades hold only the race modification, so installUpgrades has nowhere to go.
     /// </summary>
     public void AddCar(string model, int presetId, UpgradeData2.UpgradeGrade installUpgrades = UpgradeData2.UpgradeGrade.Nothing, bool raceMod = false)
     {
         if (HasCar(model))
             return;
-        profile.Cars.Add(NewCar(model, presetId, raceMod));
+        profile.Cars.Add(NewCar(model, presetId, installUpgrades, raceMod));
         if (string.IsNullOrEmpty(profile.CurrentCar))
             profile.CurrentCar = model;
+        if (OnAddCar != null)
+            OnAddCar(model);
     }
 
     public void UpgradeCarToRace(string model, int presetId)
@@ -328,6 +350,28 @@ public class Settings : MonoBehaviour
         Car car = GetMyCar(model);
         car.Upgrades.RaceMod = true;
         car.PaintId = presetId;
+        car.Rating = CarRating.GetRating(model, new UpgradeData2.UpgradeList(car.Upgrades));
+        if (OnUpgradeCarToRace != null)
+            OnUpgradeCarToRace(model);
+    }
+
+    /// <summary>
+    /// The car takes the rating after delay seconds, IsRatingUpdating meanwhile; the profile is saved
+    /// then when save is set. The rating stands for the car's drag time of the type given.
+    /// </summary>
+    public void UpdateRating(Car car, TimeType timeType, float rating, bool save, float delay)
+    {
+        StartCoroutine(UpdatingRating(car, rating, save, delay));
+    }
+
+    IEnumerator UpdatingRating(Car car, float rating, bool save, float delay)
+    {
+        IsRatingUpdating = true;
+        yield return new WaitForSeconds(delay);
+        car.Rating = rating;
+        IsRatingUpdating = false;
+        if (save)
+            SaveProfile();
     }
 
     public void AddUpgradeCard(InfoCarData.CarClass carClass, UpgradeData2.UpgradeCategory category, UpgradeData2.UpgradeGrade grade)

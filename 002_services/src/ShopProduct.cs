@@ -9,7 +9,7 @@ public class ShopProduct : MonoBehaviour
     public string productMarketId;
     public string packName;
     public string description;
-    public double defaultPrice;
+    public float defaultPrice;
     public int uniqItemId;
     public int common;
     public int premium;

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's widgets and bars (UIWidget, UILabel, UISprite, UITexture, UIPanel, AnimatedColor, UIProgressBar, UISlider): they keep their state; nothing is drawn.
+// Stand-in for NGUI's widgets and bars (UIWidget, UILabel, UILabelLegacy, UISprite, UITexture, UIPanel, AnimatedColor, UIProgressBar, UISlider): they keep their state; nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -33,6 +33,11 @@ public class UIWidget : MonoBehaviour
 public class UILabel : UIWidget
 {
     public string text = "";
+}
+
+// NGUI's label of the older font system: a label like the others here.
+public class UILabelLegacy : UILabel
+{
 }
 
 public class UISprite : UIWidget

@@ -36,11 +36,13 @@ namespace UnityEngine
 
     public class Texture : Object { }
 
-    // A blank texture: 2x2 transparent pixels; EncodeToPNG writes a real PNG of them.
+    // A blank texture: transparent pixels (2x2 unless sized); EncodeToPNG writes a real PNG of them.
     public class Texture2D : Texture
     {
         readonly int width = 2, height = 2;
         readonly Color32[] pixels = new Color32[4];
+        public Texture2D() { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color32[width * height]; }
         public byte[] EncodeToPNG() { return Png.Encode(width, height, pixels); }
     }
 
