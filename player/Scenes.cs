@@ -41,9 +41,10 @@ namespace Player
                     break;
                 case "Garage":
                     Camera().AddComponent<ScreenFade>();
-                    var garageUi = Root("UIRoot", typeof(ScreenController));
-                    garageUi.GetComponent<ScreenController>().startScreen = "GarageMenu";
+                    // The info desk starts before the screens, so it sees the first one pushed.
+                    var garageUi = Root("UIRoot");
                     InfoDesk(garageUi);
+                    garageUi.AddComponent<ScreenController>().startScreen = "GarageMenu";
                     Garage();
                     break;
                 default:
@@ -81,6 +82,9 @@ namespace Player
                     return prefab;
                 case "ShopMenu":
                     ShopMenu(prefab);
+                    return prefab;
+                case "UpgradeScreen":
+                    UpgradeScreen(prefab);
                     return prefab;
                 case "NewCarUpgradePopup":
                 case "GetRaceTypeCarScreen":
@@ -164,7 +168,8 @@ namespace Player
             Button(desk.transform.Find("gasButton").gameObject, ActionButton.ActionType.PushScreen, "GasPopup");
         }
 
-        // The garage's buttons: the car list, the shop, and the upgrade offer's button while it runs.
+        // The garage's buttons: the car list, the shop, the upgrades, and the upgrade offer's button while
+        // it runs.
         static void GarageMenu(GameObject menu)
         {
             menu.AddComponent<global::GarageMenu>();
@@ -174,6 +179,7 @@ namespace Player
             Engine.FillPlaceholders(menu);
             Button(Child(menu, "carsButton", typeof(UIButton)), ActionButton.ActionType.PushScreen, "CarListScreen");
             Button(menu.transform.Find("shopButton").gameObject, ActionButton.ActionType.PushScreen, "ShopMenu");
+            Button(menu.transform.Find("upgradeButton").gameObject, ActionButton.ActionType.PushScreen, "UpgradeScreen");
             lure.button.gameObject.AddComponent<BoxCollider>();
         }
 
@@ -205,6 +211,23 @@ namespace Player
             foreach (var button in new[] { shop.buyButtonCommon, shop.buyButtonPremium, shop.leftTapZone, shop.rightTapZone })
                 button.gameObject.AddComponent<BoxCollider>();
             Engine.FillPlaceholders(screen);
+        }
+
+        // The upgrades: a tab per category.
+        static void UpgradeScreen(GameObject screen)
+        {
+            var upgrades = screen.AddComponent<global::UpgradeScreen>();
+            Engine.FillPlaceholders(screen);
+            var tabs = upgrades.upgradeCategorySelector;
+            foreach (UpgradeData2.UpgradeCategory category in Enum.GetValues(typeof(UpgradeData2.UpgradeCategory)))
+            {
+                var toggle = Child(tabs.gameObject, category.ToString(), typeof(UIToggle), typeof(BoxCollider)).GetComponent<UIToggle>();
+                toggle.group = 2;
+                toggle.startsActive = tabs.toggles.Count == 0;
+                tabs.toggles.Add(toggle);
+                tabs.categories.Add(category);
+            }
+            upgrades.buyButton.gameObject.AddComponent<BoxCollider>();
         }
 
         // A popup closed by its own button (cancel, ok, later); the lure's popup also has its buy button.

@@ -10,7 +10,7 @@ using Xunit;
 public class RaceTests
 {
     // The race scene of a level, with a new profile and the store as the connect scene leaves them.
-    static LevelData LoadRace(string levelName)
+    internal static LevelData LoadRace(string levelName)
     {
         return LoadRace(() =>
         {

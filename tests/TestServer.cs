@@ -41,15 +41,21 @@ static class TestServer
         throw new DirectoryNotFoundException("Resources");
     }
 
-    // Every port in the settings (URLs on 127.0.0.1 and *Port fields) moved to a free one, the same port to the same one.
+    // Every port in the settings (URLs on 127.0.0.1 and *Port fields) moved to a free one, the same port to the same one;
+    // the other files as they are.
     static void CopyWithFreePorts(string from, string to)
     {
         Dictionary<string, string> ports = new Dictionary<string, string>();
-        foreach (string file in Directory.GetFiles(from, "*.json", SearchOption.AllDirectories))
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
         {
-            string text = Regex.Replace(File.ReadAllText(file), @"(127\.0\.0\.1:|Port"":\s*)(\d+)", m => m.Groups[1].Value + FreePort(ports, m.Groups[2].Value));
             string target = Path.Combine(to, file.Substring(from.Length + 1));
             Directory.CreateDirectory(Path.GetDirectoryName(target));
+            if (!file.EndsWith(".json"))
+            {
+                File.Copy(file, target);
+                continue;
+            }
+            string text = Regex.Replace(File.ReadAllText(file), @"(127\.0\.0\.1:|Port"":\s*)(\d+)", m => m.Groups[1].Value + FreePort(ports, m.Groups[2].Value));
             File.WriteAllText(target, text);
         }
     }

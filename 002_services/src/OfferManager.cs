@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The offers made to the player. A car that comes into the profile with worse parts than the best
-/// owned car is offered that car's parts: at once for premium money (NewCarUpgradePopup), and for a
-/// while as a market product, the lure. Lives across scenes.
+/// owned car is offered that car's parts: at once for premium money (NewCarUpgradePopup), then, if
+/// not taken, for a while as a market product, the lure. Lives across scenes.
 /// </summary>
 public class OfferManager : MonoBehaviour {
     public static OfferManager instance { get; private set; }
@@ -34,10 +34,15 @@ public class OfferManager : MonoBehaviour {
         // A frame later, once the screen that brought the car in has closed.
         yield return null;
 
-        offerUpgradeCarLure.Run(carName, Settings.Instance.GetMyCar(carName).PaintId, answer.list);
         var popup = ScreenController.instance.GetScreen<NewCarUpgradePopup>();
         popup.carName = carName;
         popup.upgradeData = answer;
         ScreenController.instance.PushPopup(popup);
+
+        // Once the popup is closed, the lure runs for the parts not taken.
+        while (ScreenController.instance && ScreenController.instance.ScreenInStack<NewCarUpgradePopup>()) {
+            yield return null;
+        }
+        offerUpgradeCarLure.Run(carName, Settings.Instance.GetMyCar(carName).PaintId, answer.list);
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The lure: for durationHours after it runs, a market product gives a car the parts in modsList,
-/// and addMoney besides. Bought, it ends.
+/// and addMoney besides; it ends once the car has them.
 /// </summary>
 [Serializable]
 public class OfferUpgradeCarLure {
@@ -35,13 +35,19 @@ public class OfferUpgradeCarLure {
     }
 
     /// <summary>
-    /// This offer while it runs, null otherwise.
+    /// This offer while it runs and its car lacks a part of it; null otherwise.
     /// </summary>
     public OfferUpgradeCarLure GetRunningLure() {
         if (data == null || UnbiasedTime.Instance.Now().ToUniversalTime().Ticks >= data.EndDate) {
             return null;
         }
-        return this;
+        var parts = new UpgradeData2.UpgradeList(Settings.Instance.GetMyCar(data.CarName).Upgrades);
+        foreach (UpgradeData2.UpgradeCategory category in Enum.GetValues(typeof(UpgradeData2.UpgradeCategory))) {
+            if (parts[category] < modsList[category]) {
+                return this;
+            }
+        }
+        return null;
     }
 
     public void Run(string carName, int presetId, UpgradeData2.UpgradeList mods) {
@@ -87,9 +93,6 @@ public class OfferUpgradeCarLure {
         car.Rating = CarRating.GetRating(car.Model, mods);
         addMoney.AddIt();
         Settings.Instance.SaveProfile();
-        if (data == offer) {
-            data = null;
-        }
         Updated();
     }
 

@@ -12,7 +12,16 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
         static readonly string[] textExtensions = { ".txt", ".xml", ".csv", ".bytes", ".json" };
 
-        internal static void ClearCache() { lock (cache) cache.Clear(); }
+        // Engine.Reset: a new run, in which the settings assets loaded before are gone (a held one reads as null).
+        internal static void ClearCache()
+        {
+            lock (cache)
+            {
+                foreach (var asset in cache.Values)
+                    if (asset is ScriptableObject) asset.destroyed = true;
+                cache.Clear();
+            }
+        }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
