@@ -148,7 +148,7 @@ public class GarageTests
         Assert.Equal("Coupe S2", Label("CarInfoDesk/fullName"));
     }
 
-    // Short of either money, the shop sells nothing and opens the bank.
+    // Short of either money, the shop sells nothing and opens the bank; so does the info desk's bank button.
     [Fact]
     public void WithoutTheMoneyTheShopOpensTheBank()
     {
@@ -167,6 +167,10 @@ public class GarageTests
 
         Assert.False(Settings.Instance.HasCar("coupe_s2"));
         Assert.Equal(new Money(20000, 50), Settings.Instance.fund);
+        ScreenController.instance.PopScreen();
+        Click("CarInfoDesk/bankCommonButton");
+        Assert.True(IsTop<BankScreen>());
+        Assert.Equal("ShopMenu", BankScreen.Transition);
     }
 
     // A part a grade up for its price: the rating shown rises once updated; without the money, the bank.

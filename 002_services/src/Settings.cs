@@ -357,7 +357,7 @@ public class Settings : MonoBehaviour
 
     /// <summary>
     /// The car takes the rating after delay seconds, IsRatingUpdating meanwhile; the profile is saved
-    /// then when save is set. The rating stands for the car's drag time of the type given.
+    /// then when save is set.
     /// </summary>
     public void UpdateRating(Car car, TimeType timeType, float rating, bool save, float delay)
     {
