@@ -15,7 +15,7 @@ namespace Player
 {
     static class Program
     {
-        const string Help = "commands: frames N | wait SECONDS | screens | show | click PATH | press PATH | release PATH | type PATH TEXT | toggle PATH | push ScreenType | scene NAME | quit";
+        const string Help = "commands: frames N | wait SECONDS | screens | show [PATH] | click PATH | press PATH | release PATH | type PATH TEXT | toggle PATH | push ScreenType|PrefabName | scene NAME | quit";
 
         static string lastScene, lastScreens, lastStages;
 
@@ -79,7 +79,7 @@ namespace Player
                     case "frames": Engine.Step(int.Parse(words[1])); break;
                     case "wait": Engine.Wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                     case "screens": lastScreens = null; break;
-                    case "show": Show(); break;
+                    case "show": Show(words.Length > 1 ? Find(Rest(line, words)).transform : null); break;
                     case "click":
                     case "toggle": Click(Find(Rest(line, words))); Engine.Step(); break;
                     case "press":
@@ -143,9 +143,9 @@ namespace Player
             return sb.ToString();
         }
 
-        // The race's cars as the screen shows them; the top screen's (or, with none, the scene's) labels,
-        // inputs, toggles, buttons and playing animations with their paths.
-        static void Show()
+        // The race's cars as the screen shows them; the labels, inputs, toggles, buttons and playing animations
+        // with their paths of the object given, else of the top screen (or, with none, of the scene).
+        static void Show(Transform at)
         {
             if (Race.Instance)
                 foreach (var car in Race.Instance.cars)
@@ -153,7 +153,7 @@ namespace Player
                         car.name, car.carName, car.pelvaLix.gear, car.pelvaLix.rpm, car.pelvaLix.speedKMH, TrackControl.Instance.GetProgress(car) * 100f, car.finished ? ", finished" : ""));
             var controller = ScreenController.instance;
             var top = controller ? controller.current : null;
-            IEnumerable<Transform> roots = top ? new[] { top.transform } : Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.activeInHierarchy);
+            IEnumerable<Transform> roots = at ? new[] { at } : top ? new[] { top.transform } : Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.activeInHierarchy);
             foreach (var root in roots)
                 foreach (var t in root.GetComponentsInChildren<Transform>(true).Where(t => t.gameObject.activeInHierarchy))
                 {
@@ -170,9 +170,15 @@ namespace Player
                 }
         }
 
+        // A screen type, or else a prefab name (a plain popup).
         static void Push(string typeName)
         {
-            var type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).First(t => t.Name == typeName && typeof(IScreen).IsAssignableFrom(t));
+            var type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == typeName && typeof(IScreen).IsAssignableFrom(t));
+            if (type == null)
+            {
+                ScreenController.instance.PushScreen(typeName);
+                return;
+            }
             var push = typeof(ScreenController).GetMethods().First(m => m.Name == "PushScreen" && m.IsGenericMethod);
             push.MakeGenericMethod(type).Invoke(ScreenController.instance, push.GetParameters().Select(p => p.HasDefaultValue ? p.DefaultValue : (object)true).ToArray());
         }

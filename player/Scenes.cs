@@ -21,7 +21,7 @@ namespace Player
                 case "ConnectToServer":
                     Camera();
                     Root("UIRoot", typeof(ScreenController));
-                    Root("Shop", typeof(ShopDescription));
+                    roots.Add(Shop());
                     Root("Social", typeof(SocialHelper));
                     var manager = Root("ConnectToServer", typeof(GSServerConnectionSceneManager));
                     Set(manager.GetComponent<GSServerConnectionSceneManager>(), "CareerPrefab", CareerPrefab());
@@ -34,13 +34,14 @@ namespace Player
                     Camera().AddComponent<PostProcessor>();
                     var ui = Root("UIRoot", typeof(ScreenController));
                     ui.GetComponent<ScreenController>().startScreen = "HudParts";
-                    Child(ui, "CarInfoDesk", typeof(CarInfoDesk));
-                    Engine.FillPlaceholders(ui);
+                    InfoDesk(ui);
                     RaceScene();
                     break;
                 case "Garage":
                     Camera();
-                    Root("UIRoot", typeof(ScreenController)).GetComponent<ScreenController>().startScreen = "GarageMenu";
+                    var garageUi = Root("UIRoot", typeof(ScreenController));
+                    garageUi.GetComponent<ScreenController>().startScreen = "GarageMenu";
+                    InfoDesk(garageUi);
                     break;
                 default:
                     return false;
@@ -71,6 +72,12 @@ namespace Player
                     return prefab;
                 case "MenuTips":
                     MenuTips(prefab);
+                    return prefab;
+                case "BankScreen":
+                    BankScreen(prefab);
+                    return prefab;
+                case "SupportRequest":
+                    SupportRequest(prefab);
                     return prefab;
                 default:
                     return null;
@@ -180,6 +187,75 @@ namespace Player
             var leave = screen.transform.Find("exitButton").gameObject.AddComponent<ActionButton>();
             leave.actionArgument = "Garage";
             Child(screen, "resumeButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
+        }
+
+        // The store: the money packs and the product on sale, which ShopDescription hands to Soomla.
+        public static GameObject Shop()
+        {
+            var shop = new GameObject("Shop");
+            shop.SetActive(false);
+            var description = shop.AddComponent<ShopDescription>();
+            Engine.FillPlaceholders(shop);
+            description.MoneyPacks.Add(Pack(shop, "gold_pack_1", "Handful of gold", Money.Type.Premium, 100, 0.99));
+            description.MoneyPacks.Add(Pack(shop, "gold_pack_2", "Bag of gold", Money.Type.Premium, 600, 4.99));
+            description.MoneyPacks.Add(Pack(shop, "cash_pack_1", "Stack of cash", Money.Type.Common, 50000, 1.99));
+            var kit = new GameObject("starter_kit").AddComponent<ShopProduct>();
+            kit.transform.SetParent(shop.transform, false);
+            kit.productMarketId = "starter_kit";
+            kit.packName = "Starter kit";
+            kit.defaultPrice = 2.99;
+            kit.common = 20000;
+            kit.premium = 50;
+            description.Products.Add(kit);
+            return shop;
+        }
+
+        static MoneyPack Pack(GameObject shop, string productId, string name, Money.Type type, int amount, double price)
+        {
+            var pack = new GameObject(productId).AddComponent<MoneyPack>();
+            pack.transform.SetParent(shop.transform, false);
+            pack.productMarketId = productId;
+            pack.packName = name;
+            pack.currencyType = type;
+            pack.currencyAmount = amount;
+            pack.defaultPrice = price;
+            return pack;
+        }
+
+        // The top bar: its bank buttons open the bank for premium and for common money; the mail button
+        // with its unread badge opens the mailbox.
+        static void InfoDesk(GameObject ui)
+        {
+            var desk = Child(ui, "CarInfoDesk", typeof(CarInfoDesk));
+            Engine.FillPlaceholders(ui);
+            var deskScript = desk.GetComponent<CarInfoDesk>();
+            deskScript.bankButton.gameObject.AddComponent<AddMoney>();
+            Set(deskScript.bankCommonButton.gameObject.AddComponent<AddMoney>(), "type", Money.Type.Common);
+            var mail = Child(desk, "mailButton", typeof(UIButton), typeof(ActionButton));
+            mail.GetComponent<ActionButton>().action = ActionButton.ActionType.PushScreen;
+            mail.GetComponent<ActionButton>().actionArgument = "MailScreen";
+            Child(mail, "MailWidget", typeof(MailWidget));
+            Engine.FillPlaceholders(ui);
+        }
+
+        // The bank's templates: a money pack button with its labels, a product button that is its own label.
+        static void BankScreen(GameObject screen)
+        {
+            screen.AddComponent<global::BankScreen>();
+            Engine.FillPlaceholders(screen);
+            Engine.FillPlaceholders(screen);
+            screen.transform.Find("packButton").gameObject.AddComponent<BoxCollider>();
+            var product = screen.transform.Find("productButton").gameObject;
+            product.AddComponent<UILabel>();
+            product.AddComponent<BoxCollider>();
+        }
+
+        // The support popup: the request button and the code of the request sent.
+        static void SupportRequest(GameObject screen)
+        {
+            screen.AddComponent<SupportRequestButton>();
+            Engine.FillPlaceholders(screen);
+            screen.transform.Find("request").gameObject.AddComponent<BoxCollider>();
         }
 
         // A child of a scene object being built, or of a prefab.

@@ -11,4 +11,12 @@ public static class DateTimeExtensions
     {
         return (long)(dateTime.ToUniversalTime() - unixEpoch).TotalMilliseconds;
     }
+
+    /// <summary>
+    /// Seconds since 1970-01-01 UTC; a local time is converted to UTC first.
+    /// </summary>
+    public static long ToUnixTimestamp(this DateTime dateTime)
+    {
+        return (long)(dateTime.ToUniversalTime() - unixEpoch).TotalSeconds;
+    }
 }

@@ -156,6 +156,7 @@ public abstract class JcMailServiceManageAbstract
             messages.Add(
                      new MessageTo
                      {
+                         MessageReciverUserName = reciversUserId,
                          Message = new com.selsario.services.Message
                              {Body = message, Header = header, Id = string.Empty, IsReaded = false, DateTimeStamp = DateTime.Now.ToUnixTimestamp()
                          }

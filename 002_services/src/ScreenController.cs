@@ -342,7 +342,16 @@ public class ScreenController : MonoBehaviour
     /// </summary>
     public void ShowBank(Transition2Bank transition, Money price)
     {
-        BankScreen.Transition = transition.ToString();
+        ShowBank(transition.ToString(), price.premium > 0 ? Money.Type.Premium : Money.Type.Common);
+    }
+
+    /// <summary>
+    /// The bank shows the packs of the money type asked for.
+    /// </summary>
+    public void ShowBank(string transition, Money.Type type)
+    {
+        BankScreen.Transition = transition;
+        GetScreen<BankScreen>().moneyType = type;
         PushScreen<BankScreen>(true);
     }
 }

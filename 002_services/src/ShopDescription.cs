@@ -20,6 +20,10 @@ public class ShopDescription : MonoBehaviour {
 
   [SerializeField] private List<ShopProduct> products;
 
+  public List<ShopProduct> Products {
+    get { return products; }
+  }
+
   [SerializeField] private List<ShopProduct> specialMoneyProducts;
 
   public static string ServiceAddr { get; private set; }
@@ -287,6 +291,8 @@ public class ShopDescription : MonoBehaviour {
       storeAssets = new StoreAssetsImpl(cpacks, goods.ToArray());
 
       SoomlaStore.Initialize(storeAssets, Settings.DeviceId);
+      StoreEvents.OnMarketPurchase += OnMarketPurchase;
+      StoreEvents.OnMarketPurchaseCancelled += OnMarketPurchaseCanceled;
       SoomlaStore.OnAndroidPurchaseValidated += OnAndroidPurchaseValidated;
       SoomlaStore.OnItunesPurchaseValidated += OnItunesPurchaseValidated;
     }
@@ -597,9 +603,7 @@ public class ShopDescription : MonoBehaviour {
 
     MoneyPack mpack = null;
 
-    var purchaseNumber = Settings.Instance.profile.ProgressEvents.PurchaseNumber + 1;
     var p = Settings.Instance.profile;
-    p.ProgressEvents.PurchaseNumber = purchaseNumber;
 
     if (purchaseId2pack.TryGetValue(pack.ID, out mpack)) {
       if (Settings.Instance.GasOffer) {

@@ -44,6 +44,12 @@ public class Tuple<T1, T2>
 		return _1.GetHashCode() ^ ((h2 & 0xFFFF) << 16 | (int)((h2 & 0xFFFF0000L) >> 16));
 	}
 
+	public override bool Equals(object obj)
+	{
+		var other = obj as Tuple<T1, T2>;
+		return other != null && Equals(_1, other._1) && Equals(_2, other._2);
+	}
+
 	public override string ToString()
 	{
 		return "<" + _1.ToString() + "," + _2.ToString() + ">";
@@ -90,6 +96,12 @@ public class Tuple<T1, T2, T3>
 		return _1.GetHashCode()
 			^ ((h2 & 0xFFFF) << 16 | (int)((h2 & 0xFFFF0000L) >> 16))
 			^ ((h3 & 0xFFFFF) << 12 | (int)((h3 & 0xFFF00000L) >> 20));
+	}
+
+	public override bool Equals(object obj)
+	{
+		var other = obj as Tuple<T1, T2, T3>;
+		return other != null && Equals(_1, other._1) && Equals(_2, other._2) && Equals(_3, other._3);
 	}
 
 	public override string ToString()
