@@ -39,6 +39,7 @@ namespace Player
                     break;
                 case "Garage":
                     Camera();
+                    Root("Garage", typeof(GarageInitializer));
                     var garageUi = Root("UIRoot", typeof(ScreenController));
                     garageUi.GetComponent<ScreenController>().startScreen = "GarageMenu";
                     InfoDesk(garageUi);
@@ -223,7 +224,7 @@ namespace Player
         }
 
         // The top bar: its bank buttons open the bank for premium and for common money; the mail button
-        // with its unread badge opens the mailbox.
+        // opens the mailbox, its badge (the count inside a container) shows the unread mail.
         static void InfoDesk(GameObject ui)
         {
             var desk = Child(ui, "CarInfoDesk", typeof(CarInfoDesk));
@@ -234,8 +235,9 @@ namespace Player
             var mail = Child(desk, "mailButton", typeof(UIButton), typeof(ActionButton));
             mail.GetComponent<ActionButton>().action = ActionButton.ActionType.PushScreen;
             mail.GetComponent<ActionButton>().actionArgument = "MailScreen";
-            Child(mail, "MailWidget", typeof(MailWidget));
+            var badge = Child(mail, "MailWidget", typeof(MailWidget));
             Engine.FillPlaceholders(ui);
+            badge.transform.Find("_unreadedMailCounterLablel").SetParent(badge.transform.Find("_unreadedMailCounterContainer"), false);
         }
 
         // The bank's templates: a money pack button with its labels, a product button that is its own label.
@@ -250,11 +252,12 @@ namespace Player
             product.AddComponent<BoxCollider>();
         }
 
-        // The support popup: the request button and the code of the request sent.
+        // The support popup: the request button and the code of the request sent (shown once there is one).
         static void SupportRequest(GameObject screen)
         {
             screen.AddComponent<SupportRequestButton>();
             Engine.FillPlaceholders(screen);
+            screen.transform.Find("supportCode").SetParent(screen.transform.Find("supportCodeRoot"), false);
             screen.transform.Find("request").gameObject.AddComponent<BoxCollider>();
         }
 

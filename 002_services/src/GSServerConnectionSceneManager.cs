@@ -130,6 +130,8 @@ public class GSServerConnectionSceneManager : MonoBehaviour
         }
 
         yield return NorviDexSaveManager.InitSaveData();
+        JcMailServiceHelper.Refresh();
+        SupportRequest.CheckForSolution();
 
         if (_needShowingConfirmEmailScreen)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,8 +27,11 @@ public class GarageInitializer : MonoBehaviour {
         Instance = this;
     }
 
-    void Start() {
+    // A support solution that came before the garage is offered once the garage's first screen is up.
+    IEnumerator Start() {
         IsInited = true;
+        yield return null;
+        SupportRequest.CheckSolution();
     }
 
     void OnDestroy() {

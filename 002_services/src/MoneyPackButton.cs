@@ -22,14 +22,14 @@ public class MoneyPackButton : UIButton
             amountLabel.text = _moneyPack.currencyType == Money.Type.Common
                 ? Money.ToStringCommon(_moneyPack.currencyAmount)
                 : Money.ToStringPremium(_moneyPack.currencyAmount);
-            priceLabel.text = ShopDescription.GetPriceByItem(_moneyPack.GetItem());
+            priceLabel.text = ShopDescription.GetPriceByItem(ShopDescription.Get(_moneyPack));
         }
     }
 
     protected override void OnClick()
     {
         base.OnClick();
-        var item = _moneyPack.GetItem();
+        var item = ShopDescription.Get(_moneyPack);
         if (isEnabled && item != null)
         {
             GetComponentInParent<BankScreen>().Buy(item);

@@ -144,6 +144,18 @@ namespace ServerStandIn
             championship.AddResource(userUuid, type, count, comment);
         }
 
+        // A message in the mailbox of the user named by login, UUID or nick name; false when there is no such user.
+        public bool PostMail(string to, string header, string body)
+        {
+            lock (Accounts)
+            {
+                Account account = Accounts.FindUser(to);
+                if (account == null) return false;
+                account.Mail.Add(new Message(Guid.NewGuid().ToString("N")) { Header = header, Body = body, DateTimeStamp = Accounts.NowMs() / 1000, IsReaded = false });
+                return true;
+            }
+        }
+
         public bool SetSolution(string requestUid, Solution solution)
         {
             return support.SetSolution(requestUid, solution);

@@ -10,7 +10,7 @@ namespace ServerStandIn
         class Purchase
         {
             public string Id, Uuid, ItemId, Payload;
-            public bool Paid, Delivered;
+            public bool Paid, Delivered, Checked;
         }
 
         readonly ServerSettings settings;
@@ -73,11 +73,16 @@ namespace ServerStandIn
             return new LogGameKitPurchaseResponse { Result = Check(request.Uuid, request.ProductId) };
         }
 
-        // No store here can take money: a receipt is valid only when marked paid, once.
+        // No store here can take money: a receipt is valid only when marked paid, or for a web purchase paid
+        // and handed over; each once.
         LogPurchaseResult Check(string uuid, string productId)
         {
             lock (this)
-                return paidReceipts.Remove(uuid + "/" + productId) ? LogPurchaseResult.SUCCESS : LogPurchaseResult.FAIL;
+            {
+                Purchase web = purchases.Find(p => p.Uuid == uuid && p.ItemId == productId && p.Delivered && !p.Checked);
+                if (web != null) web.Checked = true;
+                return web != null || paidReceipts.Remove(uuid + "/" + productId) ? LogPurchaseResult.SUCCESS : LogPurchaseResult.FAIL;
+            }
         }
 
         // Marks the user's oldest unpaid purchase of that item paid, or else one app-store receipt of it valid.

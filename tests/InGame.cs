@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The game as the player program starts it, in this process and in real time: the host's table, the
+// server stand-in, and a new guest whose first tutorial race is already won, so the career starts in
+// the garage.
+static class InGame
+{
+    public static void StartInGarage()
+    {
+        Engine.Reset();
+        Engine.Paced = true;
+        Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        TestServer.Start();
+        Engine.SceneBuilder = Player.Scenes.Build;
+        Engine.PrefabBuilder = path => path == "MapScreen" ? MapScreen() : Player.Scenes.Prefab(path);
+        Settings.Instance.profile.Stats["Tutorial1"] = new NetworkModel.LevelStats { LevelName = "Tutorial1", IsWon = true };
+        // A new device's guest login (the game keeps the login it loaded first for the whole run).
+        JcConnectionHelper.ChangeLoginAndPassword(JcConnectionHelper.GetDefaultLogin(), JcConnectionHelper.GetDefaultPass());
+        SceneManager.LoadScene("ConnectToServer");
+        Engine.Step();
+        NewShopChecksPurchases();
+        Assert.True(Engine.RunUntil(() => GarageInitializer.Instance && ScreenController.instance && ScreenController.instance.IsTop<GarageMenu>(), 15f));
+    }
+
+    // The map as a purchase reads it: the story pin of the first chapter, whose level's stats count the
+    // money spent in the store.
+    static GameObject MapScreen()
+    {
+        var screen = Engine.NewPrefab("MapScreen");
+        var selector = Child<MapSelector>(screen, "mapSelector");
+        screen.AddComponent<MapScreen>().mapSelector = selector;
+        var map = Child<MapLevelSelector>(selector.gameObject, "Chapter1");
+        selector.maps.Add(map);
+        var pin = Child<MapPin>(map.gameObject, "Story");
+        pin.gameMode = MapPin.GameMode.Story;
+        map.pins.Add(pin);
+        pin.levels = Child<LevelsSequence>(pin.gameObject, "StoryChapter1");
+        pin.levels.levelsSequence.Add(Child<LevelData>(pin.levels.gameObject, "Chapter1_1"));
+        return screen;
+    }
+
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        var go = Engine.NewPrefab(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<T>();
+    }
+
+    // ShopDescription keeps the store it made in statics, as one run of the game does, and only the first
+    // shop of a run is kept across scenes with the purchase checker on it; a test is a new start of the
+    // game, so its shop takes that place.
+    public static void NewShopChecksPurchases()
+    {
+        var shop = UnityEngine.Object.FindObjectOfType<ShopDescription>();
+        UnityEngine.Object.DontDestroyOnLoad(shop.gameObject);
+        typeof(ShopDescription).GetField("checker", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, shop.GetComponent<PurchaseCheck>() ?? shop.gameObject.AddComponent<PurchaseCheck>());
+    }
+
+    public static void Stop()
+    {
+        Engine.Paced = false;
+    }
+
+    public static GameObject Find(string path)
+    {
+        var t = ScreenController.instance.transform.Find(path);
+        Assert.True(t != null, "no " + path);
+        return t.gameObject;
+    }
+
+    public static void Click(string path)
+    {
+        Find(path).SendMessage("OnClick");
+        Engine.Step();
+    }
+
+    public static string Text(string path)
+    {
+        return Find(path).GetComponent<UILabel>().text;
+    }
+}
