@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -10,17 +11,21 @@ using Xunit;
 // the garage.
 static class InGame
 {
-    public static void StartInGarage()
+    // With restart, the same player and device start the game again.
+    public static void StartInGarage(bool restart = false)
     {
         Engine.Reset();
         Engine.Paced = true;
-        Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         TestServer.Start();
         Engine.SceneBuilder = Player.Scenes.Build;
         Engine.PrefabBuilder = path => path == "MapScreen" ? MapScreen() : Player.Scenes.Prefab(path);
-        Settings.Instance.profile.Stats["Tutorial1"] = new NetworkModel.LevelStats { LevelName = "Tutorial1", IsWon = true };
-        // A new device's guest login (the game keeps the login it loaded first for the whole run).
-        JcConnectionHelper.ChangeLoginAndPassword(JcConnectionHelper.GetDefaultLogin(), JcConnectionHelper.GetDefaultPass());
+        if (!restart)
+        {
+            Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            Settings.Instance.profile.Stats["Tutorial1"] = new NetworkModel.LevelStats { LevelName = "Tutorial1", IsWon = true };
+            // A new device's guest login (the game keeps the login it loaded first for the whole run).
+            JcConnectionHelper.ChangeLoginAndPassword(JcConnectionHelper.GetDefaultLogin(), JcConnectionHelper.GetDefaultPass());
+        }
         SceneManager.LoadScene("ConnectToServer");
         Engine.Step();
         NewShopChecksPurchases();
@@ -82,5 +87,19 @@ static class InGame
     public static string Text(string path)
     {
         return Find(path).GetComponent<UILabel>().text;
+    }
+
+    // Runs a coroutine of the game to its end.
+    public static void Run(IEnumerator routine)
+    {
+        bool done = false;
+        CoroutineStarter.StartCoroutine(Wrap(routine, () => done = true));
+        Assert.True(Engine.RunUntil(() => done, 10f));
+    }
+
+    static IEnumerator Wrap(IEnumerator routine, Action onDone)
+    {
+        yield return routine;
+        onDone();
     }
 }

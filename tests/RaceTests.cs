@@ -45,11 +45,7 @@ public class RaceTests
         TestServer.Start(); // the settings that point every service at the server stand-in
         Engine.SceneBuilder = Player.Scenes.Build;
         Engine.PrefabBuilder = Player.Scenes.Prefab;
-        var shop = new GameObject("Shop");
-        shop.SetActive(false);
-        shop.AddComponent<ShopDescription>();
-        Engine.FillPlaceholders(shop);
-        shop.SetActive(true);
+        Player.Scenes.Shop().SetActive(true);
 
         LevelData level = makeLevel();
         Settings.Instance.levelData = level;

@@ -63,4 +63,43 @@ public class StoreTests : IDisposable
         Assert.Equal(before.premium + 100, Fund().premium);
         Assert.Equal(1, Settings.Instance.profile.ProgressEvents.PurchaseNumber);
     }
+
+    // The market holds the purchase paid but the store service knows of no payment: nothing is added, and
+    // what the market gave unchecked is taken back.
+    [Fact]
+    public void PurchaseTheStoreServiceRejectsAddsNothing()
+    {
+        Money before = Fund();
+        SoomlaStore.TestMarkPaid("gold_pack_2");
+        InGame.Click("CarInfoDesk/bankButton");
+        InGame.Click("BankScreen/gold_pack_2");
+        Engine.Wait(2f);
+
+        Assert.Equal(before, Fund());
+        Assert.Equal(0, StoreInfo.GetItemByItemId(ShopDescription.PREMIUM_CURRENCY_ITEM_ID_INTERNAL).GetBalance());
+        Assert.Equal(0, Settings.Instance.profile.ProgressEvents.PurchaseNumber);
+    }
+
+    // The common bank button opens the bank on the common packs; a price the fund cannot pay is refused,
+    // takes nothing and opens the bank on the money it lacks; soft and hard money are added and spent.
+    [Fact]
+    public void PriceTheFundCannotPayIsRefusedAndOpensTheBank()
+    {
+        InGame.Click("CarInfoDesk/bankCommonButton");
+        Assert.Equal("$ 50,000", InGame.Text("BankScreen/cash_pack_1/amountLabel"));
+        Assert.Null(ScreenController.instance.transform.Find("BankScreen/gold_pack_1"));
+        ScreenController.instance.PopScreen(1);
+
+        Money before = Fund();
+        Assert.Equal(0, before.premium);
+        InGame.Click("GarageMenu/blueprintBuyButton");
+        Assert.True(ScreenController.instance.IsTop<BankScreen>());
+        Assert.Equal(Money.Type.Premium, ScreenController.instance.GetScreen<BankScreen>().moneyType);
+        Assert.Equal(before, Fund());
+
+        new Money(1000, 50).AddIt();
+        Assert.True(new Money(400, 40).SpendIt(Money.SpendType.Blueprint));
+        Assert.False(new Money(0, 11).SpendIt(Money.SpendType.Blueprint));
+        Assert.Equal(new Money(before.common + 600, 10), Fund());
+    }
 }

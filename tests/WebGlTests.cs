@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using com.selsario.services;
 using Soomla.Store;
@@ -84,14 +83,14 @@ public class WebGlTests : IDisposable
         JcMailServiceManagerHTTP.Init();
 
         LoginServiceResponse login = null;
-        Run(JcLoginServiceManagerHTTP.Registration("web@player.example", "secret", "WebRacer", r => login = r));
+        InGame.Run(JcLoginServiceManagerHTTP.Registration("web@player.example", "secret", "WebRacer", r => login = r));
         Assert.Equal(LoginServiceResult.Success, login.LoginResult);
 
         var save = new byte[] { 1, 2, 3 };
         SaveServiceResult pushed = SaveServiceResult.Fail;
         PullSaveResponse pulled = null;
-        Run(JcSaveServiceManagerHTTP.PushSaveData(save, login.AccessToken, r => pushed = r));
-        Run(JcSaveServiceManagerHTTP.PullSaveData(login.AccessToken, r => pulled = r));
+        InGame.Run(JcSaveServiceManagerHTTP.PushSaveData(save, login.AccessToken, r => pushed = r));
+        InGame.Run(JcSaveServiceManagerHTTP.PullSaveData(login.AccessToken, r => pulled = r));
         Assert.Equal(SaveServiceResult.Success, pushed);
         Assert.Equal(save, pulled.SaveData);
 
@@ -99,23 +98,10 @@ public class WebGlTests : IDisposable
         GetUnreadCountResponse unread = null;
         GetIdsResponse ids = null;
         GetMessageFullResponse message = null;
-        Run(JcMailServiceManagerHTTP.GetUnreadedCount(login.AccessToken, r => unread = r));
-        Run(JcMailServiceManagerHTTP.GetIds(login.AccessToken, 0, 10, r => ids = r));
-        Run(JcMailServiceManagerHTTP.GetMessageFull(login.AccessToken, ids.Ids[0], r => message = r));
+        InGame.Run(JcMailServiceManagerHTTP.GetUnreadedCount(login.AccessToken, r => unread = r));
+        InGame.Run(JcMailServiceManagerHTTP.GetIds(login.AccessToken, 0, 10, r => ids = r));
+        InGame.Run(JcMailServiceManagerHTTP.GetMessageFull(login.AccessToken, ids.Ids[0], r => message = r));
         Assert.Equal(1, unread.Count);
         Assert.Equal("Welcome to the web", message.Message.Body);
-    }
-
-    static void Run(IEnumerator routine)
-    {
-        bool done = false;
-        CoroutineStarter.StartCoroutine(Wrap(routine, () => done = true));
-        Assert.True(Engine.RunUntil(() => done, 10f));
-    }
-
-    static IEnumerator Wrap(IEnumerator routine, Action onDone)
-    {
-        yield return routine;
-        onDone();
     }
 }
