@@ -205,8 +205,6 @@ namespace Player
             kit.productMarketId = "starter_kit";
             kit.packName = "Starter kit";
             kit.defaultPrice = 2.99;
-            kit.common = 20000;
-            kit.premium = 50;
             description.Products.Add(kit);
             return shop;
         }

@@ -33,7 +33,7 @@ public class StoreTests : IDisposable
 
         Assert.True(ScreenController.instance.IsTop<BankScreen>());
         Assert.Equal("100", InGame.Text("BankScreen/gold_pack_1/amountLabel"));
-        Assert.Equal("0.99", InGame.Text("BankScreen/gold_pack_1/priceLabel"));
+        Assert.EndsWith("0.99", InGame.Text("BankScreen/gold_pack_1/priceLabel")); // "$0.99" once the web store gave the details
         Assert.Equal("600", InGame.Text("BankScreen/gold_pack_2/amountLabel"));
         Assert.Equal("Starter kit 2.99", InGame.Text("BankScreen/starter_kit"));
         Assert.Null(ScreenController.instance.transform.Find("BankScreen/cash_pack_1"));

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the console program; serves until killed and takes an operator's commands on its input.
+// Stand-in for the game's server: the console program; serves until killed and takes an operator's commands from a piped input.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,8 +22,9 @@ namespace ServerStandIn
             server.Start(resources);
             foreach (string line in server.Describe())
                 Console.WriteLine(line);
+            // Only a pipe or a file: a server started in the background of a terminal must not read it.
             string command;
-            while ((command = Console.ReadLine()) != null)
+            while (Console.IsInputRedirected && (command = Console.ReadLine()) != null)
                 Console.WriteLine(Run(server, command.Trim()));
             Thread.Sleep(Timeout.Infinite);
             return 0;
