@@ -34,7 +34,8 @@ namespace Player
                 case "ConnectToServer":
                     Camera();
                     Root("UIRoot", typeof(ScreenController));
-                    var shop = Root("Shop", typeof(ShopDescription));
+                    var shop = Shop();
+                    roots.Add(shop);
                     Root("Social", typeof(SocialHelper));
                     Offers(shop);
                     var manager = Root("ConnectToServer", typeof(GSServerConnectionSceneManager));
@@ -58,7 +59,7 @@ namespace Player
                     Camera().AddComponent<ScreenFade>();
                     // The info desk starts before the screens, so it sees the first one pushed.
                     var garageUi = Root("UIRoot");
-                    InfoDesk(garageUi);
+                    InfoDesk(Child(garageUi, "CarInfoDesk"));
                     garageUi.AddComponent<ScreenController>().startScreen = "GarageMenu";
                     Garage();
                     break;
@@ -89,7 +90,7 @@ namespace Player
                     prefab.AddComponent<FacebookManager>();
                     return prefab;
                 case "TRICOLOR_TopInfoDesk":
-                    prefab.AddComponent<CarInfoDesk>();
+                    InfoDesk(prefab);
                     return prefab;
                 case "HudParts":
                     Hud(prefab);
@@ -113,6 +114,12 @@ namespace Player
                 case "GetRaceTypeCarScreen":
                 case "UpgradeCarLurePopup":
                     Popup(prefab, path);
+                    return prefab;
+                case "BankScreen":
+                    BankScreen(prefab);
+                    return prefab;
+                case "SupportRequest":
+                    SupportRequest(prefab);
                     return prefab;
                 default:
                     return null;
@@ -150,7 +157,7 @@ namespace Player
             product.productMarketId = "offer_upgrade_car_lure";
             product.packName = "Upgrade like the best car";
             product.defaultPrice = 4.99f;
-            Set(shop.GetComponent<ShopDescription>(), "products", new List<ShopProduct> { product });
+            shop.GetComponent<ShopDescription>().Products.Add(product);
             var offers = Root("Offers", typeof(OfferManager), typeof(GetRaceTypeCarListener));
             var lure = offers.GetComponent<OfferManager>().offerUpgradeCarLure;
             lure.product = product;
@@ -171,19 +178,25 @@ namespace Player
             Engine.FillPlaceholders(root);
         }
 
-        // The top bar: money, premium and extra fuel, the bank buttons, the gas button (the gas popup)
-        // and the back button (none on the garage).
-        static void InfoDesk(GameObject ui)
+        // The top bar: money, premium and extra fuel; its bank buttons open the bank for premium and for
+        // common money; the gas button the gas popup; the back button (none on the garage); the mail button
+        // opens the mailbox, its badge (the count inside a container) shows the unread mail.
+        static void InfoDesk(GameObject desk)
         {
-            var desk = Child(ui, "CarInfoDesk", typeof(CarInfoDesk));
+            var info = desk.AddComponent<CarInfoDesk>();
             foreach (PlayerDataLabel.Type type in Enum.GetValues(typeof(PlayerDataLabel.Type)))
             {
                 var label = Child(desk, type.ToString(), typeof(PlayerDataLabel), typeof(UILabel));
                 label.GetComponent<PlayerDataLabel>().type = type;
                 label.GetComponent<PlayerDataLabel>().labels.Add(label.GetComponent<UILabel>());
             }
-            Engine.FillPlaceholders(ui);
-            var info = desk.GetComponent<CarInfoDesk>();
+            var mail = Child(desk, "mailButton", typeof(UIButton), typeof(ActionButton));
+            mail.GetComponent<ActionButton>().action = ActionButton.ActionType.PushScreen;
+            mail.GetComponent<ActionButton>().actionArgument = "MailScreen";
+            var badge = Child(mail, "MailWidget", typeof(MailWidget));
+            Engine.FillPlaceholders(desk);
+            Engine.FillPlaceholders(badge);
+            badge.transform.Find("_unreadedMailCounterLablel").SetParent(badge.transform.Find("_unreadedMailCounterContainer"), false);
             Set(info, "screensWithoutBackButton", new List<string> { "GarageMenu" });
             Set(info.bankButton.gameObject.AddComponent<AddMoney>(), "type", Money.Type.Premium);
             Set(info.bankCommonButton.gameObject.AddComponent<AddMoney>(), "type", Money.Type.Common);
@@ -353,6 +366,58 @@ namespace Player
             var leave = screen.transform.Find("exitButton").gameObject.AddComponent<ActionButton>();
             leave.actionArgument = "Garage";
             Child(screen, "resumeButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
+        }
+
+        // The store: the money packs and the product on sale, which ShopDescription hands to Soomla.
+        public static GameObject Shop()
+        {
+            var shop = new GameObject("Shop");
+            shop.SetActive(false);
+            var description = shop.AddComponent<ShopDescription>();
+            Engine.FillPlaceholders(shop);
+            description.MoneyPacks.Add(Pack(shop, "gold_pack_1", "Handful of gold", Money.Type.Premium, 100, 0.99));
+            description.MoneyPacks.Add(Pack(shop, "gold_pack_2", "Bag of gold", Money.Type.Premium, 600, 4.99));
+            description.MoneyPacks.Add(Pack(shop, "cash_pack_1", "Stack of cash", Money.Type.Common, 50000, 1.99));
+            var kit = new GameObject("starter_kit").AddComponent<ShopProduct>();
+            kit.transform.SetParent(shop.transform, false);
+            kit.productMarketId = "starter_kit";
+            kit.packName = "Starter kit";
+            kit.defaultPrice = 2.99f;
+            description.Products.Add(kit);
+            return shop;
+        }
+
+        static MoneyPack Pack(GameObject shop, string productId, string name, Money.Type type, int amount, double price)
+        {
+            var pack = new GameObject(productId).AddComponent<MoneyPack>();
+            pack.transform.SetParent(shop.transform, false);
+            pack.productMarketId = productId;
+            pack.packName = name;
+            pack.currencyType = type;
+            pack.currencyAmount = amount;
+            pack.defaultPrice = price;
+            return pack;
+        }
+
+        // The bank's templates: a money pack button with its labels, a product button that is its own label.
+        static void BankScreen(GameObject screen)
+        {
+            screen.AddComponent<global::BankScreen>();
+            Engine.FillPlaceholders(screen);
+            Engine.FillPlaceholders(screen);
+            screen.transform.Find("packButton").gameObject.AddComponent<BoxCollider>();
+            var product = screen.transform.Find("productButton").gameObject;
+            product.AddComponent<UILabel>();
+            product.AddComponent<BoxCollider>();
+        }
+
+        // The support popup: the request button and the code of the request sent (shown once there is one).
+        static void SupportRequest(GameObject screen)
+        {
+            screen.AddComponent<SupportRequestButton>();
+            Engine.FillPlaceholders(screen);
+            screen.transform.Find("supportCode").SetParent(screen.transform.Find("supportCodeRoot"), false);
+            screen.transform.Find("request").gameObject.AddComponent<BoxCollider>();
         }
 
         // A child of a scene object being built, or of a prefab.

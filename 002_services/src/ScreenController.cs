@@ -343,16 +343,16 @@ public class ScreenController : MonoBehaviour
     /// </summary>
     public void ShowBank(Transition2Bank transition, Money price)
     {
-        BankScreen.Transition = transition.ToString();
-        PushScreen<BankScreen>(true);
+        ShowBank(transition.ToString(), price.premium > 0 ? Money.Type.Premium : Money.Type.Common);
     }
 
     /// <summary>
-    /// The bank, opened from the screen the transition names, for money of the type.
+    /// The bank shows the packs of the money type asked for.
     /// </summary>
     public void ShowBank(string transition, Money.Type type)
     {
         BankScreen.Transition = transition;
+        GetScreen<BankScreen>().moneyType = type;
         PushScreen<BankScreen>(true);
     }
 }
