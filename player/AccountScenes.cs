@@ -8,19 +8,6 @@ namespace Player
 {
     public static partial class Scenes
     {
-        // The top bar of the garage and the race: the garage has no back button, the options button opens
-        // the options, and a guest gets the save-progress button.
-        static void InfoDesk(GameObject ui)
-        {
-            var desk = Child(ui, "CarInfoDesk", typeof(CarInfoDesk));
-            Set(desk.GetComponent<CarInfoDesk>(), "screensWithoutBackButton", new System.Collections.Generic.List<string> { "GarageMenu" });
-            var save = Child(desk, "SaveProgress", typeof(SaveProgressButton));
-            Engine.FillPlaceholders(desk);
-            var options = desk.GetComponent<CarInfoDesk>().optionsButton.gameObject.AddComponent<ActionButton>();
-            options.action = ActionButton.ActionType.PushScreen;
-            options.actionArgument = "OptionsScreen";
-        }
-
         // The pause screen's sound and music toggles, each setting its option as it changes; its options
         // button opens the options.
         static void PauseSettings(GameObject screen)

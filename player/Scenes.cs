@@ -10,7 +10,7 @@ namespace Player
 {
     public static partial class Scenes
     {
-        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage" };
+        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage", "download", "ODR", "Start" };
         static readonly List<GameObject> roots = new List<GameObject>();
 
         // Builds the named scene's root objects: inactive, placeholders filled, then activated.
@@ -18,13 +18,28 @@ namespace Player
         {
             switch (scene)
             {
+                // The mobile builds' gates before the connect scene: the expansion files (Android) and the
+                // on-demand resources (iOS), whose loader lives on to fetch the bundles of later scenes.
+                case "download":
+                    Camera();
+                    Set(Root("ObbDownload", typeof(ObbDownloadImpl)).GetComponent<ObbDownloadImpl>(), "nextScene", "ConnectToServer");
+                    break;
+                case "ODR":
+                    Camera();
+                    var odr = Root("ODRLoader", typeof(AssetBundleLoader), typeof(ODRLoader)).transform;
+                    odr.Find("msgTxt").SetParent(odr.Find("errorRoot"), false);
+                    odr.Find("retryBtn").SetParent(odr.Find("errorRoot"), false);
+                    break;
+                case "Start": // the on-demand resources' connect scene
                 case "ConnectToServer":
                     Camera();
                     Root("UIRoot", typeof(ScreenController));
-                    Root("Shop", typeof(ShopDescription));
+                    var shop = Shop();
+                    roots.Add(shop);
                     Root("Social", typeof(SocialHelper), typeof(AllAchievements)).GetComponent<AllAchievements>().spendAchievements.AddRange(new[] {
                         new AllAchievements.SpendAchievement { id = "spend_cash", amount = 100000 },
                         new AllAchievements.SpendAchievement { id = "spend_gold", premium = true, amount = 1000 } });
+                    Offers(shop);
                     var manager = Root("ConnectToServer", typeof(GSServerConnectionSceneManager));
                     Set(manager.GetComponent<GSServerConnectionSceneManager>(), "CareerPrefab", CareerPrefab());
                     Set(manager.GetComponent<GSServerConnectionSceneManager>(), "ClientVersionExpiredMsg", "This version of the game is out of date. Please update it.");
@@ -36,16 +51,19 @@ namespace Player
                     Camera().AddComponent<PostProcessor>();
                     var ui = Root("UIRoot", typeof(ScreenController));
                     ui.GetComponent<ScreenController>().startScreen = "HudParts";
-                    InfoDesk(ui);
+                    // The info desk comes through its link, as the Tricolor one.
+                    var desk = Child(ui, "TopInfoDesk", typeof(PrefabLink)).GetComponent<PrefabLink>();
+                    Set(desk, "AlternativePrefabs", new List<PrefabLinkByAlternativeEvent> { new PrefabLinkByAlternativeEvent { AlternativeEvent = AlternativeEvent.Tricolor, PrefabLink = Resources.Load<GameObject>("TRICOLOR_TopInfoDesk") } });
                     Engine.FillPlaceholders(ui);
                     RaceScene();
                     break;
                 case "Garage":
-                    Camera();
+                    Camera().AddComponent<ScreenFade>();
+                    // The info desk starts before the screens, so it sees the first one pushed.
                     var garageUi = Root("UIRoot");
-                    InfoDesk(garageUi); // made first, so the top bar hears of the garage screen pushed at the start
+                    InfoDesk(Child(garageUi, "CarInfoDesk"));
                     garageUi.AddComponent<ScreenController>().startScreen = "GarageMenu";
-                    Root("Garage", typeof(GarageInitializer));
+                    Garage();
                     break;
                 default:
                     return false;
@@ -67,6 +85,14 @@ namespace Player
                     return prefab;
                 case "Settings":
                     prefab.AddComponent<Settings>().startCar = "hatch_s1";
+                    // The analytics, on the object that lasts across scenes.
+                    prefab.AddComponent<GoogleAnalyticsEvents>();
+                    prefab.AddComponent<FirebaseEvents>();
+                    prefab.AddComponent<InfoEvents>();
+                    prefab.AddComponent<FacebookManager>();
+                    return prefab;
+                case "TRICOLOR_TopInfoDesk":
+                    InfoDesk(prefab);
                     return prefab;
                 case "HudParts":
                     Hud(prefab);
@@ -104,6 +130,26 @@ namespace Player
                 case "GSOnScreenKeyboard":
                     Keyboard(prefab);
                     return prefab;
+                case "GarageMenu":
+                    GarageMenu(prefab);
+                    return prefab;
+                case "ShopMenu":
+                    ShopMenu(prefab);
+                    return prefab;
+                case "UpgradeScreen":
+                    UpgradeScreen(prefab);
+                    return prefab;
+                case "NewCarUpgradePopup":
+                case "GetRaceTypeCarScreen":
+                case "UpgradeCarLurePopup":
+                    Popup(prefab, path);
+                    return prefab;
+                case "BankScreen":
+                    BankScreen(prefab);
+                    return prefab;
+                case "SupportRequest":
+                    SupportRequest(prefab);
+                    return prefab;
                 default:
                     return null;
             }
@@ -130,6 +176,146 @@ namespace Player
             Engine.FillPlaceholders(career);
             level.levelsSequence = null; // the first tutorial is in no sequence
             return career;
+        }
+
+        // The offers, across scenes: the upgrade offer for a car that comes in, whose lure is a product of
+        // the shop; the popup of a car won or bought.
+        static void Offers(GameObject shop)
+        {
+            var product = Child(shop, "OfferUpgradeCarLure", typeof(ShopProduct)).GetComponent<ShopProduct>();
+            product.productMarketId = "offer_upgrade_car_lure";
+            product.packName = "Upgrade like the best car";
+            product.defaultPrice = 4.99f;
+            shop.GetComponent<ShopDescription>().Products.Add(product);
+            var offers = Root("Offers", typeof(OfferManager), typeof(GetRaceTypeCarListener));
+            var lure = offers.GetComponent<OfferManager>().offerUpgradeCarLure;
+            lure.product = product;
+            lure.addMoney = new Money(10000, 20);
+        }
+
+        // The garage: its scene with the three cameras the shop switches (centre, left, right) and the
+        // shop's two car places; the info desk over the screens.
+        static void Garage()
+        {
+            var root = Root("Root", typeof(GarageInitializer));
+            var garage = Child(root, "Garage");
+            var cameras = new List<GarageFreeViewCameraController>();
+            foreach (var name in new[] { "CameraCenter", "CameraLeft", "CameraRight" })
+                cameras.Add(Child(garage, name, typeof(GarageFreeViewCameraController)).GetComponent<GarageFreeViewCameraController>());
+            root.GetComponent<GarageInitializer>().sceneData.Add(new GarageInitializer.SceneData { scene = garage, cameraControllers = cameras });
+            Child(garage, "CarShower", typeof(CarShowerTwoCars));
+            Engine.FillPlaceholders(root);
+        }
+
+        // The top bar: money, premium and extra fuel; its bank buttons open the bank for premium and for
+        // common money; the gas button the gas popup; the back button (none on the garage); the mail button
+        // opens the mailbox, its badge (the count inside a container) shows the unread mail; the options
+        // button opens the options, and a guest gets the save-progress button.
+        static void InfoDesk(GameObject desk)
+        {
+            var info = desk.AddComponent<CarInfoDesk>();
+            foreach (PlayerDataLabel.Type type in Enum.GetValues(typeof(PlayerDataLabel.Type)))
+            {
+                var label = Child(desk, type.ToString(), typeof(PlayerDataLabel), typeof(UILabel));
+                label.GetComponent<PlayerDataLabel>().type = type;
+                label.GetComponent<PlayerDataLabel>().labels.Add(label.GetComponent<UILabel>());
+            }
+            var mail = Child(desk, "mailButton", typeof(UIButton), typeof(ActionButton));
+            mail.GetComponent<ActionButton>().action = ActionButton.ActionType.PushScreen;
+            mail.GetComponent<ActionButton>().actionArgument = "MailScreen";
+            var badge = Child(mail, "MailWidget", typeof(MailWidget));
+            Child(desk, "SaveProgress", typeof(SaveProgressButton));
+            Engine.FillPlaceholders(desk);
+            Engine.FillPlaceholders(badge);
+            badge.transform.Find("_unreadedMailCounterLablel").SetParent(badge.transform.Find("_unreadedMailCounterContainer"), false);
+            Set(info, "screensWithoutBackButton", new List<string> { "GarageMenu" });
+            Set(info.bankButton.gameObject.AddComponent<AddMoney>(), "type", Money.Type.Premium);
+            Set(info.bankCommonButton.gameObject.AddComponent<AddMoney>(), "type", Money.Type.Common);
+            Button(info.backButton.gameObject, ActionButton.ActionType.PopScreen);
+            Button(desk.transform.Find("gasButton").gameObject, ActionButton.ActionType.PushScreen, "GasPopup");
+            Button(info.optionsButton.gameObject, ActionButton.ActionType.PushScreen, "OptionsScreen");
+        }
+
+        // The garage's buttons: the car list, the shop, the upgrades, and the upgrade offer's button while
+        // it runs.
+        static void GarageMenu(GameObject menu)
+        {
+            menu.AddComponent<global::GarageMenu>();
+            var lure = Child(menu, "upgradeCarLure", typeof(UpgradeCarLureButton)).GetComponent<UpgradeCarLureButton>();
+            lure.allowedScreens.Add("GarageMenu");
+            lure.screensForShowPopup.Add("GarageMenu");
+            Engine.FillPlaceholders(menu);
+            Button(Child(menu, "carsButton", typeof(UIButton)), ActionButton.ActionType.PushScreen, "CarListScreen");
+            Button(menu.transform.Find("shopButton").gameObject, ActionButton.ActionType.PushScreen, "ShopMenu");
+            Button(menu.transform.Find("upgradeButton").gameObject, ActionButton.ActionType.PushScreen, "UpgradeScreen");
+            lure.button.gameObject.AddComponent<BoxCollider>();
+        }
+
+        // The shop: a class filter toggle per class (All first), the street colour and race preset
+        // toggles with their tint, the blueprint buttons and counts, the black market buttons' pins.
+        static void ShopMenu(GameObject screen)
+        {
+            var shop = screen.AddComponent<global::ShopMenu>();
+            Engine.FillPlaceholders(screen);
+            foreach (var carClass in new[] { InfoCarData.CarClass.All, InfoCarData.CarClass.Chapter1, InfoCarData.CarClass.Chapter2, InfoCarData.CarClass.Chapter3, InfoCarData.CarClass.Chapter4, InfoCarData.CarClass.Chapter5, InfoCarData.CarClass.Chapter6 })
+            {
+                var toggle = Child(shop.classFilter.gameObject, carClass.ToString(), typeof(UIToggle), typeof(BoxCollider)).GetComponent<UIToggle>();
+                toggle.group = 1;
+                shop.classFilter.toggles.Add(toggle);
+                shop.carClasses.Add(new global::ShopMenu.CarClassToggle { toggle = toggle, carClass = carClass });
+            }
+            foreach (var selector in new[] { shop.carColorMobile, shop.carRacePresetMobile })
+                for (int i = 0; i < 6; i++)
+                    selector.toggles.Add(Child(selector.gameObject, "preset" + i, typeof(UIToggle), typeof(UISprite), typeof(AnimatedColor)).GetComponent<UIToggle>());
+            foreach (var pin in new[] { shop.blackMarketStreet, shop.blackMarketRace })
+            {
+                pin.AddComponent<UISprite>();
+                pin.AddComponent<MapPinShop>();
+            }
+            foreach (var button in new[] { shop.blueprintGetRace, shop.blueprintUpgradeRace, shop.blueprintGetStreet })
+                button.AddComponent<UIButton>();
+            foreach (var panel in new[] { shop.blueprintPanelStreet, shop.blueprintPanelRace })
+                Child(panel, "count", typeof(UILabel));
+            foreach (var button in new[] { shop.buyButtonCommon, shop.buyButtonPremium, shop.leftTapZone, shop.rightTapZone })
+                button.gameObject.AddComponent<BoxCollider>();
+            Engine.FillPlaceholders(screen);
+        }
+
+        // The upgrades: a tab per category.
+        static void UpgradeScreen(GameObject screen)
+        {
+            var upgrades = screen.AddComponent<global::UpgradeScreen>();
+            Engine.FillPlaceholders(screen);
+            var tabs = upgrades.upgradeCategorySelector;
+            foreach (UpgradeData2.UpgradeCategory category in Enum.GetValues(typeof(UpgradeData2.UpgradeCategory)))
+            {
+                var toggle = Child(tabs.gameObject, category.ToString(), typeof(UIToggle), typeof(BoxCollider)).GetComponent<UIToggle>();
+                toggle.group = 2;
+                toggle.startsActive = tabs.toggles.Count == 0;
+                tabs.toggles.Add(toggle);
+                tabs.categories.Add(category);
+            }
+            upgrades.buyButton.gameObject.AddComponent<BoxCollider>();
+        }
+
+        // A popup closed by its own button (cancel, ok, later); the lure's popup also has its buy button.
+        static void Popup(GameObject screen, string type)
+        {
+            var popup = (IScreen)screen.AddComponent(Type.GetType(type + ", Assembly-CSharp"));
+            Engine.FillPlaceholders(screen);
+            var lure = popup as global::UpgradeCarLurePopup;
+            if (lure != null)
+                lure.getButtons = new[] { Child(screen, "getButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>() };
+            var close = popup is NewCarUpgradePopup ? ((NewCarUpgradePopup)popup).cancelBtn.gameObject : lure != null ? lure.laterButton.gameObject : Child(screen, "okButton", typeof(UIButton));
+            Button(close, ActionButton.ActionType.PopScreen);
+        }
+
+        static void Button(GameObject button, ActionButton.ActionType action, string argument = null)
+        {
+            var actionButton = button.AddComponent<ActionButton>();
+            actionButton.action = action;
+            actionButton.actionArgument = argument;
+            button.AddComponent<BoxCollider>();
         }
 
         // A drag race: the race with its stages, a quarter-mile track, the person's car and one opponent.
@@ -213,6 +399,58 @@ namespace Player
             leave.actionArgument = "Garage";
             Child(screen, "resumeButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
             PauseSettings(screen);
+        }
+
+        // The store: the money packs and the product on sale, which ShopDescription hands to Soomla.
+        public static GameObject Shop()
+        {
+            var shop = new GameObject("Shop");
+            shop.SetActive(false);
+            var description = shop.AddComponent<ShopDescription>();
+            Engine.FillPlaceholders(shop);
+            description.MoneyPacks.Add(Pack(shop, "gold_pack_1", "Handful of gold", Money.Type.Premium, 100, 0.99));
+            description.MoneyPacks.Add(Pack(shop, "gold_pack_2", "Bag of gold", Money.Type.Premium, 600, 4.99));
+            description.MoneyPacks.Add(Pack(shop, "cash_pack_1", "Stack of cash", Money.Type.Common, 50000, 1.99));
+            var kit = new GameObject("starter_kit").AddComponent<ShopProduct>();
+            kit.transform.SetParent(shop.transform, false);
+            kit.productMarketId = "starter_kit";
+            kit.packName = "Starter kit";
+            kit.defaultPrice = 2.99f;
+            description.Products.Add(kit);
+            return shop;
+        }
+
+        static MoneyPack Pack(GameObject shop, string productId, string name, Money.Type type, int amount, double price)
+        {
+            var pack = new GameObject(productId).AddComponent<MoneyPack>();
+            pack.transform.SetParent(shop.transform, false);
+            pack.productMarketId = productId;
+            pack.packName = name;
+            pack.currencyType = type;
+            pack.currencyAmount = amount;
+            pack.defaultPrice = price;
+            return pack;
+        }
+
+        // The bank's templates: a money pack button with its labels, a product button that is its own label.
+        static void BankScreen(GameObject screen)
+        {
+            screen.AddComponent<global::BankScreen>();
+            Engine.FillPlaceholders(screen);
+            Engine.FillPlaceholders(screen);
+            screen.transform.Find("packButton").gameObject.AddComponent<BoxCollider>();
+            var product = screen.transform.Find("productButton").gameObject;
+            product.AddComponent<UILabel>();
+            product.AddComponent<BoxCollider>();
+        }
+
+        // The support popup: the request button and the code of the request sent (shown once there is one).
+        static void SupportRequest(GameObject screen)
+        {
+            screen.AddComponent<SupportRequestButton>();
+            Engine.FillPlaceholders(screen);
+            screen.transform.Find("supportCode").SetParent(screen.transform.Find("supportCodeRoot"), false);
+            screen.transform.Find("request").gameObject.AddComponent<BoxCollider>();
         }
 
         // A child of a scene object being built, or of a prefab.

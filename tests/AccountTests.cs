@@ -8,8 +8,14 @@ using Xunit;
 
 // Accounts through the options' account tab: a guest saves its progress under a confirmed e-mail,
 // another account logs in, a password is restored; the account screen's checks.
-public class AccountTests
+public class AccountTests : IDisposable
 {
+    // A game run in this process stops pinging the login service, whose connection other tests share.
+    public void Dispose()
+    {
+        JcLoginServiceWorker.LogOut();
+    }
+
     static readonly string[] AccountTab = { "wait 6", "scene Garage", "wait 2", "click UIRoot/CarInfoDesk/optionsButton", "toggle UIRoot/OptionsScreen/AccountToogle" };
 
     // An account made on the server as another device would.

@@ -92,6 +92,7 @@ public class CloudSaveTests
         }
         finally
         {
+            JcLoginServiceWorker.LogOut();
             UnityEngine.Engine.Log = output;
             GooglePlayGames.PlayGamesPlatform.SignInUser(null, null);
         }
