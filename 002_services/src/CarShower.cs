@@ -8,7 +8,8 @@ public class CarShower : MonoBehaviour {
 
     public Transform carPlace;
 
-    string carName;
+    public string carName { get; private set; }
+    public CarVisual carVisual { get; private set; }
 
     void OnEnable() {
         holder.Add(this);
@@ -26,13 +27,15 @@ public class CarShower : MonoBehaviour {
     }
 
     /// <summary>
-    /// Places the model once per car; the paint is not applied to it.
+    /// Places the model once per car; the preset paints it, the custom one as the profile keeps it.
     /// </summary>
     public void SetCarName(string name, int paintId) {
         if (name != carName) {
             carName = name;
-            PlaceCar(carPlace ? carPlace : transform, name);
+            carVisual = PlaceCar(carPlace ? carPlace : transform, name).GetComponent<CarVisual>();
         }
+        carVisual.settings.InitCustomForCar(name);
+        carVisual.ApplyPreset(paintId);
     }
 
     /// <summary>

@@ -38,8 +38,13 @@ public class LevelsSequence : MonoBehaviour
 
     static bool IsWon(LevelData level)
     {
+        return LevelIsComplete(level.name);
+    }
+
+    public static bool LevelIsComplete(string levelName)
+    {
         NetworkModel.LevelStats stats;
-        return Settings.Instance.profile.Stats.TryGetValue(level.name, out stats) && stats.IsWon;
+        return Settings.Instance.profile.Stats.TryGetValue(levelName, out stats) && stats.IsWon;
     }
 
     public List<LevelData> GetCompletedLevels()

@@ -7,4 +7,10 @@ public class MapScreen : IScreen
     public static bool initialSwipe;
 
     public MapSelector mapSelector;
+    public UnityEngine.GameObject raceButtonFX;
+
+    public void EnableRaceButtonFX(bool enable)
+    {
+        raceButtonFX.SetActive(enable);
+    }
 }

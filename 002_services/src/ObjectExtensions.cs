@@ -36,6 +36,11 @@ public static class ObjectExtensions
         button.onClick.Add(new EventDelegate(callback));
     }
 
+    public static void RemoveOnClick(this UIButton button, EventDelegate del)
+    {
+        button.onClick.Remove(del);
+    }
+
     public static void AddOnPressed(this UIButton button, EventDelegate del)
     {
         var listener = button.GetComponent<PressListener>();

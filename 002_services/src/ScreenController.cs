@@ -18,6 +18,8 @@ public class ScreenController : MonoBehaviour
         ShopBuyStreet,
         ShopBuyWithBlueprintsOnly,
         OfferUpgradeCarLikeBestCar,
+        CustomizationStock,
+        CustomizationDecals,
     }
 
     /// <summary>
