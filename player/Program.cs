@@ -15,7 +15,7 @@ namespace Player
 {
     static class Program
     {
-        const string Help = "commands: frames N | wait SECONDS | screens | show [PATH] | click PATH | press PATH | release PATH | type PATH TEXT | toggle PATH | push ScreenType|PrefabName | scene NAME | network on|off | quit";
+        const string Help = "commands: frames N | wait SECONDS | screens | show [PATH] | click PATH | press PATH | release PATH | drag PATH DX DY | type PATH TEXT | toggle PATH | push ScreenType|PrefabName | scene NAME | network on|off | quit";
 
         static string lastScene, lastScreens, lastStages;
 
@@ -86,6 +86,7 @@ namespace Player
                     case "toggle": Click(Find(Rest(line, words))); Engine.Step(); break;
                     case "press":
                     case "release": Press(Find(Rest(line, words)), words[0] == "press"); Engine.Step(); break;
+                    case "drag": Drag(Find(words[1]), words[2].Split(' ')); Engine.Step(); break;
                     case "type": Find(words[1]).GetComponent<UIInput>().value = words.Length > 2 ? words[2] : ""; Engine.Step(); break;
                     case "push": Push(words[1]); Engine.Step(); break;
                     case "scene": SceneManager.LoadScene(words[1]); Engine.Step(); break;
@@ -122,6 +123,14 @@ namespace Player
             go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         }
 
+        // NGUI's drag: a press, the move in screen pixels, a release.
+        static void Drag(GameObject go, string[] delta)
+        {
+            Press(go, true);
+            go.SendMessage("OnDrag", new Vector2(float.Parse(delta[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(delta[1], System.Globalization.CultureInfo.InvariantCulture)), SendMessageOptions.DontRequireReceiver);
+            Press(go, false);
+        }
+
         // Prints what changed since the last report: the scene, the race's stages and the screen stack.
         static void Report()
         {
@@ -155,6 +164,9 @@ namespace Player
                 foreach (var car in Race.Instance.cars)
                     Console.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "  car    {0} ({1}): gear {2}, {3:0} rpm, {4:0} km/h, {5:0}% of the track{6}",
                         car.name, car.carName, car.pelvaLix.gear, car.pelvaLix.rpm, car.pelvaLix.speedKMH, TrackControl.Instance.GetProgress(car) * 100f, car.finished ? ", finished" : ""));
+            var shower = CarShower.holder.Resolve(null);
+            if (!at && shower && shower.carVisual)
+                Console.WriteLine("  car    " + shower.carName + ": paint " + shower.carVisual.carPaint.color + Decals(shower.carVisual.carPaint));
             var controller = ScreenController.instance;
             var top = controller ? controller.current : null;
             IEnumerable<Transform> roots = at ? new[] { at } : top ? new[] { top.transform } : Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.activeInHierarchy);
@@ -174,6 +186,16 @@ namespace Player
                     var animation = t.GetComponent<Animation>();
                     if (animation && animation.isPlaying) Console.WriteLine("  playing " + PathOf(t));
                 }
+        }
+
+        // The decals on the car's sides (left, top, right) in layer order, the one being edited marked *.
+        static string Decals(CarPaint paint)
+        {
+            if (paint.decals == null) return "";
+            var sides = new[] { "left", "top", "right" };
+            return "; decals " + string.Join(", ", sides.Select((side, view) => side + " [" + string.Join(", ", paint.decals.GetLayersForView(view).Select((d, i) =>
+                string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}{1} at ({2:0.00}, {3:0.00}) {4}{5}", paint.decalsEdit && paint.editView == view && paint.editIndex == i ? "*" : "",
+                    d.decalId, d.x, d.y, d.color, d.flipped ? " flipped" : ""))) + "]"));
         }
 
         // A screen type, or else a prefab name (a plain popup).

@@ -61,7 +61,17 @@ namespace Player
                     var garageUi = Root("UIRoot");
                     InfoDesk(Child(garageUi, "CarInfoDesk"));
                     garageUi.AddComponent<ScreenController>().startScreen = "GarageMenu";
-                    Garage();
+                    // The screens that show the scene's car, or whose buttons the scene wires, are the scene's own.
+                    var menu = Child(garageUi, "GarageMenu");
+                    menu.SetActive(false);
+                    GarageMenu(menu, Garage());
+                    var decals = Child(garageUi, "CustomizationDecalsScreen");
+                    decals.SetActive(false);
+                    CustomizationDecalsScreen(decals);
+                    // Backing out of unsaved decals: leaving drops them.
+                    var exit = Child(garageUi, "Customisation_exit_popup", typeof(IScreen));
+                    exit.SetActive(false);
+                    Child(exit, "leaveButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>().onClick.Add(new EventDelegate(() => ScreenController.instance.PopScreen(2)));
                     break;
                 default:
                     return false;
@@ -76,6 +86,12 @@ namespace Player
         public static GameObject Prefab(string path)
         {
             var prefab = Engine.NewPrefab(path);
+            // A car's model carries its look, with its car's paint settings.
+            if (path.StartsWith("Cars/"))
+            {
+                prefab.AddComponent<CarVisual>().settings = CarVisualSettings.LoadSettingsByCarName(path.Substring(5), true);
+                return prefab;
+            }
             switch (path)
             {
                 case "LoadingScreen2":
@@ -101,9 +117,6 @@ namespace Player
                 case "MenuTips":
                     MenuTips(prefab);
                     return prefab;
-                case "GarageMenu":
-                    GarageMenu(prefab);
-                    return prefab;
                 case "ShopMenu":
                     ShopMenu(prefab);
                     return prefab;
@@ -120,6 +133,15 @@ namespace Player
                     return prefab;
                 case "SupportRequest":
                     SupportRequest(prefab);
+                    return prefab;
+                case "CustomizationMainScreen":
+                    CustomizationMainScreen(prefab);
+                    return prefab;
+                case "CustomizationStockScreen":
+                    CustomizationStockScreen(prefab);
+                    return prefab;
+                case "Customisation_decals_select":
+                    DecalSelection(prefab);
                     return prefab;
                 default:
                     return null;
@@ -144,6 +166,7 @@ namespace Player
             career.AddComponent<TutorialBurnout>();
             career.AddComponent<TutorialLaunch>().blackWhitePostProcess = new PostProcessorParams { saturation = 0f };
             career.AddComponent<TutorialReactionTime>();
+            Set(career.AddComponent<TutorialCustomization>(), "completedLevel", level);
             Engine.FillPlaceholders(career);
             level.levelsSequence = null; // the first tutorial is in no sequence
             return career;
@@ -164,9 +187,9 @@ namespace Player
             lure.addMoney = new Money(10000, 20);
         }
 
-        // The garage: its scene with the three cameras the shop switches (centre, left, right) and the
-        // shop's two car places; the info desk over the screens.
-        static void Garage()
+        // The garage: its scene with the three cameras the shop switches (centre, left, right), the car the
+        // garage's screens show and the shop's two car places; the info desk over the screens.
+        static CarShower Garage()
         {
             var root = Root("Root", typeof(GarageInitializer));
             var garage = Child(root, "Garage");
@@ -174,8 +197,9 @@ namespace Player
             foreach (var name in new[] { "CameraCenter", "CameraLeft", "CameraRight" })
                 cameras.Add(Child(garage, name, typeof(GarageFreeViewCameraController)).GetComponent<GarageFreeViewCameraController>());
             root.GetComponent<GarageInitializer>().sceneData.Add(new GarageInitializer.SceneData { scene = garage, cameraControllers = cameras });
-            Child(garage, "CarShower", typeof(CarShowerTwoCars));
+            var shower = Child(garage, "CarShower", typeof(CarShowerTwoCars), typeof(CarShower));
             Engine.FillPlaceholders(root);
+            return shower.GetComponent<CarShower>();
         }
 
         // The top bar: money, premium and extra fuel; its bank buttons open the bank for premium and for
@@ -194,28 +218,33 @@ namespace Player
             mail.GetComponent<ActionButton>().action = ActionButton.ActionType.PushScreen;
             mail.GetComponent<ActionButton>().actionArgument = "MailScreen";
             var badge = Child(mail, "MailWidget", typeof(MailWidget));
+            // The back button's own step back comes before what the screens add to its click.
+            info.backButton = Child(desk, "backButton", typeof(ActionButton), typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+            info.backButton.GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
             Engine.FillPlaceholders(desk);
             Engine.FillPlaceholders(badge);
             badge.transform.Find("_unreadedMailCounterLablel").SetParent(badge.transform.Find("_unreadedMailCounterContainer"), false);
             Set(info, "screensWithoutBackButton", new List<string> { "GarageMenu" });
             Set(info.bankButton.gameObject.AddComponent<AddMoney>(), "type", Money.Type.Premium);
             Set(info.bankCommonButton.gameObject.AddComponent<AddMoney>(), "type", Money.Type.Common);
-            Button(info.backButton.gameObject, ActionButton.ActionType.PopScreen);
             Button(desk.transform.Find("gasButton").gameObject, ActionButton.ActionType.PushScreen, "GasPopup");
         }
 
-        // The garage's buttons: the car list, the shop, the upgrades, and the upgrade offer's button while
-        // it runs.
-        static void GarageMenu(GameObject menu)
+        // The garage's buttons: the car list, the shop, the upgrades, the customization, and the upgrade
+        // offer's button while it runs; a screen of the scene, showing the scene's car.
+        static void GarageMenu(GameObject menu, CarShower carShower)
         {
-            menu.AddComponent<global::GarageMenu>();
+            var garage = menu.AddComponent<global::GarageMenu>();
+            garage.carShower = carShower;
             var lure = Child(menu, "upgradeCarLure", typeof(UpgradeCarLureButton)).GetComponent<UpgradeCarLureButton>();
             lure.allowedScreens.Add("GarageMenu");
             lure.screensForShowPopup.Add("GarageMenu");
             Engine.FillPlaceholders(menu);
+            Engine.FillPlaceholders(menu);
             Button(Child(menu, "carsButton", typeof(UIButton)), ActionButton.ActionType.PushScreen, "CarListScreen");
             Button(menu.transform.Find("shopButton").gameObject, ActionButton.ActionType.PushScreen, "ShopMenu");
             Button(menu.transform.Find("upgradeButton").gameObject, ActionButton.ActionType.PushScreen, "UpgradeScreen");
+            Button(garage.customButton.gameObject, ActionButton.ActionType.PushScreen, "CustomizationMainScreen");
             lure.button.gameObject.AddComponent<BoxCollider>();
         }
 
@@ -276,6 +305,83 @@ namespace Player
                 lure.getButtons = new[] { Child(screen, "getButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>() };
             var close = popup is NewCarUpgradePopup ? ((NewCarUpgradePopup)popup).cancelBtn.gameObject : lure != null ? lure.laterButton.gameObject : Child(screen, "okButton", typeof(UIButton));
             Button(close, ActionButton.ActionType.PopScreen);
+        }
+
+        // The customization's entry buttons: the stock paints and the decals (the rims and the custom paint
+        // have no screens here).
+        static void CustomizationMainScreen(GameObject screen)
+        {
+            var main = screen.AddComponent<global::CustomizationMainScreen>();
+            Engine.FillPlaceholders(screen);
+            foreach (var button in new[] { main.rimsButton, main.customButton, main.stockButton, main.decalButton })
+                button.AddComponent<UIButton>();
+            Button(main.stockButton, ActionButton.ActionType.PushScreen, "CustomizationStockScreen");
+            Button(main.decalButton, ActionButton.ActionType.PushScreen, "CustomizationDecalsScreen");
+        }
+
+        // The stock paints: a colour toggle per preset, with its tint; the price of a paint.
+        static void CustomizationStockScreen(GameObject screen)
+        {
+            var stock = screen.AddComponent<global::CustomizationStockScreen>();
+            Engine.FillPlaceholders(screen);
+            for (int i = 0; i < 4; i++)
+            {
+                var toggle = Child(stock.carColor.gameObject, "color" + i, typeof(UIToggle), typeof(UISprite), typeof(AnimatedColor), typeof(BoxCollider)).GetComponent<UIToggle>();
+                toggle.group = 3;
+                stock.carColor.toggles.Add(toggle);
+            }
+            stock.buyButton.gameObject.AddComponent<BoxCollider>();
+        }
+
+        // The decals, a screen of the garage scene: the side's list with its element, the car's tap zone
+        // that places the selected decal, the side buttons that turn the camera to their side, the colour
+        // swatches, the add button that opens the library over the screen.
+        static void CustomizationDecalsScreen(GameObject screen)
+        {
+            var decals = screen.AddComponent<global::CustomizationDecalsScreen>();
+            decals.LIMIT_DECALS_PER_SIDE = 8;
+            decals.anotherSideShowTime = 1f;
+            Engine.FillPlaceholders(screen);
+            Engine.FillPlaceholders(screen);
+            Engine.FillPlaceholders(decals.decalsList.elementPrefab.gameObject);
+            decals.decalsList.elementPrefab.gameObject.AddComponent<UIButton>();
+            // The TV remote's buttons: the edit block's and the list's arrows.
+            foreach (var button in new[] { decals.buttonMoveDecal, decals.buttonRotateDecal, decals.buttonScaleDecal, decals.buttonApplyDecal })
+                button.transform.SetParent(decals.blockTvOsButtons.transform, false);
+            decals.buttonLeft.gameObject.SetActive(false);
+            decals.buttonRight.gameObject.SetActive(false);
+            decals.carTapZone.AddComponent<DecalPlacer>().decalsList = decals.decalsList;
+            var flags = new[] { decals.leftDecalsFlag, decals.topDecalsFlag, decals.rightDecalsFlag };
+            var sides = new[] { decals.buttonShowLeft, decals.buttonShowTop, decals.buttonShowRight };
+            var directions = new[] { Vector3.left, Vector3.up, Vector3.right };
+            for (int i = 0; i < flags.Length; i++)
+            {
+                flags[i].AddComponent<CameraPlacer>().CameraPoints.Add(new CameraPlacer.CameraPoint { direction = directions[i] });
+                var side = flags[i];
+                sides[i].onClick.Add(new EventDelegate(() => { foreach (var flag in flags) flag.SetActive(flag == side); }));
+            }
+            string[] names = { "red", "yellow", "black", "white" };
+            Color[] colors = { new Color(0.8f, 0.1f, 0.1f), new Color(1f, 0.8f, 0f), new Color(0f, 0f, 0f), Color.white };
+            for (int i = 0; i < names.Length; i++)
+            {
+                var swatch = Child(decals.colorPicker.gameObject, names[i], typeof(UISprite), typeof(UIButton)).GetComponent<UISprite>();
+                swatch.color = colors[i];
+                decals.colorPicker.swatches.Add(swatch);
+            }
+            decals.buttonAddDecal.onClick.Add(new EventDelegate(() => ScreenController.instance.PushPopup("Customisation_decals_select")));
+            foreach (var button in screen.GetComponentsInChildren<UIButton>(true))
+                button.gameObject.AddComponent<BoxCollider>();
+            decals.carTapZone.AddComponent<BoxCollider>();
+        }
+
+        // The decal library: the template of a decal's icon.
+        static void DecalSelection(GameObject screen)
+        {
+            var selection = screen.AddComponent<DecalSelestionScreen>();
+            Engine.FillPlaceholders(screen);
+            Engine.FillPlaceholders(screen);
+            selection.iconPrefab.gameObject.AddComponent<UIButton>();
+            selection.iconPrefab.gameObject.AddComponent<BoxCollider>();
         }
 
         static void Button(GameObject button, ActionButton.ActionType action, string argument = null)
