@@ -78,7 +78,7 @@ public class GarageTests
         Assert.Equal("5,000", Label("CarInfoDesk/Money"));
         Assert.Equal("3", Label("CarInfoDesk/Premium"));
         Assert.Equal("10/10", Label("CarInfoDesk/gasCountTxt"));
-        Assert.NotNull(Ui("GarageMenu/carShower/carPlace/hatch_s1"));
+        Assert.NotNull(GameObject.Find("Root/Garage/CarShower/carPlace/hatch_s1"));
         Assert.False(Ui("CarInfoDesk/backButton").activeSelf);
     }
 

@@ -11,8 +11,8 @@ using Xunit;
 // the garage.
 static class InGame
 {
-    // With restart, the same player and device start the game again.
-    public static void StartInGarage(bool restart = false)
+    // With restart, the same player and device start the game again; prepare changes the new guest's profile.
+    public static void StartInGarage(bool restart = false, Action prepare = null)
     {
         Engine.Reset();
         Engine.Paced = true;
@@ -23,6 +23,8 @@ static class InGame
         {
             Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
             Settings.Instance.profile.Stats["Tutorial1"] = new NetworkModel.LevelStats { LevelName = "Tutorial1", IsWon = true };
+            if (prepare != null)
+                prepare();
             // A new device's guest login (the game keeps the login it loaded first for the whole run).
             JcConnectionHelper.ChangeLoginAndPassword(JcConnectionHelper.GetDefaultLogin(), JcConnectionHelper.GetDefaultPass());
         }
