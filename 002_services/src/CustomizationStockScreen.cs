@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// The current car's stock paints: a colour toggle per preset of its kind (the street presets the
