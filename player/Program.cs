@@ -104,11 +104,13 @@ namespace Player
             return line.Trim().Substring(words[0].Length + 1);
         }
 
-        // NGUI's touch: an object whose collider is off takes none. A click is a press, a release, then OnClick.
+        // NGUI's touch: an object whose collider is off, or whose widget is not drawn, takes none. A click is a
+        // press, a release, then OnClick.
         static void Press(GameObject go, bool pressed)
         {
             var collider = go.GetComponent<Collider>();
-            if (collider != null && !collider.enabled) throw new ArgumentException(go.name + " takes no touch now");
+            var widget = go.GetComponent<UIWidget>();
+            if (collider != null && !collider.enabled || widget != null && !widget.enabled) throw new ArgumentException(go.name + " takes no touch now");
             go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
         }
 
@@ -158,11 +160,16 @@ namespace Player
                 foreach (var t in root.GetComponentsInChildren<Transform>(true).Where(t => t.gameObject.activeInHierarchy))
                 {
                     var label = t.GetComponent<UILabel>();
-                    if (label) Console.WriteLine("  label  " + PathOf(t) + " = \"" + label.text + "\"");
+                    if (label) Console.WriteLine("  label  " + PathOf(t) + " = \"" + label.text + "\"" + (label.enabled ? "" : " (hidden)"));
+                    var sprite = t.GetComponent<UISprite>();
+                    if (sprite && (!sprite.enabled || sprite.fillAmount < 1f || !sprite.color.Equals(Color.white)))
+                        Console.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "  sprite {0}{1}{2}{3}", PathOf(t), sprite.enabled ? "" : " (hidden)",
+                            sprite.fillAmount < 1f ? string.Format(System.Globalization.CultureInfo.InvariantCulture, " filled {0:0.##}", sprite.fillAmount) : "", !sprite.color.Equals(Color.white) ? " colour " + sprite.color : ""));
                     var input = t.GetComponent<UIInput>();
                     if (input) Console.WriteLine("  input  " + PathOf(t) + " = \"" + input.value + "\"");
                     var toggle = t.GetComponent<UIToggle>();
-                    if (toggle) Console.WriteLine("  toggle " + PathOf(t) + " = " + toggle.value);
+                    var collider = t.GetComponent<Collider>();
+                    if (toggle) Console.WriteLine("  toggle " + PathOf(t) + " = " + toggle.value + (collider && !collider.enabled ? " (takes no touch)" : ""));
                     var button = t.GetComponent<UIButton>();
                     if (button) Console.WriteLine("  button " + PathOf(t) + (button.isEnabled ? "" : " (disabled)"));
                     var animation = t.GetComponent<Animation>();

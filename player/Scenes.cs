@@ -10,7 +10,7 @@ namespace Player
 {
     public static class Scenes
     {
-        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage" };
+        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage", "Drag" };
         static readonly List<GameObject> roots = new List<GameObject>();
 
         // Builds the named scene's root objects: inactive, placeholders filled, then activated.
@@ -24,13 +24,16 @@ namespace Player
                     Root("Shop", typeof(ShopDescription));
                     Root("Social", typeof(SocialHelper));
                     var manager = Root("ConnectToServer", typeof(GSServerConnectionSceneManager));
-                    Set(manager.GetComponent<GSServerConnectionSceneManager>(), "CareerPrefab", CareerPrefab());
+                    var career = CareerPrefab();
+                    Set(manager.GetComponent<GSServerConnectionSceneManager>(), "CareerPrefab", career);
+                    Championship(career.GetComponent<Career>());
                     Set(manager.GetComponent<GSServerConnectionSceneManager>(), "ClientVersionExpiredMsg", "This version of the game is out of date. Please update it.");
                     break;
                 case "Loading":
                     Camera();
                     break;
                 case "Tutorial":
+                case "Drag":
                     Camera().AddComponent<PostProcessor>();
                     var ui = Root("UIRoot", typeof(ScreenController));
                     ui.GetComponent<ScreenController>().startScreen = "HudParts";
@@ -40,7 +43,10 @@ namespace Player
                     break;
                 case "Garage":
                     Camera();
-                    Root("UIRoot", typeof(ScreenController)).GetComponent<ScreenController>().startScreen = "GarageMenu";
+                    Root("GarageInitializer", typeof(GarageInitializer));
+                    var garageUi = Root("UIRoot", typeof(ScreenController));
+                    garageUi.GetComponent<ScreenController>().startScreen = "GarageMenu";
+                    SecondCarSelect(garageUi);
                     break;
                 default:
                     return false;
@@ -72,6 +78,12 @@ namespace Player
                 case "MenuTips":
                     MenuTips(prefab);
                     return prefab;
+                case "GarageMenu":
+                    GarageMenu(prefab);
+                    return prefab;
+                case "MapScreen":
+                    MapScreen(prefab);
+                    return prefab;
                 default:
                     return null;
             }
@@ -97,7 +109,165 @@ namespace Player
             career.AddComponent<TutorialReactionTime>();
             Engine.FillPlaceholders(career);
             level.levelsSequence = null; // the first tutorial is in no sequence
+
+            // One chapter of the map: a story of two levels (the second a team race), a street race
+            // and a tournament.
+            var careerData = career.GetComponent<Career>();
+            var story = Sequence(careerData, "Chapter1", LevelsSequence.RaceEventMode.Story);
+            Level(story, "Chapter1_1", LevelData.Difficulty.Easy, 3000f, Opponent("coupe_s2", 17f, "Petrov"));
+            Level(story, "Chapter1_2", LevelData.Difficulty.Medium, 6000f, Opponent("coupe_s2", 16f, "Monty"), Opponent("hatch_s1", 17.5f, "Justin Carr"))
+                .raceType = LevelData.RaceType.RACE_1_4_MILE;
+            var street = Sequence(careerData, "StreetRace1", LevelsSequence.RaceEventMode.StreetRaces);
+            street.enableLastLevel = true;
+            Level(street, "StreetRace1_1", LevelData.Difficulty.Easy, 1500f, Opponent("hatch_s1", 18f, "Street"));
+            var points = street.gameObject.AddComponent<StreetRacePoints>();
+            points.pointsByDifficulty.Add(LevelData.Difficulty.Easy, 1f);
+            points.needPointsForPrize.Add(2f);
+            var tournament = Sequence(careerData, "Underground1", LevelsSequence.RaceEventMode.Underground);
+            var data = tournament.gameObject.AddComponent<TournamentData>();
+            data.tournamentLevel = Level(tournament, "Underground1_1", LevelData.Difficulty.Hard, 0f, Opponent("coupe_s2", 16.5f, "UNDERGROUND"));
+            data.winsToPass = 3;
             return career;
+        }
+
+        static LevelsSequence Sequence(Career career, string name, LevelsSequence.RaceEventMode mode)
+        {
+            var sequence = Child(career.gameObject, name, typeof(LevelsSequence)).GetComponent<LevelsSequence>();
+            sequence.mode = mode;
+            sequence.chapterName = name;
+            career.sequences.Add(sequence);
+            return sequence;
+        }
+
+        static LevelData Level(LevelsSequence sequence, string name, LevelData.Difficulty difficulty, float prize, params LevelData.OpponentCar[] opponents)
+        {
+            var level = Child(sequence.gameObject, name, typeof(LevelData)).GetComponent<LevelData>();
+            level.sceneName = "Drag";
+            level.carClass = InfoCarData.CarClass.Chapter1;
+            level.difficulty = difficulty;
+            level.prize = prize;
+            level.opponentData.AddRange(opponents);
+            level.levelsSequence = sequence;
+            sequence.levelsSequence.Add(level);
+            return level;
+        }
+
+        static LevelData.OpponentCar Opponent(string car, float time, string driver)
+        {
+            return new LevelData.OpponentCar("opponent", car, driver) { Time = time };
+        }
+
+        // The championship client, at the server stand-in's address; its tournament is the career's.
+        static void Championship(Career career)
+        {
+            var championship = Root("Championship", typeof(global::Championship)).GetComponent<global::Championship>();
+            var serverSettings = System.IO.File.ReadAllText(System.IO.Path.Combine(Engine.ResourcesPath, "ServerStandIn.json"));
+            championship.productionAddr = JsonUtility.FromJson<ServerStandInSettings>(serverSettings).championshipUrl;
+            championship.tournamentLevel = career.sequences.Find(s => s.mode == LevelsSequence.RaceEventMode.Underground);
+        }
+
+        [Serializable]
+        class ServerStandInSettings
+        {
+            public string championshipUrl;
+        }
+
+        // The garage's race button opens the map.
+        static void GarageMenu(GameObject screen)
+        {
+            screen.AddComponent<global::GarageMenu>();
+            Engine.FillPlaceholders(screen);
+            var race = Child(screen, "raceButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>();
+            race.action = ActionButton.ActionType.PushScreen;
+            race.actionArgument = "MapScreen";
+        }
+
+        // The map: the chapter's page with a pin of each of the career's sequences and a point of each
+        // story level; the race button, the tournament bar and the way back.
+        static void MapScreen(GameObject screen)
+        {
+            var map = screen.AddComponent<global::MapScreen>();
+            map.mapSelector = Child(screen, "mapSelector", typeof(MapSelector)).GetComponent<MapSelector>();
+            var page = Child(map.mapSelector.gameObject, "Chapter1", typeof(MapLevelSelector), typeof(UIWidget)).GetComponent<MapLevelSelector>();
+            map.mapSelector.maps.Add(page);
+            var sequences = global::Career.instance.sequences;
+            var story = Pin<MapPin>(page, "StoryPin", MapPin.GameMode.Story, sequences[0]);
+            Pin<MapPinStreetRace>(page, "StreetRacePin", MapPin.GameMode.Ladder, sequences[1]).streetRaceData = sequences[1].GetComponent<StreetRacePoints>();
+            var tournament = Pin<MapPinTournament>(page, "TournamentPin", MapPin.GameMode.Tournament, sequences[2]);
+            var tickets = new List<MapPinTournament.Ticket>();
+            for (int i = 0; i < 3; i++)
+                tickets.Add(new MapPinTournament.Ticket { on = Child(tournament.gameObject, "ticket" + i, typeof(UIWidget)).GetComponent<UIWidget>(), off = Child(tournament.gameObject, "noTicket" + i, typeof(UIWidget)).GetComponent<UIWidget>() });
+            Set(tournament, "tickets", tickets);
+            var locked = Pin<MapPinTournamentLocked>(page, "TournamentLockedPin", MapPin.GameMode.Tournament, sequences[2]);
+            Set(locked, "tournamentPin", tournament);
+            Set(locked, "careerPin", story);
+            Set(locked, "root", Child(locked.gameObject, "root", typeof(UIWidget)));
+            foreach (var level in sequences[0].levelsSequence)
+            {
+                var point = Child(page.gameObject, "Point" + level.name, typeof(LevelMapPoint), typeof(UIImageButton), typeof(UISprite), typeof(BoxCollider), typeof(ActionButton)).GetComponent<LevelMapPoint>();
+                point.levelData = level;
+                point.button = point.GetComponent<UIImageButton>();
+                Child(point.gameObject, "label", typeof(UILabel));
+            }
+            map.raceButton = Child(screen, "raceButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+            Child(screen, "backButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
+            map.tournamentBar = Child(screen, "tournamentBar", typeof(TournamentBar)).GetComponent<TournamentBar>();
+            var pay = Child(map.tournamentBar.gameObject, "payRaceGroup");
+            map.tournamentBar.payRaceGroup = pay;
+            map.tournamentBar.raceBuyButton = Child(pay, "raceBuyButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+            map.tournamentBar.racePriceLabel = Child(pay, "racePriceLabel", typeof(UILabel)).GetComponent<UILabel>();
+            Engine.FillPlaceholders(screen);
+            Engine.FillPlaceholders(screen); // the timers' labels
+            Get<UILabel>(locked, "raceCountLabel").text = "%num% career races to go";
+            Get<UILabel>(locked, "soonBeAvailableLabel").text = "Championship to be announced soon";
+            Get<UILabel>(locked, "startInLabel").text = "Championship starts in:";
+        }
+
+        // The team race's car select, a screen of the garage's UI: the cars and opponents, the car list,
+        // each button in the group the screen shows for it, and the difficulty icons. The rental car is
+        // a car of the next class; the precaches hold the shop cars' and the rental car's figures.
+        static void SecondCarSelect(GameObject ui)
+        {
+            var screen = Child(ui, "SecondCarSelect", typeof(global::SecondCarSelect)).GetComponent<global::SecondCarSelect>();
+            screen.switchCars = Child(Child(screen.gameObject, "switchGroup"), "switchCars", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+            screen.buyCarGroup = Child(screen.gameObject, "buyCarGroup");
+            screen.buyButton = Child(screen.buyCarGroup, "buyButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+            screen.buyRaceGroup = Child(screen.gameObject, "buyRaceGroup");
+            screen.oneRaceButton = Child(screen.buyRaceGroup, "oneRaceButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+            screen.raceGroup = Child(screen.gameObject, "raceGroup");
+            screen.raceButton = Child(screen.raceGroup, "raceButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+            Child(screen.gameObject, "backButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
+            screen.diffiIcons = new List<UIWidget>();
+            foreach (var difficulty in new[] { "Easy", "Hard", "Extreme" })
+                screen.diffiIcons.Add(Child(screen.gameObject, difficulty, typeof(UILabel)).GetComponent<UILabel>());
+            screen.kristiCar = "muscle_v8";
+            Engine.FillPlaceholders(screen.gameObject);
+            Engine.FillPlaceholders(screen.gameObject); // the car icons' labels
+            foreach (var icon in screen.diffiIcons)
+                ((UILabel)icon).text = icon.name;
+            screen.playerCars.text = "{0} & {1}";
+            screen.opponentCars.text = "{0} & {1}";
+            screen.precache.installUpgrades = UpgradeData2.UpgradeGrade.Silver;
+            screen.precache.cache.Add(Precached("hatch_s1", 2.5f, 12.4f, 19.2f));
+            screen.precache.cache.Add(Precached("coupe_s2", 3.2f, 11.6f, 17.9f));
+            screen.precache.cache.Add(Precached("sedan_t3", 4.4f, 10.5f, 16.2f));
+            screen.kristiPrecache.installUpgrades = UpgradeData2.UpgradeGrade.Race;
+            screen.kristiPrecache.cache.Add(Precached("muscle_v8", 5.6f, 9.6f, 14.8f));
+        }
+
+        static CarInfoPrecache.Item Precached(string car, float rating, params float[] times)
+        {
+            return new CarInfoPrecache.Item { carId = car, rating = rating, raceTimes = times.ToList() };
+        }
+
+        static T Pin<T>(MapLevelSelector page, string name, MapPin.GameMode mode, LevelsSequence levels) where T : MapPin
+        {
+            var pin = Child(page.gameObject, name, typeof(T), typeof(UIToggle), typeof(BoxCollider), typeof(UIWidget)).GetComponent<T>();
+            pin.GetComponent<UIToggle>().group = 1;
+            pin.gameMode = mode;
+            pin.levels = levels;
+            page.pins.Add(pin);
+            return pin;
         }
 
         // A drag race: the race with its stages, a quarter-mile track, the person's car and one opponent.
@@ -220,6 +390,11 @@ namespace Player
             Engine.FillPlaceholders(go);
             roots.Add(go);
             return go;
+        }
+
+        static T Get<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
         }
 
         static void Set(object target, string field, object value)

@@ -37,9 +37,11 @@ struct WheelPaint {
   1: i32 rimId
 }
 
-// Installed upgrades of a car.
+// Installed upgrades of a car: race modification, and the grade of each upgrade category in its
+// enum order (UpgradeData2.UpgradeGrade as int).
 struct Upgrades {
-  1: bool raceMod
+  1: bool raceMod,
+  2: list<i32> parts
 }
 
 // Drag times of a car for one distance, one per time type.

@@ -11,9 +11,22 @@ public class CarList : MonoBehaviour {
         public int presetId;
         public int racePresetId;
         public int presetIdx;
+        /// <summary>
+        /// The rating shown for a car the list does not rate itself (a shop or a rented car).
+        /// </summary>
+        public float forcedRating;
 
         public CarData(string name) {
             this.name = name;
+        }
+
+        public CarData(string name, int presetId) {
+            this.name = name;
+            this.presetId = presetId;
+        }
+
+        public bool SameCar(string carName, int carPresetId) {
+            return name == carName && presetId == carPresetId;
         }
 
         public InfoCarData.CarInfo info {
@@ -37,6 +50,16 @@ public class CarList : MonoBehaviour {
 
     List<CarData> _cars = new List<CarData>();
 
+    /// <summary>
+    /// Run when SelectCar chooses another car.
+    /// </summary>
+    public List<EventDelegate> selectedCarDelegates = new List<EventDelegate>();
+
+    /// <summary>
+    /// The caller's order is kept, as its indices mean something to it.
+    /// </summary>
+    public bool doNotSort;
+
     public List<CarData> cars {
         get { return _cars; }
         set {
@@ -48,6 +71,10 @@ public class CarList : MonoBehaviour {
 
     public CarData currentCar { get; private set; }
 
+    public int currentIdx {
+        get { return _cars.IndexOf(currentCar); }
+    }
+
     /// <summary>
     /// Keeps the selection when no listed car has that name.
     /// </summary>
@@ -56,6 +83,24 @@ public class CarList : MonoBehaviour {
         if (car != null) {
             currentCar = car;
         }
+    }
+
+    /// <summary>
+    /// The car of that name and paint preset (any preset for -1); the selection stays when none is
+    /// listed.
+    /// </summary>
+    public void SelectCar(string carName, int presetId) {
+        var car = _cars.Find(c => c.name == carName && (presetId < 0 || c.presetId == presetId));
+        if (car != null && car != currentCar) {
+            currentCar = car;
+            EventDelegate.Execute(selectedCarDelegates);
+        }
+    }
+
+    public void MoveCar(int from, int to) {
+        var car = _cars[from];
+        _cars.RemoveAt(from);
+        _cars.Insert(to, car);
     }
 
     public void SetPaintIdx(int idx) {

@@ -15,6 +15,11 @@ public class GarageInitializer : MonoBehaviour {
 
     public static GarageInitializer Instance { get; private set; }
 
+    /// <summary>
+    /// Objects made in the garage that live on through a race; they go when the garage loads again.
+    /// </summary>
+    public static List<GameObject> destroyOnLoad = new List<GameObject>();
+
     public List<SceneData> sceneData = new List<SceneData>();
 
     [NonSerialized]
@@ -24,6 +29,12 @@ public class GarageInitializer : MonoBehaviour {
 
     void Awake() {
         Instance = this;
+        foreach (var go in destroyOnLoad) {
+            if (go) {
+                Destroy(go);
+            }
+        }
+        destroyOnLoad.Clear();
     }
 
     void Start() {

@@ -39,6 +39,15 @@ public class InfoCarData : ScriptableObject {
     }
 
     /// <summary>
+    /// The drivers' names: the person's and the story's fixed team mates.
+    /// </summary>
+    [Serializable]
+    public class DriverNames {
+        public string playerName;
+        public List<string> fixedNames = new List<string>();
+    }
+
+    /// <summary>
     /// Car thumbnails made during a scene; they are dropped when the scene unloads.
     /// </summary>
     public class CarThumbnails {
@@ -65,6 +74,7 @@ public class InfoCarData : ScriptableObject {
 
     public List<CarInfo> carInfo = new List<CarInfo>();
     public GasData gasData = new GasData();
+    public DriverNames driverNames = new DriverNames();
     [NonSerialized]
     public CarThumbnails carThumbnails = new CarThumbnails();
 
@@ -78,6 +88,14 @@ public class InfoCarData : ScriptableObject {
     public static CarClass CarClassByName(string name) {
         var info = instance.CarInfoByName(name);
         return info == null ? CarClass.Unknown : info.carClass;
+    }
+
+    /// <summary>
+    /// A car the shop does not sell for money: blueprints or multiplayer unlock it.
+    /// </summary>
+    public static bool IsLocked(string name) {
+        var info = instance.CarInfoByName(name);
+        return info == null || info.unlockFlag != UnlockFlag.None;
     }
 
     public static CarClass CurrentCarClass() {

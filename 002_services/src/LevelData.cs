@@ -26,14 +26,41 @@ public class LevelData : MonoBehaviour
         RACE_1_4_MILE
     }
 
+    public enum RaceDifficulty
+    {
+        Easy,
+        Hard,
+        Extreme
+    }
+
     /// <summary>
-    /// An opponent of the level: the car it drives and its time over the race's distance.
+    /// A car of the level: an opponent's car with its time over the race's distance, or one of the
+    /// person's team cars, with the driver's name and the paint and upgrades it races with.
     /// </summary>
     [Serializable]
     public class OpponentCar
     {
+        public string name;
         public string car;
+        public string storyName;
         public float Time;
+        public bool DefinePaint;
+        public int PresetId;
+        [NonSerialized]
+        public UpgradeData2.UpgradeList upgrades;
+        [NonSerialized]
+        public float RuntimeRating;
+
+        public OpponentCar()
+        {
+        }
+
+        public OpponentCar(string name, string car, string storyName)
+        {
+            this.name = name;
+            this.car = car;
+            this.storyName = storyName;
+        }
     }
 
     public enum Difficulty
@@ -87,6 +114,15 @@ public class LevelData : MonoBehaviour
     public RaceType raceType;
     public StartType startType;
     public List<OpponentCar> opponentData = new List<OpponentCar>();
+    /// <summary>
+    /// The person's cars of a team race, filled when the race starts.
+    /// </summary>
+    [NonSerialized]
+    public List<OpponentCar> playerData = new List<OpponentCar>();
+    /// <summary>
+    /// The race's length in miles.
+    /// </summary>
+    public float RaceDistance = 0.25f;
     /// <summary>
     /// The sequence this level is played in, if any.
     /// </summary>

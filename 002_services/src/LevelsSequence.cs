@@ -27,6 +27,10 @@ public class LevelsSequence : MonoBehaviour
     public string chapterName;
     public string description;
     public List<LevelData> levelsSequence = new List<LevelData>();
+    /// <summary>
+    /// Levels open from the start, whatever comes before them.
+    /// </summary>
+    public List<LevelData> defaultOpened = new List<LevelData>();
     public LevelsSequence requiredSequence;
     public bool hidden;
     /// <summary>
@@ -38,8 +42,24 @@ public class LevelsSequence : MonoBehaviour
 
     static bool IsWon(LevelData level)
     {
+        return LevelIsComplete(level.name);
+    }
+
+    /// <summary>
+    /// A level is complete once it has been won.
+    /// </summary>
+    public static bool LevelIsComplete(string levelName)
+    {
         NetworkModel.LevelStats stats;
-        return Settings.Instance.profile.Stats.TryGetValue(level.name, out stats) && stats.IsWon;
+        return Settings.Instance.profile.Stats.TryGetValue(levelName, out stats) && stats.IsWon;
+    }
+
+    /// <summary>
+    /// A level is played once a race of it has ended, won or lost.
+    /// </summary>
+    public static bool LevelIsPlayed(string levelName)
+    {
+        return Settings.Instance.profile.Stats.ContainsKey(levelName);
     }
 
     public List<LevelData> GetCompletedLevels()

@@ -23,4 +23,12 @@ public static class ListExtensions
     {
         return list[list.Count - 1];
     }
+
+    /// <summary>
+    /// A new list of the same items.
+    /// </summary>
+    public static List<T> Copy<T>(this List<T> list)
+    {
+        return new List<T>(list);
+    }
 }

@@ -30,6 +30,14 @@ public class LocaleContainer : MonoBehaviour {
     }
 
     /// <summary>
+    /// The text of a name or key in the current language; the game's texts and names are kept in
+    /// English only, so it is the text itself.
+    /// </summary>
+    public static string Process(string text) {
+        return text;
+    }
+
+    /// <summary>
     /// False when that language is already the current one.
     /// </summary>
     public bool SelectLang(Lang lang) {

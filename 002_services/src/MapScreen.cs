@@ -1,3 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// The career map: the chapters' maps of pins, the race button that starts the chosen pin's race,
+/// and the tournament bar.
+/// </summary>
 public class MapScreen : IScreen
 {
     /// <summary>
@@ -7,4 +13,89 @@ public class MapScreen : IScreen
     public static bool initialSwipe;
 
     public MapSelector mapSelector;
+    public UIButton raceButton;
+    public TournamentBar tournamentBar;
+
+    public MapPin currentPin
+    {
+        get { return mapSelector.currentMap.currentPin; }
+    }
+
+    /// <summary>
+    /// The current car may race on the current map: it is of the map's class, or the map takes any.
+    /// </summary>
+    public bool carClassCheck
+    {
+        get
+        {
+            var carClass = mapSelector.currentMap.carClass;
+            return carClass == InfoCarData.CarClass.All || carClass == InfoCarData.CurrentCarClass();
+        }
+    }
+
+    void Awake()
+    {
+        tournamentBar.mapScreen = this;
+        raceButton.onClick.Add(new EventDelegate(OnRace));
+    }
+
+    public override void OnPush()
+    {
+        mapSelector.GotoPage(mapSelector.maxAvailableMap);
+    }
+
+    void Update()
+    {
+        // The race button goes first: the bar shows it again only as it was last set.
+        raceButton.gameObject.SetActive(tournamentBar.UpdateRaceButton(CanRace(currentPin)));
+        tournamentBar.UpdateBar(raceButton);
+    }
+
+    bool CanRace(MapPin pin)
+    {
+        return pin != null && pin.isAvailable && !pin.isLocked && !pin.isCompleted && carClassCheck;
+    }
+
+    /// <summary>
+    /// A team race (two opponents) opens the car select; any other level loads its race scene.
+    /// </summary>
+    void OnRace()
+    {
+        var pin = currentPin;
+        if (!CanRace(pin))
+            return;
+
+        if (pin.gameMode == MapPin.GameMode.Tournament)
+        {
+            StartTournament(false);
+            return;
+        }
+
+        var level = pin.levels.LastAvailableLevel(LevelData.Difficulty.Nothing);
+        Settings.Instance.levelData = level;
+        if (level.opponentData.Count > 1)
+        {
+            SecondCarSelect.currentLevel = level;
+            ScreenController.instance.PushScreen<SecondCarSelect>();
+        }
+        else
+            ActionButton.LoadScene(level.sceneName, level);
+    }
+
+    /// <summary>
+    /// Races the current map's tournament; an entry paid for takes no ticket. The tournament lives
+    /// through its race and goes when the garage loads again.
+    /// </summary>
+    public void StartTournament(bool paid)
+    {
+        var data = mapSelector.currentMap.GetCurrentTournament();
+        if (!paid)
+            Championship.Instance.SendUseTickets();
+
+        var tournament = new GameObject(data.name).AddComponent<Tournament>();
+        tournament.tournamentData = data;
+        DontDestroyOnLoad(tournament.gameObject);
+        GarageInitializer.destroyOnLoad.Add(tournament.gameObject);
+        ActionButton.LoadScene(data.tournamentLevel.sceneName, data.tournamentLevel);
+    }
 }

@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// The map screen's pages, one map of level pins each.
@@ -12,6 +14,11 @@ public class MapSelector : MultiPage
         pages = maps.ConvertAll(m => m.gameObject);
     }
 
+    public MapLevelSelector currentMap
+    {
+        get { return maps[currentIdx]; }
+    }
+
     /// <summary>
     /// Index of the last map with an available pin; 0 when none has one.
     /// </summary>
@@ -22,5 +29,22 @@ public class MapSelector : MultiPage
             int index = maps.FindLastIndex(m => m.isAvailable);
             return index < 0 ? 0 : index;
         }
+    }
+
+    /// <summary>
+    /// Shows the map at index after delay seconds, at once for none.
+    /// </summary>
+    public void GotoPage(int index, float delay = 0f)
+    {
+        if (delay <= 0f)
+            currentIdx = index;
+        else
+            StartCoroutine(GotoPageAfter(index, delay));
+    }
+
+    IEnumerator GotoPageAfter(int index, float delay)
+    {
+        yield return new WaitForSeconds(delay);
+        currentIdx = index;
     }
 }

@@ -383,11 +383,11 @@ public class SecondCarSelect : IScreen
         selectedIdx = selectedIdx <= -1 ? 0 : selectedIdx;
         car1 = new SelectedCar(carSorted[selectedIdx]);
         carSorted.RemoveAt(selectedIdx);
-        // Sorts by rating from high to low, in steps of 0.1; carSorted[0] throws when only one
-        // chapter car is owned and the rental car is not owned.
+        // Sorts by rating from high to low, in steps of 0.1. With no other chapter car the rental
+        // car is the second one, to be paid for before the race.
         carSorted.Sort((c1, c2) => (int)(10 * (c2.Rating - c1.Rating)));
 
-        if (kristiCarOwned)
+        if (kristiCarOwned || carSorted.Count == 0)
             car2 = new SelectedCar(kristiCar, kristiPaint, kristiPrecache.cache.Find(c => c.carId == kristiCar).rating, true);
         else
             car2 = new SelectedCar(carSorted[0]);

@@ -349,6 +349,14 @@ public class Settings : MonoBehaviour
         GC.Collect();
     }
 
+    /// <summary>
+    /// The daily race opens once it has been activated on the map.
+    /// </summary>
+    public bool IsDailyRaceActive()
+    {
+        return profile.ProgressEvents.DailyRace.Activated;
+    }
+
     // Options
 
     public bool soundEnabled

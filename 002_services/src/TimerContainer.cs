@@ -21,6 +21,15 @@ public class TimerContainer : MonoBehaviour
         StartCoroutine(Run(secondsLeft, completeOnZero));
     }
 
+    /// <summary>
+    /// Counts down from seconds.
+    /// </summary>
+    public void StartTimer(int seconds, bool completeOnZero)
+    {
+        float end = Time.unscaledTime + seconds;
+        StartTimer(() => (int)(end - Time.unscaledTime), completeOnZero);
+    }
+
     IEnumerator Run(Func<int> secondsLeft, bool completeOnZero)
     {
         while (true)

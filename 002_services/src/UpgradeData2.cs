@@ -46,9 +46,64 @@ public static class UpgradeData2 {
         }
     }
 
+    /// <summary>
+    /// A car's installed parts: the grade of each category, in the categories' order, and whether
+    /// it is a race car.
+    /// </summary>
+    public class UpgradeList {
+        public bool raceMod;
+        public List<UpgradeGrade> parts = new List<UpgradeGrade>();
+
+        public UpgradeList(NetworkModel.Upgrades upgrades) {
+            raceMod = upgrades.RaceMod;
+            if (upgrades.Parts != null) {
+                parts = upgrades.Parts.ConvertAll(grade => (UpgradeGrade)grade);
+            }
+        }
+
+        /// <summary>
+        /// Upgrades with a part of the grade in every category.
+        /// </summary>
+        public static NetworkModel.Upgrades CreateUpgrades(UpgradeGrade grade) {
+            var upgrades = new NetworkModel.Upgrades();
+            upgrades.Parts = new List<int>();
+            foreach (UpgradeCategory category in System.Enum.GetValues(typeof(UpgradeCategory))) {
+                upgrades.Parts.Add((int)grade);
+            }
+            return upgrades;
+        }
+    }
+
     public static Table boosterData;
+    /// <summary>
+    /// Resources/UpgradeTables/Parts: the common price of one part of each grade (columns) for each
+    /// car class, a race car's from the class's "Race" row (e.g. Chapter1Race).
+    /// </summary>
+    public static Table partsData;
 
     public static void ReloadTables() {
         boosterData = new Table(Xml2Table.LoadXmlFromAsset(Resources.Load<TextAsset>("UpgradeTables/Boosters")));
+        partsData = new Table(Xml2Table.LoadXmlFromAsset(Resources.Load<TextAsset>("UpgradeTables/Parts")));
+    }
+
+    public static void CheckLoaded() {
+        if (boosterData == null) {
+            ReloadTables();
+        }
+    }
+
+    /// <summary>
+    /// What installing the parts of upgrades on the car costs.
+    /// </summary>
+    public static Money GetPartsInstallPrice(NetworkModel.Upgrades upgrades, string carName, bool raceMod) {
+        CheckLoaded();
+        var row = InfoCarData.CarClassByName(carName) + (raceMod ? "Race" : "");
+        float price = 0;
+        foreach (var grade in new UpgradeList(upgrades).parts) {
+            if (grade != UpgradeGrade.Nothing) {
+                price += partsData.GetValue(row, grade.ToString());
+            }
+        }
+        return new Money(price, 0);
     }
 }

@@ -1,0 +1,11 @@
+/// <summary>
+/// The timers of TimerEventsContainer.
+/// </summary>
+public enum TimerEvents
+{
+    DailyRace,
+    OnlineLadder,
+    IronCrate,
+    PlatinumCrate,
+    Workshop
+}
