@@ -182,8 +182,8 @@ namespace Player
             race.actionArgument = "MapScreen";
         }
 
-        // The map: the chapter's page with a pin of each of the career's sequences and a point of each
-        // story level; the race button, the tournament bar and the way back.
+        // The map: the chapter's page with a pin of each of the career's sequences, the locked tournament
+        // and a point of each story level; the race button, the tournament bar and the way back.
         static void MapScreen(GameObject screen)
         {
             var map = screen.AddComponent<global::MapScreen>();
@@ -196,9 +196,12 @@ namespace Player
             var tournament = Pin<MapPinTournament>(page, "TournamentPin", MapPin.GameMode.Tournament, sequences[2]);
             var tickets = new List<MapPinTournament.Ticket>();
             for (int i = 0; i < 3; i++)
-                tickets.Add(new MapPinTournament.Ticket { on = Child(tournament.gameObject, "ticket" + i, typeof(UIWidget)).GetComponent<UIWidget>(), off = Child(tournament.gameObject, "noTicket" + i, typeof(UIWidget)).GetComponent<UIWidget>() });
+                tickets.Add(new MapPinTournament.Ticket { on = Label(tournament.gameObject, "ticket" + i, "ticket"), off = Label(tournament.gameObject, "noTicket" + i, "used") });
             Set(tournament, "tickets", tickets);
-            var locked = Pin<MapPinTournamentLocked>(page, "TournamentLockedPin", MapPin.GameMode.Tournament, sequences[2]);
+            // The locked tournament is no pin to choose: it shows its root while the tournament pin is hidden.
+            var locked = Child(page.gameObject, "TournamentLockedPin", typeof(MapPinTournamentLocked), typeof(UIWidget)).GetComponent<MapPinTournamentLocked>();
+            locked.gameMode = MapPin.GameMode.Tournament;
+            locked.levels = sequences[2];
             Set(locked, "tournamentPin", tournament);
             Set(locked, "careerPin", story);
             Set(locked, "root", Child(locked.gameObject, "root", typeof(UIWidget)));
@@ -258,6 +261,13 @@ namespace Player
         static CarInfoPrecache.Item Precached(string car, float rating, params float[] times)
         {
             return new CarInfoPrecache.Item { carId = car, rating = rating, raceTimes = times.ToList() };
+        }
+
+        static UILabel Label(GameObject parent, string name, string text)
+        {
+            var label = Child(parent, name, typeof(UILabel)).GetComponent<UILabel>();
+            label.text = text;
+            return label;
         }
 
         static T Pin<T>(MapLevelSelector page, string name, MapPin.GameMode mode, LevelsSequence levels) where T : MapPin

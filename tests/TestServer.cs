@@ -41,16 +41,19 @@ static class TestServer
         throw new DirectoryNotFoundException("Resources");
     }
 
-    // Every port in the settings (URLs on 127.0.0.1 and *Port fields) moved to a free one, the same port to the same one.
+    // Every port in the settings (URLs on 127.0.0.1 and *Port fields) moved to a free one, the same port to the same one;
+    // the other files (tables) copied as they are.
     static void CopyWithFreePorts(string from, string to)
     {
         Dictionary<string, string> ports = new Dictionary<string, string>();
-        foreach (string file in Directory.GetFiles(from, "*.json", SearchOption.AllDirectories))
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
         {
-            string text = Regex.Replace(File.ReadAllText(file), @"(127\.0\.0\.1:|Port"":\s*)(\d+)", m => m.Groups[1].Value + FreePort(ports, m.Groups[2].Value));
             string target = Path.Combine(to, file.Substring(from.Length + 1));
             Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.WriteAllText(target, text);
+            if (file.EndsWith(".json"))
+                File.WriteAllText(target, Regex.Replace(File.ReadAllText(file), @"(127\.0\.0\.1:|Port"":\s*)(\d+)", m => m.Groups[1].Value + FreePort(ports, m.Groups[2].Value)));
+            else
+                File.Copy(file, target);
         }
     }
 

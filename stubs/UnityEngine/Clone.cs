@@ -124,8 +124,12 @@ namespace UnityEngine
                 foreach (var e in list) l.Add(CloneValue(e, map, depth + 1));
                 return l;
             }
+            // As for scripts, a serializable class is told before it is read and after it is written.
+            var receiver = v as ISerializationCallbackReceiver;
+            if (receiver != null) receiver.OnBeforeSerialize();
             var copy = New(type);
             foreach (var f in Serialized.Fields(type)) f.SetValue(copy, CloneValue(f.GetValue(v), map, depth + 1));
+            if (copy is ISerializationCallbackReceiver) ((ISerializationCallbackReceiver)copy).OnAfterDeserialize();
             return copy;
         }
 

@@ -1,0 +1,399 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The map of the host's career (a story of two levels, the second a team race, a street race and a
+// tournament), opened by the garage's race button in a career past the first tutorial.
+public class MapTests
+{
+    // The garage with the career and the store as the connect scene leaves them (as RaceTests does for a
+    // race); or, logged in, through the connect scene itself, against the server stand-in.
+    static MapScreen OpenMap(Action<NetworkModel.Profile> prepare = null, bool login = false)
+    {
+        Engine.Reset();
+        Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "map-test-" + Guid.NewGuid().ToString("N"));
+        TestServer.Start();
+        Engine.SceneBuilder = Player.Scenes.Build;
+        Engine.PrefabBuilder = Player.Scenes.Prefab;
+        Won("Tutorial1");
+        if (prepare != null)
+            prepare(Settings.Instance.profile);
+        Settings.Instance.SaveProfile();
+        if (login)
+        {
+            SceneManager.LoadScene("ConnectToServer");
+            return ReopenMap();
+        }
+        var shop = new GameObject("Shop");
+        shop.SetActive(false);
+        shop.AddComponent<ShopDescription>();
+        Engine.FillPlaceholders(shop);
+        shop.SetActive(true);
+        var career = UnityEngine.Object.Instantiate(Player.Scenes.CareerPrefab());
+        career.SetActive(true);
+        // The championship, here not connected: no login.
+        new GameObject("Championship").AddComponent<Championship>().tournamentLevel = career.GetComponent<Career>().sequences[2];
+        SceneManager.LoadScene("Garage");
+        return ReopenMap();
+    }
+
+    // The garage loaded again (as after a race), then its race button.
+    static MapScreen ReopenMap()
+    {
+        Assert.True(Until(() => ScreenController.instance && ScreenController.instance.IsTop<GarageMenu>() && !LoadingScreen.loadingInProgress), SceneManager.GetActiveScene().name + " " + (ScreenController.instance ? ScreenController.instance.currentScreen : "-") + " " + LoadingScreen.loadingInProgress);
+        Click("GarageMenu/raceButton");
+        Assert.True(ScreenController.instance.IsTop<MapScreen>());
+        return ScreenController.instance.GetScreen<MapScreen>();
+    }
+
+    // Steps until the condition holds, at most 30 seconds of the wall clock: the server answers in
+    // real time.
+    static bool Until(Func<bool> condition)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (clock.Elapsed.TotalSeconds > 30)
+                return false;
+            Engine.Step();
+            System.Threading.Thread.Sleep(10);
+        }
+        return true;
+    }
+
+    // A ticket used, once the server has answered (it sets the next ticket's time).
+    static void UseTicket()
+    {
+        var refresh = Championship.Instance.TicketRefreshTime;
+        Championship.Instance.SendUseTickets();
+        Assert.True(Until(() => Championship.Instance.TicketRefreshTime != refresh));
+    }
+
+    static void Won(string level, int wins = 1)
+    {
+        Settings.Instance.profile.Stats[level] = new NetworkModel.LevelStats { LevelName = level, IsWon = true, WinCount = wins };
+    }
+
+    static NetworkModel.Car Car(string model)
+    {
+        var car = new NetworkModel.Car { Model = model, Upgrades = new NetworkModel.Upgrades(), DragTimes = new System.Collections.Generic.List<NetworkModel.DragTime>() };
+        foreach (var time in new[] { 11.5, 17.5 })
+            car.DragTimes.Add(new NetworkModel.DragTime { TypeTime = new System.Collections.Generic.List<double> { time } });
+        return car;
+    }
+
+    static GameObject Find(string path)
+    {
+        return ScreenController.instance.transform.Find(path).gameObject;
+    }
+
+    static void Click(string path)
+    {
+        Find(path).SendMessage("OnClick");
+        Engine.Step();
+    }
+
+    static T Pin<T>(string name) where T : MapPin
+    {
+        return Find("MapScreen/mapSelector/Chapter1/" + name).GetComponent<T>();
+    }
+
+    static void Select(string pin)
+    {
+        Click("MapScreen/mapSelector/Chapter1/" + pin);
+        Engine.Step();
+    }
+
+    static LevelMapPoint.State Point(string level)
+    {
+        return Find("MapScreen/mapSelector/Chapter1/Point" + level).GetComponent<LevelMapPoint>().state;
+    }
+
+    static string Text(string path)
+    {
+        return Find(path).GetComponent<UILabel>().text;
+    }
+
+    static void LoadsRace(string level)
+    {
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "Drag" && ScreenController.instance && ScreenController.instance.IsTop<HudParts>() && !LoadingScreen.loadingInProgress));
+        Assert.Equal(level, Settings.Instance.levelData.name);
+    }
+
+    static void Reenable(Component c)
+    {
+        c.gameObject.SetActive(false);
+        c.gameObject.SetActive(true);
+    }
+
+    [Fact]
+    public void TheMapShowsTheChapterAndItsLevelsAndTheNextOpensOnceTheFirstIsWon()
+    {
+        var map = OpenMap();
+        Select("StoryPin");
+        Assert.Equal(MapPin.GameMode.Story, map.currentPin.gameMode);
+        Assert.Equal(0f, Pin<MapPin>("StoryPin").succeedBar.fillAmount);
+        Assert.Equal(LevelMapPoint.State.Open, Point("Chapter1_1"));
+        Assert.Equal(LevelMapPoint.State.Hide, Point("Chapter1_2"));
+        Assert.False(Find("MapScreen/mapSelector/Chapter1/PointChapter1_2").GetComponent<UISprite>().enabled);
+
+        Click("MapScreen/raceButton");
+        LoadsRace("Chapter1_1");
+
+        Settings.Instance.levelData.SaveResult(true);
+        ActionButton.LoadGarage();
+        ReopenMap();
+        Assert.Equal(LevelMapPoint.State.Complete, Point("Chapter1_1"));
+        Assert.Equal(LevelMapPoint.State.Open, Point("Chapter1_2"));
+        Assert.Equal(0.5f, Pin<MapPin>("StoryPin").succeedBar.fillAmount);
+
+        // A level point's button loads its level.
+        Click("MapScreen/mapSelector/Chapter1/PointChapter1_1");
+        LoadsRace("Chapter1_1");
+    }
+
+    // A point opens as default-opened or by the cheat; a chapter whose required one is not complete is
+    // hidden, and a completed one takes no touch and no race.
+    [Fact]
+    public void LevelPointsAndChapterPinsFollowTheCareer()
+    {
+        var map = OpenMap(p => { Won("Chapter1_1"); Won("Chapter1_2"); });
+        var story = Career.instance.sequences[0];
+        Assert.Equal(LevelMapPoint.State.Complete, Point("Chapter1_2"));
+        Assert.False(Pin<MapPin>("StoryPin").toggle.enabled);
+        Assert.False(Pin<MapPin>("StoryPin").GetComponent<Collider>().enabled);
+        map.mapSelector.currentMap.SelectPinByMode(MapPin.GameMode.Story);
+        Engine.Step();
+        Assert.False(map.raceButton.gameObject.activeSelf);
+
+        Settings.Instance.profile.Stats.Clear();
+        var point = Find("MapScreen/mapSelector/Chapter1/PointChapter1_2").GetComponent<LevelMapPoint>();
+        story.defaultOpened.Add(story.levelsSequence[1]);
+        Reenable(point);
+        Assert.Equal(LevelMapPoint.State.Open, point.state);
+        story.defaultOpened.Clear();
+        CheatMenu.unlockAll = true;
+        Reenable(point);
+        CheatMenu.unlockAll = false;
+        Assert.Equal(LevelMapPoint.State.Open, point.state);
+        Reenable(point);
+        Assert.Equal(LevelMapPoint.State.Hide, point.state);
+
+        Career.instance.sequences[1].requiredSequence = story;
+        Reenable(map.mapSelector.currentMap);
+        Assert.False(Pin<MapPin>("StreetRacePin").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AStreetRacePinFillsWithThePointsOfItsWinsAndMovesOnAsItsPrizeIsCollected()
+    {
+        var map = OpenMap(p => Won("StreetRace1_1", 3));
+        var pin = Pin<MapPinStreetRace>("StreetRacePin");
+        Assert.Equal(1f, pin.rewardBar.fillAmount);
+
+        pin.OnCollected();
+        Reenable(pin);
+        Assert.Equal(0.5f, pin.rewardBar.fillAmount);
+        Assert.Equal(1, Settings.Instance.profile.CareerData.StreetRaceStages["StreetRace1"]);
+
+        Select("StreetRacePin");
+        Click("MapScreen/raceButton");
+        LoadsRace("StreetRace1_1");
+    }
+
+    // The pins that the host's career has none of, on a page of their own.
+    [Fact]
+    public void ThePinsOfTheOtherModesTellTheirStateAndTimeLeft()
+    {
+        var map = OpenMap();
+        var page = new GameObject("Page");
+        page.SetActive(false);
+        T Add<T>(string name) where T : MapPin
+        {
+            var pin = new GameObject(name).AddComponent<T>();
+            pin.transform.SetParent(page.transform);
+            pin.levels = Career.instance.sequences[0];
+            Engine.FillPlaceholders(pin.gameObject);
+            Engine.FillPlaceholders(pin.gameObject);
+            return pin;
+        }
+        var pro = Add<MapPinCareerProfessional>("Pro");
+        pro.levels.gameObject.AddComponent<CareerProfReward>().rewards.Add(new Reward());
+        var daily = Add<MapPinDailyRace>("Daily");
+        var market = Add<MapPinBlackMarket>("Market");
+        var workshop = Add<MapPinWorkShop>("Workshop");
+        var split = Add<MapPinSplitScreen>("Split");
+        Won("Chapter1_1");
+        Won("Chapter1_2");
+        Assert.False(Settings.Instance.profile.ProgressEvents.DailyRace.Activated);
+        page.SetActive(true);
+        Engine.Step();
+
+        Assert.False(pro.isCompleted);
+        Assert.Single(pro.rewards);
+        pro.OnCollected();
+        Assert.True(pro.isCompleted);
+
+        Assert.True(daily.isAvailable);
+        Assert.True(Settings.Instance.profile.ProgressEvents.DailyRace.Activated);
+        Assert.False(daily.isLocked);
+        Assert.InRange(TimerEventsContainer.Get(TimerEvents.DailyRace).value, 86000f, 86400f);
+        MapPinDailyRace.SetEstimatedStr(3725, daily.timeLabelHours, daily.timeLabelMin, daily.timeLabelSec);
+        Assert.Equal("1:02:05", daily.timeLabelHours.text + ":" + daily.timeLabelMin.text + ":" + daily.timeLabelSec.text);
+
+        var freeGroup = (GameObject)typeof(MapPinBlackMarket).GetField("freeGroup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(market);
+        Assert.True(freeGroup.activeSelf);
+        TimerEventsContainer.Get(TimerEvents.IronCrate).PreemptiveCheck();
+        TimerEventsContainer.Get(TimerEvents.PlatinumCrate).PreemptiveCheck();
+        Engine.Step();
+        Assert.False(freeGroup.activeSelf);
+
+        var timer = (CustomTimer)typeof(MapPinWorkShop).GetField("customTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(workshop);
+        Assert.False(timer.gameObject.activeSelf);
+        Settings.Instance.profile.ProgressEvents.Workshop = new NetworkModel.WorkshopInfo();
+        timer.timerEvent = TimerEvents.Workshop;
+        TimerEventsContainer.Get(TimerEvents.Workshop).PreemptiveCheck();
+        Reenable(workshop);
+        Engine.Step(2);
+        Assert.True(timer.gameObject.activeSelf);
+        Assert.Matches(@"^(23:59:5\d|24:00:00)$", timer.label.text);
+
+        split.gameObject.SendMessage("OnClick");
+        Assert.True(ScreenController.instance.IsTop<LocalMultiplayerMainScreen>());
+    }
+
+    // Until the championship starts (here, with no login, it never does) the locked pin stands in for
+    // the tournament: five career races first, then the announcement.
+    [Fact]
+    public void TheLockedTournamentPinCountsTheCareerRacesLeftUntilTheChampionshipStarts()
+    {
+        OpenMap(p => Won("Chapter1_1"));
+        Engine.Step();
+        Assert.False(Pin<MapPinTournament>("TournamentPin").gameObject.activeSelf);
+        Assert.True(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/root").activeSelf);
+        Assert.Equal("4 career races to go", Text("MapScreen/mapSelector/Chapter1/TournamentLockedPin/raceCountLabel"));
+        Assert.False(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/soonBeAvailableLabel").activeSelf);
+
+        CheatMenu.unlockAll = true;
+        Engine.Step();
+        CheatMenu.unlockAll = false;
+        Assert.True(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/soonBeAvailableLabel").activeSelf);
+        Assert.False(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/raceCountLabel").activeSelf);
+    }
+
+    [Fact]
+    public void ATeamLevelOpensTheCarSelectWhoseRaceButtonLoadsItWithBothCars()
+    {
+        var map = OpenMap(p =>
+        {
+            Won("Chapter1_1");
+            p.Cars.Clear();
+            p.Cars.Add(Car("hatch_s1"));
+            p.Cars.Add(Car("coupe_s2"));
+        });
+        int gas = InfoCarData.instance.gasData.GetAmountInt();
+        Select("StoryPin");
+        Click("MapScreen/raceButton");
+
+        Assert.True(ScreenController.instance.IsTop<SecondCarSelect>());
+        Engine.Step(3);
+        Assert.Equal("You & Kristine", Text("SecondCarSelect/playerCars"));
+        Assert.Equal("Monty & Justin Carr", Text("SecondCarSelect/opponentCars"));
+        Assert.Equal("Hatch S1", Text("SecondCarSelect/playerCar1Icon/carName"));
+        Assert.Equal("Coupe S2", Text("SecondCarSelect/playerCar2Icon/carName"));
+        // 17.5 + 17.5 against 16 + 17.5: the opponents are faster.
+        Assert.True(Find("SecondCarSelect/Extreme").activeSelf);
+        Assert.False(Find("SecondCarSelect/Easy").activeSelf);
+        Assert.True(Find("SecondCarSelect/raceGroup").activeSelf);
+
+        Click("SecondCarSelect/raceGroup/raceButton");
+        LoadsRace("Chapter1_2");
+        var cars = Settings.Instance.levelData.playerData;
+        Assert.Equal(new[] { "hatch_s1", "coupe_s2" }, cars.ConvertAll(c => c.car).ToArray());
+        Assert.Equal(new[] { "You", "Kristine" }, cars.ConvertAll(c => c.storyName).ToArray());
+        Assert.Equal(gas - 1, InfoCarData.instance.gasData.GetAmountInt());
+    }
+
+    // With one car of the chapter the rental car is the second: a race with it is paid for with
+    // premium, the bank opens without; a shop car is bought the same way.
+    [Fact]
+    public void WithOneCarTheRentalCarIsPaidForOneRace()
+    {
+        OpenMap(p =>
+        {
+            Won("Chapter1_1");
+            p.Cars.Clear();
+            p.Cars.Add(Car("hatch_s1"));
+        });
+        Select("StoryPin");
+        Click("MapScreen/raceButton");
+        Engine.Step(3);
+        Assert.Equal("Muscle V8", Text("SecondCarSelect/playerCar2Icon/carName"));
+        Assert.False(Find("SecondCarSelect/raceGroup").activeSelf);
+        Assert.True(Find("SecondCarSelect/buyRaceGroup").activeSelf);
+
+        Click("SecondCarSelect/buyRaceGroup/oneRaceButton");
+        Assert.True(ScreenController.instance.IsTop<BankScreen>());
+        Assert.Equal("GetKristi", BankScreen.Transition);
+        ScreenController.instance.PopScreen();
+
+        var select = ScreenController.instance.GetScreen<SecondCarSelect>();
+        select.availableCars.SelectCar("sedan_t3", 1);
+        Assert.True(Find("SecondCarSelect/buyCarGroup").activeSelf);
+        Assert.Equal("120", Text("SecondCarSelect/price"));
+        Assert.Equal("9600$", Text("SecondCarSelect/saveOnUpgradesLabed"));
+        Click("SecondCarSelect/buyCarGroup/buyButton");
+        Assert.Equal("EstafetaBuyCar", BankScreen.Transition);
+        ScreenController.instance.PopScreen();
+
+        Money.AddIt(new Money(0, 50));
+        select.availableCars.SelectCar("muscle_v8", -1);
+        Click("SecondCarSelect/buyRaceGroup/oneRaceButton");
+        Assert.Equal(30, (int)Settings.Instance.UpdateAndGetFund().premium);
+        Assert.True(Find("SecondCarSelect/raceGroup").activeSelf);
+        Click("SecondCarSelect/raceGroup/raceButton");
+        LoadsRace("Chapter1_2");
+        Assert.Equal("muscle_v8", Settings.Instance.levelData.playerData[1].car);
+        Assert.False(Settings.Instance.profile.ProgressEvents.KristiCarOwned);
+    }
+
+    [Fact]
+    public void ATournamentStartsWithATicketOrFromTheBarForPremium()
+    {
+        var map = OpenMap(login: true);
+        Assert.True(Until(() => Championship.Instance.Started && Championship.Instance.TicketsCount == 3));
+        Select("TournamentPin");
+        Assert.Equal("Championship ends in:", map.tournamentBar.descriptionLabel.text);
+        Assert.False(map.tournamentBar.payRaceGroup.activeSelf);
+
+        var refresh = Championship.Instance.TicketRefreshTime;
+        Click("MapScreen/raceButton");
+        LoadsRace("Underground1_1");
+        Assert.Equal("Underground1", Tournament.current.name);
+        Assert.True(Until(() => Championship.Instance.TicketRefreshTime != refresh));
+        Assert.Equal(2, Championship.Instance.TicketsCount);
+
+        ActionButton.LoadGarage();
+        map = ReopenMap();
+        Assert.Null(Tournament.current);
+        UseTicket();
+        UseTicket();
+        Assert.Equal(0, Championship.Instance.TicketsCount);
+        Select("TournamentPin");
+        Assert.True(map.currentPin.isLocked);
+        Assert.True(map.tournamentBar.payRaceGroup.activeSelf);
+        Assert.False(map.raceButton.gameObject.activeSelf);
+        Assert.StartsWith("0:", Text("MapScreen/mapSelector/Chapter1/TournamentPin/timer/label"));
+
+        Click("MapScreen/tournamentBar/payRaceGroup/raceBuyButton");
+        Assert.Equal("BuyTournamentFromBar", BankScreen.Transition);
+        ScreenController.instance.PopScreen();
+        Money.AddIt(new Money(0, 50));
+        Click("MapScreen/tournamentBar/payRaceGroup/raceBuyButton");
+        LoadsRace("Underground1_1");
+        Assert.Equal(30, (int)Settings.Instance.UpdateAndGetFund().premium);
+        Assert.Equal(0, Championship.Instance.TicketsCount);
+    }
+}
