@@ -221,6 +221,9 @@ namespace Player
             map.tournamentBar.racePriceLabel = Child(pay, "racePriceLabel", typeof(UILabel)).GetComponent<UILabel>();
             Engine.FillPlaceholders(screen);
             Engine.FillPlaceholders(screen); // the timers' labels
+            foreach (var part in locked.transform.Cast<Transform>().ToArray())
+                if (part.name != "root")
+                    part.SetParent(locked.transform.Find("root"), false);
             Get<UILabel>(locked, "raceCountLabel").text = "%num% career races to go";
             Get<UILabel>(locked, "soonBeAvailableLabel").text = "Championship to be announced soon";
             Get<UILabel>(locked, "startInLabel").text = "Championship starts in:";

@@ -273,14 +273,14 @@ public class MapTests
         Engine.Step();
         Assert.False(Pin<MapPinTournament>("TournamentPin").gameObject.activeSelf);
         Assert.True(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/root").activeSelf);
-        Assert.Equal("4 career races to go", Text("MapScreen/mapSelector/Chapter1/TournamentLockedPin/raceCountLabel"));
-        Assert.False(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/soonBeAvailableLabel").activeSelf);
+        Assert.Equal("4 career races to go", Text("MapScreen/mapSelector/Chapter1/TournamentLockedPin/root/raceCountLabel"));
+        Assert.False(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/root/soonBeAvailableLabel").activeSelf);
 
         CheatMenu.unlockAll = true;
         Engine.Step();
         CheatMenu.unlockAll = false;
-        Assert.True(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/soonBeAvailableLabel").activeSelf);
-        Assert.False(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/raceCountLabel").activeSelf);
+        Assert.True(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/root/soonBeAvailableLabel").activeSelf);
+        Assert.False(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/root/raceCountLabel").activeSelf);
     }
 
     [Fact]
