@@ -8,9 +8,9 @@ using UnityEngine;
 
 namespace Player
 {
-    public static class Scenes
+    public static partial class Scenes
     {
-        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage", "Drag" };
+        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage", "download", "ODR", "Start", "Drag" };
         static readonly List<GameObject> roots = new List<GameObject>();
 
         // Builds the named scene's root objects: inactive, placeholders filled, then activated.
@@ -18,15 +18,30 @@ namespace Player
         {
             switch (scene)
             {
+                // The mobile builds' gates before the connect scene: the expansion files (Android) and the
+                // on-demand resources (iOS), whose loader lives on to fetch the bundles of later scenes.
+                case "download":
+                    Camera();
+                    Set(Root("ObbDownload", typeof(ObbDownloadImpl)).GetComponent<ObbDownloadImpl>(), "nextScene", "ConnectToServer");
+                    break;
+                case "ODR":
+                    Camera();
+                    var odr = Root("ODRLoader", typeof(AssetBundleLoader), typeof(ODRLoader)).transform;
+                    odr.Find("msgTxt").SetParent(odr.Find("errorRoot"), false);
+                    odr.Find("retryBtn").SetParent(odr.Find("errorRoot"), false);
+                    break;
+                case "Start": // the on-demand resources' connect scene
                 case "ConnectToServer":
                     Camera();
                     Root("UIRoot", typeof(ScreenController));
-                    Root("Shop", typeof(ShopDescription));
-                    Root("Social", typeof(SocialHelper));
+                    var shop = Shop();
+                    roots.Add(shop);
+                    Root("Social", typeof(SocialHelper), typeof(AllAchievements)).GetComponent<AllAchievements>().spendAchievements.AddRange(new[] {
+                        new AllAchievements.SpendAchievement { id = "spend_cash", amount = 100000 },
+                        new AllAchievements.SpendAchievement { id = "spend_gold", premium = true, amount = 1000 } });
+                    Offers(shop);
                     var manager = Root("ConnectToServer", typeof(GSServerConnectionSceneManager));
-                    var career = CareerPrefab();
-                    Set(manager.GetComponent<GSServerConnectionSceneManager>(), "CareerPrefab", career);
-                    Championship(career.GetComponent<Career>());
+                    Set(manager.GetComponent<GSServerConnectionSceneManager>(), "CareerPrefab", CareerPrefab());
                     Set(manager.GetComponent<GSServerConnectionSceneManager>(), "ClientVersionExpiredMsg", "This version of the game is out of date. Please update it.");
                     break;
                 case "Loading":
@@ -37,16 +52,21 @@ namespace Player
                     Camera().AddComponent<PostProcessor>();
                     var ui = Root("UIRoot", typeof(ScreenController));
                     ui.GetComponent<ScreenController>().startScreen = "HudParts";
-                    Child(ui, "CarInfoDesk", typeof(CarInfoDesk));
+                    // The info desk comes through its link, as the Tricolor one.
+                    var desk = Child(ui, "TopInfoDesk", typeof(PrefabLink)).GetComponent<PrefabLink>();
+                    Set(desk, "AlternativePrefabs", new List<PrefabLinkByAlternativeEvent> { new PrefabLinkByAlternativeEvent { AlternativeEvent = AlternativeEvent.Tricolor, PrefabLink = Resources.Load<GameObject>("TRICOLOR_TopInfoDesk") } });
                     Engine.FillPlaceholders(ui);
                     RaceScene();
                     break;
                 case "Garage":
-                    Camera();
-                    Root("GarageInitializer", typeof(GarageInitializer));
-                    var garageUi = Root("UIRoot", typeof(ScreenController));
-                    garageUi.GetComponent<ScreenController>().startScreen = "GarageMenu";
+                    Camera().AddComponent<ScreenFade>();
+                    // The info desk starts before the screens, so it sees the first one pushed.
+                    var garageUi = Root("UIRoot");
+                    InfoDesk(Child(garageUi, "CarInfoDesk"));
+                    garageUi.AddComponent<ScreenController>().startScreen = "GarageMenu";
                     SecondCarSelect(garageUi);
+                    Championship(global::Career.instance);
+                    Garage();
                     break;
                 default:
                     return false;
@@ -68,6 +88,14 @@ namespace Player
                     return prefab;
                 case "Settings":
                     prefab.AddComponent<Settings>().startCar = "hatch_s1";
+                    // The analytics, on the object that lasts across scenes.
+                    prefab.AddComponent<GoogleAnalyticsEvents>();
+                    prefab.AddComponent<FirebaseEvents>();
+                    prefab.AddComponent<InfoEvents>();
+                    prefab.AddComponent<FacebookManager>();
+                    return prefab;
+                case "TRICOLOR_TopInfoDesk":
+                    InfoDesk(prefab);
                     return prefab;
                 case "HudParts":
                     Hud(prefab);
@@ -78,8 +106,52 @@ namespace Player
                 case "MenuTips":
                     MenuTips(prefab);
                     return prefab;
+                case "OptionsScreen":
+                case "GSOptionsScreen":
+                    Options(prefab);
+                    return prefab;
+                case "GSChangeAccountScreen":
+                    ChangeAccount(prefab);
+                    return prefab;
+                case "GSRestorePasswordScreen":
+                    RestorePassword(prefab);
+                    return prefab;
+                case "DialogBox":
+                    Set(prefab.AddComponent<DialogBox>(), "_doneButtonTextDefault", "OK");
+                    Set(prefab.GetComponent<DialogBox>(), "_cancelButtonTextDefault", "CANCEL");
+                    return prefab;
+                case "GSRegistrationCompleteScreen":
+                case "GSMessageOnLogin":
+                    Closable(prefab, Type.GetType(path + ", Assembly-CSharp"));
+                    return prefab;
+                case "GSConfirmMailScreen":
+                    ConfirmMail(prefab);
+                    return prefab;
+                case "SaveDataConflictScreen":
+                    SaveConflict(prefab);
+                    return prefab;
+                case "GSOnScreenKeyboard":
+                    Keyboard(prefab);
+                    return prefab;
                 case "GarageMenu":
                     GarageMenu(prefab);
+                    return prefab;
+                case "ShopMenu":
+                    ShopMenu(prefab);
+                    return prefab;
+                case "UpgradeScreen":
+                    UpgradeScreen(prefab);
+                    return prefab;
+                case "NewCarUpgradePopup":
+                case "GetRaceTypeCarScreen":
+                case "UpgradeCarLurePopup":
+                    Popup(prefab, path);
+                    return prefab;
+                case "BankScreen":
+                    BankScreen(prefab);
+                    return prefab;
+                case "SupportRequest":
+                    SupportRequest(prefab);
                     return prefab;
                 case "MapScreen":
                     MapScreen(prefab);
@@ -109,178 +181,149 @@ namespace Player
             career.AddComponent<TutorialReactionTime>();
             Engine.FillPlaceholders(career);
             level.levelsSequence = null; // the first tutorial is in no sequence
-
-            // One chapter of the map: a story of two levels (the second a team race), a street race
-            // and a tournament.
-            var careerData = career.GetComponent<Career>();
-            var story = Sequence(careerData, "Chapter1", LevelsSequence.RaceEventMode.Story);
-            Level(story, "Chapter1_1", LevelData.Difficulty.Easy, 3000f, Opponent("coupe_s2", 17f, "Petrov"));
-            Level(story, "Chapter1_2", LevelData.Difficulty.Medium, 6000f, Opponent("coupe_s2", 16f, "Monty"), Opponent("hatch_s1", 17.5f, "Justin Carr"))
-                .raceType = LevelData.RaceType.RACE_1_4_MILE;
-            var street = Sequence(careerData, "StreetRace1", LevelsSequence.RaceEventMode.StreetRaces);
-            street.enableLastLevel = true;
-            Level(street, "StreetRace1_1", LevelData.Difficulty.Easy, 1500f, Opponent("hatch_s1", 18f, "Street"));
-            var points = street.gameObject.AddComponent<StreetRacePoints>();
-            points.pointsByDifficulty.Add(LevelData.Difficulty.Easy, 1f);
-            points.needPointsForPrize.Add(2f);
-            var tournament = Sequence(careerData, "Underground1", LevelsSequence.RaceEventMode.Underground);
-            var data = tournament.gameObject.AddComponent<TournamentData>();
-            data.tournamentLevel = Level(tournament, "Underground1_1", LevelData.Difficulty.Hard, 0f, Opponent("coupe_s2", 16.5f, "UNDERGROUND"));
-            data.winsToPass = 3;
+            MapChapter(career.GetComponent<Career>());
             return career;
         }
 
-        static LevelsSequence Sequence(Career career, string name, LevelsSequence.RaceEventMode mode)
+        // The offers, across scenes: the upgrade offer for a car that comes in, whose lure is a product of
+        // the shop; the popup of a car won or bought.
+        static void Offers(GameObject shop)
         {
-            var sequence = Child(career.gameObject, name, typeof(LevelsSequence)).GetComponent<LevelsSequence>();
-            sequence.mode = mode;
-            sequence.chapterName = name;
-            career.sequences.Add(sequence);
-            return sequence;
+            var product = Child(shop, "OfferUpgradeCarLure", typeof(ShopProduct)).GetComponent<ShopProduct>();
+            product.productMarketId = "offer_upgrade_car_lure";
+            product.packName = "Upgrade like the best car";
+            product.defaultPrice = 4.99f;
+            shop.GetComponent<ShopDescription>().Products.Add(product);
+            var offers = Root("Offers", typeof(OfferManager), typeof(GetRaceTypeCarListener));
+            var lure = offers.GetComponent<OfferManager>().offerUpgradeCarLure;
+            lure.product = product;
+            lure.addMoney = new Money(10000, 20);
         }
 
-        static LevelData Level(LevelsSequence sequence, string name, LevelData.Difficulty difficulty, float prize, params LevelData.OpponentCar[] opponents)
+        // The garage: its scene with the three cameras the shop switches (centre, left, right) and the
+        // shop's two car places; the info desk over the screens.
+        static void Garage()
         {
-            var level = Child(sequence.gameObject, name, typeof(LevelData)).GetComponent<LevelData>();
-            level.sceneName = "Drag";
-            level.carClass = InfoCarData.CarClass.Chapter1;
-            level.difficulty = difficulty;
-            level.prize = prize;
-            level.opponentData.AddRange(opponents);
-            level.levelsSequence = sequence;
-            sequence.levelsSequence.Add(level);
-            return level;
+            var root = Root("Root", typeof(GarageInitializer));
+            var garage = Child(root, "Garage");
+            var cameras = new List<GarageFreeViewCameraController>();
+            foreach (var name in new[] { "CameraCenter", "CameraLeft", "CameraRight" })
+                cameras.Add(Child(garage, name, typeof(GarageFreeViewCameraController)).GetComponent<GarageFreeViewCameraController>());
+            root.GetComponent<GarageInitializer>().sceneData.Add(new GarageInitializer.SceneData { scene = garage, cameraControllers = cameras });
+            Child(garage, "CarShower", typeof(CarShowerTwoCars));
+            Engine.FillPlaceholders(root);
         }
 
-        static LevelData.OpponentCar Opponent(string car, float time, string driver)
+        // The top bar: money, premium and extra fuel; its bank buttons open the bank for premium and for
+        // common money; the gas button the gas popup; the back button (none on the garage); the mail button
+        // opens the mailbox, its badge (the count inside a container) shows the unread mail; the options
+        // button opens the options, and a guest gets the save-progress button.
+        static void InfoDesk(GameObject desk)
         {
-            return new LevelData.OpponentCar("opponent", car, driver) { Time = time };
-        }
-
-        // The championship client, at the server stand-in's address; its tournament is the career's.
-        static void Championship(Career career)
-        {
-            var championship = Root("Championship", typeof(global::Championship)).GetComponent<global::Championship>();
-            var serverSettings = System.IO.File.ReadAllText(System.IO.Path.Combine(Engine.ResourcesPath, "ServerStandIn.json"));
-            championship.productionAddr = JsonUtility.FromJson<ServerStandInSettings>(serverSettings).championshipUrl;
-            championship.tournamentLevel = career.sequences.Find(s => s.mode == LevelsSequence.RaceEventMode.Underground);
-        }
-
-        [Serializable]
-        class ServerStandInSettings
-        {
-            public string championshipUrl;
-        }
-
-        // The garage's race button opens the map.
-        static void GarageMenu(GameObject screen)
-        {
-            screen.AddComponent<global::GarageMenu>();
-            Engine.FillPlaceholders(screen);
-            var race = Child(screen, "raceButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>();
-            race.action = ActionButton.ActionType.PushScreen;
-            race.actionArgument = "MapScreen";
-        }
-
-        // The map: the chapter's page with a pin of each of the career's sequences, the locked tournament
-        // and a point of each story level; the race button, the tournament bar and the way back.
-        static void MapScreen(GameObject screen)
-        {
-            var map = screen.AddComponent<global::MapScreen>();
-            map.mapSelector = Child(screen, "mapSelector", typeof(MapSelector)).GetComponent<MapSelector>();
-            var page = Child(map.mapSelector.gameObject, "Chapter1", typeof(MapLevelSelector), typeof(UIWidget)).GetComponent<MapLevelSelector>();
-            map.mapSelector.maps.Add(page);
-            var sequences = global::Career.instance.sequences;
-            var story = Pin<MapPin>(page, "StoryPin", MapPin.GameMode.Story, sequences[0]);
-            Pin<MapPinStreetRace>(page, "StreetRacePin", MapPin.GameMode.Ladder, sequences[1]).streetRaceData = sequences[1].GetComponent<StreetRacePoints>();
-            var tournament = Pin<MapPinTournament>(page, "TournamentPin", MapPin.GameMode.Tournament, sequences[2]);
-            var tickets = new List<MapPinTournament.Ticket>();
-            for (int i = 0; i < 3; i++)
-                tickets.Add(new MapPinTournament.Ticket { on = Label(tournament.gameObject, "ticket" + i, "ticket"), off = Label(tournament.gameObject, "noTicket" + i, "used") });
-            Set(tournament, "tickets", tickets);
-            // The locked tournament is no pin to choose: it shows its root while the tournament pin is hidden.
-            var locked = Child(page.gameObject, "TournamentLockedPin", typeof(MapPinTournamentLocked), typeof(UIWidget)).GetComponent<MapPinTournamentLocked>();
-            locked.gameMode = MapPin.GameMode.Tournament;
-            locked.levels = sequences[2];
-            Set(locked, "tournamentPin", tournament);
-            Set(locked, "careerPin", story);
-            Set(locked, "root", Child(locked.gameObject, "root", typeof(UIWidget)));
-            foreach (var level in sequences[0].levelsSequence)
+            var info = desk.AddComponent<CarInfoDesk>();
+            foreach (PlayerDataLabel.Type type in Enum.GetValues(typeof(PlayerDataLabel.Type)))
             {
-                var point = Child(page.gameObject, "Point" + level.name, typeof(LevelMapPoint), typeof(UIImageButton), typeof(UISprite), typeof(BoxCollider), typeof(ActionButton)).GetComponent<LevelMapPoint>();
-                point.levelData = level;
-                point.button = point.GetComponent<UIImageButton>();
-                Child(point.gameObject, "label", typeof(UILabel));
+                var label = Child(desk, type.ToString(), typeof(PlayerDataLabel), typeof(UILabel));
+                label.GetComponent<PlayerDataLabel>().type = type;
+                label.GetComponent<PlayerDataLabel>().labels.Add(label.GetComponent<UILabel>());
             }
-            map.raceButton = Child(screen, "raceButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
-            Child(screen, "backButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
-            map.tournamentBar = Child(screen, "tournamentBar", typeof(TournamentBar)).GetComponent<TournamentBar>();
-            var pay = Child(map.tournamentBar.gameObject, "payRaceGroup");
-            map.tournamentBar.payRaceGroup = pay;
-            map.tournamentBar.raceBuyButton = Child(pay, "raceBuyButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
-            map.tournamentBar.racePriceLabel = Child(pay, "racePriceLabel", typeof(UILabel)).GetComponent<UILabel>();
+            var mail = Child(desk, "mailButton", typeof(UIButton), typeof(ActionButton));
+            mail.GetComponent<ActionButton>().action = ActionButton.ActionType.PushScreen;
+            mail.GetComponent<ActionButton>().actionArgument = "MailScreen";
+            var badge = Child(mail, "MailWidget", typeof(MailWidget));
+            Child(desk, "SaveProgress", typeof(SaveProgressButton));
+            Engine.FillPlaceholders(desk);
+            Engine.FillPlaceholders(badge);
+            badge.transform.Find("_unreadedMailCounterLablel").SetParent(badge.transform.Find("_unreadedMailCounterContainer"), false);
+            Set(info, "screensWithoutBackButton", new List<string> { "GarageMenu" });
+            Set(info.bankButton.gameObject.AddComponent<AddMoney>(), "type", Money.Type.Premium);
+            Set(info.bankCommonButton.gameObject.AddComponent<AddMoney>(), "type", Money.Type.Common);
+            Button(info.backButton.gameObject, ActionButton.ActionType.PopScreen);
+            Button(desk.transform.Find("gasButton").gameObject, ActionButton.ActionType.PushScreen, "GasPopup");
+            Button(info.optionsButton.gameObject, ActionButton.ActionType.PushScreen, "OptionsScreen");
+        }
+
+        // The garage's buttons: the car list, the shop, the upgrades, the race (the map), and the upgrade
+        // offer's button while it runs.
+        static void GarageMenu(GameObject menu)
+        {
+            menu.AddComponent<global::GarageMenu>();
+            var lure = Child(menu, "upgradeCarLure", typeof(UpgradeCarLureButton)).GetComponent<UpgradeCarLureButton>();
+            lure.allowedScreens.Add("GarageMenu");
+            lure.screensForShowPopup.Add("GarageMenu");
+            Engine.FillPlaceholders(menu);
+            Button(Child(menu, "carsButton", typeof(UIButton)), ActionButton.ActionType.PushScreen, "CarListScreen");
+            Button(menu.transform.Find("shopButton").gameObject, ActionButton.ActionType.PushScreen, "ShopMenu");
+            Button(menu.transform.Find("upgradeButton").gameObject, ActionButton.ActionType.PushScreen, "UpgradeScreen");
+            Button(Child(menu, "raceButton", typeof(UIButton)), ActionButton.ActionType.PushScreen, "MapScreen");
+            lure.button.gameObject.AddComponent<BoxCollider>();
+        }
+
+        // The shop: a class filter toggle per class (All first), the street colour and race preset
+        // toggles with their tint, the blueprint buttons and counts, the black market buttons' pins.
+        static void ShopMenu(GameObject screen)
+        {
+            var shop = screen.AddComponent<global::ShopMenu>();
             Engine.FillPlaceholders(screen);
-            Engine.FillPlaceholders(screen); // the timers' labels
-            foreach (var part in locked.transform.Cast<Transform>().ToArray())
-                if (part.name != "root")
-                    part.SetParent(locked.transform.Find("root"), false);
-            Get<UILabel>(locked, "raceCountLabel").text = "%num% career races to go";
-            Get<UILabel>(locked, "soonBeAvailableLabel").text = "Championship to be announced soon";
-            Get<UILabel>(locked, "startInLabel").text = "Championship starts in:";
+            foreach (var carClass in new[] { InfoCarData.CarClass.All, InfoCarData.CarClass.Chapter1, InfoCarData.CarClass.Chapter2, InfoCarData.CarClass.Chapter3, InfoCarData.CarClass.Chapter4, InfoCarData.CarClass.Chapter5, InfoCarData.CarClass.Chapter6 })
+            {
+                var toggle = Child(shop.classFilter.gameObject, carClass.ToString(), typeof(UIToggle), typeof(BoxCollider)).GetComponent<UIToggle>();
+                toggle.group = 1;
+                shop.classFilter.toggles.Add(toggle);
+                shop.carClasses.Add(new global::ShopMenu.CarClassToggle { toggle = toggle, carClass = carClass });
+            }
+            foreach (var selector in new[] { shop.carColorMobile, shop.carRacePresetMobile })
+                for (int i = 0; i < 6; i++)
+                    selector.toggles.Add(Child(selector.gameObject, "preset" + i, typeof(UIToggle), typeof(UISprite), typeof(AnimatedColor)).GetComponent<UIToggle>());
+            foreach (var pin in new[] { shop.blackMarketStreet, shop.blackMarketRace })
+            {
+                pin.AddComponent<UISprite>();
+                pin.AddComponent<MapPinShop>();
+            }
+            foreach (var button in new[] { shop.blueprintGetRace, shop.blueprintUpgradeRace, shop.blueprintGetStreet })
+                button.AddComponent<UIButton>();
+            foreach (var panel in new[] { shop.blueprintPanelStreet, shop.blueprintPanelRace })
+                Child(panel, "count", typeof(UILabel));
+            foreach (var button in new[] { shop.buyButtonCommon, shop.buyButtonPremium, shop.leftTapZone, shop.rightTapZone })
+                button.gameObject.AddComponent<BoxCollider>();
+            Engine.FillPlaceholders(screen);
         }
 
-        // The team race's car select, a screen of the garage's UI: the cars and opponents, the car list,
-        // each button in the group the screen shows for it, and the difficulty icons. The rental car is
-        // a car of the next class; the precaches hold the shop cars' and the rental car's figures.
-        static void SecondCarSelect(GameObject ui)
+        // The upgrades: a tab per category.
+        static void UpgradeScreen(GameObject screen)
         {
-            var screen = Child(ui, "SecondCarSelect", typeof(global::SecondCarSelect)).GetComponent<global::SecondCarSelect>();
-            screen.switchCars = Child(Child(screen.gameObject, "switchGroup"), "switchCars", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
-            screen.buyCarGroup = Child(screen.gameObject, "buyCarGroup");
-            screen.buyButton = Child(screen.buyCarGroup, "buyButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
-            screen.buyRaceGroup = Child(screen.gameObject, "buyRaceGroup");
-            screen.oneRaceButton = Child(screen.buyRaceGroup, "oneRaceButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
-            screen.raceGroup = Child(screen.gameObject, "raceGroup");
-            screen.raceButton = Child(screen.raceGroup, "raceButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
-            Child(screen.gameObject, "backButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
-            screen.diffiIcons = new List<UIWidget>();
-            foreach (var difficulty in new[] { "Easy", "Hard", "Extreme" })
-                screen.diffiIcons.Add(Child(screen.gameObject, difficulty, typeof(UILabel)).GetComponent<UILabel>());
-            screen.kristiCar = "muscle_v8";
-            Engine.FillPlaceholders(screen.gameObject);
-            Engine.FillPlaceholders(screen.gameObject); // the car icons' labels
-            foreach (var icon in screen.diffiIcons)
-                ((UILabel)icon).text = icon.name;
-            screen.playerCars.text = "{0} & {1}";
-            screen.opponentCars.text = "{0} & {1}";
-            screen.precache.installUpgrades = UpgradeData2.UpgradeGrade.Silver;
-            screen.precache.cache.Add(Precached("hatch_s1", 2.5f, 12.4f, 19.2f));
-            screen.precache.cache.Add(Precached("coupe_s2", 3.2f, 11.6f, 17.9f));
-            screen.precache.cache.Add(Precached("sedan_t3", 4.4f, 10.5f, 16.2f));
-            screen.kristiPrecache.installUpgrades = UpgradeData2.UpgradeGrade.Race;
-            screen.kristiPrecache.cache.Add(Precached("muscle_v8", 5.6f, 9.6f, 14.8f));
+            var upgrades = screen.AddComponent<global::UpgradeScreen>();
+            Engine.FillPlaceholders(screen);
+            var tabs = upgrades.upgradeCategorySelector;
+            foreach (UpgradeData2.UpgradeCategory category in Enum.GetValues(typeof(UpgradeData2.UpgradeCategory)))
+            {
+                var toggle = Child(tabs.gameObject, category.ToString(), typeof(UIToggle), typeof(BoxCollider)).GetComponent<UIToggle>();
+                toggle.group = 2;
+                toggle.startsActive = tabs.toggles.Count == 0;
+                tabs.toggles.Add(toggle);
+                tabs.categories.Add(category);
+            }
+            upgrades.buyButton.gameObject.AddComponent<BoxCollider>();
         }
 
-        static CarInfoPrecache.Item Precached(string car, float rating, params float[] times)
+        // A popup closed by its own button (cancel, ok, later); the lure's popup also has its buy button.
+        static void Popup(GameObject screen, string type)
         {
-            return new CarInfoPrecache.Item { carId = car, rating = rating, raceTimes = times.ToList() };
+            var popup = (IScreen)screen.AddComponent(Type.GetType(type + ", Assembly-CSharp"));
+            Engine.FillPlaceholders(screen);
+            var lure = popup as global::UpgradeCarLurePopup;
+            if (lure != null)
+                lure.getButtons = new[] { Child(screen, "getButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>() };
+            var close = popup is NewCarUpgradePopup ? ((NewCarUpgradePopup)popup).cancelBtn.gameObject : lure != null ? lure.laterButton.gameObject : Child(screen, "okButton", typeof(UIButton));
+            Button(close, ActionButton.ActionType.PopScreen);
         }
 
-        static UILabel Label(GameObject parent, string name, string text)
+        static void Button(GameObject button, ActionButton.ActionType action, string argument = null)
         {
-            var label = Child(parent, name, typeof(UILabel)).GetComponent<UILabel>();
-            label.text = text;
-            return label;
-        }
-
-        static T Pin<T>(MapLevelSelector page, string name, MapPin.GameMode mode, LevelsSequence levels) where T : MapPin
-        {
-            var pin = Child(page.gameObject, name, typeof(T), typeof(UIToggle), typeof(BoxCollider), typeof(UIWidget)).GetComponent<T>();
-            pin.GetComponent<UIToggle>().group = 1;
-            pin.gameMode = mode;
-            pin.levels = levels;
-            page.pins.Add(pin);
-            return pin;
+            var actionButton = button.AddComponent<ActionButton>();
+            actionButton.action = action;
+            actionButton.actionArgument = argument;
+            button.AddComponent<BoxCollider>();
         }
 
         // A drag race: the race with its stages, a quarter-mile track, the person's car and one opponent.
@@ -363,6 +406,59 @@ namespace Player
             var leave = screen.transform.Find("exitButton").gameObject.AddComponent<ActionButton>();
             leave.actionArgument = "Garage";
             Child(screen, "resumeButton", typeof(UIButton), typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>().action = ActionButton.ActionType.PopScreen;
+            PauseSettings(screen);
+        }
+
+        // The store: the money packs and the product on sale, which ShopDescription hands to Soomla.
+        public static GameObject Shop()
+        {
+            var shop = new GameObject("Shop");
+            shop.SetActive(false);
+            var description = shop.AddComponent<ShopDescription>();
+            Engine.FillPlaceholders(shop);
+            description.MoneyPacks.Add(Pack(shop, "gold_pack_1", "Handful of gold", Money.Type.Premium, 100, 0.99));
+            description.MoneyPacks.Add(Pack(shop, "gold_pack_2", "Bag of gold", Money.Type.Premium, 600, 4.99));
+            description.MoneyPacks.Add(Pack(shop, "cash_pack_1", "Stack of cash", Money.Type.Common, 50000, 1.99));
+            var kit = new GameObject("starter_kit").AddComponent<ShopProduct>();
+            kit.transform.SetParent(shop.transform, false);
+            kit.productMarketId = "starter_kit";
+            kit.packName = "Starter kit";
+            kit.defaultPrice = 2.99f;
+            description.Products.Add(kit);
+            return shop;
+        }
+
+        static MoneyPack Pack(GameObject shop, string productId, string name, Money.Type type, int amount, double price)
+        {
+            var pack = new GameObject(productId).AddComponent<MoneyPack>();
+            pack.transform.SetParent(shop.transform, false);
+            pack.productMarketId = productId;
+            pack.packName = name;
+            pack.currencyType = type;
+            pack.currencyAmount = amount;
+            pack.defaultPrice = price;
+            return pack;
+        }
+
+        // The bank's templates: a money pack button with its labels, a product button that is its own label.
+        static void BankScreen(GameObject screen)
+        {
+            screen.AddComponent<global::BankScreen>();
+            Engine.FillPlaceholders(screen);
+            Engine.FillPlaceholders(screen);
+            screen.transform.Find("packButton").gameObject.AddComponent<BoxCollider>();
+            var product = screen.transform.Find("productButton").gameObject;
+            product.AddComponent<UILabel>();
+            product.AddComponent<BoxCollider>();
+        }
+
+        // The support popup: the request button and the code of the request sent (shown once there is one).
+        static void SupportRequest(GameObject screen)
+        {
+            screen.AddComponent<SupportRequestButton>();
+            Engine.FillPlaceholders(screen);
+            screen.transform.Find("supportCode").SetParent(screen.transform.Find("supportCodeRoot"), false);
+            screen.transform.Find("request").gameObject.AddComponent<BoxCollider>();
         }
 
         // A child of a scene object being built, or of a prefab.
@@ -403,11 +499,6 @@ namespace Player
             Engine.FillPlaceholders(go);
             roots.Add(go);
             return go;
-        }
-
-        static T Get<T>(object target, string field)
-        {
-            return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
         }
 
         static void Set(object target, string field, object value)

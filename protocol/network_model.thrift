@@ -37,8 +37,8 @@ struct WheelPaint {
   1: i32 rimId
 }
 
-// Installed upgrades of a car: race modification, and the grade of each upgrade category in its
-// enum order (UpgradeData2.UpgradeGrade as int).
+// Installed upgrades of a car: the race modification and the grade of each category's part
+// (UpgradeData2.UpgradeGrade by UpgradeData2.UpgradeCategory).
 struct Upgrades {
   1: bool raceMod,
   2: list<i32> parts

@@ -6,12 +6,24 @@ using Xunit;
 
 // The map of the host's career (a story of two levels, the second a team race, a street race and a
 // tournament), opened by the garage's race button in a career past the first tutorial.
-public class MapTests
+public class MapTests : IDisposable
 {
+    public void Dispose()
+    {
+        InGame.Stop();
+    }
+
     // The garage with the career and the store as the connect scene leaves them (as RaceTests does for a
     // race); or, logged in, through the connect scene itself, against the server stand-in.
     static MapScreen OpenMap(Action<NetworkModel.Profile> prepare = null, bool login = false)
     {
+        if (login)
+        {
+            // The map shows the tournament once the garage's championship has its status.
+            InGame.StartInGarage();
+            Assert.True(Until(() => Championship.Instance.Started && Championship.Instance.TicketsCount == 3));
+            return ReopenMap();
+        }
         Engine.Reset();
         Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "map-test-" + Guid.NewGuid().ToString("N"));
         TestServer.Start();
@@ -21,28 +33,17 @@ public class MapTests
         if (prepare != null)
             prepare(Settings.Instance.profile);
         Settings.Instance.SaveProfile();
-        if (login)
-        {
-            SceneManager.LoadScene("ConnectToServer");
-            return ReopenMap();
-        }
-        var shop = new GameObject("Shop");
-        shop.SetActive(false);
-        shop.AddComponent<ShopDescription>();
-        Engine.FillPlaceholders(shop);
-        shop.SetActive(true);
-        var career = UnityEngine.Object.Instantiate(Player.Scenes.CareerPrefab());
-        career.SetActive(true);
-        // The championship, here not connected: no login.
-        new GameObject("Championship").AddComponent<Championship>().tournamentLevel = career.GetComponent<Career>().sequences[2];
-        SceneManager.LoadScene("Garage");
+        Player.Scenes.Shop().SetActive(true);
+        UnityEngine.Object.Instantiate(Player.Scenes.CareerPrefab()).SetActive(true);
+        SceneManager.LoadScene("Garage"); // its championship: no login, so not connected
+
         return ReopenMap();
     }
 
     // The garage loaded again (as after a race), then its race button.
     static MapScreen ReopenMap()
     {
-        Assert.True(Until(() => ScreenController.instance && ScreenController.instance.IsTop<GarageMenu>() && !LoadingScreen.loadingInProgress), SceneManager.GetActiveScene().name + " " + (ScreenController.instance ? ScreenController.instance.currentScreen : "-") + " " + LoadingScreen.loadingInProgress);
+        Assert.True(Until(() => ScreenController.instance && ScreenController.instance.IsTop<GarageMenu>() && !LoadingScreen.loadingInProgress));
         Click("GarageMenu/raceButton");
         Assert.True(ScreenController.instance.IsTop<MapScreen>());
         return ScreenController.instance.GetScreen<MapScreen>();
@@ -338,18 +339,19 @@ public class MapTests
         Assert.True(ScreenController.instance.IsTop<BankScreen>());
         Assert.Equal("GetKristi", BankScreen.Transition);
         ScreenController.instance.PopScreen();
+        Engine.Step(3); // the screen is shown again: its car list is made again
 
-        var select = ScreenController.instance.GetScreen<SecondCarSelect>();
-        select.availableCars.SelectCar("sedan_t3", 1);
+        Click("SecondCarSelect/availableCars/sedan_t3");
         Assert.True(Find("SecondCarSelect/buyCarGroup").activeSelf);
         Assert.Equal("120", Text("SecondCarSelect/price"));
-        Assert.Equal("9600$", Text("SecondCarSelect/saveOnUpgradesLabed"));
+        Assert.Equal("24000$", Text("SecondCarSelect/saveOnUpgradesLabed"));
         Click("SecondCarSelect/buyCarGroup/buyButton");
         Assert.Equal("EstafetaBuyCar", BankScreen.Transition);
         ScreenController.instance.PopScreen();
+        Engine.Step(3);
 
         Money.AddIt(new Money(0, 50));
-        select.availableCars.SelectCar("muscle_v8", -1);
+        Click("SecondCarSelect/availableCars/muscle_v8");
         Click("SecondCarSelect/buyRaceGroup/oneRaceButton");
         Assert.Equal(30, (int)Settings.Instance.UpdateAndGetFund().premium);
         Assert.True(Find("SecondCarSelect/raceGroup").activeSelf);
@@ -363,7 +365,6 @@ public class MapTests
     public void ATournamentStartsWithATicketOrFromTheBarForPremium()
     {
         var map = OpenMap(login: true);
-        Assert.True(Until(() => Championship.Instance.Started && Championship.Instance.TicketsCount == 3));
         Select("TournamentPin");
         Assert.Equal("Championship ends in:", map.tournamentBar.descriptionLabel.text);
         Assert.False(map.tournamentBar.payRaceGroup.activeSelf);

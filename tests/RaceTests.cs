@@ -10,7 +10,7 @@ using Xunit;
 public class RaceTests
 {
     // The race scene of a level, with a new profile and the store as the connect scene leaves them.
-    static LevelData LoadRace(string levelName)
+    internal static LevelData LoadRace(string levelName)
     {
         return LoadRace(() =>
         {
@@ -45,11 +45,7 @@ public class RaceTests
         TestServer.Start(); // the settings that point every service at the server stand-in
         Engine.SceneBuilder = Player.Scenes.Build;
         Engine.PrefabBuilder = Player.Scenes.Prefab;
-        var shop = new GameObject("Shop");
-        shop.SetActive(false);
-        shop.AddComponent<ShopDescription>();
-        Engine.FillPlaceholders(shop);
-        shop.SetActive(true);
+        Player.Scenes.Shop().SetActive(true);
 
         LevelData level = makeLevel();
         Settings.Instance.levelData = level;
@@ -75,7 +71,7 @@ public class RaceTests
     }
 
     // A frame to see the HUD as it is now, then the press.
-    static void Press(string button, bool pressed)
+    internal static void Press(string button, bool pressed)
     {
         Engine.Step();
         Hud("HudParts/" + button).SendMessage("OnPress", pressed);
@@ -88,7 +84,7 @@ public class RaceTests
         Engine.Step();
     }
 
-    static bool Stage<T>() where T : StageBase
+    internal static bool Stage<T>() where T : StageBase
     {
         return StagesManager.CurrentStages().Exists(s => s is T);
     }
@@ -287,7 +283,6 @@ public class RaceTests
         Assert.True(Engine.RunUntil(Stage<RaceStage>, 10f));
         Engine.Step();
 
-        System.IO.File.WriteAllText("/tmp/dbg.txt", Car("player").GetComponent<FakeCarPhysic>().wheelTerm + " " + Car("player").pelvaLix.accelerate + " " + Count("WheelBurned"));
         Assert.True(Car("player").GetComponent<FakeCarPhysic>().wheelTerm >= 0.5f);
         Assert.Equal(1, Count("WheelBurned"));
         Assert.NotEqual(MenuTips.TipType.WheelHeating, Tip());

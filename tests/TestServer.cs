@@ -42,7 +42,7 @@ static class TestServer
     }
 
     // Every port in the settings (URLs on 127.0.0.1 and *Port fields) moved to a free one, the same port to the same one;
-    // the other files (tables) copied as they are.
+    // the other files as they are.
     static void CopyWithFreePorts(string from, string to)
     {
         Dictionary<string, string> ports = new Dictionary<string, string>();
@@ -50,10 +50,13 @@ static class TestServer
         {
             string target = Path.Combine(to, file.Substring(from.Length + 1));
             Directory.CreateDirectory(Path.GetDirectoryName(target));
-            if (file.EndsWith(".json"))
-                File.WriteAllText(target, Regex.Replace(File.ReadAllText(file), @"(127\.0\.0\.1:|Port"":\s*)(\d+)", m => m.Groups[1].Value + FreePort(ports, m.Groups[2].Value)));
-            else
+            if (!file.EndsWith(".json"))
+            {
                 File.Copy(file, target);
+                continue;
+            }
+            string text = Regex.Replace(File.ReadAllText(file), @"(127\.0\.0\.1:|Port"":\s*)(\d+)", m => m.Groups[1].Value + FreePort(ports, m.Groups[2].Value));
+            File.WriteAllText(target, text);
         }
     }
 

@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The cars a menu lists, with one of them selected. A new list keeps the selected car when it is
-/// still listed, and selects the first car otherwise.
+/// still listed, and selects the first car otherwise. Each listed car is an item to click, named
+/// after the car: a click selects it, then tells onClick.
 /// </summary>
 public class CarList : MonoBehaviour {
     public class CarData {
@@ -20,8 +22,7 @@ public class CarList : MonoBehaviour {
             this.name = name;
         }
 
-        public CarData(string name, int presetId) {
-            this.name = name;
+        public CarData(string name, int presetId) : this(name) {
             this.presetId = presetId;
         }
 
@@ -48,17 +49,23 @@ public class CarList : MonoBehaviour {
         }
     }
 
-    List<CarData> _cars = new List<CarData>();
-
+    public event Action onClick;
     /// <summary>
-    /// Run when SelectCar chooses another car.
+    /// Run whenever another car gets selected.
     /// </summary>
     public List<EventDelegate> selectedCarDelegates = new List<EventDelegate>();
-
+    /// <summary>
+    /// Set when the list was left for the shop, so coming back keeps the list where it was.
+    /// </summary>
+    [NonSerialized]
+    public bool clickedOnShop;
     /// <summary>
     /// The caller's order is kept, as its indices mean something to it.
     /// </summary>
     public bool doNotSort;
+
+    List<CarData> _cars = new List<CarData>();
+    CarData _currentCar;
 
     public List<CarData> cars {
         get { return _cars; }
@@ -66,10 +73,20 @@ public class CarList : MonoBehaviour {
             var selected = currentCar == null ? null : value.Find(c => c.name == currentCar.name);
             _cars = value;
             currentCar = selected ?? (value.Count > 0 ? value[0] : null);
+            ShowItems();
         }
     }
 
-    public CarData currentCar { get; private set; }
+    public CarData currentCar {
+        get { return _currentCar; }
+        private set {
+            if (value == _currentCar) {
+                return;
+            }
+            _currentCar = value;
+            EventDelegate.Execute(selectedCarDelegates);
+        }
+    }
 
     public int currentIdx {
         get { return _cars.IndexOf(currentCar); }
@@ -86,14 +103,12 @@ public class CarList : MonoBehaviour {
     }
 
     /// <summary>
-    /// The car of that name and paint preset (any preset for -1); the selection stays when none is
-    /// listed.
+    /// As SelectCar, and the selected car takes the preset unless it is negative.
     /// </summary>
     public void SelectCar(string carName, int presetId) {
-        var car = _cars.Find(c => c.name == carName && (presetId < 0 || c.presetId == presetId));
-        if (car != null && car != currentCar) {
-            currentCar = car;
-            EventDelegate.Execute(selectedCarDelegates);
+        SelectCar(carName);
+        if (presetId >= 0 && currentCar != null && currentCar.name == carName) {
+            currentCar.presetId = presetId;
         }
     }
 
@@ -101,6 +116,7 @@ public class CarList : MonoBehaviour {
         var car = _cars[from];
         _cars.RemoveAt(from);
         _cars.Insert(to, car);
+        ShowItems();
     }
 
     public void SetPaintIdx(int idx) {
@@ -109,5 +125,26 @@ public class CarList : MonoBehaviour {
         }
         currentCar.presetIdx = idx;
         currentCar.presetId = currentCar.paintData.Presets[idx].Id;
+    }
+
+    void ShowItems() {
+        foreach (Transform item in transform) {
+            Destroy(item.gameObject);
+        }
+        foreach (var car in _cars) {
+            var item = new GameObject(car.name);
+            item.transform.SetParent(transform, false);
+            item.AddComponent<UILabel>().text = car.info.fullName;
+            item.AddComponent<BoxCollider>();
+            var clicked = car;
+            item.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => OnItemClick(clicked)));
+        }
+    }
+
+    void OnItemClick(CarData car) {
+        currentCar = car;
+        if (onClick != null) {
+            onClick();
+        }
     }
 }

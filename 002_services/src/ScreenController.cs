@@ -17,6 +17,7 @@ public class ScreenController : MonoBehaviour
         ShopBuyRace,
         ShopBuyStreet,
         ShopBuyWithBlueprintsOnly,
+        OfferUpgradeCarLikeBestCar,
         GetKristi,
         EstafetaBuyCar,
         BuyTournamentFromBar,
@@ -214,13 +215,15 @@ public class ScreenController : MonoBehaviour
     }
 
     /// <summary>
-    /// destroyPrevScreen takes the screen's earlier place in the stack away, so it comes back on top.
+    /// The current screen stays in the stack under the new one; transition is the screens' animation,
+    /// which this build does not play. destroyPrevScreen takes the screen's earlier place in the
+    /// stack away, so it comes back on top.
     /// </summary>
     public T PushScreen<T>(bool transition = true, bool showInAdvance = false, bool destroyPrevScreen = false) where T : IScreen
     {
         T screen = GetScreen<T>();
         if (screen != null)
-            Push(screen, transition, showInAdvance, false, destroyPrevScreen);
+            Push(screen, true, showInAdvance, false, destroyPrevScreen);
         return screen;
     }
 
@@ -345,7 +348,16 @@ public class ScreenController : MonoBehaviour
     /// </summary>
     public void ShowBank(Transition2Bank transition, Money price)
     {
-        BankScreen.Transition = transition.ToString();
+        ShowBank(transition.ToString(), price.premium > 0 ? Money.Type.Premium : Money.Type.Common);
+    }
+
+    /// <summary>
+    /// The bank shows the packs of the money type asked for.
+    /// </summary>
+    public void ShowBank(string transition, Money.Type type)
+    {
+        BankScreen.Transition = transition;
+        GetScreen<BankScreen>().moneyType = type;
         PushScreen<BankScreen>(true);
     }
 }
