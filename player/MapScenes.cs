@@ -144,11 +144,11 @@ namespace Player
             screen.playerCars.text = "{0} & {1}";
             screen.opponentCars.text = "{0} & {1}";
             screen.precache.installUpgrades = UpgradeData2.UpgradeGrade.Silver;
-            screen.precache.cache.Add(Precached("hatch_s1", 2.5f, 12.4f, 19.2f));
-            screen.precache.cache.Add(Precached("coupe_s2", 3.2f, 11.6f, 17.9f));
-            screen.precache.cache.Add(Precached("sedan_t3", 4.4f, 10.5f, 16.2f));
+            screen.precache.cache.Add(Precached("hatch_s1", 2.05f, 10.45f, 16.18f));
+            screen.precache.cache.Add(Precached("coupe_s2", 2.45f, 10.05f, 15.58f));
+            screen.precache.cache.Add(Precached("sedan_t3", 3.25f, 9.25f, 14.38f));
             screen.kristiPrecache.installUpgrades = UpgradeData2.UpgradeGrade.Race;
-            screen.kristiPrecache.cache.Add(Precached("muscle_v8", 5.6f, 9.6f, 14.8f));
+            screen.kristiPrecache.cache.Add(Precached("muscle_v8", 4.95f, 8.03f, 12.55f));
         }
 
         static CarInfoPrecache.Item Precached(string car, float rating, params float[] times)

@@ -77,14 +77,6 @@ public class MapTests : IDisposable
         Settings.Instance.profile.Stats[level] = new NetworkModel.LevelStats { LevelName = level, IsWon = true, WinCount = wins };
     }
 
-    static NetworkModel.Car Car(string model)
-    {
-        var car = new NetworkModel.Car { Model = model, Upgrades = new NetworkModel.Upgrades(), DragTimes = new System.Collections.Generic.List<NetworkModel.DragTime>() };
-        foreach (var time in new[] { 11.5, 17.5 })
-            car.DragTimes.Add(new NetworkModel.DragTime { TypeTime = new System.Collections.Generic.List<double> { time } });
-        return car;
-    }
-
     static GameObject Find(string path)
     {
         return ScreenController.instance.transform.Find(path).gameObject;
@@ -290,9 +282,7 @@ public class MapTests : IDisposable
         var map = OpenMap(p =>
         {
             Won("Chapter1_1");
-            p.Cars.Clear();
-            p.Cars.Add(Car("hatch_s1"));
-            p.Cars.Add(Car("coupe_s2"));
+            Settings.Instance.AddCar("coupe_s2", 0);
         });
         int gas = InfoCarData.instance.gasData.GetAmountInt();
         Select("StoryPin");
@@ -304,7 +294,8 @@ public class MapTests : IDisposable
         Assert.Equal("Monty & Justin Carr", Text("SecondCarSelect/opponentCars"));
         Assert.Equal("Hatch S1", Text("SecondCarSelect/playerCar1Icon/carName"));
         Assert.Equal("Coupe S2", Text("SecondCarSelect/playerCar2Icon/carName"));
-        // 17.5 + 17.5 against 16 + 17.5: the opponents are faster.
+        // The cars' quarter-mile times by their ratings, 17.75 + 16.78, against 16 + 17.5: the opponents
+        // are faster.
         Assert.True(Find("SecondCarSelect/Extreme").activeSelf);
         Assert.False(Find("SecondCarSelect/Easy").activeSelf);
         Assert.True(Find("SecondCarSelect/raceGroup").activeSelf);
@@ -322,12 +313,7 @@ public class MapTests : IDisposable
     [Fact]
     public void WithOneCarTheRentalCarIsPaidForOneRace()
     {
-        OpenMap(p =>
-        {
-            Won("Chapter1_1");
-            p.Cars.Clear();
-            p.Cars.Add(Car("hatch_s1"));
-        });
+        OpenMap(p => Won("Chapter1_1"));
         Select("StoryPin");
         Click("MapScreen/raceButton");
         Engine.Step(3);
@@ -355,6 +341,7 @@ public class MapTests : IDisposable
         Click("SecondCarSelect/buyRaceGroup/oneRaceButton");
         Assert.Equal(30, (int)Settings.Instance.UpdateAndGetFund().premium);
         Assert.True(Find("SecondCarSelect/raceGroup").activeSelf);
+        Assert.True(Find("SecondCarSelect/Easy").activeSelf); // 17.75 + 12.55 against 33.5
         Click("SecondCarSelect/raceGroup/raceButton");
         LoadsRace("Chapter1_2");
         Assert.Equal("muscle_v8", Settings.Instance.levelData.playerData[1].car);

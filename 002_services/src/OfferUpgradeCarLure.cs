@@ -90,7 +90,7 @@ public class OfferUpgradeCarLure {
     void Give(OfferData offer, UpgradeData2.UpgradeList mods) {
         var car = Settings.Instance.GetMyCar(offer.CarName);
         car.Upgrades = mods.ToNetworkModel();
-        car.Rating = CarRating.GetRating(car.Model, mods);
+        Settings.SetRating(car, CarRating.GetRating(car.Model, mods));
         addMoney.AddIt();
         Settings.Instance.SaveProfile();
         Updated();

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Opponents' ratings (Resources/Opponents): for each race distance, as a car's DragTimes index, the
-/// ratings of a few times; a time between two of them gets a rating between theirs.
+/// Ratings and race times (Resources/Opponents): for each race distance, as a car's DragTimes index, the
+/// ratings of a few times; a time between two of them gets a rating between theirs, and the other way
+/// round.
 /// </summary>
 public class Opponents : ScriptableObject
 {
@@ -48,5 +49,22 @@ public class Opponents : ScriptableObject
                 return Mathf.Lerp(d.ratings[i - 1], d.ratings[i], (d.times[i - 1] - time) / (d.times[i - 1] - d.times[i]));
         }
         return d.ratings[last];
+    }
+
+    /// <summary>
+    /// The time of a car of that rating over the distance.
+    /// </summary>
+    public float GetTime(int distance, float rating)
+    {
+        var d = distances[distance];
+        int last = d.times.Count - 1;
+        if (rating <= d.ratings[0])
+            return d.times[0];
+        for (int i = 1; i <= last; i++)
+        {
+            if (rating <= d.ratings[i])
+                return Mathf.Lerp(d.times[i - 1], d.times[i], (rating - d.ratings[i - 1]) / (d.ratings[i] - d.ratings[i - 1]));
+        }
+        return d.times[last];
     }
 }

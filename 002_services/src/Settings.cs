@@ -165,8 +165,7 @@ public class Settings : MonoBehaviour
         foreach (UpgradeData2.UpgradeCategory category in Enum.GetValues(typeof(UpgradeData2.UpgradeCategory)))
             upgrades[category] = installUpgrades;
         car.Upgrades = upgrades.ToNetworkModel();
-        car.Rating = CarRating.GetRating(model, upgrades);
-        car.DragTimes = new List<DragTime>();
+        SetRating(car, CarRating.GetRating(model, upgrades));
         return car;
     }
 
@@ -177,6 +176,8 @@ public class Settings : MonoBehaviour
     public static Profile ConvertProfile(Profile p)
     {
         if (p.Cars == null) p.Cars = new List<Car>();
+        foreach (Car car in p.Cars)
+            if (car.DragTimes == null || car.DragTimes.Count == 0) SetRating(car, (float)car.Rating);
         if (p.ProgressEvents == null) p.ProgressEvents = new ProgressEvents();
         ProgressEvents pe = p.ProgressEvents;
         if (pe.Tutorial == null) pe.Tutorial = new List<int>();
@@ -353,7 +354,7 @@ public class Settings : MonoBehaviour
         Car car = GetMyCar(model);
         car.Upgrades.RaceMod = true;
         car.PaintId = presetId;
-        car.Rating = CarRating.GetRating(model, new UpgradeData2.UpgradeList(car.Upgrades));
+        SetRating(car, CarRating.GetRating(model, new UpgradeData2.UpgradeList(car.Upgrades)));
         if (OnUpgradeCarToRace != null)
             OnUpgradeCarToRace(model);
     }
@@ -371,10 +372,21 @@ public class Settings : MonoBehaviour
     {
         IsRatingUpdating = true;
         yield return new WaitForSeconds(delay);
-        car.Rating = rating;
+        SetRating(car, rating);
         IsRatingUpdating = false;
         if (save)
             SaveProfile();
+    }
+
+    /// <summary>
+    /// A car's rating, and its drag times over each distance: those a car of that rating runs.
+    /// </summary>
+    public static void SetRating(Car car, float rating)
+    {
+        car.Rating = rating;
+        car.DragTimes = new List<DragTime>();
+        for (int distance = 0; distance < Opponents.Instance.distances.Count; distance++)
+            car.DragTimes.Add(new DragTime { TypeTime = new List<double> { Opponents.Instance.GetTime(distance, rating) } });
     }
 
     public void AddUpgradeCard(InfoCarData.CarClass carClass, UpgradeData2.UpgradeCategory category, UpgradeData2.UpgradeGrade grade)
