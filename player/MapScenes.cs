@@ -56,8 +56,9 @@ namespace Player
             return new LevelData.OpponentCar("opponent", car, driver) { Time = time };
         }
 
-        // The championship client, at the server stand-in's address; its tournament is the career's. It
-        // comes with the garage, after the login's cloud save is settled, and lasts from the first one on.
+        // The championship client, at the server stand-in's address; its tournament is the career's. It is
+        // in the scenes after the login's cloud save is settled (a race, the garage), before the screens
+        // that read it; the first one lasts, a later scene's copy stays off.
         static void Championship(Career career)
         {
             var championship = Root("Championship", typeof(global::Championship)).GetComponent<global::Championship>();

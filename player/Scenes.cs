@@ -50,6 +50,7 @@ namespace Player
                 case "Tutorial":
                 case "Drag":
                     Camera().AddComponent<PostProcessor>();
+                    Championship(global::Career.instance);
                     var ui = Root("UIRoot", typeof(ScreenController));
                     ui.GetComponent<ScreenController>().startScreen = "HudParts";
                     // The info desk comes through its link, as the Tricolor one.
@@ -60,12 +61,12 @@ namespace Player
                     break;
                 case "Garage":
                     Camera().AddComponent<ScreenFade>();
+                    Championship(global::Career.instance);
                     // The info desk starts before the screens, so it sees the first one pushed.
                     var garageUi = Root("UIRoot");
                     InfoDesk(Child(garageUi, "CarInfoDesk"));
                     garageUi.AddComponent<ScreenController>().startScreen = "GarageMenu";
                     SecondCarSelect(garageUi);
-                    Championship(global::Career.instance);
                     Garage();
                     break;
                 default:
