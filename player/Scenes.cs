@@ -10,7 +10,7 @@ namespace Player
 {
     public static partial class Scenes
     {
-        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage", "download", "ODR", "Start" };
+        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage", "download", "ODR", "Start", "Drag" };
         static readonly List<GameObject> roots = new List<GameObject>();
 
         // Builds the named scene's root objects: inactive, placeholders filled, then activated.
@@ -48,7 +48,9 @@ namespace Player
                     Camera();
                     break;
                 case "Tutorial":
+                case "Drag":
                     Camera().AddComponent<PostProcessor>();
+                    Championship(global::Career.instance);
                     var ui = Root("UIRoot", typeof(ScreenController));
                     ui.GetComponent<ScreenController>().startScreen = "HudParts";
                     // The info desk comes through its link, as the Tricolor one.
@@ -59,6 +61,7 @@ namespace Player
                     break;
                 case "Garage":
                     Camera().AddComponent<ScreenFade>();
+                    Championship(global::Career.instance);
                     // The info desk starts before the screens, so it sees the first one pushed.
                     var garageUi = Root("UIRoot");
                     InfoDesk(Child(garageUi, "CarInfoDesk"));
@@ -74,6 +77,7 @@ namespace Player
                     var exit = Child(garageUi, "Customisation_exit_popup", typeof(IScreen));
                     exit.SetActive(false);
                     Child(exit, "leaveButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>().onClick.Add(new EventDelegate(() => ScreenController.instance.PopScreen(2)));
+                    SecondCarSelect(garageUi);
                     break;
                 default:
                     return false;
@@ -172,6 +176,9 @@ namespace Player
                 case "Customisation_decals_select":
                     DecalSelection(prefab);
                     return prefab;
+                case "MapScreen":
+                    MapScreen(prefab);
+                    return prefab;
                 default:
                     return null;
             }
@@ -198,6 +205,7 @@ namespace Player
             Set(career.AddComponent<TutorialCustomization>(), "completedLevel", level);
             Engine.FillPlaceholders(career);
             level.levelsSequence = null; // the first tutorial is in no sequence
+            MapChapter(career.GetComponent<Career>());
             return career;
         }
 
@@ -262,8 +270,8 @@ namespace Player
             Button(info.optionsButton.gameObject, ActionButton.ActionType.PushScreen, "OptionsScreen");
         }
 
-        // The garage's buttons: the car list, the shop, the upgrades, the customization, and the upgrade
-        // offer's button while it runs; a screen of the scene, showing the scene's car.
+        // The garage's buttons: the car list, the shop, the upgrades, the customization, the race (the map),
+        // and the upgrade offer's button while it runs; a screen of the scene, showing the scene's car.
         static void GarageMenu(GameObject menu, CarShower carShower)
         {
             var garage = menu.AddComponent<global::GarageMenu>();
@@ -277,6 +285,7 @@ namespace Player
             Button(menu.transform.Find("shopButton").gameObject, ActionButton.ActionType.PushScreen, "ShopMenu");
             Button(menu.transform.Find("upgradeButton").gameObject, ActionButton.ActionType.PushScreen, "UpgradeScreen");
             Button(garage.customButton.gameObject, ActionButton.ActionType.PushScreen, "CustomizationMainScreen");
+            Button(Child(menu, "raceButton", typeof(UIButton)), ActionButton.ActionType.PushScreen, "MapScreen");
             lure.button.gameObject.AddComponent<BoxCollider>();
         }
 

@@ -18,7 +18,7 @@ static class InGame
         Engine.Paced = true;
         TestServer.Start();
         Engine.SceneBuilder = Player.Scenes.Build;
-        Engine.PrefabBuilder = path => path == "MapScreen" ? MapScreen() : Player.Scenes.Prefab(path);
+        Engine.PrefabBuilder = Player.Scenes.Prefab;
         if (!restart)
         {
             Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
@@ -32,30 +32,6 @@ static class InGame
         Engine.Step();
         NewShopChecksPurchases();
         Assert.True(Engine.RunUntil(() => GarageInitializer.Instance && ScreenController.instance && ScreenController.instance.IsTop<GarageMenu>(), 15f));
-    }
-
-    // The map as a purchase reads it: the story pin of the first chapter, whose level's stats count the
-    // money spent in the store.
-    static GameObject MapScreen()
-    {
-        var screen = Engine.NewPrefab("MapScreen");
-        var selector = Child<MapSelector>(screen, "mapSelector");
-        screen.AddComponent<MapScreen>().mapSelector = selector;
-        var map = Child<MapLevelSelector>(selector.gameObject, "Chapter1");
-        selector.maps.Add(map);
-        var pin = Child<MapPin>(map.gameObject, "Story");
-        pin.gameMode = MapPin.GameMode.Story;
-        map.pins.Add(pin);
-        pin.levels = Child<LevelsSequence>(pin.gameObject, "StoryChapter1");
-        pin.levels.levelsSequence.Add(Child<LevelData>(pin.levels.gameObject, "Chapter1_1"));
-        return screen;
-    }
-
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        var go = Engine.NewPrefab(name);
-        go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<T>();
     }
 
     // ShopDescription keeps the store it made in statics, as one run of the game does, and only the first

@@ -13,6 +13,10 @@ public class CarList : MonoBehaviour {
         public int presetId;
         public int racePresetId;
         public int presetIdx;
+        /// <summary>
+        /// The rating shown for a car the list does not rate itself (a shop or a rented car).
+        /// </summary>
+        public float forcedRating;
 
         public CarData(string name) {
             this.name = name;
@@ -20,6 +24,10 @@ public class CarList : MonoBehaviour {
 
         public CarData(string name, int presetId) : this(name) {
             this.presetId = presetId;
+        }
+
+        public bool SameCar(string carName, int carPresetId) {
+            return name == carName && presetId == carPresetId;
         }
 
         public InfoCarData.CarInfo info {
@@ -51,6 +59,10 @@ public class CarList : MonoBehaviour {
     /// </summary>
     [NonSerialized]
     public bool clickedOnShop;
+    /// <summary>
+    /// The caller's order is kept, as its indices mean something to it.
+    /// </summary>
+    public bool doNotSort;
 
     List<CarData> _cars = new List<CarData>();
     CarData _currentCar;
@@ -76,6 +88,10 @@ public class CarList : MonoBehaviour {
         }
     }
 
+    public int currentIdx {
+        get { return _cars.IndexOf(currentCar); }
+    }
+
     /// <summary>
     /// Keeps the selection when no listed car has that name.
     /// </summary>
@@ -94,6 +110,13 @@ public class CarList : MonoBehaviour {
         if (presetId >= 0 && currentCar != null && currentCar.name == carName) {
             currentCar.presetId = presetId;
         }
+    }
+
+    public void MoveCar(int from, int to) {
+        var car = _cars[from];
+        _cars.RemoveAt(from);
+        _cars.Insert(to, car);
+        ShowItems();
     }
 
     public void SetPaintIdx(int idx) {

@@ -20,6 +20,9 @@ public class ScreenController : MonoBehaviour
         OfferUpgradeCarLikeBestCar,
         CustomizationStock,
         CustomizationDecals,
+        GetKristi,
+        EstafetaBuyCar,
+        BuyTournamentFromBar,
     }
 
     /// <summary>

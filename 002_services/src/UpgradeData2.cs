@@ -79,6 +79,17 @@ public static class UpgradeData2 {
             return this[category] == grade ? 1 : 0;
         }
 
+        /// <summary>
+        /// Upgrades with a part of the grade in every category.
+        /// </summary>
+        public static NetworkModel.Upgrades CreateUpgrades(UpgradeGrade grade) {
+            var list = new UpgradeList();
+            for (int i = 0; i < list.grades.Length; i++) {
+                list.grades[i] = grade;
+            }
+            return list.ToNetworkModel();
+        }
+
         public NetworkModel.Upgrades ToNetworkModel() {
             var upgrades = new NetworkModel.Upgrades();
             upgrades.RaceMod = raceMod;
@@ -96,6 +107,12 @@ public static class UpgradeData2 {
     public static void ReloadTables() {
         boosterData = new Table(Xml2Table.LoadXmlFromAsset(Resources.Load<TextAsset>("UpgradeTables/Boosters")));
         partsData = new Table(Xml2Table.LoadXmlFromAsset(Resources.Load<TextAsset>("UpgradeTables/Parts")));
+    }
+
+    public static void CheckLoaded() {
+        if (boosterData == null) {
+            ReloadTables();
+        }
     }
 
     /// <summary>
@@ -123,5 +140,12 @@ public static class UpgradeData2 {
             }
         }
         return new Money(Mathf.RoundToInt(price), 0);
+    }
+
+    /// <summary>
+    /// What installing the parts of upgrades on the car costs.
+    /// </summary>
+    public static Money GetPartsInstallPrice(NetworkModel.Upgrades upgrades, string carName, bool raceMod) {
+        return GetPartsInstallPriceFull(new UpgradeList(upgrades), carName, raceMod);
     }
 }
