@@ -27,6 +27,7 @@ namespace Player
             var data = tournament.gameObject.AddComponent<TournamentData>();
             data.tournamentLevel = Level(tournament, "Underground1_1", LevelData.Difficulty.Hard, 0f, Opponent("coupe_s2", 16.5f, "UNDERGROUND"));
             data.winsToPass = 3;
+            LessonChapters(careerData);
         }
 
         static LevelsSequence Sequence(Career career, string name, LevelsSequence.RaceEventMode mode)
@@ -110,6 +111,7 @@ namespace Player
             map.tournamentBar.payRaceGroup = pay;
             map.tournamentBar.raceBuyButton = Child(pay, "raceBuyButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
             map.tournamentBar.racePriceLabel = Child(pay, "racePriceLabel", typeof(UILabel)).GetComponent<UILabel>();
+            LessonMap(map, page);
             Engine.FillPlaceholders(screen);
             Engine.FillPlaceholders(screen); // the timers' labels
             foreach (var part in locked.transform.Cast<Transform>().ToArray())

@@ -180,7 +180,7 @@ namespace Player
                     MapScreen(prefab);
                     return prefab;
                 default:
-                    return null;
+                    return LessonPrefab(prefab, path) ? prefab : null;
             }
         }
 
@@ -206,6 +206,7 @@ namespace Player
             Engine.FillPlaceholders(career);
             level.levelsSequence = null; // the first tutorial is in no sequence
             MapChapter(career.GetComponent<Career>());
+            Lessons(career);
             return career;
         }
 

@@ -152,6 +152,22 @@ public class LevelData : MonoBehaviour
     }
 
     /// <summary>
+    /// How hard the race is for the current car: its quarter-mile time (as the team race reads it)
+    /// against the fastest opponent's, by the margins of LevelDataCommon.
+    /// </summary>
+    public RaceDifficulty GetRaceDifficulty()
+    {
+        float time = (float)Settings.Instance.currentCar.DragTimes[1].TypeTime[0];
+        float opponentTime = CurrentRaceBaseTime();
+        LevelDataCommon.DifficultyInfo margin = LevelDataCommon.Instance.Get(RaceType.Drag, RaceDistance);
+        if (time + margin.to < opponentTime)
+            return RaceDifficulty.Easy;
+        if (time + margin.from < opponentTime)
+            return RaceDifficulty.Hard;
+        return RaceDifficulty.Extreme;
+    }
+
+    /// <summary>
     /// A race of this level ended: a win counts in the profile's stats and pays the prize. The
     /// profile is saved.
     /// </summary>

@@ -15,6 +15,11 @@ public class MapScreen : IScreen
     public MapSelector mapSelector;
     public UIButton raceButton;
     public TournamentBar tournamentBar;
+    public MapPinBlackMarket blackMarketPin;
+    /// <summary>
+    /// The slalom's difficulty: the first toggle races its easy level, the next ones harder.
+    /// </summary>
+    public ToggleSelector difficultySelector;
 
     public MapPin currentPin
     {
@@ -51,9 +56,12 @@ public class MapScreen : IScreen
         tournamentBar.UpdateBar(raceButton);
     }
 
+    /// <summary>
+    /// The upgrade shop's pin opens its shop, not a race.
+    /// </summary>
     bool CanRace(MapPin pin)
     {
-        return pin != null && pin.isAvailable && !pin.isLocked && !pin.isCompleted && carClassCheck;
+        return pin != null && pin.gameMode != MapPin.GameMode.UpgradeShop && pin.isAvailable && !pin.isLocked && !pin.isCompleted && carClassCheck;
     }
 
     /// <summary>
@@ -67,11 +75,12 @@ public class MapScreen : IScreen
 
         if (pin.gameMode == MapPin.GameMode.Tournament)
         {
-            StartTournament(false);
+            ScreenController.instance.PushScreen<UndergroundScreen>();
             return;
         }
 
-        var level = pin.levels.LastAvailableLevel(LevelData.Difficulty.Nothing);
+        var difficulty = pin.gameMode == MapPin.GameMode.Slalom ? (LevelData.Difficulty)(difficultySelector.selected + 1) : LevelData.Difficulty.Nothing;
+        var level = pin.levels.LastAvailableLevel(difficulty);
         Settings.Instance.levelData = level;
         if (level.opponentData.Count > 1)
         {
@@ -83,20 +92,30 @@ public class MapScreen : IScreen
     }
 
     /// <summary>
-    /// Races the current map's tournament; an entry paid for takes no ticket. The tournament lives
-    /// through its race and goes when the garage loads again.
+    /// Races the current map's tournament; an entry paid for takes no ticket.
     /// </summary>
     public void StartTournament(bool paid)
     {
-        var data = mapSelector.currentMap.GetCurrentTournament();
         if (!paid)
             Championship.Instance.SendUseTickets();
+        var data = OpenTournament().tournamentData;
+        ActionButton.LoadScene(data.tournamentLevel.sceneName, data.tournamentLevel);
+    }
 
+    /// <summary>
+    /// The current map's tournament, started if none runs. It lives through its race and goes when
+    /// the garage loads again.
+    /// </summary>
+    public Tournament OpenTournament()
+    {
+        if (Tournament.current)
+            return Tournament.current;
+        var data = mapSelector.currentMap.GetCurrentTournament();
         var tournament = new GameObject(data.name).AddComponent<Tournament>();
         tournament.tournamentData = data;
         DontDestroyOnLoad(tournament.gameObject);
         GarageInitializer.destroyOnLoad.Add(tournament.gameObject);
-        ActionButton.LoadScene(data.tournamentLevel.sceneName, data.tournamentLevel);
+        return tournament;
     }
 
     public GameObject raceButtonFX;

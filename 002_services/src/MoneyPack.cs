@@ -35,6 +35,12 @@ public class MoneyPack : MonoBehaviour
         }
     }
 
+    // The currency the pack gives.
+    public Money money
+    {
+        get { return currencyType == Money.Type.Premium ? new Money(0, currencyAmount) : new Money(currencyAmount, 0); }
+    }
+
     // The store item ShopDescription made for this pack (same id as there).
     public PurchasableVirtualItem GetItem()
     {

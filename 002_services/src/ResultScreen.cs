@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -9,6 +10,7 @@ public class ResultScreen : IScreen
     [SerializeField] private UILabel timeLabel;
     [SerializeField] private UILabel prizeLabel;
     [SerializeField] private UIButton garageButton;
+    public UIButton buttonUpgrade;
 
     /// <summary>
     /// Whether the race was won.
@@ -25,9 +27,33 @@ public class ResultScreen : IScreen
     /// </summary>
     public bool isLaunch { get; private set; }
 
+    /// <summary>
+    /// The upgrade button takes clicks only while enabled.
+    /// </summary>
+    public bool enableUpgradeButton
+    {
+        get { return buttonUpgrade.isEnabled; }
+        set { buttonUpgrade.isEnabled = value; }
+    }
+
     void Awake()
     {
         garageButton.onClick.Add(new EventDelegate(() => ActionButton.LoadGarage()));
+        buttonUpgrade.onClick.Add(new EventDelegate(() =>
+        {
+            ActionButton.LoadGarage();
+            CoroutineStarter.StartCoroutine(OpenUpgrades());
+        }));
+    }
+
+    /// <summary>
+    /// The upgrades open over the garage's first screen once the garage is up.
+    /// </summary>
+    static IEnumerator OpenUpgrades()
+    {
+        while (!GarageInitializer.Instance || !ScreenController.instance || !ScreenController.instance.IsTop<GarageMenu>())
+            yield return null;
+        ScreenController.instance.PushScreen<UpgradeScreen>();
     }
 
     public void Show(bool win, float time, float prize)

@@ -185,6 +185,11 @@ public class ScreenController : MonoBehaviour
             screen.gameObject.AddComponent<ScreenInput>();
     }
 
+    public void SetScreenInputAccept(IScreen screen, bool accept)
+    {
+        screen.input.inputAccept = accept;
+    }
+
     public bool IsTop<T>() where T : IScreen
     {
         return current != null && current.GetComponent<T>() != null;

@@ -29,6 +29,21 @@ public class ToggleSelector : MonoBehaviour
     }
 
     /// <summary>
+    /// Whether the toggles take touches.
+    /// </summary>
+    public bool enableInput
+    {
+        get { return _enableInput; }
+        set
+        {
+            _enableInput = value;
+            foreach (var toggle in toggles)
+                toggle.SetInput(value);
+        }
+    }
+    private bool _enableInput = true;
+
+    /// <summary>
     /// The listener runs whenever a toggle of the selector turns on.
     /// </summary>
     public void AddListener(Action listener)

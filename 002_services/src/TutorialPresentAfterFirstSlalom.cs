@@ -46,7 +46,7 @@ public class TutorialPresentAfterFirstSlalom : TutorialBase
 
 			foreach (MoneyPackButton btn in buttons)
 			{
-				if (btn.MoneyPack.currencyType == InfoPack.Money.Common)
+				if (btn.MoneyPack.currencyType == Money.Type.Common)
 				{
 					firstPack = btn;
 					break;
