@@ -43,6 +43,7 @@ namespace Player
             present.moneyPresent = Child(career, "bankPresent", typeof(MoneyPack)).GetComponent<MoneyPack>();
             present.moneyPresent.currencyType = Money.Type.Common;
             present.moneyPresent.currencyAmount = 20000;
+            Engine.FillPlaceholders(career);
         }
 
         // The map's slalom pin with its difficulty (easy on), the upgrade shop's and the black market's pins
@@ -74,7 +75,8 @@ namespace Player
             Pin<MapPin>(chapter2, "StoryPin", MapPin.GameMode.Story, sequences[4]);
         }
 
-        // The lessons' screens; false for a prefab they do not know.
+        // The lessons' screens, their buttons and toggles with colliders (the lessons turn them off and on);
+        // false for a prefab they do not know.
         static bool LessonPrefab(GameObject prefab, string path)
         {
             switch (path)
@@ -117,6 +119,7 @@ namespace Player
                     market.ironX1Pack = Crate(prefab, "ironX1Pack", global::BlackMarketScreen.PackType.Iron, 10);
                     market.platinumX1Pack = Crate(prefab, "platinumX1Pack", global::BlackMarketScreen.PackType.Platinum, 50);
                     break;
+                case "ResultScreen":
                 case "BlackMarketRewardScreen":
                 case "BlackMarketWinPopUp":
                     prefab.AddComponent(Type.GetType(path + ", Assembly-CSharp"));

@@ -548,10 +548,12 @@ namespace Player
             return pack;
         }
 
-        // The bank's templates: a money pack button with its labels, a product button that is its own label.
+        // The bank's templates: a money pack button with its labels, a product button that is its own label;
+        // its opening animation.
         static void BankScreen(GameObject screen)
         {
             screen.AddComponent<global::BankScreen>();
+            screen.AddComponent<Animation>();
             Engine.FillPlaceholders(screen);
             Engine.FillPlaceholders(screen);
             screen.transform.Find("packButton").gameObject.AddComponent<BoxCollider>();

@@ -358,6 +358,8 @@ public class MapTests : IDisposable
 
         var refresh = Championship.Instance.TicketRefreshTime;
         Click("MapScreen/raceButton");
+        Click("UndergroundScreen/raceButton");
+        Click("UndergroundVsScreen/raceButton");
         LoadsRace("Underground1_1");
         Assert.Equal("Underground1", Tournament.current.name);
         Assert.True(Until(() => Championship.Instance.TicketRefreshTime != refresh));

@@ -95,7 +95,7 @@ public class RaceTests
     }
 
     // Gas held, the launch at the start signal (or in the stage given) and each gear up from the perfect window on.
-    static void DriveWell(Func<bool> launchStage = null)
+    internal static void DriveWell(Func<bool> launchStage = null)
     {
         Press("GAS", true);
         Assert.True(Engine.RunUntil(launchStage ?? Stage<RaceStage>, 10f));
@@ -109,7 +109,7 @@ public class RaceTests
         }, 30f));
     }
 
-    static string Result()
+    internal static string Result()
     {
         Assert.True(Engine.RunUntil(() => ScreenController.instance.ScreenInStack<ResultScreen>(), 40f));
         return Hud("ResultScreen/resultLabel").GetComponent<UILabel>().text;

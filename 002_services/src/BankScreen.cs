@@ -27,15 +27,16 @@ public class BankScreen : IScreen
     private string _buying;
 
     /// <summary>
-    /// Setting it while the bank is open lists the packs of that money type.
+    /// Setting another type while the bank is open lists the packs of that money type.
     /// </summary>
     public Money.Type moneyType
     {
         get { return _moneyType; }
         set
         {
+            bool changed = _moneyType != value;
             _moneyType = value;
-            if (gameObject.activeInHierarchy)
+            if (changed && gameObject.activeInHierarchy)
             {
                 Fill();
             }

@@ -42,9 +42,14 @@ public class MapSelector : MultiPage
             StartCoroutine(GotoPageAfter(index, delay));
     }
 
+    /// <summary>
+    /// A swipe after a delay is the map's first swipe to a new map: once over, the map keeps its pins
+    /// as chosen again.
+    /// </summary>
     IEnumerator GotoPageAfter(int index, float delay)
     {
         yield return new WaitForSeconds(delay);
         currentIdx = index;
+        MapScreen.initialSwipe = false;
     }
 }

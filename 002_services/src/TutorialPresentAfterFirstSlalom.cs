@@ -46,7 +46,8 @@ public class TutorialPresentAfterFirstSlalom : TutorialBase
 
 			foreach (MoneyPackButton btn in buttons)
 			{
-				if (btn.MoneyPack.currencyType == Money.Type.Common)
+				// The bank's hidden template shows no pack.
+				if (btn.MoneyPack != null && btn.MoneyPack.currencyType == Money.Type.Common)
 				{
 					firstPack = btn;
 					break;
