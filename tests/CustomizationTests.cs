@@ -187,7 +187,8 @@ public class CustomizationTests : IDisposable
     [Fact]
     public void TheCustomizationLessonLeadsFromTheMapThroughPaintAndDecalsOnce()
     {
-        InGame.StartInGarage();
+        // The tournament's lesson, which also shows on the map, is through.
+        InGame.StartInGarage(prepare: () => Settings.Instance.profile.CareerData.TipsShowed.Add("UnderGround"));
         Money.AddIt(new Money(5000, 0));
         Assert.False(InGame.Find("GarageMenu/customButton").GetComponent<UIButton>().isEnabled);
         ScreenController.instance.PushScreen<MapScreen>();

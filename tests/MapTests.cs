@@ -381,9 +381,10 @@ public class MapTests : IDisposable
         Assert.Equal("BuyTournamentFromBar", BankScreen.Transition);
         ScreenController.instance.PopScreen();
         Money.AddIt(new Money(0, 50));
+        int premium = (int)Settings.Instance.UpdateAndGetFund().premium; // with the customization lesson's bonus once it came
         Click("MapScreen/tournamentBar/payRaceGroup/raceBuyButton");
         LoadsRace("Underground1_1");
-        Assert.Equal(30, (int)Settings.Instance.UpdateAndGetFund().premium);
+        Assert.Equal(premium - 20, (int)Settings.Instance.UpdateAndGetFund().premium);
         Assert.Equal(0, Championship.Instance.TicketsCount);
     }
 }
