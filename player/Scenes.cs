@@ -10,7 +10,7 @@ namespace Player
 {
     public static class Scenes
     {
-        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage" };
+        public static readonly string[] Names = { "ConnectToServer", "Loading", "Tutorial", "Garage", "Underground" };
         static readonly List<GameObject> roots = new List<GameObject>();
 
         // Builds the named scene's root objects: inactive, placeholders filled, then activated.
@@ -31,11 +31,13 @@ namespace Player
                     Camera();
                     break;
                 case "Tutorial":
+                case "Underground":
                     Camera().AddComponent<PostProcessor>();
                     var ui = Root("UIRoot", typeof(ScreenController));
                     ui.GetComponent<ScreenController>().startScreen = "HudParts";
-                    Child(ui, "CarInfoDesk", typeof(CarInfoDesk));
+                    var desk = Child(ui, "CarInfoDesk", typeof(CarInfoDesk)).GetComponent<CarInfoDesk>();
                     Engine.FillPlaceholders(ui);
+                    ChampionshipDesk(desk);
                     RaceScene();
                     break;
                 case "Garage":
@@ -72,9 +74,187 @@ namespace Player
                 case "MenuTips":
                     MenuTips(prefab);
                     return prefab;
+                case "UndergroundScreen":
+                    UndergroundScreen(prefab);
+                    return prefab;
+                case "GSResultTableScreen":
+                    ResultTable(prefab);
+                    return prefab;
+                case "GSChampionshipEndScreen":
+                    ChampionshipEnd(prefab);
+                    return prefab;
+                case "JackpotScreen":
+                    var jackpot = Child(prefab, "_jackpotLabel", typeof(UILabel), typeof(TextTweener));
+                    Set(prefab.AddComponent<JackpotScreen>(), "_jackpotLabel", jackpot.GetComponent<UILabel>());
+                    Set(prefab.GetComponent<JackpotScreen>(), "_labelTweener", jackpot.GetComponent<TextTweener>());
+                    return Popup(prefab);
+                case "GSLotteryInfoScreen":
+                    var description = Child(prefab, "descriptionLabel", typeof(UILabel)).GetComponent<UILabel>();
+                    description.text = "The lottery of the championship: {0} to win";
+                    Set(prefab.AddComponent<GSLotteryInfoScreen>(), "descriptionLabel", description);
+                    return Popup(prefab);
+                case "GSEnterAbonentIDScreen":
+                    var enter = prefab.AddComponent<GSEnterAbonentIDScreen>();
+                    foreach (var status in new[] { "okStatusGO:the code is accepted", "failStatusGO:the code is wrong", "alreadyActivatedStatusGO:the code is used already", "againButton:", "getPrizeButton:" })
+                    {
+                        var parts = status.Split(':');
+                        var go = Child(prefab, parts[0]);
+                        go.SetActive(false);
+                        if (parts[1] == "")
+                            Set(enter, parts[0], go.AddComponent<UIButton>());
+                        else
+                        {
+                            Child(go, "text", typeof(UILabel)).GetComponent<UILabel>().text = parts[1];
+                            Set(enter, parts[0], go);
+                        }
+                    }
+                    return Popup(prefab);
+                case "GSUndergroundWinScreen":
+                case "ChampionshipRulesScreen":
+                case "ChampionshipAnnounceScreen":
+                case "ChampionshipCarPopUP":
+                case "ChampionshipPersonalPrizeScreen":
+                case "GSResourcesGettingScreen":
+                case "GSVPScreen":
+                    var screen = prefab.AddComponent(Type.GetType(path + ", Assembly-CSharp"));
+                    if (path == "GSUndergroundWinScreen")
+                        WinScreen(screen);
+                    return Popup(prefab);
                 default:
                     return null;
             }
+        }
+
+        // A popup of the championship: its widgets' parts, and a button back to the screen below.
+        static GameObject Popup(GameObject screen)
+        {
+            Engine.FillPlaceholders(screen);
+            Engine.FillPlaceholders(screen);
+            Action(Child(screen, "backButton"), ActionButton.ActionType.PopScreen, null);
+            return screen;
+        }
+
+        static GameObject Action(GameObject button, ActionButton.ActionType action, string argument)
+        {
+            button.AddComponent<UIButton>();
+            var actionButton = button.AddComponent<ActionButton>();
+            actionButton.action = action;
+            actionButton.actionArgument = argument;
+            return button;
+        }
+
+        [Serializable]
+        class ServerStandIn
+        {
+            public string championshipUrl = "";
+        }
+
+        // The championship's tournament: the chapter it opens with (after the first tutorial), its race
+        // level in the Underground scene, the VP booster's price; and the championship on the career,
+        // its address the one the settings give the server stand-in.
+        static LevelsSequence Championship(GameObject career, LevelData firstTutorial)
+        {
+            var tournament = Child(career, "Underground", typeof(LevelsSequence), typeof(TournamentData), typeof(Tournament));
+            var sequence = tournament.GetComponent<LevelsSequence>();
+            sequence.mode = LevelsSequence.RaceEventMode.Underground;
+            var story = Child(career, "Story1", typeof(LevelsSequence)).GetComponent<LevelsSequence>();
+            story.levelsSequence.Add(firstTutorial);
+            sequence.requiredSequence = story;
+
+            var level = Child(tournament, "Championship1", typeof(LevelData)).GetComponent<LevelData>();
+            level.levelsSequence = sequence;
+            sequence.levelsSequence.Add(level);
+            level.sceneName = "Underground";
+            level.opponentData.Add(new LevelData.OpponentCar { car = "coupe_s2", Time = 17f });
+            level.prize = 2000f;
+            var data = tournament.GetComponent<TournamentData>();
+            data.tournamentLevel = level;
+            data.boosterPrices.Add(new TournamentData.BoosterPrice { type = BoosterData.Type.VPBooster, price = new Money(0, 5) });
+            tournament.GetComponent<Tournament>().tournamentData = data;
+            tournament.GetComponent<Tournament>().enabled = false;
+            var championship = career.AddComponent<global::Championship>();
+            championship.productionAddr = JsonUtility.FromJson<ServerStandIn>(Resources.Load<TextAsset>("ServerStandIn").text).championshipUrl;
+            championship.tournamentLevel = sequence;
+            return story;
+        }
+
+        // The race's top desk: the championship's place and its rules button.
+        static void ChampionshipDesk(CarInfoDesk desk)
+        {
+            var root = desk.transform.Find("champRoot").gameObject;
+            var place = Child(root, "place", typeof(ChampionshipTopInfoDeskPlace));
+            Engine.FillPlaceholders(place);
+            Set(desk, "champPlaces", new[] { place.GetComponent<ChampionshipTopInfoDeskPlace>() });
+            var rules = desk.transform.Find("champBtnRules").gameObject.AddComponent<ActionButton>();
+            rules.action = ActionButton.ActionType.PushScreen;
+            rules.actionArgument = "ChampionshipRulesScreen";
+        }
+
+        // The win and the lose part each with the championship's place; a button to the VP screen.
+        static void WinScreen(Component screen)
+        {
+            foreach (var part in new[] { "Win", "Lose" })
+            {
+                var root = Child(screen.gameObject, part.ToLower() + "GO");
+                Set(screen, part.ToLower() + "GO", root);
+                Set(screen, "champPlaceResult" + part, Child(root, "champPlaceResult", typeof(ChampionshipPlaceResult)).GetComponent<ChampionshipPlaceResult>());
+            }
+            Action(Child(screen.gameObject, "vpButton"), ActionButton.ActionType.PushScreen, "GSVPScreen");
+        }
+
+        // The championship's tournament screen: its tickets, car, place, the jackpot and the date; its
+        // buttons to the rules, the results, the lottery and the jackpot.
+        static void UndergroundScreen(GameObject screen)
+        {
+            screen.AddComponent<global::UndergroundScreen>();
+            Child(screen, "date", typeof(ChampionshipActualInfo));
+            var jackpot = Child(screen, "jackpot", typeof(JackpotWidget));
+            var jackpotLabel = Child(jackpot, "_jackpotLabel", typeof(UILabel), typeof(TextTweener));
+            Set(jackpot.GetComponent<JackpotWidget>(), "_jackpotLabel", jackpotLabel.GetComponent<UILabel>());
+            Set(jackpot.GetComponent<JackpotWidget>(), "_labelTweener", jackpotLabel.GetComponent<TextTweener>());
+            Child(screen, "prizePin", typeof(GSPrizePin));
+            Engine.FillPlaceholders(screen);
+            foreach (var target in new[] { "ChampionshipRulesScreen", "GSResultTableScreen", "GSLotteryInfoScreen", "JackpotScreen" })
+                Action(Child(screen, target + "Button"), ActionButton.ActionType.PushScreen, target);
+            Action(Child(screen, "backButton"), ActionButton.ActionType.PopScreen, null);
+        }
+
+        // The leaderboard: the player's rows and five rows of the top.
+        static void ResultTable(GameObject screen)
+        {
+            var table = screen.AddComponent<GSResultTableScreen>();
+            var items = new GSResultTableItem[5];
+            for (int i = 0; i < items.Length; i++)
+                items[i] = Child(screen, "item" + (i + 1), typeof(GSResultTableItem)).GetComponent<GSResultTableItem>();
+            Set(table, "items", items);
+            Set(table, "lastTournamentDatePattern", "{0} - {1}");
+            Popup(screen);
+            Engine.FillPlaceholders(screen);
+        }
+
+        // The end of a championship: three winner rows by race and one by lottery; the winner's place
+        // label holds the format of the place.
+        static void ChampionshipEnd(GameObject screen)
+        {
+            var end = screen.AddComponent<GSChampionshipEndScreen>();
+            var winnerType = typeof(GSChampionshipEndScreen).GetNestedType("WinnerInfo", System.Reflection.BindingFlags.NonPublic);
+            foreach (var list in new[] { "champWinnerList", "lotteryWinnerList" })
+            {
+                var rows = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(winnerType));
+                for (int i = 0; i < (list == "champWinnerList" ? 3 : 1); i++)
+                {
+                    var row = Activator.CreateInstance(winnerType);
+                    var go = Child(screen, list + (i + 1));
+                    Set(row, "nicknameLabel", Child(go, "nickname", typeof(UILabel)).GetComponent<UILabel>());
+                    Set(row, "prizeLabel", Child(go, "prize", typeof(UILabel)).GetComponent<UILabel>());
+                    rows.Add(row);
+                }
+                Set(end, list, rows);
+            }
+            var place = Child(screen, "champWinnerPlaceLabel", typeof(UILabel)).GetComponent<UILabel>();
+            place.text = "place {0}";
+            Set(end, "champWinnerPlaceLabel", place);
+            Popup(screen);
         }
 
         // The career: the game's progress object, whose first tutorial loads once it is active. The prefab
@@ -95,8 +275,10 @@ namespace Player
             career.AddComponent<TutorialBurnout>();
             career.AddComponent<TutorialLaunch>().blackWhitePostProcess = new PostProcessorParams { saturation = 0f };
             career.AddComponent<TutorialReactionTime>();
+            var story = Championship(career, level);
             Engine.FillPlaceholders(career);
             level.levelsSequence = null; // the first tutorial is in no sequence
+            story.requiredSequence = null;
             return career;
         }
 

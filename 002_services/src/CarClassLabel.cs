@@ -14,4 +14,18 @@ public class CarClassLabel : MonoBehaviour
         foreach (InfoCarData.CarClass c in Enum.GetValues(typeof(InfoCarData.CarClass)))
             classMap[c] = c.ToString();
     }
+
+    [SerializeField] private UILabel label;
+
+    private InfoCarData.CarClass _carClass;
+
+    public InfoCarData.CarClass carClass
+    {
+        get { return _carClass; }
+        set
+        {
+            _carClass = value;
+            label.text = classMap[value];
+        }
+    }
 }

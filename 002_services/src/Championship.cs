@@ -84,6 +84,9 @@ public class Championship : MonoBehaviour
                 Debug.LogError("Championship prize is null!!!");
             }
             Settings.Instance.SaveProfile();
+            // The player enters the running championship with the prize's boost; the status then shows it.
+            if (Instance.Status != null)
+                Instance.StartNewStage(response => Instance.Connect(false));
 
             if (OnCollectPrize != null)
             {

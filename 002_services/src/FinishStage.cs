@@ -2,7 +2,7 @@ using dependency;
 
 /// <summary>
 /// Race stage after the run: the race is decided, the level's result goes into the profile and the
-/// result screen shows it.
+/// result screen shows it; a tournament's also goes to the championship.
 /// </summary>
 public class FinishStage : StageBase
 {
@@ -16,5 +16,12 @@ public class FinishStage : StageBase
         if (level && !Race.IsTestRace())
             level.SaveResult(win);
         ScreenController.instance.PushScreen<ResultScreen>().Show(win, RaceStats.Instance.GetRaceTime("player"), win && level ? level.prize : 0f);
+        // A tournament race goes to the championship; its win screen shows over the result.
+        if (Tournament.current)
+        {
+            Tournament.current.OnRaceEnd(win);
+            GSUndergroundWinScreen.isWin = win;
+            ScreenController.instance.PushPopup<GSUndergroundWinScreen>();
+        }
     }
 }

@@ -80,6 +80,13 @@ public class InfoCarData : ScriptableObject {
         return info == null ? CarClass.Unknown : info.carClass;
     }
 
+    /// <summary>
+    /// The car's picture (its race look with race) into the widget.
+    /// </summary>
+    public static void LoadCarTextureAsync(string carID, UITexture target, bool race) {
+        target.mainTexture = Resources.Load<Texture>("CarTextures/" + carID + (race ? "_race" : ""));
+    }
+
     public static CarClass CurrentCarClass() {
         return CarClassByName(Settings.Instance.profile.CurrentCar);
     }

@@ -1,3 +1,6 @@
+using System.Collections;
+using com.cyrevex.dragracing.protocol.championship;
+
 public class MapScreen : IScreen
 {
     /// <summary>
@@ -7,4 +10,37 @@ public class MapScreen : IScreen
     public static bool initialSwipe;
 
     public MapSelector mapSelector;
+
+    private ChampionshipPrize collectedPrize;
+
+    public override void Activate()
+    {
+        base.Activate();
+        StopAllCoroutines();
+        StartCoroutine(ShowChampionshipPopups());
+    }
+
+    /// <summary>
+    /// A finished championship's result comes first, then a lottery winner's personal prize code;
+    /// otherwise the announce of the championship running.
+    /// </summary>
+    IEnumerator ShowChampionshipPopups()
+    {
+        yield return null;
+        if (GSChampionshipEndScreen.isValid)
+        {
+            collectedPrize = Championship.Instance.LastResult.Prize;
+            ScreenController.instance.PushPopup<GSChampionshipEndScreen>();
+        }
+        else if (collectedPrize != null)
+        {
+            if (collectedPrize.IsLotteryWinner)
+                ScreenController.instance.PushPopup<ChampionshipPersonalPrizeScreen>().SetCode(SessionInfo.Instance.GetPlayerId().Uuid);
+            collectedPrize = null;
+        }
+        else
+        {
+            yield return StartCoroutine(ChampionshipAnnounceManager.ShowEnumerator());
+        }
+    }
 }

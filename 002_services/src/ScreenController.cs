@@ -17,6 +17,9 @@ public class ScreenController : MonoBehaviour
         ShopBuyRace,
         ShopBuyStreet,
         ShopBuyWithBlueprintsOnly,
+        ChampionshipAddCar,
+        TournamentTTVTicket,
+        ChampionshipBooster,
     }
 
     /// <summary>

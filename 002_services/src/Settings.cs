@@ -157,7 +157,7 @@ public class Settings : MonoBehaviour
         ProgressEvents pe = p.ProgressEvents;
         if (pe.Tutorial == null) pe.Tutorial = new List<int>();
         while (pe.Tutorial.Count <= (int)GameEvents.Event.Last) pe.Tutorial.Add(0);
-        if (pe.ChampResult == null) pe.ChampResult = new ChampionshipResultInfo();
+        if (pe.ChampResult == null) pe.ChampResult = new ChampionshipResultInfo { CurrentAnnounceDay = -1 }; // no day announced yet
         if (pe.ChampResult.ChampID == null) pe.ChampResult.ChampID = new byte[0];
         if (pe.VirtualGoods == null) pe.VirtualGoods = new Dictionary<string, VirtualGood>();
         if (pe.CareerProCollectedRewards == null) pe.CareerProCollectedRewards = new Dictionary<string, bool>();

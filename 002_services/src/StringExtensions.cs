@@ -5,6 +5,11 @@ using System.Text.RegularExpressions;
 /// </summary>
 public static class StringExtensions
 {
+    public static bool IsNullOrEmpty(this string s)
+    {
+        return string.IsNullOrEmpty(s);
+    }
+
     public static bool IsEmail(this string s)
     {
         return s != null && Regex.IsMatch(s, @"^[^@\s]+@[^@\s]+\.[^@\s.]+$");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using com.cyrevex.dragracing.protocol.championship;
 using UnityEngine;
 
 /// <summary>
@@ -29,17 +30,31 @@ public class Tournament : MonoBehaviour
         /// </summary>
         public string AsString()
         {
-            List<string> running = new List<string>();
-            foreach (BoosterData.Type type in new List<BoosterData.Type>(expires.Keys))
-            {
-                if (!CheckForExpire(type))
-                    running.Add(type.ToString());
-            }
-            return string.Join(",", running.ToArray());
+            return string.Join(",", Running().ConvertAll(type => type.ToString()).ToArray());
+        }
+
+        public List<BoosterData.Type> Running()
+        {
+            return new List<BoosterData.Type>(expires.Keys).FindAll(type => !CheckForExpire(type));
         }
     }
 
     public static Tournament current;
+
+    /// <summary>
+    /// The player's victory points and place in the championship after the last tournament race.
+    /// </summary>
+    public static int vpCount;
+    public static int vpRank;
+
+    /// <summary>
+    /// The opponent of the next race is chosen for the current car.
+    /// </summary>
+    [NonSerialized]
+    public bool opponentsRedy;
+    private double opponentRating;
+    private int roundsWon;
+    private bool raceEnded;
 
     public TournamentData tournamentData;
     public static Boosters _boosters = new Boosters();
@@ -52,12 +67,86 @@ public class Tournament : MonoBehaviour
     void OnEnable()
     {
         current = this;
+        roundsWon = 0;
+        raceEnded = false;
+        opponentsRedy = false;
+        Championship.Instance.onRaceUpdate += OnRaceUpdate;
     }
 
     void OnDisable()
     {
         if (current == this)
             current = null;
+        if (Championship.NonsafeInstance)
+            Championship.NonsafeInstance.onRaceUpdate -= OnRaceUpdate;
+    }
+
+    /// <summary>
+    /// The tournament ends once the scene after its race loads.
+    /// </summary>
+    void OnLevelWasLoaded(int level)
+    {
+        if (raceEnded)
+            enabled = false;
+    }
+
+    /// <summary>
+    /// The opponent is as strong as the current car; chosen again with force.
+    /// </summary>
+    public static void PrepareOpponents(Tournament tournament, bool force)
+    {
+        if (tournament.opponentsRedy && !force)
+            return;
+        tournament.opponentRating = Settings.Instance.currentCar.Rating;
+        tournament.opponentsRedy = true;
+    }
+
+    /// <summary>
+    /// A race of the tournament: a ticket enters the championship, the championship is told the race
+    /// with the running boosters, and the tournament level's scene loads.
+    /// </summary>
+    public void StartRace()
+    {
+        PrepareOpponents(this, false);
+        Championship.Instance.SendUseTickets();
+        Championship.Instance.SetupRace(RoundPlayed(), (int)opponentRating, Settings.Instance.currentCar, boosters.Running());
+        ActionButton.LoadScene(tournamentData.tournamentLevel.sceneName, tournamentData.tournamentLevel);
+    }
+
+    /// <summary>
+    /// The championship gets the result; its answer moves the player's score and place.
+    /// </summary>
+    public void OnRaceEnd(bool win)
+    {
+        raceEnded = true;
+        if (win)
+            roundsWon++;
+        Championship.Instance.OnRaceResult(win);
+    }
+
+    void OnRaceUpdate(ChampionshipRaceResponse response)
+    {
+        if (response == null)
+            return;
+        vpCount = response.ScoreTotal;
+        vpRank = response.Rank;
+        Championship.Instance.UpdateCurrentStatus(response.Rank, response.ScoreTotal, response.Participants);
+    }
+
+    /// <summary>
+    /// Rounds won since the tournament started.
+    /// </summary>
+    public int RoundWon()
+    {
+        return roundsWon;
+    }
+
+    /// <summary>
+    /// The money a won race of the tournament pays: its level's prize.
+    /// </summary>
+    public int GetMoneyReward()
+    {
+        return (int)tournamentData.tournamentLevel.prize;
     }
 
     /// <summary>

@@ -48,6 +48,15 @@ public static class UpgradeData2 {
 
     public static Table boosterData;
 
+    /// <summary>
+    /// Loads the tables unless they are loaded.
+    /// </summary>
+    public static void CheckLoaded() {
+        if (boosterData == null) {
+            ReloadTables();
+        }
+    }
+
     public static void ReloadTables() {
         boosterData = new Table(Xml2Table.LoadXmlFromAsset(Resources.Load<TextAsset>("UpgradeTables/Boosters")));
     }

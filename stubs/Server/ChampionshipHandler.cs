@@ -16,6 +16,7 @@ namespace ServerStandIn
         {
             public string Uuid, Name;
             public int Score, Races;
+            public int BoostPercent;
             public ChampionshipCarClass CarClass;
             public int CarRank;
             public List<BoosterType> Boosters = new List<BoosterType>();
@@ -51,6 +52,7 @@ namespace ServerStandIn
         readonly Dictionary<int, Champ> champs = new Dictionary<int, Champ>();
         readonly Dictionary<string, Tickets> tickets = new Dictionary<string, Tickets>();
         readonly Dictionary<string, List<AddingResource>> resources = new Dictionary<string, List<AddingResource>>();
+        readonly HashSet<string> deviceCodes = new HashSet<string>();
         readonly HashSet<string> activatedCodes = new HashSet<string>();
         int totalRaces;
 
@@ -211,7 +213,8 @@ namespace ServerStandIn
         }
 
         // Score: 100 for a win, 20 for a loss, plus a tenth of the opponent's rating; half as much again in today's
-        // bonus class; a purchased booster adds boosterBonusPercent. The same RequestId gets the same answer.
+        // bonus class; a purchased booster adds boosterBonusPercent, the boost of the last prize (from the new
+        // stage on) its percent. The same RequestId gets the same answer.
         public ChampionshipRaceResponse race(ChampionshipRaceRequest request)
         {
             lock (this)
@@ -227,7 +230,7 @@ namespace ServerStandIn
                 int score = (request.IsRaceWin ? 100 : 20) + Math.Max(request.OpponentCarRating, 0) / 10;
                 if ((int)request.CarClass - 10 == (int)BonusClass(Day(champ))) score += score / 2;
                 int bonusPercent = request.PurchasedBooster ? settings.boosterBonusPercent : 0;
-                int earned = score + score * bonusPercent / 100;
+                int earned = score + score * (bonusPercent + player.BoostPercent) / 100;
                 player.Score += earned;
                 player.Races++;
                 player.CarClass = request.CarClass;
@@ -301,13 +304,13 @@ namespace ServerStandIn
             }
         }
 
-        // Codes from the settings, each activated once.
+        // Codes an operator registered, each activated once.
         public DeviceCodeActivationResponse activateDeviceCode(DeviceCodeActivationRequest request)
         {
             lock (this)
             {
                 DeviceCodeActivationResult result;
-                if (!settings.deviceCodes.Contains(request.Code)) result = DeviceCodeActivationResult.CODE_NOT_EXIST;
+                if (!deviceCodes.Contains(request.Code)) result = DeviceCodeActivationResult.CODE_NOT_EXIST;
                 else if (!activatedCodes.Add(request.Code)) result = DeviceCodeActivationResult.CODE_ALLREADY_ACTIVATE;
                 else result = DeviceCodeActivationResult.SUCCESS;
                 return new DeviceCodeActivationResponse { Result = result };
@@ -319,9 +322,24 @@ namespace ServerStandIn
             return new GetExtraBonusOnStartResponse();
         }
 
+        public void RegisterDeviceCode(string code)
+        {
+            lock (this)
+                deviceCodes.Add(code);
+        }
+
+        // The player enters the running championship with the score boost of the last one's prize.
         public ChampionshipStartNewStageResponse startNewStage(ChampionshipStartNewStageRequest request)
         {
-            return new ChampionshipStartNewStageResponse();
+            lock (this)
+            {
+                Champ champ = Current;
+                if (request.ChampionshipId == null || !champ.Id.SequenceEqual(request.ChampionshipId)) throw new ServiceException();
+                Player player = PlayerOf(champ, request.PlayerId);
+                ChampionshipResult last = ResultOf(Past(1), player.Uuid);
+                player.BoostPercent = last == null ? 0 : last.Prize.NextChampionshipScoreBoostInPercent;
+                return new ChampionshipStartNewStageResponse();
+            }
         }
 
         public ChampionshipLeaderboardResponse leaderboard(ChampionshipLeaderboardRequest request)

@@ -27,7 +27,6 @@ namespace ServerStandIn
         public int ticketIntervalSeconds = 3600;
         public int boosterBonusPercent = 25;
         public int lotteryCash;
-        public List<string> deviceCodes = new List<string>();
         public List<ChampionshipPrize> prizes = new List<ChampionshipPrize>();
         public List<WebGlStoreMarketItem> marketItems = new List<WebGlStoreMarketItem>();
 
@@ -122,7 +121,7 @@ namespace ServerStandIn
             yield return "logstore http " + Settings.logStoreUrl;
         }
 
-        // What an operator or a test does by hand: payments, bans, grants, support answers.
+        // What an operator or a test does by hand: payments, bans, grants, dealer codes, support answers.
         public void MarkPaid(string userUuid, string productId)
         {
             store.MarkPaid(userUuid, productId);
@@ -137,6 +136,11 @@ namespace ServerStandIn
                 account.Ban = new BanInfo { BanDescription = description, BanDate = Accounts.NowMs(), BanTerm = termSeconds };
                 return true;
             }
+        }
+
+        public void RegisterDeviceCode(string code)
+        {
+            championship.RegisterDeviceCode(code);
         }
 
         public void AddResource(string userUuid, ResourceType type, int count, string comment)

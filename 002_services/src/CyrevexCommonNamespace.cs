@@ -1,0 +1,4 @@
+// GSLotteryInfoScreen imports this namespace; none of the types it uses live in it.
+namespace com.cyrevex.common
+{
+}
