@@ -25,7 +25,7 @@ static class TestServer
         return Server;
     }
 
-    // A copy of Resources/ in a temp folder with every port moved to a free one.
+    // A copy of Resources/ in a temp folder (the data files too) with every port moved to a free one.
     public static string CopyWithFreePorts()
     {
         string to = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));
@@ -45,11 +45,16 @@ static class TestServer
     static void CopyWithFreePorts(string from, string to)
     {
         Dictionary<string, string> ports = new Dictionary<string, string>();
-        foreach (string file in Directory.GetFiles(from, "*.json", SearchOption.AllDirectories))
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
         {
-            string text = Regex.Replace(File.ReadAllText(file), @"(127\.0\.0\.1:|Port"":\s*)(\d+)", m => m.Groups[1].Value + FreePort(ports, m.Groups[2].Value));
             string target = Path.Combine(to, file.Substring(from.Length + 1));
             Directory.CreateDirectory(Path.GetDirectoryName(target));
+            if (!file.EndsWith(".json"))
+            {
+                File.Copy(file, target);
+                continue;
+            }
+            string text = Regex.Replace(File.ReadAllText(file), @"(127\.0\.0\.1:|Port"":\s*)(\d+)", m => m.Groups[1].Value + FreePort(ports, m.Groups[2].Value));
             File.WriteAllText(target, text);
         }
     }

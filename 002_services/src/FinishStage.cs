@@ -16,12 +16,7 @@ public class FinishStage : StageBase
         if (level && !Race.IsTestRace())
             level.SaveResult(win);
         ScreenController.instance.PushScreen<ResultScreen>().Show(win, RaceStats.Instance.GetRaceTime("player"), win && level ? level.prize : 0f);
-        // A tournament race goes to the championship; its win screen shows over the result.
         if (Tournament.current)
-        {
             Tournament.current.OnRaceEnd(win);
-            GSUndergroundWinScreen.isWin = win;
-            ScreenController.instance.PushPopup<GSUndergroundWinScreen>();
-        }
     }
 }

@@ -55,6 +55,8 @@ public class Tournament : MonoBehaviour
     private double opponentRating;
     private int roundsWon;
     private bool raceEnded;
+    private bool raceWon;
+    private bool resultAwaited;
 
     public TournamentData tournamentData;
     public static Boosters _boosters = new Boosters();
@@ -114,23 +116,33 @@ public class Tournament : MonoBehaviour
     }
 
     /// <summary>
-    /// The championship gets the result; its answer moves the player's score and place.
+    /// The championship gets the result; its answer moves the player's score and place, and the win
+    /// screen shows them over the race's result.
     /// </summary>
     public void OnRaceEnd(bool win)
     {
         raceEnded = true;
+        raceWon = win;
         if (win)
             roundsWon++;
+        resultAwaited = true;
         Championship.Instance.OnRaceResult(win);
     }
 
     void OnRaceUpdate(ChampionshipRaceResponse response)
     {
-        if (response == null)
-            return;
-        vpCount = response.ScoreTotal;
-        vpRank = response.Rank;
-        Championship.Instance.UpdateCurrentStatus(response.Rank, response.ScoreTotal, response.Participants);
+        if (response != null)
+        {
+            vpCount = response.ScoreTotal;
+            vpRank = response.Rank;
+            Championship.Instance.UpdateCurrentStatus(response.Rank, response.ScoreTotal, response.Participants);
+        }
+        if (resultAwaited && ScreenController.instance)
+        {
+            resultAwaited = false;
+            GSUndergroundWinScreen.isWin = raceWon;
+            ScreenController.instance.PushPopup<GSUndergroundWinScreen>();
+        }
     }
 
     /// <summary>

@@ -153,6 +153,7 @@ namespace ServerStandIn
                 Gold = found == null ? 0 : found.Gold,
                 IronCrates = found == null ? 0 : found.IronCrates,
                 PlatinumCrates = found == null ? 0 : found.PlatinumCrates,
+                NextChampionshipScoreBoostInPercent = found == null ? 0 : found.NextChampionshipScoreBoostInPercent,
                 IsLotteryWinner = lottery != null && lottery.Uuid == uuid
             };
             if (found != null && !string.IsNullOrEmpty(found.Car)) prize.Car = found.Car;
@@ -194,8 +195,9 @@ namespace ServerStandIn
                     Day = day,
                     Days = days,
                     Prizes = settings.prizes,
-                    DayEndsInSeconds = (int)(champ.Start.AddSeconds((double)settings.dayLengthSeconds * (day + 1)) - now).TotalSeconds,
-                    ChampionshipEndsInSeconds = (int)(champ.End - now).TotalSeconds,
+                    // Rounded up, so a client's countdown ends no sooner than the day does.
+                    DayEndsInSeconds = (int)Math.Ceiling((champ.Start.AddSeconds((double)settings.dayLengthSeconds * (day + 1)) - now).TotalSeconds),
+                    ChampionshipEndsInSeconds = (int)Math.Ceiling((champ.End - now).TotalSeconds),
                     StartsInSeconds = 0,
                     Rank = uuid == null ? 0 : RankOf(champ, uuid),
                     Score = uuid != null && champ.Players.ContainsKey(uuid) ? champ.Players[uuid].Score : 0,
@@ -362,11 +364,14 @@ namespace ServerStandIn
         {
             lock (this)
             {
+                // A player who has not raced in it gets a row without a place.
                 Champ champ = ById(request.ChampionshipId);
                 ChampionshipLeaderboardGetPlayerResponse response = new ChampionshipLeaderboardGetPlayerResponse();
                 Player player;
-                if (champ != null && request.PlayerId != null && request.PlayerId.Uuid != null && champ.Players.TryGetValue(request.PlayerId.Uuid, out player))
-                    response.PlayerInfo = Row(player, RankOf(champ, player.Uuid));
+                if (champ != null && request.PlayerId != null && request.PlayerId.Uuid != null)
+                    response.PlayerInfo = champ.Players.TryGetValue(request.PlayerId.Uuid, out player)
+                        ? Row(player, RankOf(champ, player.Uuid))
+                        : Row(new Player { Name = request.PlayerId.Name }, 0);
                 return response;
             }
         }
