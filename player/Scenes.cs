@@ -202,8 +202,8 @@ namespace Player
             Action(Child(screen.gameObject, "vpButton"), ActionButton.ActionType.PushScreen, "GSVPScreen");
         }
 
-        // The championship's tournament screen: its tickets, car, place, the jackpot and the date; its
-        // buttons to the rules, the results, the lottery and the jackpot.
+        // The championship's tournament screen: its tickets, car, place, the jackpot, the date and the prize
+        // pin; its buttons to the rules, the results, the lottery and the jackpot.
         static void UndergroundScreen(GameObject screen)
         {
             screen.AddComponent<global::UndergroundScreen>();
@@ -212,7 +212,10 @@ namespace Player
             var jackpotLabel = Child(jackpot, "_jackpotLabel", typeof(UILabel), typeof(TextTweener));
             Set(jackpot.GetComponent<JackpotWidget>(), "_jackpotLabel", jackpotLabel.GetComponent<UILabel>());
             Set(jackpot.GetComponent<JackpotWidget>(), "_labelTweener", jackpotLabel.GetComponent<TextTweener>());
-            Child(screen, "prizePin", typeof(GSPrizePin));
+            var pin = Child(screen, "prizePin", typeof(GSPrizePin));
+            var pinRoot = Child(pin, "pinRoot", typeof(UILabel));
+            pinRoot.GetComponent<UILabel>().text = "a championship prize waits";
+            Set(pin.GetComponent<GSPrizePin>(), "pinRoot", pinRoot);
             Engine.FillPlaceholders(screen);
             foreach (var target in new[] { "ChampionshipRulesScreen", "GSResultTableScreen", "GSLotteryInfoScreen", "JackpotScreen" })
                 Action(Child(screen, target + "Button"), ActionButton.ActionType.PushScreen, target);

@@ -30,9 +30,18 @@ public class Tournament : MonoBehaviour
         /// </summary>
         public string AsString()
         {
-            return string.Join(",", Running().ConvertAll(type => type.ToString()).ToArray());
+            List<string> running = new List<string>();
+            foreach (BoosterData.Type type in new List<BoosterData.Type>(expires.Keys))
+            {
+                if (!CheckForExpire(type))
+                    running.Add(type.ToString());
+            }
+            return string.Join(",", running.ToArray());
         }
 
+        /// <summary>
+        /// The boosters still running.
+        /// </summary>
         public List<BoosterData.Type> Running()
         {
             return new List<BoosterData.Type>(expires.Keys).FindAll(type => !CheckForExpire(type));
@@ -71,6 +80,7 @@ public class Tournament : MonoBehaviour
         current = this;
         roundsWon = 0;
         raceEnded = false;
+        resultAwaited = false;
         opponentsRedy = false;
         Championship.Instance.onRaceUpdate += OnRaceUpdate;
     }
