@@ -233,8 +233,8 @@ public class ChampionshipTests
     }
 
     // Job 3: a tournament race, lost, is told to the championship: the server's score and place move,
-    // the championship's status takes them and the win screen over the result shows them; a VP booster
-    // bought there adds its share of the race's score.
+    // the championship's status takes them, the race's top desk and the win screen over the result show
+    // them; a VP booster bought there adds its share of the race's score.
     [Fact]
     public void AChampionshipRaceMovesTheScoreAndPlaceShownOnTheWinScreen()
     {
@@ -244,6 +244,7 @@ public class ChampionshipTests
         Assert.True(Until(() => SceneManager.GetActiveScene().name == "Underground" && !LoadingScreen.loadingInProgress && ScreenController.instance && ScreenController.instance.IsTop<HudParts>(), 30f));
         Assert.True(Engine.RunUntil(() => ScreenController.instance.ScreenInStack<ResultScreen>(), 60f));
         Assert.True(Until(() => ScreenController.instance.IsTop<GSUndergroundWinScreen>(), 10f));
+        Engine.Step();
 
         var response = Championship.Instance.RaceResponse;
         var server = Service(TestServer.Server).leaderboardPlayer(new ChampionshipLeaderboardGetPlayerRequest { ChampionshipId = Championship.Instance.Status.Id, PlayerId = SessionInfo.Instance.GetPlayerId() }).PlayerInfo;
@@ -252,6 +253,7 @@ public class ChampionshipTests
         Assert.Equal(server.Rank, response.Rank);
         Assert.Equal(server.VictoryPoints, Championship.Instance.Status.Score);
         Assert.Equal(server.Rank, Championship.Instance.Status.Rank);
+        Assert.Equal(server.Rank.ToString(), Label("CarInfoDesk/champRoot/place/placeLabel"));
         Assert.False(Active("GSUndergroundWinScreen/winGO"));
         Assert.Equal(server.Rank.ToString(), Label("GSUndergroundWinScreen/loseGO/champPlaceResult/placeLabel"));
         Assert.Equal("+30", Label("GSUndergroundWinScreen/loseGO/champPlaceResult/vpEarnedLabel"));
