@@ -27,6 +27,7 @@ public class ChampionshipTests
         Engine.Step();
         Settings.Instance.profile.Stats["Tutorial1"] = new NetworkModel.LevelStats { LevelName = "Tutorial1", IsWon = true };
         Assert.True(Until(() => SceneManager.GetActiveScene().name == "Garage" && ScreenController.instance && ScreenController.instance.IsTop<GarageMenu>() && Championship.Instance.Connected, 30f));
+        Career.instance.GetComponent<TutorialCustomization>().enabled = false; // its lesson's tips on the map are not these tests'
     }
 
     // Frames no faster than the wall clock, for what waits on the server (whose days run on that clock).
@@ -228,6 +229,8 @@ public class ChampionshipTests
         Assert.True(Settings.Instance.HasCar("hatch_s1"));
         Assert.Equal("hatch_s1", Settings.Instance.profile.CurrentCar);
         Assert.Equal(0, (int)Settings.Instance.fund.common);
+        Assert.True(ScreenController.instance.IsTop<GetRaceTypeCarScreen>()); // the new car's popup
+        ScreenController.instance.PopScreen();
         Assert.True(ScreenController.instance.IsTop<UndergroundScreen>());
         Assert.Equal("Hatch S1", Label("UndergroundScreen/carLabel"));
     }
@@ -253,7 +256,7 @@ public class ChampionshipTests
         Assert.Equal(server.Rank, response.Rank);
         Assert.Equal(server.VictoryPoints, Championship.Instance.Status.Score);
         Assert.Equal(server.Rank, Championship.Instance.Status.Rank);
-        Assert.Equal(server.Rank.ToString(), Label("CarInfoDesk/champRoot/place/placeLabel"));
+        Assert.Equal(server.Rank.ToString(), Label("TopInfoDesk/TRICOLOR_TopInfoDesk/champRoot/place/placeLabel"));
         Assert.False(Active("GSUndergroundWinScreen/winGO"));
         Assert.Equal(server.Rank.ToString(), Label("GSUndergroundWinScreen/loseGO/champPlaceResult/placeLabel"));
         Assert.Equal("+30", Label("GSUndergroundWinScreen/loseGO/champPlaceResult/vpEarnedLabel"));

@@ -41,7 +41,8 @@ static class TestServer
         throw new DirectoryNotFoundException("Resources");
     }
 
-    // Every port in the settings (URLs on 127.0.0.1 and *Port fields) moved to a free one, the same port to the same one.
+    // Every port in the settings (URLs on 127.0.0.1 and *Port fields) moved to a free one, the same port to the same one;
+    // the other files as they are.
     static void CopyWithFreePorts(string from, string to)
     {
         Dictionary<string, string> ports = new Dictionary<string, string>();

@@ -9,16 +9,19 @@ public class CarClassLabel : MonoBehaviour
     /// </summary>
     public static readonly Dictionary<InfoCarData.CarClass, string> classMap = new Dictionary<InfoCarData.CarClass, string>();
 
+    public UILabel label;
+
+    InfoCarData.CarClass _carClass;
+
     static CarClassLabel()
     {
         foreach (InfoCarData.CarClass c in Enum.GetValues(typeof(InfoCarData.CarClass)))
             classMap[c] = c.ToString();
     }
 
-    [SerializeField] private UILabel label;
-
-    private InfoCarData.CarClass _carClass;
-
+    /// <summary>
+    /// The class shown, by its short name.
+    /// </summary>
     public InfoCarData.CarClass carClass
     {
         get { return _carClass; }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,6 +16,11 @@ public class GarageInitializer : MonoBehaviour {
 
     public static GarageInitializer Instance { get; private set; }
 
+    /// <summary>
+    /// Objects made in the garage that live on through a race; they go when the garage loads again.
+    /// </summary>
+    public static List<GameObject> destroyOnLoad = new List<GameObject>();
+
     public List<SceneData> sceneData = new List<SceneData>();
 
     [NonSerialized]
@@ -24,10 +30,19 @@ public class GarageInitializer : MonoBehaviour {
 
     void Awake() {
         Instance = this;
+        foreach (var go in destroyOnLoad) {
+            if (go) {
+                Destroy(go);
+            }
+        }
+        destroyOnLoad.Clear();
     }
 
-    void Start() {
+    // A support solution that came before the garage is offered once the garage's first screen is up.
+    IEnumerator Start() {
         IsInited = true;
+        yield return null;
+        SupportRequest.CheckSolution();
     }
 
     void OnDestroy() {

@@ -21,6 +21,11 @@ public class InfoCarData : ScriptableObject {
         All = 100
     }
 
+    public enum CarModification {
+        Street,
+        Race
+    }
+
     public enum UnlockFlag {
         None = 0,
         UsingBlueprints = 1,
@@ -36,13 +41,41 @@ public class InfoCarData : ScriptableObject {
         public float pricePremium;
         public UnlockFlag unlockFlag;
         public int blueprintParts;
+        // Rating of the stock car, before upgrades.
+        public float rating;
+    }
+
+    /// <summary>
+    /// The drivers' names: the person's and the story's fixed team mates.
+    /// </summary>
+    [Serializable]
+    public class DriverNames {
+        public string playerName;
+        public List<string> fixedNames = new List<string>();
     }
 
     /// <summary>
     /// Car thumbnails made during a scene; they are dropped when the scene unloads.
     /// </summary>
     public class CarThumbnails {
+        const int width = 256, height = 128;
+
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
+        /// <summary>
+        /// The picture of a car in a paint preset, made once per car and preset; it is blank, as no
+        /// camera draws the car into it.
+        /// </summary>
+        public void GetThumbnailForCar(string carId, int presetId, Action<Texture> onReady) {
+            var key = carId + "_" + presetId;
+            Texture texture;
+            if (!textures.TryGetValue(key, out texture)) {
+                texture = new Texture2D(width, height);
+                texture.name = key;
+                textures[key] = texture;
+            }
+            onReady(texture);
+        }
 
         public void OnLevelUnload() {
             foreach (var texture in textures.Values) {
@@ -65,6 +98,7 @@ public class InfoCarData : ScriptableObject {
 
     public List<CarInfo> carInfo = new List<CarInfo>();
     public GasData gasData = new GasData();
+    public DriverNames driverNames = new DriverNames();
     [NonSerialized]
     public CarThumbnails carThumbnails = new CarThumbnails();
 
@@ -85,6 +119,14 @@ public class InfoCarData : ScriptableObject {
     /// </summary>
     public static void LoadCarTextureAsync(string carID, UITexture target, bool race) {
         target.mainTexture = Resources.Load<Texture>("CarTextures/" + carID + (race ? "_race" : ""));
+    }
+
+    /// <summary>
+    /// A car the shop does not sell for money: blueprints or multiplayer unlock it.
+    /// </summary>
+    public static bool IsLocked(string name) {
+        var info = instance.CarInfoByName(name);
+        return info == null || info.unlockFlag != UnlockFlag.None;
     }
 
     public static CarClass CurrentCarClass() {

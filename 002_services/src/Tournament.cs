@@ -114,13 +114,14 @@ public class Tournament : MonoBehaviour
     }
 
     /// <summary>
-    /// A race of the tournament: a ticket enters the championship, the championship is told the race
-    /// with the running boosters, and the tournament level's scene loads.
+    /// A race of the tournament: a ticket enters the championship (an entry paid for takes none), the
+    /// championship is told the race with the running boosters, and the tournament level's scene loads.
     /// </summary>
-    public void StartRace()
+    public void StartRace(bool paid = false)
     {
         PrepareOpponents(this, false);
-        Championship.Instance.SendUseTickets();
+        if (!paid)
+            Championship.Instance.SendUseTickets();
         Championship.Instance.SetupRace(RoundPlayed(), (int)opponentRating, Settings.Instance.currentCar, boosters.Running());
         ActionButton.LoadScene(tournamentData.tournamentLevel.sceneName, tournamentData.tournamentLevel);
     }

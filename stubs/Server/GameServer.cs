@@ -19,6 +19,7 @@ namespace ServerStandIn
 
         public long minClientVersion;
         public string championshipUrl;
+        public InGamePopup inGamePopup;     // shown to the client after each login, if set
         public string supportAddr = "127.0.0.1";
         public int supportPort;
         public int championshipDays = 7;
@@ -77,13 +78,13 @@ namespace ServerStandIn
             SaveHandler save = new SaveHandler(Accounts);
             MailHandler mail = new MailHandler(Accounts);
 
-            tcpHosts.Add(new TcpHost(settings.loginPort, TcpHost.Thrift(() => new LoginService.Processor(new LoginHandler(Accounts, settings.minClientVersion)))));
+            tcpHosts.Add(new TcpHost(settings.loginPort, TcpHost.Thrift(() => new LoginService.Processor(new LoginHandler(Accounts, settings.minClientVersion, settings.inGamePopup)))));
             tcpHosts.Add(new TcpHost(settings.savePort, TcpHost.Thrift(() => new SaveService.Processor(save))));
             tcpHosts.Add(new TcpHost(settings.mailPort, TcpHost.Thrift(() => new MailService.Processor(mail))));
             tcpHosts.Add(new TcpHost(settings.supportPort, support.Serve));
 
             http = new HttpHost();
-            http.AddService(settings.loginHttpUrl, () => new LoginService.Processor(new LoginHandler(Accounts, settings.minClientVersion)));
+            http.AddService(settings.loginHttpUrl, () => new LoginService.Processor(new LoginHandler(Accounts, settings.minClientVersion, settings.inGamePopup)));
             http.AddService(settings.saveHttpUrl, () => new SaveService.Processor(save));
             http.AddService(settings.mailHttpUrl, () => new MailService.Processor(mail));
             http.AddService(settings.championshipUrl, () => new ChampionshipService.Processor(championship));
@@ -146,6 +147,18 @@ namespace ServerStandIn
         public void AddResource(string userUuid, ResourceType type, int count, string comment)
         {
             championship.AddResource(userUuid, type, count, comment);
+        }
+
+        // A message in the mailbox of the user named by login, UUID or nick name; false when there is no such user.
+        public bool PostMail(string to, string header, string body)
+        {
+            lock (Accounts)
+            {
+                Account account = Accounts.FindUser(to);
+                if (account == null) return false;
+                account.Mail.Add(new Message(Guid.NewGuid().ToString("N")) { Header = header, Body = body, DateTimeStamp = Accounts.NowMs() / 1000, IsReaded = false });
+                return true;
+            }
         }
 
         public bool SetSolution(string requestUid, Solution solution)
