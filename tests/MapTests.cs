@@ -132,8 +132,10 @@ public class MapTests : IDisposable
         Assert.Equal(LevelMapPoint.State.Hide, Point("Chapter1_2"));
         Assert.False(Find("MapScreen/mapSelector/Chapter1/PointChapter1_2").GetComponent<UISprite>().enabled);
 
+        int gas = InfoCarData.instance.gasData.GetAmountInt();
         Click("MapScreen/raceButton");
         LoadsRace("Chapter1_1");
+        Assert.Equal(gas - 1, InfoCarData.instance.gasData.GetAmountInt());
 
         Settings.Instance.levelData.SaveResult(true);
         ActionButton.LoadGarage();

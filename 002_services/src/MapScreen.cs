@@ -92,7 +92,8 @@ public class MapScreen : IScreen
     }
 
     /// <summary>
-    /// A team race (two opponents) opens the car select; any other level loads its race scene.
+    /// A team race (two opponents) opens the car select, which spends the fuel; any other level spends
+    /// it and loads its race scene, or without fuel offers the gas popup.
     /// </summary>
     void OnRace()
     {
@@ -113,8 +114,10 @@ public class MapScreen : IScreen
             SecondCarSelect.currentLevel = level;
             ScreenController.instance.PushScreen<SecondCarSelect>();
         }
-        else
+        else if (GasData.SpendGasForRace())
             ActionButton.LoadScene(level.sceneName, level);
+        else
+            GasPopup.Show(OnRace);
     }
 
     /// <summary>
