@@ -7,6 +7,7 @@ public class ServerTests
     [Fact]
     public void LoginManagerRegistersLogsInAndIsRefusedAWrongPassword()
     {
+        JcLoginServiceWorker.LogOut(); // a game run earlier in this process pings on the connection shared here
         TestServer.Start();
         JcLoginServiceManager.Init();
         LoginServiceResponse registered = JcLoginServiceManager.Registration("racer@player.example", "secret", "Racer");
