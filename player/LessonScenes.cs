@@ -81,18 +81,6 @@ namespace Player
         {
             switch (path)
             {
-                // The tournament's opponents (two cards, a toggle each) and its race button.
-                case "UndergroundScreen":
-                    var list = prefab.AddComponent<global::UndergroundScreen>();
-                    Engine.FillPlaceholders(prefab);
-                    for (int i = 0; i < 2; i++)
-                    {
-                        var icon = Child(list.opponentList.gameObject, "opponent" + i, typeof(UndergroundOpponentList.OpponentIcon), typeof(UIToggle)).GetComponent<UndergroundOpponentList.OpponentIcon>();
-                        icon.toggle = icon.GetComponent<UIToggle>();
-                        icon.toggle.group = 5;
-                        list.opponentList.icons.Add(icon);
-                    }
-                    break;
                 case "UndergroundVsScreen":
                     prefab.AddComponent<global::UndergroundVsScreen>();
                     break;

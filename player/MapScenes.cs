@@ -1,5 +1,5 @@
-// The host's table, the map's part: the career's chapter of map levels, the championship object, the map
-// screen and the team race's car select.
+// The host's table, the map's part: the career's chapter of map levels, the map screen and the team
+// race's car select.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,23 +55,6 @@ namespace Player
         static LevelData.OpponentCar Opponent(string car, float time, string driver)
         {
             return new LevelData.OpponentCar("opponent", car, driver) { Time = time };
-        }
-
-        // The championship client, at the server stand-in's address; its tournament is the career's. It is
-        // in the scenes after the login's cloud save is settled (a race, the garage), before the screens
-        // that read it; the first one lasts, a later scene's copy stays off.
-        static void Championship(Career career)
-        {
-            var championship = Root("Championship", typeof(global::Championship)).GetComponent<global::Championship>();
-            var serverSettings = System.IO.File.ReadAllText(System.IO.Path.Combine(Engine.ResourcesPath, "ServerStandIn.json"));
-            championship.productionAddr = JsonUtility.FromJson<ServerStandInSettings>(serverSettings).championshipUrl;
-            championship.tournamentLevel = career ? career.sequences.Find(s => s.mode == LevelsSequence.RaceEventMode.Underground) : null;
-        }
-
-        [Serializable]
-        class ServerStandInSettings
-        {
-            public string championshipUrl;
         }
 
         // The map: the chapter's page with a pin of each of the career's sequences, the locked tournament

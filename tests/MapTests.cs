@@ -19,7 +19,7 @@ public class MapTests : IDisposable
     {
         if (login)
         {
-            // The map shows the tournament once the garage's championship has its status.
+            // The map shows the tournament once the career's championship has its status.
             InGame.StartInGarage();
             Assert.True(Until(() => Championship.Instance.Started && Championship.Instance.TicketsCount == 3));
             return ReopenMap();
@@ -35,7 +35,7 @@ public class MapTests : IDisposable
         Settings.Instance.SaveProfile();
         Player.Scenes.Shop().SetActive(true);
         UnityEngine.Object.Instantiate(Player.Scenes.CareerPrefab()).SetActive(true);
-        SceneManager.LoadScene("Garage"); // its championship: no login, so not connected
+        SceneManager.LoadScene("Garage"); // the career's championship: no login, so not connected
 
         return ReopenMap();
     }
@@ -132,8 +132,10 @@ public class MapTests : IDisposable
         Assert.Equal(LevelMapPoint.State.Hide, Point("Chapter1_2"));
         Assert.False(Find("MapScreen/mapSelector/Chapter1/PointChapter1_2").GetComponent<UISprite>().enabled);
 
+        int gas = InfoCarData.instance.gasData.GetAmountInt();
         Click("MapScreen/raceButton");
         LoadsRace("Chapter1_1");
+        Assert.Equal(gas - 1, InfoCarData.instance.gasData.GetAmountInt());
 
         Settings.Instance.levelData.SaveResult(true);
         ActionButton.LoadGarage();

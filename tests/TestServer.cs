@@ -25,7 +25,7 @@ static class TestServer
         return Server;
     }
 
-    // A copy of Resources/ in a temp folder with every port moved to a free one.
+    // A copy of Resources/ in a temp folder (the data files too) with every port moved to a free one.
     public static string CopyWithFreePorts()
     {
         string to = Path.Combine(Path.GetTempPath(), "server-test-" + Guid.NewGuid().ToString("N"));

@@ -115,6 +115,13 @@ public class InfoCarData : ScriptableObject {
     }
 
     /// <summary>
+    /// The car's picture (its race look with race) into the widget.
+    /// </summary>
+    public static void LoadCarTextureAsync(string carID, UITexture target, bool race) {
+        target.mainTexture = Resources.Load<Texture>("CarTextures/" + carID + (race ? "_race" : ""));
+    }
+
+    /// <summary>
     /// A car the shop does not sell for money: blueprints or multiplayer unlock it.
     /// </summary>
     public static bool IsLocked(string name) {

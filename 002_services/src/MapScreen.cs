@@ -1,3 +1,5 @@
+using System.Collections;
+using com.cyrevex.dragracing.protocol.championship;
 using UnityEngine;
 
 /// <summary>
@@ -49,6 +51,39 @@ public class MapScreen : IScreen
         mapSelector.GotoPage(mapSelector.maxAvailableMap);
     }
 
+    private ChampionshipPrize collectedPrize;
+
+    public override void Activate()
+    {
+        base.Activate();
+        StopAllCoroutines();
+        StartCoroutine(ShowChampionshipPopups());
+    }
+
+    /// <summary>
+    /// A finished championship's result comes first, then a lottery winner's personal prize code;
+    /// otherwise the announce of the championship running.
+    /// </summary>
+    IEnumerator ShowChampionshipPopups()
+    {
+        yield return null;
+        if (GSChampionshipEndScreen.isValid)
+        {
+            collectedPrize = Championship.Instance.LastResult.Prize;
+            ScreenController.instance.PushPopup<GSChampionshipEndScreen>();
+        }
+        else if (collectedPrize != null)
+        {
+            if (collectedPrize.IsLotteryWinner)
+                ScreenController.instance.PushPopup<ChampionshipPersonalPrizeScreen>().SetCode(SessionInfo.Instance.GetPlayerId().Uuid);
+            collectedPrize = null;
+        }
+        else
+        {
+            yield return StartCoroutine(ChampionshipAnnounceManager.ShowEnumerator());
+        }
+    }
+
     void Update()
     {
         // The race button goes first: the bar shows it again only as it was last set.
@@ -65,7 +100,8 @@ public class MapScreen : IScreen
     }
 
     /// <summary>
-    /// A team race (two opponents) opens the car select; any other level loads its race scene.
+    /// A team race (two opponents) opens the car select, which spends the fuel; any other level spends
+    /// it and loads its race scene, or without fuel offers the gas popup.
     /// </summary>
     void OnRace()
     {
@@ -75,6 +111,7 @@ public class MapScreen : IScreen
 
         if (pin.gameMode == MapPin.GameMode.Tournament)
         {
+            OpenTournament();
             ScreenController.instance.PushScreen<UndergroundScreen>();
             return;
         }
@@ -87,8 +124,10 @@ public class MapScreen : IScreen
             SecondCarSelect.currentLevel = level;
             ScreenController.instance.PushScreen<SecondCarSelect>();
         }
-        else
+        else if (GasData.SpendGasForRace())
             ActionButton.LoadScene(level.sceneName, level);
+        else
+            GasPopup.Show(OnRace);
     }
 
     /// <summary>
@@ -96,10 +135,7 @@ public class MapScreen : IScreen
     /// </summary>
     public void StartTournament(bool paid)
     {
-        if (!paid)
-            Championship.Instance.SendUseTickets();
-        var data = OpenTournament().tournamentData;
-        ActionButton.LoadScene(data.tournamentLevel.sceneName, data.tournamentLevel);
+        OpenTournament().StartRace(paid);
     }
 
     /// <summary>

@@ -23,6 +23,9 @@ public class ScreenController : MonoBehaviour
         GetKristi,
         EstafetaBuyCar,
         BuyTournamentFromBar,
+        ChampionshipAddCar,
+        TournamentTTVTicket,
+        ChampionshipBooster,
     }
 
     /// <summary>

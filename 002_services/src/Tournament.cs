@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using com.cyrevex.dragracing.protocol.championship;
 using UnityEngine;
 
 /// <summary>
@@ -70,17 +71,42 @@ public class Tournament : MonoBehaviour
             }
             return string.Join(",", running.ToArray());
         }
+
+        /// <summary>
+        /// The boosters still running.
+        /// </summary>
+        public List<BoosterData.Type> Running()
+        {
+            List<BoosterData.Type> running = new List<BoosterData.Type>(expires.Keys).FindAll(type => !CheckForExpire(type));
+            foreach (BoosterData.Type type in rounds.Keys)
+            {
+                if (!running.Contains(type))
+                    running.Add(type);
+            }
+            return running;
+        }
     }
 
     public static Tournament current;
 
     /// <summary>
-    /// The opponents to choose from are made.
+    /// The player's victory points and place in the championship after the last tournament race.
+    /// </summary>
+    public static int vpCount;
+    public static int vpRank;
+
+    /// <summary>
+    /// The opponent of the next race is chosen for the current car.
     /// </summary>
     [NonSerialized]
     public bool opponentsRedy;
     [NonSerialized]
     public List<NetworkModel.TournamentOpponent> opponents = new List<NetworkModel.TournamentOpponent>();
+    private double opponentRating;
+    private int roundsWon;
+    private bool raceEnded;
+    private bool raceWon;
+    private bool resultAwaited;
 
     public TournamentData tournamentData;
     public static Boosters _boosters = new Boosters();
@@ -93,25 +119,93 @@ public class Tournament : MonoBehaviour
     void OnEnable()
     {
         current = this;
+        roundsWon = 0;
+        raceEnded = false;
+        resultAwaited = false;
+        opponentsRedy = false;
+        Championship.Instance.onRaceUpdate += OnRaceUpdate;
     }
 
     void OnDisable()
     {
         if (current == this)
             current = null;
+        if (Championship.NonsafeInstance)
+            Championship.NonsafeInstance.onRaceUpdate -= OnRaceUpdate;
     }
 
     /// <summary>
-    /// The tournament goes once its race is over, and with it a round of the boosters given for rounds.
+    /// The tournament ends once the scene after its race loads.
     /// </summary>
-    void OnDestroy()
+    void OnLevelWasLoaded(int level)
     {
+        if (raceEnded)
+            enabled = false;
+    }
+
+    /// <summary>
+    /// A race of the tournament: a ticket enters the championship (an entry paid for takes none), the
+    /// championship is told the race with the running boosters, and the tournament level's scene loads.
+    /// </summary>
+    public void StartRace(bool paid = false)
+    {
+        PrepareOpponents(this, false);
+        if (!paid)
+            Championship.Instance.SendUseTickets();
+        Championship.Instance.SetupRace(RoundPlayed(), (int)opponentRating, Settings.Instance.currentCar, boosters.Running());
+        ActionButton.LoadScene(tournamentData.tournamentLevel.sceneName, tournamentData.tournamentLevel);
+    }
+
+    /// <summary>
+    /// The championship gets the result; its answer moves the player's score and place, and the win
+    /// screen shows them over the race's result.
+    /// </summary>
+    public void OnRaceEnd(bool win)
+    {
+        raceEnded = true;
+        raceWon = win;
         boosters.UseRound();
+        if (win)
+            roundsWon++;
+        resultAwaited = true;
+        Championship.Instance.OnRaceResult(win);
+    }
+
+    void OnRaceUpdate(ChampionshipRaceResponse response)
+    {
+        if (response != null)
+        {
+            vpCount = response.ScoreTotal;
+            vpRank = response.Rank;
+            Championship.Instance.UpdateCurrentStatus(response.Rank, response.ScoreTotal, response.Participants);
+        }
+        if (resultAwaited && ScreenController.instance)
+        {
+            resultAwaited = false;
+            GSUndergroundWinScreen.isWin = raceWon;
+            ScreenController.instance.PushPopup<GSUndergroundWinScreen>();
+        }
+    }
+
+    /// <summary>
+    /// Rounds won since the tournament started.
+    /// </summary>
+    public int RoundWon()
+    {
+        return roundsWon;
+    }
+
+    /// <summary>
+    /// The money a won race of the tournament pays: its level's prize.
+    /// </summary>
+    public int GetMoneyReward()
+    {
+        return (int)tournamentData.tournamentLevel.prize;
     }
 
     /// <summary>
     /// The tournament level's opponents, each rated by its time over the quarter mile (as the
-    /// team race rates them); made again with force.
+    /// team race rates them), and the race's opponent as strong as the current car; made again with force.
     /// </summary>
     public static void PrepareOpponents(Tournament tournament, bool force)
     {
@@ -120,6 +214,7 @@ public class Tournament : MonoBehaviour
         tournament.opponents.Clear();
         foreach (LevelData.OpponentCar car in tournament.tournamentData.tournamentLevel.opponentData)
             tournament.opponents.Add(new NetworkModel.TournamentOpponent { Car = car.car, Name = car.storyName, FakeRating = Opponents.Instance.GetRating(car.car, 1, car.Time), PaintId = car.PresetId });
+        tournament.opponentRating = Settings.Instance.currentCar.Rating;
         tournament.opponentsRedy = true;
     }
 

@@ -23,7 +23,7 @@ public class UndergroundVsScreen : IScreen
     void Awake()
     {
         boosterButton.AddOnClick(() => ScreenController.instance.PushScreen<UndergroundBoosterScreen>());
-        raceButton.AddOnClick(() => ScreenController.instance.GetScreen<MapScreen>().StartTournament(false));
+        raceButton.AddOnClick(() => Tournament.current.StartRace());
     }
 
     public override void Activate()

@@ -104,15 +104,18 @@ public static class UpgradeData2 {
     public static Table boosterData;
     public static Table partsData;
 
-    public static void ReloadTables() {
-        boosterData = new Table(Xml2Table.LoadXmlFromAsset(Resources.Load<TextAsset>("UpgradeTables/Boosters")));
-        partsData = new Table(Xml2Table.LoadXmlFromAsset(Resources.Load<TextAsset>("UpgradeTables/Parts")));
-    }
-
+    /// <summary>
+    /// Loads the tables unless they are loaded.
+    /// </summary>
     public static void CheckLoaded() {
         if (boosterData == null) {
             ReloadTables();
         }
+    }
+
+    public static void ReloadTables() {
+        boosterData = new Table(Xml2Table.LoadXmlFromAsset(Resources.Load<TextAsset>("UpgradeTables/Boosters")));
+        partsData = new Table(Xml2Table.LoadXmlFromAsset(Resources.Load<TextAsset>("UpgradeTables/Parts")));
     }
 
     /// <summary>

@@ -41,8 +41,8 @@ namespace UnityEngine
 
         class InvokeEntry { public MonoBehaviour target; public string method; public float at, rate; }
 
-        // Destroys everything and clears time, scenes, coroutines, input, the PlayerPrefs cache and the device (platform,
-        // network, permissions, on-demand resources) (for tests).
+        // Destroys everything and clears time (unpaced), scenes, coroutines, input, the PlayerPrefs cache and the device
+        // (platform, network, permissions, on-demand resources) (for tests).
         public static void Reset()
         {
             // What an OnDisable or OnDestroy makes while the rest goes is destroyed in the next round.
@@ -64,6 +64,7 @@ namespace UnityEngine
             Platform = RuntimePlatform.LinuxPlayer;
             InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Quitting = false;
+            Paced = false;
             clock = Stopwatch.StartNew();
         }
 
