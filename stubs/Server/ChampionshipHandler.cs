@@ -7,7 +7,7 @@ using com.cyrevex.dragracing.protocol.common;
 
 namespace ServerStandIn
 {
-    // Championships run back to back from UTC midnight of the day the server started, each championshipDays days long.
+    // Championships run back to back from the moment the server started, each championshipDays days long.
     public class ChampionshipHandler : ChampionshipService.Iface
     {
         const double RaceKm = 0.402336;  // a quarter mile
@@ -48,7 +48,7 @@ namespace ServerStandIn
 
         readonly ServerSettings settings;
         readonly Accounts accounts;
-        readonly DateTime epoch = DateTime.UtcNow.Date;
+        readonly DateTime epoch = DateTime.UtcNow;
         readonly Dictionary<int, Champ> champs = new Dictionary<int, Champ>();
         readonly Dictionary<string, Tickets> tickets = new Dictionary<string, Tickets>();
         readonly Dictionary<string, List<AddingResource>> resources = new Dictionary<string, List<AddingResource>>();
