@@ -8,6 +8,7 @@ using Thrift.Transport;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static InGame;
 
 // The championship as the game joins it: the career's championship against the server stand-in, its
 // screens opened through the game's buttons, its race in the host's race scene.
@@ -46,22 +47,6 @@ public class ChampionshipTests
                 Thread.Sleep(TimeSpan.FromSeconds(ahead));
         }
         return true;
-    }
-
-    static GameObject Find(string path)
-    {
-        return ScreenController.instance.transform.Find(path).gameObject;
-    }
-
-    static string Label(string path)
-    {
-        return Find(path).GetComponent<UILabel>().text;
-    }
-
-    static void Click(string path)
-    {
-        Find(path).SendMessage("OnClick");
-        Engine.Step();
     }
 
     static T Push<T>() where T : IScreen
@@ -144,11 +129,11 @@ public class ChampionshipTests
         Click("UndergroundScreen/ChampionshipRulesScreenButton");
 
         Assert.True(Championship.Instance.Started);
-        Assert.Equal("1", Label("ChampionshipRulesScreen/dayLabel"));
-        Assert.Equal("Chapter1", Label("ChampionshipRulesScreen/classLabel"));
-        Assert.Equal("Hatch S1: bonus", Label("ChampionshipRulesScreen/carLabel"));
+        Assert.Equal("1", Text("ChampionshipRulesScreen/dayLabel"));
+        Assert.Equal("Chapter1", Text("ChampionshipRulesScreen/classLabel"));
+        Assert.Equal("Hatch S1: bonus", Text("ChampionshipRulesScreen/carLabel"));
         Assert.False(Active("ChampionshipRulesScreen/bonusCarButton"));
-        Assert.Equal(((int)Championship.Instance.ChampionshipEndsInSeconds / 3600).ToString(), Label("ChampionshipRulesScreen/championshipTimer/label").Split(':')[0]);
+        Assert.Equal(((int)Championship.Instance.ChampionshipEndsInSeconds / 3600).ToString(), Text("ChampionshipRulesScreen/championshipTimer/label").Split(':')[0]);
 
         Push<MapScreen>();
         Assert.True(Until(() => ScreenController.instance.IsTop<ChampionshipAnnounceScreen>(), 10f));
@@ -222,10 +207,10 @@ public class ChampionshipTests
         new Money(15000, 0).AddIt();
         Push<UndergroundScreen>();
         Click("UndergroundScreen/ChampionshipRulesScreenButton");
-        Assert.Equal("Sedan T3: no bonus", Label("ChampionshipRulesScreen/carLabel"));
+        Assert.Equal("Sedan T3: no bonus", Text("ChampionshipRulesScreen/carLabel"));
 
         Click("ChampionshipRulesScreen/bonusCarButton");
-        Assert.Equal("Hatch S1", Label("ChampionshipCarPopUP/carTxt"));
+        Assert.Equal("Hatch S1", Text("ChampionshipCarPopUP/carTxt"));
         Assert.False(Active("ChampionshipCarPopUP/selectBtn"));
         Click("ChampionshipCarPopUP/cashBtn");
 
@@ -235,7 +220,7 @@ public class ChampionshipTests
         Assert.True(ScreenController.instance.IsTop<GetRaceTypeCarScreen>()); // the new car's popup
         ScreenController.instance.PopScreen();
         Assert.True(ScreenController.instance.IsTop<UndergroundScreen>());
-        Assert.Equal("Hatch S1", Label("UndergroundScreen/carLabel"));
+        Assert.Equal("Hatch S1", Text("UndergroundScreen/carLabel"));
     }
 
     // Job 3: a tournament race, lost, is told to the championship: the server's score and place move,
@@ -260,18 +245,18 @@ public class ChampionshipTests
         Assert.Equal(server.Rank, response.Rank);
         Assert.Equal(server.VictoryPoints, Championship.Instance.Status.Score);
         Assert.Equal(server.Rank, Championship.Instance.Status.Rank);
-        Assert.Equal(server.Rank.ToString(), Label("TopInfoDesk/TRICOLOR_TopInfoDesk/champRoot/place/placeLabel"));
+        Assert.Equal(server.Rank.ToString(), Text("TopInfoDesk/TRICOLOR_TopInfoDesk/champRoot/place/placeLabel"));
         Assert.False(Active("GSUndergroundWinScreen/winGO"));
-        Assert.Equal(server.Rank.ToString(), Label("GSUndergroundWinScreen/loseGO/champPlaceResult/placeLabel"));
-        Assert.Equal("+30", Label("GSUndergroundWinScreen/loseGO/champPlaceResult/vpEarnedLabel"));
+        Assert.Equal(server.Rank.ToString(), Text("GSUndergroundWinScreen/loseGO/champPlaceResult/placeLabel"));
+        Assert.Equal("+30", Text("GSUndergroundWinScreen/loseGO/champPlaceResult/vpEarnedLabel"));
 
         new Money(0, 5).AddIt();
         Click("GSUndergroundWinScreen/loseGO/champPlaceResult/vpBoosterButton");
         Assert.True(Until(() => Championship.Instance.RaceResponse.BonusPurchasedBoosterInPercent == 25, 10f));
 
         Assert.Equal(0, (int)Settings.Instance.fund.premium);
-        Assert.Equal("+37", Label("GSUndergroundWinScreen/loseGO/champPlaceResult/vpEarnedLabel"));
-        Assert.Equal((server.VictoryPoints + 7).ToString(), Label("GSUndergroundWinScreen/loseGO/champPlaceResult/vpTotalLabel"));
+        Assert.Equal("+37", Text("GSUndergroundWinScreen/loseGO/champPlaceResult/vpEarnedLabel"));
+        Assert.Equal((server.VictoryPoints + 7).ToString(), Text("GSUndergroundWinScreen/loseGO/champPlaceResult/vpTotalLabel"));
         Assert.False(Active("GSUndergroundWinScreen/loseGO/champPlaceResult/vpBoosterButton"));
     }
 
@@ -290,12 +275,12 @@ public class ChampionshipTests
         Assert.True(Until(() => !Active("GSResultTableScreen/loadingRoot"), 10f));
 
         var mine = Service(TestServer.Server).leaderboardPlayer(new ChampionshipLeaderboardGetPlayerRequest { ChampionshipId = Championship.Instance.Status.Id, PlayerId = SessionInfo.Instance.GetPlayerId() }).PlayerInfo;
-        Assert.Equal("Rival Alpha", Label("GSResultTableScreen/item1/nickname"));
-        Assert.Equal("Rival Beta", Label("GSResultTableScreen/item2/nickname"));
-        Assert.Equal("Chapter3", Label("GSResultTableScreen/item1/carClass/label"));
-        Assert.Equal(JcConnectionHelper.NickName, Label("GSResultTableScreen/item" + mine.Rank + "/nickname"));
-        Assert.Equal(mine.Rank.ToString(), Label("GSResultTableScreen/myPlaceLabel"));
-        Assert.Equal(mine.VictoryPoints.ToString(), Label("GSResultTableScreen/myItem/vpScore"));
+        Assert.Equal("Rival Alpha", Text("GSResultTableScreen/item1/nickname"));
+        Assert.Equal("Rival Beta", Text("GSResultTableScreen/item2/nickname"));
+        Assert.Equal("Chapter3", Text("GSResultTableScreen/item1/carClass/label"));
+        Assert.Equal(JcConnectionHelper.NickName, Text("GSResultTableScreen/item" + mine.Rank + "/nickname"));
+        Assert.Equal(mine.Rank.ToString(), Text("GSResultTableScreen/myPlaceLabel"));
+        Assert.Equal(mine.VictoryPoints.ToString(), Text("GSResultTableScreen/myItem/vpScore"));
     }
 
     // Job 4: once a championship is over the map shows its end with the player's prize; leaving it
@@ -314,13 +299,13 @@ public class ChampionshipTests
             Assert.True(Until(() => ScreenController.instance.IsTop<GSChampionshipEndScreen>(), 5f));
 
             Assert.True(Active("GSChampionshipEndScreen/lotteryRoot"));
-            Assert.Equal("300", Label("GSChampionshipEndScreen/lotteryGoldLabel").Replace(",", ""));
+            Assert.Equal("300", Text("GSChampionshipEndScreen/lotteryGoldLabel").Replace(",", ""));
             Click("GSChampionshipEndScreen/backButton");
 
             Assert.Equal(300, (int)Settings.Instance.fund.premium);
             Assert.True(Championship.IsCollectedPrize);
             Assert.True(Until(() => ScreenController.instance.IsTop<ChampionshipPersonalPrizeScreen>(), 5f));
-            Assert.Equal(SessionInfo.Instance.GetPlayerId().Uuid, Label("ChampionshipPersonalPrizeScreen/codeTxt"));
+            Assert.Equal(SessionInfo.Instance.GetPlayerId().Uuid, Text("ChampionshipPersonalPrizeScreen/codeTxt"));
             Click("ChampionshipPersonalPrizeScreen/backButton");
             Championship.CollectPrize();
             Engine.Wait(2f);
@@ -341,15 +326,15 @@ public class ChampionshipTests
         Click("UndergroundScreen/GSLotteryInfoScreenButton");
         Assert.True(Until(() => !Active("GSLotteryInfoScreen/loadingRoot"), 10f));
         var lottery = Service(TestServer.Server).lottery(new LotteryRequest { PlayerId = SessionInfo.Instance.GetPlayerId() });
-        Assert.Equal("1", Label("GSLotteryInfoScreen/myRaceCountLabel"));
-        Assert.Equal(lottery.RaceTotalCount.ToString(), Label("GSLotteryInfoScreen/allRaceCountLabel"));
-        Assert.Equal((lottery.WinChance * 100).ToString("0.00") + "%", Label("GSLotteryInfoScreen/chancePercentLabel"));
-        Assert.Equal("The lottery of the championship: $ 1,000 to win", Label("GSLotteryInfoScreen/descriptionLabel"));
+        Assert.Equal("1", Text("GSLotteryInfoScreen/myRaceCountLabel"));
+        Assert.Equal(lottery.RaceTotalCount.ToString(), Text("GSLotteryInfoScreen/allRaceCountLabel"));
+        Assert.Equal((lottery.WinChance * 100).ToString("0.00") + "%", Text("GSLotteryInfoScreen/chancePercentLabel"));
+        Assert.Equal("The lottery of the championship: $ 1,000 to win", Text("GSLotteryInfoScreen/descriptionLabel"));
 
         Click("GSLotteryInfoScreen/backButton");
         Click("UndergroundScreen/JackpotScreenButton");
         var jackpot = Service(TestServer.Server).bigPrize();
-        Assert.True(Until(() => Label("JackpotScreen/_distanceCountLabel") == string.Format("{0:0.00}", jackpot.TotalDistanceKm), 10f));
+        Assert.True(Until(() => Text("JackpotScreen/_distanceCountLabel") == string.Format("{0:0.00}", jackpot.TotalDistanceKm), 10f));
     }
 
     // Job 5: a resource the server grants the player is added to the money and shown until closed.
@@ -362,7 +347,7 @@ public class ChampionshipTests
 
         Assert.True(Until(() => ScreenController.instance.IsTop<GSResourcesGettingScreen>(), 10f));
         Assert.Equal(50, (int)Settings.Instance.fund.premium);
-        Assert.Equal("A present from the championship", Label("GSResourcesGettingScreen/_commentLabel"));
+        Assert.Equal("A present from the championship", Text("GSResourcesGettingScreen/_commentLabel"));
         Click("GSResourcesGettingScreen/backButton");
         Engine.Wait(6f);
         Assert.True(ScreenController.instance.IsTop<GarageMenu>());

@@ -5,6 +5,7 @@ using Thrift.Transport;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static InGame;
 
 // The career's garage as the player program runs it: the garage scene of the host's table, with the
 // store, the offers and the career the connect scene leaves, past the first tutorial.
@@ -41,22 +42,6 @@ public class GarageTests
         Assert.True(Engine.RunUntil(() => ScreenController.instance && ScreenController.instance.IsTop<GarageMenu>(), 5f));
     }
 
-    static GameObject Ui(string path)
-    {
-        return ScreenController.instance.transform.Find(path).gameObject;
-    }
-
-    static string Label(string path)
-    {
-        return Ui(path).GetComponent<UILabel>().text;
-    }
-
-    static void Click(string path)
-    {
-        Ui(path).SendMessage("OnClick");
-        Engine.Step();
-    }
-
     static bool IsTop<T>() where T : IScreen
     {
         return ScreenController.instance.IsTop<T>();
@@ -72,14 +57,14 @@ public class GarageTests
     {
         LoadGarage(() => Money.AddIt(new Money(5000, 3)));
 
-        Assert.Equal("Hatch S1", Label("CarInfoDesk/fullName"));
-        Assert.Equal("1", Label("CarInfoDesk/raitingLabel"));
-        Assert.Equal("2", Label("CarInfoDesk/raitingLabelEnd"));
-        Assert.Equal("5,000", Label("CarInfoDesk/Money"));
-        Assert.Equal("3", Label("CarInfoDesk/Premium"));
-        Assert.Equal("10/10", Label("CarInfoDesk/gasCountTxt"));
+        Assert.Equal("Hatch S1", Text("CarInfoDesk/fullName"));
+        Assert.Equal("1", Text("CarInfoDesk/raitingLabel"));
+        Assert.Equal("2", Text("CarInfoDesk/raitingLabelEnd"));
+        Assert.Equal("5,000", Text("CarInfoDesk/Money"));
+        Assert.Equal("3", Text("CarInfoDesk/Premium"));
+        Assert.Equal("10/10", Text("CarInfoDesk/gasCountTxt"));
         Assert.NotNull(GameObject.Find("Root/Garage/CarShower/carPlace/hatch_s1"));
-        Assert.False(Ui("CarInfoDesk/backButton").activeSelf);
+        Assert.False(Find("CarInfoDesk/backButton").activeSelf);
     }
 
     // The list's click takes half a second to settle, then the car is current and the list closes.
@@ -96,7 +81,7 @@ public class GarageTests
 
         Assert.True(IsTop<GarageMenu>());
         Assert.Equal("coupe_s2", Settings.Instance.profile.CurrentCar);
-        Assert.Equal("Coupe S2", Label("CarInfoDesk/fullName"));
+        Assert.Equal("Coupe S2", Text("CarInfoDesk/fullName"));
     }
 
     // A car that comes in, bought or made a race car, shows the popup with its name and picture.
@@ -108,8 +93,8 @@ public class GarageTests
         Settings.Instance.AddCar("sedan_t3", 1);
         Engine.Step(2);
         Assert.True(IsTop<GetRaceTypeCarScreen>());
-        Assert.Equal("Sedan T3", Label("GetRaceTypeCarScreen/carNameTxt"));
-        Assert.Equal("sedan_t3_1", Ui("GetRaceTypeCarScreen/carTexture").GetComponent<UITexture>().mainTexture.name);
+        Assert.Equal("Sedan T3", Text("GetRaceTypeCarScreen/carNameTxt"));
+        Assert.Equal("sedan_t3_1", Find("GetRaceTypeCarScreen/carTexture").GetComponent<UITexture>().mainTexture.name);
         Click("GetRaceTypeCarScreen/okButton");
         Assert.True(IsTop<GarageMenu>());
 
@@ -129,8 +114,8 @@ public class GarageTests
         Engine.Step();
         Click("ShopMenu/carList/coupe_s2");
         Engine.Step();
-        Assert.Equal("$ 25,000", Label("ShopMenu/buyCommonPriceLabel"));
-        Assert.Equal("60", Label("ShopMenu/buyPremiumPriceLabel"));
+        Assert.Equal("$ 25,000", Text("ShopMenu/buyCommonPriceLabel"));
+        Assert.Equal("60", Text("ShopMenu/buyPremiumPriceLabel"));
 
         Click("ShopMenu/buyButtonCommon");
 
@@ -144,8 +129,8 @@ public class GarageTests
         Open();
         Assert.True(Settings.Instance.HasCar("coupe_s2"));
         Assert.False(Settings.Instance.GetMyCar("coupe_s2").Upgrades.RaceMod);
-        Assert.Equal("5,000", Label("CarInfoDesk/Money"));
-        Assert.Equal("Coupe S2", Label("CarInfoDesk/fullName"));
+        Assert.Equal("5,000", Text("CarInfoDesk/Money"));
+        Assert.Equal("Coupe S2", Text("CarInfoDesk/fullName"));
     }
 
     // Short of either money, the shop sells nothing and opens the bank; so does the info desk's bank button.
@@ -179,15 +164,15 @@ public class GarageTests
     {
         LoadGarage(() => Money.AddIt(new Money(1000, 0)));
         Click("GarageMenu/upgradeButton");
-        Assert.Equal("Nothing", Label("UpgradeScreen/gradeLabel"));
-        Assert.Equal("$ 750", Label("UpgradeScreen/priceLabel"));
+        Assert.Equal("Nothing", Text("UpgradeScreen/gradeLabel"));
+        Assert.Equal("$ 750", Text("UpgradeScreen/priceLabel"));
 
         Click("UpgradeScreen/buyButton");
         Assert.True(Settings.Instance.IsRatingUpdating);
         Engine.Wait(1f);
 
-        Assert.Equal("3", Label("CarInfoDesk/raitingLabelEnd"));
-        Assert.Equal("Silver", Label("UpgradeScreen/gradeLabel"));
+        Assert.Equal("3", Text("CarInfoDesk/raitingLabelEnd"));
+        Assert.Equal("Silver", Text("UpgradeScreen/gradeLabel"));
         Assert.Equal(250, Settings.Instance.fund.common);
         Assert.Equal(1.35, Saved().Cars[0].Rating, 3);
         Click("UpgradeScreen/buyButton");
@@ -213,10 +198,10 @@ public class GarageTests
         Engine.Step(2);
         Assert.True(IsTop<NewCarUpgradePopup>());
         Assert.False(ScreenController.instance.ScreenInStack<GetRaceTypeCarScreen>());
-        Assert.Equal("6", Label("NewCarUpgradePopup/currentRaiting/right"));
-        Assert.Equal("9", Label("NewCarUpgradePopup/nextUpgradedRaiting/right"));
+        Assert.Equal("6", Text("NewCarUpgradePopup/currentRaiting/right"));
+        Assert.Equal("9", Text("NewCarUpgradePopup/nextUpgradedRaiting/right"));
         // 25,000 x (0.12 + 0.05) = 4,250 common, half of it in hundreds: 21 premium.
-        Assert.Equal("21", Label("NewCarUpgradePopup/goodPrince"));
+        Assert.Equal("21", Text("NewCarUpgradePopup/goodPrince"));
         Click("NewCarUpgradePopup/upgradeBtn");
         Assert.True(IsTop<BankScreen>());
 
@@ -226,7 +211,7 @@ public class GarageTests
         Engine.Step(3);
         Assert.Equal(0, Settings.Instance.fund.premium);
         Assert.Equal("coupe_s2", Settings.Instance.profile.CurrentCar);
-        Assert.Equal("9", Label("CarInfoDesk/raitingLabelEnd"));
+        Assert.Equal("9", Text("CarInfoDesk/raitingLabelEnd"));
         Assert.Equal(1, new UpgradeData2.UpgradeList(Settings.Instance.currentCar.Upgrades).Count(UpgradeData2.UpgradeCategory.Engine, UpgradeData2.UpgradeGrade.Race));
     }
 
@@ -249,13 +234,13 @@ public class GarageTests
         Engine.Step();
 
         Assert.True(IsTop<UpgradeCarLurePopup>());
-        Assert.Equal("x1", Label("UpgradeCarLurePopup/upgradeNum"));
-        Assert.Equal("4.99 ", Label("UpgradeCarLurePopup/priceRealLbl"));
+        Assert.Equal("x1", Text("UpgradeCarLurePopup/upgradeNum"));
+        Assert.Equal("4.99 ", Text("UpgradeCarLurePopup/priceRealLbl"));
         Click("UpgradeCarLurePopup/laterButton");
         Engine.Wait(1.1f);
         Assert.True(IsTop<GarageMenu>());
-        Assert.True(Ui("GarageMenu/upgradeCarLure/button").activeSelf);
-        Assert.StartsWith("23:59:5", Label("GarageMenu/upgradeCarLure/timer/label"));
+        Assert.True(Find("GarageMenu/upgradeCarLure/button").activeSelf);
+        Assert.StartsWith("23:59:5", Text("GarageMenu/upgradeCarLure/timer/label"));
     }
 
     // A restart of a race costs a unit of fuel; with none left, the gas popup comes instead.
@@ -268,7 +253,7 @@ public class GarageTests
         Click("PauseScreen/restartButton");
 
         Assert.True(Engine.RunUntil(() => ScreenController.instance && ScreenController.instance.IsTop<HudParts>(), 10f));
-        Assert.Equal("9/10", Label("TopInfoDesk/TRICOLOR_TopInfoDesk/gasCountTxt"));
+        Assert.Equal("9/10", Text("TopInfoDesk/TRICOLOR_TopInfoDesk/gasCountTxt"));
         while (GasData.SpendGasForRace())
         {
         }
@@ -277,7 +262,7 @@ public class GarageTests
         Click("PauseScreen/restartButton");
 
         Assert.True(IsTop<GasPopup>());
-        Assert.True(Ui("GasPopup/warningLabel").activeSelf);
+        Assert.True(Find("GasPopup/warningLabel").activeSelf);
         Click("GasPopup/freeGasButton");
         Click("GetFreeGasPopup/watchButton");
         Assert.Equal(1, InfoCarData.instance.gasData.GetAmountInt());
@@ -313,9 +298,9 @@ public class GarageTests
         Engine.Step(2);
 
         Assert.True(IsTop<NewFameLevel>());
-        Assert.Equal("2", Label("NewFameLevel/newLevelLabel"));
-        Assert.Equal("10", Label("NewFameLevel/premiumRewardLabel"));
-        Assert.Equal("10/10", Label("NewFameLevel/fullTankLabel"));
+        Assert.Equal("2", Text("NewFameLevel/newLevelLabel"));
+        Assert.Equal("10", Text("NewFameLevel/premiumRewardLabel"));
+        Assert.Equal("10/10", Text("NewFameLevel/fullTankLabel"));
         Assert.Equal(10, Settings.Instance.fund.premium);
         Assert.Equal(10, InfoCarData.instance.gasData.GetAmountInt());
         Click("NewFameLevel/nextButton");

@@ -3,6 +3,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static InGame;
 
 // The map of the host's career (a story of two levels, the second a team race, a street race and a
 // tournament), opened by the garage's race button in a career past the first tutorial.
@@ -77,17 +78,6 @@ public class MapTests : IDisposable
         Settings.Instance.profile.Stats[level] = new NetworkModel.LevelStats { LevelName = level, IsWon = true, WinCount = wins };
     }
 
-    static GameObject Find(string path)
-    {
-        return ScreenController.instance.transform.Find(path).gameObject;
-    }
-
-    static void Click(string path)
-    {
-        Find(path).SendMessage("OnClick");
-        Engine.Step();
-    }
-
     static T Pin<T>(string name) where T : MapPin
     {
         return Find("MapScreen/mapSelector/Chapter1/" + name).GetComponent<T>();
@@ -102,11 +92,6 @@ public class MapTests : IDisposable
     static LevelMapPoint.State Point(string level)
     {
         return Find("MapScreen/mapSelector/Chapter1/Point" + level).GetComponent<LevelMapPoint>().state;
-    }
-
-    static string Text(string path)
-    {
-        return Find(path).GetComponent<UILabel>().text;
     }
 
     static void LoadsRace(string level)
