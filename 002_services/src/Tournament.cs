@@ -58,22 +58,11 @@ public class Tournament : MonoBehaviour
         /// </summary>
         public string AsString()
         {
-            List<string> running = new List<string>();
-            foreach (BoosterData.Type type in new List<BoosterData.Type>(expires.Keys))
-            {
-                if (!CheckForExpire(type))
-                    running.Add(type.ToString());
-            }
-            foreach (BoosterData.Type type in rounds.Keys)
-            {
-                if (!running.Contains(type.ToString()))
-                    running.Add(type.ToString());
-            }
-            return string.Join(",", running.ToArray());
+            return string.Join(",", Running().ConvertAll(type => type.ToString()).ToArray());
         }
 
         /// <summary>
-        /// The boosters still running.
+        /// The boosters still running: those bought for a time, then those given for rounds.
         /// </summary>
         public List<BoosterData.Type> Running()
         {
