@@ -205,6 +205,8 @@ public class CustomizationTests : IDisposable
         NextTip(MenuTips.TipType.CustomizationMainDecal);
         Touch("CustomizationMainScreen/decalButton");
         NextTip(MenuTips.TipType.CustomizationDecal);
+        // The tip may come a frame before the screen's list shows its first side (at a physics step); a person's touch comes later.
+        Assert.True(Engine.RunUntil(() => InGame.Find("CustomizationDecalsScreen/leftDecalsFlag").activeSelf, 1f));
         Touch("CustomizationDecalsScreen/buttonShowTop");
         NextTip(MenuTips.TipType.CustomizationDecalButtonClick);
         Touch("CustomizationDecalsScreen/buttonAddDecal");
