@@ -71,6 +71,24 @@ public class CloudSaveTests
         }
     }
 
+    // A new player's save, pushed at the first start, is pulled at the next login: the gold is as it was.
+    [Fact]
+    public void ANewPlayersGoldIsTheSameAfterARestart()
+    {
+        try
+        {
+            InGame.StartInGarage();
+            Money.AddIt(new Money(0, 10));
+            UnityEngine.Engine.Wait(2f); // the profile goes to the cloud save
+            InGame.StartInGarage(restart: true);
+            Assert.Equal(new Money(0, 10), Settings.Instance.UpdateAndGetFund());
+        }
+        finally
+        {
+            InGame.Stop();
+        }
+    }
+
     // Signed in to Play Games (its first sign-in links the profile), spending reports each spending
     // achievement's share reached to the platform.
     [Fact]

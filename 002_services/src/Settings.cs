@@ -142,6 +142,7 @@ public class Settings : MonoBehaviour
         p.Version.UniqSaveId = Guid.NewGuid().ToString();
         p.Version.OnlineUid = Guid.NewGuid().ToString();
         p.Version.SaverVersion = saverVersion;
+        p.Account.CurrencyConversion = 1; // a new profile counts its premium in today's currency
         p.Options.SoundEnabled = true;
         p.Options.MusicEnabled = true;
         if (!string.IsNullOrEmpty(startCar))
