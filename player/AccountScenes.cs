@@ -35,6 +35,7 @@ namespace Player
             foreach (var name in new[] { "sound", "music", "vibration", "metric", "imperial" })
                 screen.transform.Find(name).SetParent(settings, false);
             Child(settings.gameObject, "AchievementButton", typeof(AchievementButton));
+            settings.Find("sound").gameObject.AddComponent<PlaySound2>(); // the click sound when sound comes back on
             Engine.FillPlaceholders(settings.gameObject);
             var account = screen.transform.Find("AccountGroupContainer");
             foreach (var name in new[] { "AccountNameLabel", "AccountChangeButton", "AccountChangeButtonCentre", "AccountTiedButtonCentre", "AccountCreateButton" })

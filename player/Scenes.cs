@@ -30,7 +30,10 @@ namespace Player
                     odr.Find("msgTxt").SetParent(odr.Find("errorRoot"), false);
                     odr.Find("retryBtn").SetParent(odr.Find("errorRoot"), false);
                     break;
-                case "Start": // the on-demand resources' connect scene
+                case "Start": // the on-demand resources' gate, which goes on to the connect scene as the download gate does
+                    Camera();
+                    ActionButton.LoadScene("ConnectToServer");
+                    break;
                 case "ConnectToServer":
                     Camera();
                     Root("UIRoot", typeof(ScreenController));
