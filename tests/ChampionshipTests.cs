@@ -96,7 +96,7 @@ public class ChampionshipTests
     // Another player's won race in the running championship.
     static void RaceAs(string name, int opponentRating)
     {
-        var client = Service(TestServer.Server);
+        var client = Service(TestServer.Start());
         var player = new PlayerId { Uuid = Guid.NewGuid().ToString(), Name = name };
         client.race(new ChampionshipRaceRequest
         {
@@ -118,10 +118,12 @@ public class ChampionshipTests
     }
 
     // Job 1: the championship connects after login; the rules show its day, the day's bonus class, the
-    // current car's bonus and the time left; on the map the announce comes once a day.
+    // current car's bonus and the time left; on the map the announce comes once a day, without a place
+    // before the first race even when others have raced.
     [Fact]
     public void TheChampionshipConnectsAndShowsItsDayBonusClassTimeAndAnnounce()
     {
+        RaceAs("Rival", 10);
         StartInGarage();
         ChampionshipAnnounceManager.isShowedChampionshipAnnounce = false;
 
@@ -139,6 +141,7 @@ public class ChampionshipTests
         Assert.True(Until(() => ScreenController.instance.IsTop<ChampionshipAnnounceScreen>(), 10f));
         Assert.True(Active("ChampionshipAnnounceScreen/endChampTxt"));
         Assert.False(Active("ChampionshipAnnounceScreen/nextChampTxt"));
+        Assert.False(Active("ChampionshipAnnounceScreen/placeTxt"));
         Assert.Equal(Championship.Instance.Status.Day, Settings.Instance.profile.ProgressEvents.ChampResult.CurrentAnnounceDay);
         Click("ChampionshipAnnounceScreen/backButton");
         Engine.Wait(5f);

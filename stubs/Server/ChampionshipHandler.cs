@@ -199,7 +199,8 @@ namespace ServerStandIn
                     DayEndsInSeconds = (int)Math.Ceiling((champ.Start.AddSeconds((double)settings.dayLengthSeconds * (day + 1)) - now).TotalSeconds),
                     ChampionshipEndsInSeconds = (int)Math.Ceiling((champ.End - now).TotalSeconds),
                     StartsInSeconds = 0,
-                    Rank = uuid == null ? 0 : RankOf(champ, uuid),
+                    // A player not in the table yet is past the participants: not rated.
+                    Rank = uuid != null && champ.Players.ContainsKey(uuid) ? RankOf(champ, uuid) : champ.Players.Count + 1,
                     Score = uuid != null && champ.Players.ContainsKey(uuid) ? champ.Players[uuid].Score : 0,
                     Participants = champ.Players.Count
                 };
