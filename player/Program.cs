@@ -13,11 +13,21 @@ using Object = UnityEngine.Object;
 
 namespace Player
 {
-    static class Program
+    public static class Program
     {
         const string Help = "commands: frames N | wait SECONDS | screens | show [PATH] | click PATH | press PATH | release PATH | drag PATH DX DY | type PATH TEXT | toggle PATH | push ScreenType|PrefabName | scene NAME | network on|off | quit";
 
         static string lastScene, lastScreens, lastStages;
+
+        // The game's start: on the WebGL build the web store with the game's loader takes the market's place
+        // before the store is first used; then the first scene.
+        public static void StartGame()
+        {
+            if (Engine.Platform == RuntimePlatform.WebGLPlayer)
+                new Soomla.Store.SoomlaStoreWebGL().Init(new WebGlStoreLoader());
+            SceneManager.LoadScene("ConnectToServer");
+            Engine.Step();
+        }
 
         static int Main(string[] args)
         {
@@ -44,8 +54,7 @@ namespace Player
             Console.WriteLine("data " + Engine.PersistentDataPath);
             Console.WriteLine(Help);
 
-            SceneManager.LoadScene("ConnectToServer");
-            Engine.Step();
+            StartGame();
             Report();
 
             if (Console.IsInputRedirected)

@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The game as the player program starts it, in this process and in real time: the host's table, the
@@ -11,7 +10,7 @@ using Xunit;
 // the garage.
 static class InGame
 {
-    // With restart, the same player and device start the game again; prepare changes the new guest's profile.
+    // With restart, the same player and device start the game again; prepare changes the new guest's profile or device.
     public static void StartInGarage(bool restart = false, Action prepare = null)
     {
         Engine.Reset();
@@ -28,8 +27,7 @@ static class InGame
             // A new device's guest login (the game keeps the login it loaded first for the whole run).
             JcConnectionHelper.ChangeLoginAndPassword(JcConnectionHelper.GetDefaultLogin(), JcConnectionHelper.GetDefaultPass());
         }
-        SceneManager.LoadScene("ConnectToServer");
-        Engine.Step();
+        Player.Program.StartGame();
         NewShopChecksPurchases();
         Assert.True(Engine.RunUntil(() => GarageInitializer.Instance && ScreenController.instance && ScreenController.instance.IsTop<GarageMenu>(), 15f));
     }

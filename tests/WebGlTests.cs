@@ -31,8 +31,7 @@ public class WebGlTests : IDisposable
     [Fact]
     public void WebStoreOpensThePaymentPageAndGrabsTheItemMarkedPaid()
     {
-        InGame.StartInGarage();
-        new SoomlaStoreWebGL().Init(new WebGlStoreLoader());
+        InGame.StartInGarage(prepare: () => Engine.Platform = RuntimePlatform.WebGLPlayer);
         SoomlaStore.RefreshMarketItemsDetails();
         double premium = Settings.Instance.UpdateAndGetFund().premium;
         InGame.Click("CarInfoDesk/bankButton");

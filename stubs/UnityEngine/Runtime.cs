@@ -88,7 +88,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { Android = 11, LinuxPlayer = 13, WebGLPlayer = 17 }
 
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
