@@ -1,5 +1,5 @@
 // The start: sets the data folder and Resources/, runs the engine stand-in's frame loop, loads the
-// first scene (ConnectToServer) and takes a person's typed commands, one per line.
+// first scene (Start, the gate to ConnectToServer) and takes a person's typed commands, one per line.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -20,12 +20,13 @@ namespace Player
         static string lastScene, lastScreens, lastStages;
 
         // The game's start: on the WebGL build the web store with the game's loader takes the market's place
-        // before the store is first used; then the first scene.
+        // before the store is first used; then the first scene, the gate that goes on to the connect scene
+        // through the game's loading (whose screen, lingering, takes the login and the scene after it).
         public static void StartGame()
         {
             if (Engine.Platform == RuntimePlatform.WebGLPlayer)
                 new Soomla.Store.SoomlaStoreWebGL().Init(new WebGlStoreLoader());
-            SceneManager.LoadScene("ConnectToServer");
+            SceneManager.LoadScene("Start");
             Engine.Step();
         }
 

@@ -30,7 +30,7 @@ namespace Player
                     odr.Find("msgTxt").SetParent(odr.Find("errorRoot"), false);
                     odr.Find("retryBtn").SetParent(odr.Find("errorRoot"), false);
                     break;
-                case "Start": // the on-demand resources' gate, which goes on to the connect scene as the download gate does
+                case "Start": // the first scene, and the on-demand resources' next: goes on to the connect scene as the download gate does
                     Camera();
                     ActionButton.LoadScene("ConnectToServer");
                     break;

@@ -13,6 +13,13 @@ static class InGame
     // With restart, the same player and device start the game again; prepare changes the new guest's profile or device.
     public static void StartInGarage(bool restart = false, Action prepare = null)
     {
+        Start(restart, prepare);
+        Assert.True(Engine.RunUntil(() => GarageInitializer.Instance && ScreenController.instance && ScreenController.instance.IsTop<GarageMenu>(), 15f));
+    }
+
+    // The game started, its login under way.
+    public static void Start(bool restart = false, Action prepare = null)
+    {
         Engine.Reset();
         Engine.Paced = true;
         TestServer.Start();
@@ -28,8 +35,8 @@ static class InGame
             JcConnectionHelper.ChangeLoginAndPassword(JcConnectionHelper.GetDefaultLogin(), JcConnectionHelper.GetDefaultPass());
         }
         Player.Program.StartGame();
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<ShopDescription>(), 5f));
         NewShopChecksPurchases();
-        Assert.True(Engine.RunUntil(() => GarageInitializer.Instance && ScreenController.instance && ScreenController.instance.IsTop<GarageMenu>(), 15f));
     }
 
     // ShopDescription keeps the store it made in statics, as one run of the game does, and only the first

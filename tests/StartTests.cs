@@ -23,6 +23,30 @@ public class StartTests
         }
     }
 
+    // The server's message after a login (a returning player's start) shows over the garage the login
+    // leads to, with its header and body.
+    [Fact]
+    public void TheServersLoginMessageShowsOnTheGarage()
+    {
+        InGame.StartInGarage();
+        var settings = TestServer.Server.Settings;
+        settings.inGamePopup = new com.selsario.services.InGamePopup { Header = "Server news", Body = "Double VP this weekend" };
+        try
+        {
+            InGame.Start(restart: true);
+            Assert.True(Engine.RunUntil(() => ScreenController.instance && ScreenController.instance.IsTop<GSMessageOnLogin>(), 15f));
+            Assert.True(ScreenController.instance.ScreenInStack<GarageMenu>());
+            Engine.Step(); // its Start sets the texts
+            Assert.Equal("Server news", InGame.Text("GSMessageOnLogin/_headerLabel"));
+            Assert.Equal("Double VP this weekend", InGame.Text("GSMessageOnLogin/_bodyLabel"));
+        }
+        finally
+        {
+            settings.inGamePopup = null;
+            InGame.Stop();
+        }
+    }
+
     // A stored login that is not a guest's, with a wrong password: the account screen asks again.
     [Fact]
     public void WrongStoredPasswordShowsTheAccountScreen()
