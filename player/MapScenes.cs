@@ -10,7 +10,7 @@ namespace Player
     public static partial class Scenes
     {
         // One chapter of the map: a story of two levels (the second a team race), a street race and a
-        // tournament.
+        // tournament of two in a row.
         static void MapChapter(Career careerData)
         {
             var story = Sequence(careerData, "Chapter1", LevelsSequence.RaceEventMode.Story);
@@ -23,10 +23,21 @@ namespace Player
             var points = street.gameObject.AddComponent<StreetRacePoints>();
             points.pointsByDifficulty.Add(LevelData.Difficulty.Easy, 1f);
             points.needPointsForPrize.Add(2f);
+            // The tournament: open after the story's levels, raced in rounds from a launch (its level stays
+            // open, a lost round may be raced again once free), and the next of its sequence once passed.
             var tournament = Sequence(careerData, "Underground1", LevelsSequence.RaceEventMode.Underground);
+            tournament.requiredSequence = story;
+            tournament.enableLastLevel = true;
             var data = tournament.gameObject.AddComponent<TournamentData>();
             data.tournamentLevel = Level(tournament, "Underground1_1", LevelData.Difficulty.Hard, 0f, Opponent("coupe_s2", 16.5f, "UNDERGROUND"));
+            data.tournamentLevel.startType = LevelData.StartType.Launch;
             data.winsToPass = 3;
+            data.freeRestart = 1;
+            var next = Child(tournament.gameObject, "Underground2", typeof(TournamentData)).GetComponent<TournamentData>();
+            next.tournamentLevel = data.tournamentLevel;
+            next.winsToPass = 3;
+            next.freeRestart = 1;
+            tournament.gameObject.AddComponent<TournamentSequence>().sequence = new List<TournamentData> { data, next };
             LessonChapters(careerData);
         }
 

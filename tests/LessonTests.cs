@@ -175,7 +175,7 @@ public class LessonTests : IDisposable
     [Fact]
     public void TheTournamentLessonLeadsToAFreeBoosterOnce()
     {
-        Start("tournament");
+        Start("tournament", "Chapter1_1", "Chapter1_2");
         Assert.True(Engine.RunUntil(() => Championship.Instance.Started && Championship.Instance.TicketsCount == 3, 30f));
         GasData.SpendGasForRace();
         var map = Map();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -21,7 +22,7 @@ public class MapTests : IDisposable
         if (login)
         {
             // The map shows the tournament once the career's championship has its status.
-            InGame.StartInGarage();
+            InGame.StartInGarage(prepare: prepare == null ? (Action)null : () => prepare(Settings.Instance.profile));
             Assert.True(Until(() => Championship.Instance.Started && Championship.Instance.TicketsCount == 3));
             return ReopenMap();
         }
@@ -76,6 +77,13 @@ public class MapTests : IDisposable
     static void Won(string level, int wins = 1)
     {
         Settings.Instance.profile.Stats[level] = new NetworkModel.LevelStats { LevelName = level, IsWon = true, WinCount = wins };
+    }
+
+    // The tournament opens after the story's levels.
+    static void StoryWon(NetworkModel.Profile profile)
+    {
+        Won("Chapter1_1");
+        Won("Chapter1_2");
     }
 
     static T Pin<T>(string name) where T : MapPin
@@ -139,7 +147,7 @@ public class MapTests : IDisposable
     [Fact]
     public void LevelPointsAndChapterPinsFollowTheCareer()
     {
-        var map = OpenMap(p => { Won("Chapter1_1"); Won("Chapter1_2"); });
+        var map = OpenMap(StoryWon);
         var story = Career.instance.sequences[0];
         Assert.Equal(LevelMapPoint.State.Complete, Point("Chapter1_2"));
         Assert.False(Pin<MapPin>("StoryPin").toggle.enabled);
@@ -338,7 +346,7 @@ public class MapTests : IDisposable
     [Fact]
     public void ATournamentStartsWithATicketOrFromTheBarForPremium()
     {
-        var map = OpenMap(login: true);
+        var map = OpenMap(StoryWon, login: true);
         Select("TournamentPin");
         Assert.Equal("Championship ends in:", map.tournamentBar.descriptionLabel.text);
         Assert.False(map.tournamentBar.payRaceGroup.activeSelf);
@@ -373,5 +381,60 @@ public class MapTests : IDisposable
         LoadsRace("Underground1_1");
         Assert.Equal(premium - 20, (int)Settings.Instance.UpdateAndGetFund().premium);
         Assert.Equal(0, Championship.Instance.TicketsCount);
+    }
+
+    // The story won and two launch races behind (their lessons learned), the customization's, the team
+    // race's, the tournament's and the slalom pin's lessons through;
+    // the map's tournament with its wins so far, and a race of it entered with a ticket.
+    static void EnterTournament(int wins)
+    {
+        OpenMap(p =>
+        {
+            StoryWon(p);
+            p.CareerData.TipsShowed.AddRange(Enum.GetNames(typeof(MenuTips.TipType)).Where(t => t.StartsWith("Customization")));
+            p.CareerData.TipsShowed.AddRange(new[] { "ResultScreenUpgradeButton", "UnderGround", "LaunchButtonStart", "LaunchButtonStart", "LaunchButtonCountDown", "LaunchButtonCountDown", "LaunchButtonPress", "LaunchButtonPress" });
+            p.Tournaments["Underground1"] = new NetworkModel.TournamentStats { Wins = wins };
+            p.Stats["Slalom1_1"] = new NetworkModel.LevelStats { LevelName = "Slalom1_1" }; // raced: its lesson through
+        }, login: true);
+        Select("TournamentPin");
+        Click("MapScreen/raceButton");
+        Click("UndergroundScreen/raceButton");
+        Click("UndergroundVsScreen/raceButton");
+        LoadsRace("Underground1_1");
+    }
+
+    // A won round is recorded in the profile; the pin stays open for the next ticket, and the tournament
+    // passed with its last win gives way to the next of its sequence.
+    [Fact]
+    public void AWonTournamentRoundIsRecordedAndAPassedTournamentGivesWayToTheNext()
+    {
+        EnterTournament(2);
+        RaceTests.DriveWell();
+        Assert.Equal("YOU WIN", RaceTests.Result());
+        Assert.Equal(3, Settings.Instance.profile.Tournaments["Underground1"].Wins);
+
+        ActionButton.LoadGarage();
+        Assert.True(Until(() => ScreenController.instance && ScreenController.instance.IsTop<NewFameLevel>())); // the win's fame
+        Click("NewFameLevel/nextButton");
+        var map = ReopenMap();
+        Select("TournamentPin");
+        Assert.True(Pin<MapPinTournament>("TournamentPin").GetComponent<Collider>().enabled);
+        Assert.True(map.raceButton.gameObject.activeSelf);
+        Assert.Equal("Underground2", map.mapSelector.currentMap.GetCurrentTournament().name);
+    }
+
+    // A lost round whose launch came after the opponent's shows the reaction time's tip once.
+    [Fact]
+    public void ALostTournamentRoundWithALateLaunchShowsTheReactionTimeTipOnce()
+    {
+        EnterTournament(0);
+        RaceTests.Press("GAS", true);
+        Assert.True(Engine.RunUntil(RaceTests.Stage<RaceStage>, 10f));
+        Engine.Wait(1f);
+        RaceTests.Press("LAUNCH", true);
+        Assert.NotEqual("YOU WIN", RaceTests.Result());
+        Assert.True(Engine.RunUntil(() => ScreenController.instance.IsTop<MenuTips>() && ScreenController.instance.GetScreen<MenuTips>().currentTipType == MenuTips.TipType.ReactionTime, 5f));
+        Assert.Single(Settings.Instance.profile.CareerData.TipsShowed.FindAll(t => t == "ReactionTime"));
+        Assert.Equal(0, Settings.Instance.profile.Tournaments["Underground1"].Wins);
     }
 }

@@ -146,8 +146,8 @@ public class Tournament : MonoBehaviour
     }
 
     /// <summary>
-    /// The championship gets the result; its answer moves the player's score and place, and the win
-    /// screen shows them over the race's result.
+    /// A win is recorded in the profile's wins of this tournament; the championship gets the result, its
+    /// answer moves the player's score and place, and the win screen shows them over the race's result.
     /// </summary>
     public void OnRaceEnd(bool win)
     {
@@ -155,7 +155,14 @@ public class Tournament : MonoBehaviour
         raceWon = win;
         boosters.UseRound();
         if (win)
+        {
             roundsWon++;
+            NetworkModel.TournamentStats stats;
+            if (!Settings.Instance.profile.Tournaments.TryGetValue(name, out stats))
+                Settings.Instance.profile.Tournaments[name] = stats = new NetworkModel.TournamentStats();
+            stats.Wins++;
+            Settings.Instance.SaveProfile();
+        }
         resultAwaited = true;
         Championship.Instance.OnRaceResult(win);
     }
