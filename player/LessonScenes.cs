@@ -47,7 +47,8 @@ namespace Player
         }
 
         // The map's slalom pin with its difficulty (easy on), the upgrade shop's and the black market's pins
-        // (a touch opens their screens), the race button's animation, and the second chapter's page.
+        // (a touch opens their screens), the race button's animation, and the second chapter's page (a drag
+        // pages the map).
         static void LessonMap(global::MapScreen map, MapLevelSelector page)
         {
             var sequences = global::Career.instance.sequences;
@@ -70,6 +71,7 @@ namespace Player
                 map.difficultySelector.toggles.Add(toggle);
             }
             map.raceButton.gameObject.AddComponent<Animator>();
+            map.mapSelector.gameObject.AddComponent<BoxCollider>(); // a drag across the map turns its page
             var chapter2 = Child(map.mapSelector.gameObject, "Chapter2", typeof(MapLevelSelector), typeof(UIWidget)).GetComponent<MapLevelSelector>();
             map.mapSelector.maps.Add(chapter2);
             Pin<MapPin>(chapter2, "StoryPin", MapPin.GameMode.Story, sequences[4]);

@@ -263,6 +263,42 @@ public class MapTests : IDisposable
         Assert.False(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/root/raceCountLabel").activeSelf);
     }
 
+    // Once the second chapter is open the map opens on its page; a person's drag to the right turns back
+    // to the first chapter, to the left on to the second, each change told.
+    [Fact]
+    public void ADragAcrossTheMapPagesBackAndForth()
+    {
+        var map = OpenMap(p =>
+        {
+            Won("Underground1_1");
+            Won("Slalom1_1");
+            Won("Slalom1_2");
+            p.CareerData.TipsShowed.AddRange(new[] { "bankPresent", "blackMarket", "Slalom2" }); // the lessons after the first slalom
+        });
+        int changes = 0;
+        map.mapSelector.OnMapChaged += () => changes++;
+        Assert.Equal(1, map.mapSelector.currentIdx);
+        Drag(300f);
+        Assert.Equal(0, map.mapSelector.currentIdx);
+        Assert.True(Find("MapScreen/mapSelector/Chapter1").activeSelf);
+        Assert.False(Find("MapScreen/mapSelector/Chapter2").activeSelf);
+        Drag(-300f);
+        Assert.Equal(1, map.mapSelector.currentIdx);
+        Assert.True(Find("MapScreen/mapSelector/Chapter2").activeSelf);
+        Assert.Equal(2, changes);
+    }
+
+    // A person's drag on the map: a press, the move in screen pixels, a release.
+    static void Drag(float dx)
+    {
+        var selector = Find("MapScreen/mapSelector");
+        Assert.True(selector.GetComponent<Collider>().enabled);
+        selector.SendMessage("OnPress", true);
+        selector.SendMessage("OnDrag", new Vector2(dx, 0f));
+        selector.SendMessage("OnPress", false);
+        Engine.Step();
+    }
+
     [Fact]
     public void ATeamLevelOpensTheCarSelectWhoseRaceButtonLoadsItWithBothCars()
     {
