@@ -106,26 +106,38 @@ public class LessonTests : IDisposable
         Assert.Equal(1, Count("Slalom1"));
     }
 
-    // Once the next chapter opens, the map swipes to it with its story chosen, once.
+    // Once the chapter's last slalom is won, back on the map of the garage loaded again, the map swipes to
+    // the next chapter with its story chosen, once.
     [Fact]
-    public void TheMapSwipesToTheNextChapterOnceItOpens()
+    public void TheMapSwipesToTheNextChapterOnceAfterItsLastSlalomIsWon()
     {
         typeof(TutorialNextMap).GetField("_currentMapIndex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, -1);
         Start(null, "Underground1_1", "Slalom1_1");
         var map = Map();
         Engine.Wait(1f);
         Assert.Equal(0, map.mapSelector.currentIdx);
-        Touch("CarInfoDesk/backButton");
+        Touch("MapScreen/mapSelector/Chapter1/SlalomPin");
+        Touch("MapScreen/difficultySelector/Medium");
+        Touch("MapScreen/raceButton");
+        Loads("Drag");
+        Assert.Equal("Slalom1_2", Settings.Instance.levelData.name);
+        Settings.Instance.levelData.SaveResult(true);
+        ActionButton.LoadGarage();
+        Loads("Garage");
+        Assert.True(Engine.RunUntil(IsTop<NewFameLevel>, 2f)); // the third win's fame level
+        Touch("NewFameLevel/nextButton");
 
-        Won("Slalom1_2");
-        ScreenController.instance.PushScreen<MapScreen>();
-        Engine.Wait(3f);
+        map = Map();
+        int changes = 0;
+        map.mapSelector.OnMapChaged += () => changes++;
+        Assert.True(Engine.RunUntil(() => MapScreen.initialSwipe, 2f));
+        Assert.True(Engine.RunUntil(() => !MapScreen.initialSwipe, 3f));
+        Assert.Equal(1, changes);
         Assert.Equal(1, map.mapSelector.currentIdx);
         Assert.Same(map.mapSelector.maps[1].pins[0], map.currentPin);
-        Assert.False(MapScreen.initialSwipe);
         map.mapSelector.currentMap.selected = -1;
         Touch("CarInfoDesk/backButton");
-        ScreenController.instance.PushScreen<MapScreen>();
+        Map();
         Engine.Wait(3f);
         Assert.Null(map.currentPin);
     }

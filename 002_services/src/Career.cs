@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The career on its prefab: the chapters' level sequences and the progress read from the
@@ -22,6 +23,24 @@ public class Career : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
         Restart();
+    }
+
+    /// <summary>
+    /// The lessons on the career meet each garage's new screens: each starts again from its start, as a
+    /// lesson does when enabled, its progress kept in what it saved.
+    /// </summary>
+    void OnLevelWasLoaded(int level)
+    {
+        if (SceneManager.GetActiveScene().name != "Garage")
+            return;
+        foreach (TutorialBase lesson in GetComponents<TutorialBase>())
+        {
+            if (lesson.enabled)
+            {
+                lesson.enabled = false;
+                lesson.enabled = true;
+            }
+        }
     }
 
     void OnDestroy()
