@@ -23,8 +23,9 @@ namespace Player
             Level(story, "Chapter2_1", LevelData.Difficulty.Easy, 8000f, Opponent("sedan_t3", 14f, "Boss")).carClass = InfoCarData.CarClass.Chapter2;
         }
 
-        // The lessons after the first race: the slalom pin's, the next chapter's, the team race's result,
-        // the tournament's, and the present after the first slalom with the black market.
+        // The lessons after the first race: the slalom pin's, the next chapter's, the team race's result and
+        // the race after the upgrades (on the street race), the tournament's, and the present after the
+        // first slalom with the black market.
         static void Lessons(GameObject career)
         {
             var sequences = career.GetComponent<Career>().sequences;
@@ -37,6 +38,10 @@ namespace Player
             gameMode.tutorialEvent = GameEvents.Event.TutorialDivisionUnlock;
             career.AddComponent<TutorialNextMap>();
             career.AddComponent<TutorialKristineLevel>().levels = new List<LevelData> { sequences[0].levelsSequence[1] };
+            var upgradeRace = career.AddComponent<TutorialUpgradeRace>();
+            upgradeRace.tipType = global::MenuTips.TipType.UpgradeRace;
+            upgradeRace.gameMode = MapPin.GameMode.Ladder;
+            upgradeRace.tutorialEvent = GameEvents.Event.TutorialStreetRaceUnlock;
             career.AddComponent<TutorialUnderground>();
             var present = career.AddComponent<TutorialPresentAfterFirstSlalomWithBlackMarket>();
             present.completedLevel = slalom;

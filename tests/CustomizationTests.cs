@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -14,10 +15,36 @@ public class CustomizationTests : IDisposable
         InGame.Stop();
     }
 
-    // Past the upgrade lesson the garage's customization button is on; the money given to the new guest.
+    // The lessons before the map's race tip after the upgrades are through: the customization's, the
+    // tournament's and the team race's upgrade button.
+    static void PastTheUpgradeButton()
+    {
+        var tips = Settings.Instance.profile.CareerData.TipsShowed;
+        tips.AddRange(Enum.GetNames(typeof(MenuTips.TipType)).Where(t => t.StartsWith("Customization")));
+        tips.AddRange(new[] { "UnderGround", "ResultScreenUpgradeButton" });
+    }
+
+    // The map's race tip after the upgrades, on the street race with only the race button to touch; then
+    // back in the garage.
+    static void RaceTipAfterTheUpgrades()
+    {
+        Touch("GarageMenu/raceButton");
+        NextTip(MenuTips.TipType.UpgradeRace);
+        Engine.Step(2);
+        Assert.Equal(MapPin.GameMode.Ladder, ScreenController.instance.GetScreen<MapScreen>().currentPin.gameMode);
+        Assert.False(InGame.Find("MapScreen/mapSelector/Chapter1/StoryPin").GetComponent<Collider>().enabled);
+        Assert.True(InGame.Find("MapScreen/raceButton").GetComponent<Collider>().enabled);
+        Touch("CarInfoDesk/backButton");
+        Touch("CarInfoDesk/backButton");
+        Assert.True(IsTop<GarageMenu>());
+    }
+
+    // Past the race tip after the upgrades the garage's customization button is on; the money given to the
+    // new guest.
     static void StartWith(Money money)
     {
-        InGame.StartInGarage(prepare: () => Settings.Instance.profile.CareerData.TipsShowed.Add(MenuTips.TipType.UpgradeRace.ToString()));
+        InGame.StartInGarage(prepare: PastTheUpgradeButton);
+        RaceTipAfterTheUpgrades();
         Money.AddIt(money);
     }
 
@@ -180,6 +207,18 @@ public class CustomizationTests : IDisposable
     static void NextTip(MenuTips.TipType tip)
     {
         Assert.True(Engine.RunUntil(() => Tip() == tip, 3f), "no tip " + tip);
+    }
+
+    // Past its lesson the customization is off until, after the team race's upgrades, the map's tip points
+    // at the street race; then the garage's button opens it.
+    [Fact]
+    public void PastItsLessonTheCustomizationOpensAgainAfterTheRaceTipThatFollowsTheUpgrades()
+    {
+        InGame.StartInGarage(prepare: PastTheUpgradeButton);
+        Assert.False(InGame.Find("GarageMenu/customButton").GetComponent<UIButton>().isEnabled);
+        RaceTipAfterTheUpgrades();
+        Touch("GarageMenu/customButton");
+        Assert.True(IsTop<CustomizationMainScreen>());
     }
 
     // Once the first race is won the lesson waits for the map: a bonus, back to the garage, the

@@ -20,6 +20,7 @@ public class LessonTests : IDisposable
         {
             var tips = Settings.Instance.profile.CareerData.TipsShowed;
             tips.AddRange(Enum.GetNames(typeof(MenuTips.TipType)).Where(t => t.StartsWith("Customization")));
+            tips.Add("UpgradeRace");
             if (lesson != "tournament")
                 tips.Add("UnderGround");
             if (lesson != "present")
