@@ -23,8 +23,9 @@ namespace Player
             Level(story, "Chapter2_1", LevelData.Difficulty.Easy, 8000f, Opponent("sedan_t3", 14f, "Boss")).carClass = InfoCarData.CarClass.Chapter2;
         }
 
-        // The lessons after the first race: the slalom pin's, the next chapter's, the team race's result,
-        // the tournament's, and the present after the first slalom with the black market.
+        // The lessons after the first race: the slalom pin's, the next chapter's, the team race's result and
+        // the race after the upgrades (on the street race), the tournament's, and the present after the
+        // first slalom with the black market.
         static void Lessons(GameObject career)
         {
             var sequences = career.GetComponent<Career>().sequences;
@@ -37,6 +38,10 @@ namespace Player
             gameMode.tutorialEvent = GameEvents.Event.TutorialDivisionUnlock;
             career.AddComponent<TutorialNextMap>();
             career.AddComponent<TutorialKristineLevel>().levels = new List<LevelData> { sequences[0].levelsSequence[1] };
+            var upgradeRace = career.AddComponent<TutorialUpgradeRace>();
+            upgradeRace.tipType = global::MenuTips.TipType.UpgradeRace;
+            upgradeRace.gameMode = MapPin.GameMode.Ladder;
+            upgradeRace.tutorialEvent = GameEvents.Event.TutorialStreetRaceUnlock;
             career.AddComponent<TutorialUnderground>();
             var present = career.AddComponent<TutorialPresentAfterFirstSlalomWithBlackMarket>();
             present.completedLevel = slalom;
@@ -47,7 +52,8 @@ namespace Player
         }
 
         // The map's slalom pin with its difficulty (easy on), the upgrade shop's and the black market's pins
-        // (a touch opens their screens), the race button's animation, and the second chapter's page.
+        // (a touch opens their screens), the race button's animation, and the second chapter's page (a drag
+        // pages the map).
         static void LessonMap(global::MapScreen map, MapLevelSelector page)
         {
             var sequences = global::Career.instance.sequences;
@@ -70,6 +76,7 @@ namespace Player
                 map.difficultySelector.toggles.Add(toggle);
             }
             map.raceButton.gameObject.AddComponent<Animator>();
+            map.mapSelector.gameObject.AddComponent<BoxCollider>(); // a drag across the map turns its page
             var chapter2 = Child(map.mapSelector.gameObject, "Chapter2", typeof(MapLevelSelector), typeof(UIWidget)).GetComponent<MapLevelSelector>();
             map.mapSelector.maps.Add(chapter2);
             Pin<MapPin>(chapter2, "StoryPin", MapPin.GameMode.Story, sequences[4]);
