@@ -420,7 +420,7 @@ public class MapTests : IDisposable
     }
 
     // The story won and two launch races behind (their lessons learned), the customization's, the team
-    // race's, the tournament's and the slalom pin's lessons through;
+    // race's and its upgrades', the tournament's and the slalom pin's lessons through;
     // the map's tournament with its wins so far, and a race of it entered with a ticket.
     static void EnterTournament(int wins)
     {
@@ -428,7 +428,7 @@ public class MapTests : IDisposable
         {
             StoryWon(p);
             p.CareerData.TipsShowed.AddRange(Enum.GetNames(typeof(MenuTips.TipType)).Where(t => t.StartsWith("Customization")));
-            p.CareerData.TipsShowed.AddRange(new[] { "ResultScreenUpgradeButton", "UnderGround", "LaunchButtonStart", "LaunchButtonStart", "LaunchButtonCountDown", "LaunchButtonCountDown", "LaunchButtonPress", "LaunchButtonPress" });
+            p.CareerData.TipsShowed.AddRange(new[] { "ResultScreenUpgradeButton", "UpgradeRace", "UnderGround", "LaunchButtonStart", "LaunchButtonStart", "LaunchButtonCountDown", "LaunchButtonCountDown", "LaunchButtonPress", "LaunchButtonPress" });
             p.Tournaments["Underground1"] = new NetworkModel.TournamentStats { Wins = wins };
             p.Stats["Slalom1_1"] = new NetworkModel.LevelStats { LevelName = "Slalom1_1" }; // raced: its lesson through
         }, login: true);
