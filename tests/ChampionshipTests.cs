@@ -292,12 +292,15 @@ public class ChampionshipTests
     [Fact]
     public void AChampionshipsEndIsShownOnceAndItsPrizeCollectedOnce()
     {
-        using (new ShortChampionships(8, 1))
+        using (new ShortChampionships(16, 1))
         {
             StartInGarage();
             ChampionshipAnnounceManager.isShowedChampionshipAnnounce = true;
+            // The race early in a championship, so it counts in the one it was entered in, and the prize
+            // collected and the next race fall in the championship after it.
+            Assert.True(Until(() => Championship.Instance.ChampionshipEndsInSeconds > 8f, 20f));
             ReportRace(true);
-            Assert.True(Until(() => Championship.Instance.LastResult != null, 20f));
+            Assert.True(Until(() => Championship.Instance.LastResult != null, 30f));
             Push<MapScreen>();
             Assert.True(Until(() => ScreenController.instance.IsTop<GSChampionshipEndScreen>(), 5f));
 

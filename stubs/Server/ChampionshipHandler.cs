@@ -49,7 +49,8 @@ namespace ServerStandIn
         readonly ServerSettings settings;
         readonly Accounts accounts;
         readonly DateTime epoch = DateTime.UtcNow;
-        readonly Dictionary<int, Champ> champs = new Dictionary<int, Champ>();
+        // By length and index: championships of another length (settings changed while running) are another series.
+        readonly Dictionary<KeyValuePair<TimeSpan, int>, Champ> champs = new Dictionary<KeyValuePair<TimeSpan, int>, Champ>();
         readonly Dictionary<string, Tickets> tickets = new Dictionary<string, Tickets>();
         readonly Dictionary<string, List<AddingResource>> resources = new Dictionary<string, List<AddingResource>>();
         readonly HashSet<string> deviceCodes = new HashSet<string>();
@@ -67,11 +68,12 @@ namespace ServerStandIn
         Champ Get(int index)
         {
             Champ champ;
-            if (!champs.TryGetValue(index, out champ))
+            var key = new KeyValuePair<TimeSpan, int>(Length, index);
+            if (!champs.TryGetValue(key, out champ))
             {
                 champ = new Champ { Index = index, Id = Guid.NewGuid().ToByteArray(), Start = epoch + TimeSpan.FromTicks(Length.Ticks * index) };
                 champ.End = champ.Start + Length;
-                champs[index] = champ;
+                champs[key] = champ;
             }
             return champ;
         }
@@ -87,7 +89,7 @@ namespace ServerStandIn
         Champ Past(int back)
         {
             Champ champ;
-            return champs.TryGetValue(Current.Index - back, out champ) && champ.Players.Count > 0 ? champ : null;
+            return champs.TryGetValue(new KeyValuePair<TimeSpan, int>(Length, Current.Index - back), out champ) && champ.Players.Count > 0 ? champ : null;
         }
 
         static List<Player> Ranked(Champ champ)
