@@ -624,10 +624,12 @@ namespace Player
             button.AddComponent<BoxCollider>();
         }
 
-        // A drag race: the race with its stages, a quarter-mile track, the person's car and one opponent.
+        // A drag race: the race with its stages, a quarter-mile track, the person's car and one opponent; a
+        // team race's second leg, the person's next car and the second opponent, off the track until it runs.
         static void RaceScene()
         {
-            var stages = Child(Root("Race", typeof(Race), typeof(RaceStats), typeof(WinConditionalController)), "Stages", typeof(StagesManager));
+            var race = Root("Race", typeof(Race), typeof(RaceStats), typeof(WinConditionalController));
+            var stages = Child(race, "Stages", typeof(StagesManager));
             var controls = new[] { Race.Controls.GAS, Race.Controls.LAUNCH, Race.Controls.GEAR_UP, Race.Controls.NITRO };
             int[] count = { 1, 2, 4, 0 };
             var kinds = new[] { typeof(Welcome), typeof(Countdown), typeof(RaceStage), typeof(FinishStage) };
@@ -644,11 +646,23 @@ namespace Player
             player.isPlayerCar = true;
             player.GetComponent<CarUpgradeData>().nitroCount = 1;
             RaceCar("opponent1", 2f, typeof(CarAI));
+            var leg = Child(race, "Leg2");
+            leg.SetActive(false);
+            race.GetComponent<Race>().legs.Add(leg);
+            player = RaceCar("player", -2f, null, leg).GetComponent<CarDragRace>();
+            player.isPlayerCar = true;
+            player.GetComponent<CarUpgradeData>().nitroCount = 1;
+            RaceCar("opponent2", 2f, typeof(CarAI), leg);
         }
 
-        static GameObject RaceCar(string name, float x, Type driver)
+        // A car with its driver: the AI, or the race's analytics on the person's first car, which reports
+        // a team race too.
+        static GameObject RaceCar(string name, float x, Type driver, GameObject leg = null)
         {
-            var car = Root(name, typeof(PelvaLix.Car), typeof(CarDragRace), typeof(CarRpmInterpolator), typeof(CarUpgradeData), typeof(FakeCarPhysic), driver);
+            var components = new[] { typeof(PelvaLix.Car), typeof(CarDragRace), typeof(CarRpmInterpolator), typeof(CarUpgradeData), typeof(FakeCarPhysic), driver }.Where(c => c != null).ToArray();
+            var car = leg ? Child(leg, name, components) : Root(name, components);
+            if (leg)
+                Engine.FillPlaceholders(car);
             car.transform.position = new Vector3(x, 0f, 0f);
             return car;
         }
@@ -672,8 +686,9 @@ namespace Player
             hud.AddComponent<JoystickButton>();
             var time = Child(hud, "Time", typeof(RaceTimeGroup)).GetComponent<RaceTimeGroup>();
             var progress = Child(hud, "Progress", typeof(RaceProgressMeter)).GetComponent<RaceProgressMeter>();
-            progress.playerMark = new List<GameObject> { Child(progress.gameObject, "PlayerMark") };
-            progress.opponentMark = new List<GameObject> { Child(progress.gameObject, "OpponentMark") };
+            // A mark for each leg's car.
+            progress.playerMark = new List<GameObject> { Child(progress.gameObject, "PlayerMark"), Child(progress.gameObject, "PlayerMark2") };
+            progress.opponentMark = new List<GameObject> { Child(progress.gameObject, "OpponentMark"), Child(progress.gameObject, "OpponentMark2") };
             var messages = Child(hud, "Messages", typeof(Messages));
             Engine.FillPlaceholders(hud);
 

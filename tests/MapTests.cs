@@ -335,6 +335,41 @@ public class MapTests : IDisposable
         Assert.False(Settings.Instance.profile.ProgressEvents.KristiCarOwned);
     }
 
+    // The team race runs its legs one after another: the person drives the team's car of each against
+    // the opponent of its place, the rental car the second; the total times decide, so a first leg lost
+    // by a late launch is made up by the second.
+    [Fact]
+    public void TheTeamRaceRunsItsCarsOneAfterAnotherAndTheTotalTimeDecides()
+    {
+        OpenMap(p =>
+        {
+            Won("Chapter1_1");
+            p.ProgressEvents.KristiCarOwned = true; // the rental paid
+        });
+        Select("StoryPin");
+        Click("MapScreen/raceButton");
+        Engine.Step(3);
+        Click("SecondCarSelect/raceGroup/raceButton");
+        LoadsRace("Chapter1_2");
+        Func<string, CarDragRace> car = name => CarDragRace.holder.Resolve(name);
+        Func<CarDragRace, float> time = c => RaceStats.Instance.GetCarStats(c).raceTime;
+        CarDragRace first = car("player"), monty = car("opponent1");
+        Assert.Equal("hatch_s1", first.carName);
+        Assert.Equal("coupe_s2", monty.carName);
+
+        RaceTests.DriveWell(() => RaceTests.Stage<RaceStage>() && time(first) > 0.7f);
+        Assert.True(time(monty) < time(first));
+        Assert.Null(car("opponent1"));
+        Assert.Equal("muscle_v8", car("player").carName);
+        Assert.Equal("hatch_s1", car("opponent2").carName);
+        RaceTests.DriveWell();
+
+        Assert.Equal("YOU WIN", RaceTests.Result());
+        float team = time(first) + time(car("player"));
+        Assert.Equal(team.ToString("0.00") + " s", Text("ResultScreen/timeLabel"));
+        Assert.True(Settings.Instance.profile.Stats["Chapter1_2"].IsWon);
+    }
+
     [Fact]
     public void ATournamentStartsWithATicketOrFromTheBarForPremium()
     {

@@ -100,12 +100,13 @@ public class RaceTests
         Press("GAS", true);
         Assert.True(Engine.RunUntil(launchStage ?? Stage<RaceStage>, 10f));
         Press("LAUNCH", true);
+        CarDragRace player = Car("player");
         Assert.True(Engine.RunUntil(() =>
         {
-            var car = Car("player").pelvaLix;
-            if (Car("player").rpmInterpolator.GetActionGrade() >= CarRpmInterpolator.ExtGrade.Perfect && car.speedKMH > 5f && !car.isShifting)
+            var car = player.pelvaLix;
+            if (player.rpmInterpolator.GetActionGrade() >= CarRpmInterpolator.ExtGrade.Perfect && car.speedKMH > 5f && !car.isShifting)
                 Press("GEAR_UP", true);
-            return Car("player").finished;
+            return player.finished;
         }, 30f));
     }
 

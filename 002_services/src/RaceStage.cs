@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Race stage of the run, from the start signal until every car has crossed the finish, or until a
-/// while after the first one did.
+/// while after the first one did; a team race's next leg runs the stages again.
 /// </summary>
 public class RaceStage : StageBase
 {
@@ -37,7 +37,10 @@ public class RaceStage : StageBase
                 if (!car.finished)
                     car.SetControllersActive(false);
             }
-            Next();
+            if (Race.Instance.NextLeg())
+                StagesManager.instance.RunAgain(this);
+            else
+                Next();
         }
     }
 }

@@ -27,8 +27,17 @@ public class RaceStats : MonoBehaviour
     public static RaceStats Instance { get; private set; }
 
     readonly Dictionary<CarDragRace, CarStats> cars = new Dictionary<CarDragRace, CarStats>();
+    List<CarDragRace> racing = new List<CarDragRace>();
     float startTime = -1f;
     int finished;
+
+    /// <summary>
+    /// Every car timed in the race, those of a team race's earlier legs too.
+    /// </summary>
+    public ICollection<CarDragRace> Cars
+    {
+        get { return cars.Keys; }
+    }
 
     void Awake()
     {
@@ -41,9 +50,14 @@ public class RaceStats : MonoBehaviour
             Instance = null;
     }
 
+    /// <summary>
+    /// The start signal for the cars given; a team race gives it once for each leg, and a car of an
+    /// earlier leg keeps its time.
+    /// </summary>
     public void StartRace(List<CarDragRace> racers)
     {
         startTime = Time.time;
+        racing = new List<CarDragRace>(racers);
         foreach (CarDragRace car in racers)
             GetCarStats(car);
     }
@@ -52,8 +66,9 @@ public class RaceStats : MonoBehaviour
     {
         if (startTime < 0f)
             return;
-        foreach (CarStats stats in cars.Values)
+        foreach (CarDragRace car in racing)
         {
+            CarStats stats = GetCarStats(car);
             if (stats.place == 0)
                 stats.raceTime = Time.time - startTime;
         }
@@ -82,6 +97,21 @@ public class RaceStats : MonoBehaviour
     public CarStats GetCarStats(string name)
     {
         return GetCarStats(CarDragRace.holder.Resolve(name));
+    }
+
+    /// <summary>
+    /// The sum of the race times of the person's cars, or of the opponents' cars, over a team race's
+    /// legs.
+    /// </summary>
+    public float TotalTime(bool playerCars)
+    {
+        float total = 0f;
+        foreach (KeyValuePair<CarDragRace, CarStats> car in cars)
+        {
+            if (car.Key.isPlayerCar == playerCars)
+                total += car.Value.raceTime;
+        }
+        return total;
     }
 
     public float GetRaceTime(string name)

@@ -66,6 +66,15 @@ public class StagesManager : MonoBehaviour
             next = transform.GetChild(index);
     }
 
+    /// <summary>
+    /// Ends the stage and runs the stages again from the first, as a team race's next leg does.
+    /// </summary>
+    public void RunAgain(StageBase stage)
+    {
+        stage.gameObject.SetActive(false);
+        next = transform.GetChild(0);
+    }
+
     public static void SetupProcessor(EventProcessor processor, StageBase.StageEvent e)
     {
         List<EventProcessor> list;
