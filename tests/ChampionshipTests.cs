@@ -294,11 +294,13 @@ public class ChampionshipTests
     {
         using (new ShortChampionships(16, 1))
         {
+            // The game connects early in a championship, so the race it enters counts in that one, and the
+            // prize collected and the next race fall in the one after it.
+            var service = Service(TestServer.Server);
+            for (var clock = System.Diagnostics.Stopwatch.StartNew(); service.status(new ChampionshipStatusRequest()).Status.ChampionshipEndsInSeconds <= 12; Thread.Sleep(100))
+                Assert.True(clock.Elapsed.TotalSeconds < 20);
             StartInGarage();
             ChampionshipAnnounceManager.isShowedChampionshipAnnounce = true;
-            // The race early in a championship, so it counts in the one it was entered in, and the prize
-            // collected and the next race fall in the championship after it.
-            Assert.True(Until(() => Championship.Instance.ChampionshipEndsInSeconds > 8f, 20f));
             ReportRace(true);
             Assert.True(Until(() => Championship.Instance.LastResult != null, 30f));
             Push<MapScreen>();

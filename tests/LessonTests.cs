@@ -20,9 +20,11 @@ public class LessonTests : IDisposable
         {
             var tips = Settings.Instance.profile.CareerData.TipsShowed;
             tips.AddRange(Enum.GetNames(typeof(MenuTips.TipType)).Where(t => t.StartsWith("Customization")));
-            tips.Add("UpgradeRace");
-            if (lesson != "tournament")
-                tips.Add("UnderGround");
+            // The tournament's lesson comes after the team race's: the race tip after its upgrades is still to come.
+            if (lesson == "tournament")
+                tips.Add("ResultScreenUpgradeButton");
+            else
+                tips.AddRange(new[] { "UpgradeRace", "UnderGround" });
             if (lesson != "present")
                 tips.AddRange(new[] { "bankPresent", "blackMarket", "Slalom2" });
             foreach (var level in won)
@@ -233,8 +235,8 @@ public class LessonTests : IDisposable
         Engine.Wait(2f);
         InGame.StartInGarage(restart: true);
         Map();
-        Engine.Wait(1.5f);
-        Assert.True(IsTop<MapScreen>());
+        NextTip(MenuTips.TipType.UpgradeRace); // at a visit of its own
+        Assert.Equal(1, Count("UnderGround"));
     }
 
     static int Fund(bool premium = false)

@@ -494,7 +494,8 @@ public class MapTests : IDisposable
         Assert.Equal("Underground2", map.mapSelector.currentMap.GetCurrentTournament().name);
     }
 
-    // A lost round whose launch came after the opponent's shows the reaction time's tip once.
+    // A lost round whose launch came after the opponent's shows the reaction time's tip once, and the
+    // championship's screen comes once it is closed.
     [Fact]
     public void ALostTournamentRoundWithALateLaunchShowsTheReactionTimeTipOnce()
     {
@@ -505,6 +506,11 @@ public class MapTests : IDisposable
         RaceTests.Press("LAUNCH", true);
         Assert.NotEqual("YOU WIN", RaceTests.Result());
         Assert.True(Engine.RunUntil(() => ScreenController.instance.IsTop<MenuTips>() && ScreenController.instance.GetScreen<MenuTips>().currentTipType == MenuTips.TipType.ReactionTime, 5f));
+        Assert.True(Until(() => Championship.Instance.RaceResponse != null && !Championship.Instance.RaceResultInProgress));
+        Engine.Step(2);
+        Assert.True(ScreenController.instance.IsTop<MenuTips>());
+        Click("MenuTips/ReactionTime/hitZone");
+        Assert.True(Until(() => ScreenController.instance.IsTop<GSUndergroundWinScreen>()));
         Assert.Single(Settings.Instance.profile.CareerData.TipsShowed.FindAll(t => t == "ReactionTime"));
         Assert.Equal(0, Settings.Instance.profile.Tournaments["Underground1"].Wins);
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using com.cyrevex.dragracing.protocol.championship;
 using UnityEngine;
@@ -179,8 +180,19 @@ public class Tournament : MonoBehaviour
         {
             resultAwaited = false;
             GSUndergroundWinScreen.isWin = raceWon;
-            ScreenController.instance.PushPopup<GSUndergroundWinScreen>();
+            StartCoroutine(PushWinScreen());
         }
+    }
+
+    /// <summary>
+    /// The win screen comes over the race's result once a lesson's tip on it is closed.
+    /// </summary>
+    IEnumerator PushWinScreen()
+    {
+        while (ScreenController.instance && ScreenController.instance.IsTop<MenuTips>())
+            yield return null;
+        if (ScreenController.instance)
+            ScreenController.instance.PushPopup<GSUndergroundWinScreen>();
     }
 
     /// <summary>
