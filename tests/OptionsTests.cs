@@ -29,28 +29,27 @@ public class OptionsTests
             Assert.Contains("music = False", shown);
             Assert.Contains("metric = False", shown);
             Assert.Contains("imperial = True", shown);
-            // The race's pause screen shows the same sound and music.
-            shown = player.Do("scene Tutorial", "wait 3", "click UIRoot/HudParts/pauseBtn", "show");
-            Assert.Contains("PauseScreen/SoundEnabled = False", shown);
-            Assert.Contains("PauseScreen/MusicEnabled = False", shown);
         }
     }
 
-    // The pause screen's toggles set their option at once: sound off mutes the game.
+    // The race's pause screen shows the options as they are, and its toggles set them at once: sound off
+    // mutes the game.
     [Fact]
-    public void PauseScreenSoundToggleMutesTheGame()
+    public void PauseScreenShowsTheOptionsAndItsSoundToggleMutesTheGame()
     {
         Engine.Reset();
         Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "options-test-" + System.Guid.NewGuid().ToString("N"));
         TestServer.Start();
         Engine.PrefabBuilder = Player.Scenes.Prefab;
         global::Settings.Instance.levelData = new GameObject("level").AddComponent<LevelData>();
+        global::Settings.Instance.musicEnabled = false;
         var ui = new GameObject("UIRoot").AddComponent<ScreenController>();
         Engine.Step();
         ui.PushScreen("PauseScreen");
         Engine.Step();
         var sound = ui.transform.Find("PauseScreen/SoundEnabled").gameObject;
         Assert.True(sound.GetComponent<UIToggle>().value);
+        Assert.False(ui.transform.Find("PauseScreen/MusicEnabled").GetComponent<UIToggle>().value);
 
         sound.SendMessage("OnClick");
 
