@@ -455,8 +455,8 @@ public class MapTests : IDisposable
     }
 
     // The story won and two launch races behind (their lessons learned), the customization's, the team
-    // race's and its upgrades', the tournament's and the slalom pin's lessons through;
-    // the map's tournament with its wins so far, and a race of it entered with a ticket.
+    // race's and its upgrades', the tournament's and the slalom pin's lessons through; the map's tournament
+    // with its wins so far, and a race of it entered with a ticket.
     static void EnterTournament(int wins)
     {
         OpenMap(p =>
