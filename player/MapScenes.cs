@@ -9,14 +9,17 @@ namespace Player
 {
     public static partial class Scenes
     {
-        // One chapter of the map: a story of two levels (the second a team race), a street race and a
-        // tournament of two in a row.
+        // One chapter of the map: a story of five levels (the second a team race), a street race and a
+        // tournament of two in a row, open after the story as the locked tournament pin counts.
         static void MapChapter(Career careerData)
         {
             var story = Sequence(careerData, "Chapter1", LevelsSequence.RaceEventMode.Story);
             Level(story, "Chapter1_1", LevelData.Difficulty.Easy, 3000f, Opponent("coupe_s2", 17f, "Petrov"));
             Level(story, "Chapter1_2", LevelData.Difficulty.Medium, 6000f, Opponent("coupe_s2", 16f, "Monty"), Opponent("hatch_s1", 17.5f, "Justin Carr"))
                 .raceType = LevelData.RaceType.RACE_1_4_MILE;
+            Level(story, "Chapter1_3", LevelData.Difficulty.Easy, 3500f, Opponent("hatch_s1", 17f, "Duke"));
+            Level(story, "Chapter1_4", LevelData.Difficulty.Medium, 4000f, Opponent("coupe_s2", 16.5f, "Vega"));
+            Level(story, "Chapter1_5", LevelData.Difficulty.Medium, 4500f, Opponent("coupe_s2", 16f, "Rook"));
             var street = Sequence(careerData, "StreetRace1", LevelsSequence.RaceEventMode.StreetRaces);
             street.enableLastLevel = true;
             Level(street, "StreetRace1_1", LevelData.Difficulty.Easy, 1500f, Opponent("hatch_s1", 18f, "Street"));

@@ -190,7 +190,7 @@ public class LessonTests : IDisposable
     [Fact]
     public void TheTournamentLessonLeadsToAFreeBoosterOnce()
     {
-        Start("tournament", "Chapter1_1", "Chapter1_2");
+        Start("tournament", "Chapter1_1", "Chapter1_2", "Chapter1_3", "Chapter1_4", "Chapter1_5");
         Assert.True(Engine.RunUntil(() => Championship.Instance.Started && Championship.Instance.TicketsCount == 3, 30f));
         GasData.SpendGasForRace();
         var map = Map();

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static InGame;
 
-// The map of the host's career (a story of two levels, the second a team race, a street race and a
+// The map of the host's career (a story of five levels, the second a team race, a street race and a
 // tournament), opened by the garage's race button in a career past the first tutorial.
 public class MapTests : IDisposable
 {
@@ -82,8 +82,8 @@ public class MapTests : IDisposable
     // The tournament opens after the story's levels.
     static void StoryWon(NetworkModel.Profile profile)
     {
-        Won("Chapter1_1");
-        Won("Chapter1_2");
+        for (int i = 1; i <= 5; i++)
+            Won("Chapter1_" + i);
     }
 
     static T Pin<T>(string name) where T : MapPin
@@ -135,7 +135,7 @@ public class MapTests : IDisposable
         ReopenMap();
         Assert.Equal(LevelMapPoint.State.Complete, Point("Chapter1_1"));
         Assert.Equal(LevelMapPoint.State.Open, Point("Chapter1_2"));
-        Assert.Equal(0.5f, Pin<MapPin>("StoryPin").succeedBar.fillAmount);
+        Assert.Equal(0.2f, Pin<MapPin>("StoryPin").succeedBar.fillAmount);
 
         // A level point's button loads its level.
         Click("MapScreen/mapSelector/Chapter1/PointChapter1_1");
@@ -213,8 +213,7 @@ public class MapTests : IDisposable
         var market = Add<MapPinBlackMarket>("Market");
         var workshop = Add<MapPinWorkShop>("Workshop");
         var split = Add<MapPinSplitScreen>("Split");
-        Won("Chapter1_1");
-        Won("Chapter1_2");
+        StoryWon(Settings.Instance.profile);
         Assert.False(Settings.Instance.profile.ProgressEvents.DailyRace.Activated);
         page.SetActive(true);
         Engine.Step();
@@ -269,6 +268,24 @@ public class MapTests : IDisposable
         CheatMenu.unlockAll = false;
         Assert.True(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/root/soonBeAvailableLabel").activeSelf);
         Assert.False(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/root/raceCountLabel").activeSelf);
+    }
+
+    // With the championship started the locked pin counts down with each story level won, and the
+    // tournament's pin takes its place with the fifth.
+    [Fact]
+    public void TheLockedTournamentPinCountsDownTheStoryAndTheTournamentComesWithItsFifthLevel()
+    {
+        var map = OpenMap(login: true);
+        for (int won = 0; won < 5; won++)
+        {
+            Engine.Step();
+            Assert.Equal((5 - won) + " career races to go", Text("MapScreen/mapSelector/Chapter1/TournamentLockedPin/root/raceCountLabel"));
+            Won("Chapter1_" + (won + 1));
+            Reenable(map.mapSelector.currentMap);
+            Assert.Equal(won == 4, Pin<MapPinTournament>("TournamentPin").gameObject.activeSelf);
+        }
+        Engine.Step();
+        Assert.False(Find("MapScreen/mapSelector/Chapter1/TournamentLockedPin/root").activeSelf);
     }
 
     // Once the second chapter is open the map opens on its page; a person's drag to the right turns back
