@@ -167,6 +167,27 @@ public class ChampionshipTests
         Assert.Equal(2, Service(TestServer.Server).championshipTicketsStatus(new ChampionshipTicketsStatusRequest { PlayerId = SessionInfo.Instance.GetPlayerId() }).TicketsCount);
     }
 
+    // A used ticket comes back when the server's time for the next one is up, with no new request of the player.
+    [Fact]
+    public void AUsedTicketComesBackWhenItsTimeIsUp()
+    {
+        StartInGarage();
+        Assert.True(Until(() => Championship.Instance.TicketsCount == 3, 10f));
+        var settings = TestServer.Server.Settings;
+        int interval = settings.ticketIntervalSeconds;
+        settings.ticketIntervalSeconds = 2;
+        try
+        {
+            Championship.Instance.SendUseTickets();
+            Assert.True(Until(() => Championship.Instance.TicketsCount == 2, 5f));
+            Assert.True(Until(() => Championship.Instance.TicketsCount == 3, 10f));
+        }
+        finally
+        {
+            settings.ticketIntervalSeconds = interval;
+        }
+    }
+
     // Job 2: with the tickets used (elsewhere) the server refuses to enter, and the race button opens the
     // lottery screen, which sells tickets for gold (without gold, the bank).
     [Fact]

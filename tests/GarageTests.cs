@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using NetworkModel;
 using Thrift.Transport;
@@ -131,6 +132,30 @@ public class GarageTests
         Assert.False(Settings.Instance.GetMyCar("coupe_s2").Upgrades.RaceMod);
         Assert.Equal("5,000", Text("CarInfoDesk/Money"));
         Assert.Equal("Coupe S2", Text("CarInfoDesk/fullName"));
+    }
+
+    // An owned street car is upgraded to race for premium in the shop; the design of the car driven
+    // meanwhile stays as it is.
+    [Fact]
+    public void TheShopUpgradesAnOwnedStreetCarAndLeavesTheDrivenCarsDesign()
+    {
+        LoadGarage(() =>
+        {
+            Money.AddIt(new Money(0, 60));
+            Settings.Instance.AddCar("coupe_s2", 0);
+            var decal = new NetworkModel.Decal { ShortDecalId = 2 };
+            Settings.Instance.currentCar.CustomDecals = new DecalLayers { LeftLayer = new List<NetworkModel.Decal> { decal }, RightLayer = new List<NetworkModel.Decal>(), TopLayer = new List<NetworkModel.Decal>() };
+        });
+        Click("GarageMenu/shopButton");
+        Engine.Step();
+        Click("ShopMenu/carList/coupe_s2");
+        Engine.Step();
+        Click("ShopMenu/buyButtonPremium");
+
+        Assert.True(Settings.Instance.GetMyCar("coupe_s2").Upgrades.RaceMod);
+        Assert.Equal(0, (int)Settings.Instance.fund.premium);
+        Assert.Equal("hatch_s1", Settings.Instance.currentCar.Model);
+        Assert.Single(Settings.Instance.currentCar.CustomDecals.LeftLayer);
     }
 
     // Short of either money, the shop sells nothing and opens the bank; so does the info desk's bank button.

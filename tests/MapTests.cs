@@ -198,9 +198,12 @@ public class MapTests : IDisposable
         var map = OpenMap();
         var page = new GameObject("Page");
         page.SetActive(false);
-        T Add<T>(string name) where T : MapPin
+        T Add<T>(string name, bool toggle = false) where T : MapPin
         {
-            var pin = new GameObject(name).AddComponent<T>();
+            var go = new GameObject(name);
+            if (toggle)
+                go.AddComponent<UIToggle>();
+            var pin = go.AddComponent<T>();
             pin.transform.SetParent(page.transform);
             pin.levels = Career.instance.sequences[0];
             Engine.FillPlaceholders(pin.gameObject);
@@ -209,7 +212,7 @@ public class MapTests : IDisposable
         }
         var pro = Add<MapPinCareerProfessional>("Pro");
         pro.levels.gameObject.AddComponent<CareerProfReward>().rewards.Add(new Reward());
-        var daily = Add<MapPinDailyRace>("Daily");
+        var daily = Add<MapPinDailyRace>("Daily", true);
         var market = Add<MapPinBlackMarket>("Market");
         var workshop = Add<MapPinWorkShop>("Workshop");
         var split = Add<MapPinSplitScreen>("Split");
@@ -229,6 +232,7 @@ public class MapTests : IDisposable
         Assert.InRange(TimerEventsContainer.Get(TimerEvents.DailyRace).value, 86000f, 86400f);
         MapPinDailyRace.SetEstimatedStr(3725, daily.timeLabelHours, daily.timeLabelMin, daily.timeLabelSec);
         Assert.Equal("1:02:05", daily.timeLabelHours.text + ":" + daily.timeLabelMin.text + ":" + daily.timeLabelSec.text);
+        Assert.Single(daily.toggle.onChange); // its choice goes on to the map once the pin is open
 
         var freeGroup = (GameObject)typeof(MapPinBlackMarket).GetField("freeGroup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(market);
         Assert.True(freeGroup.activeSelf);

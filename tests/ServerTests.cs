@@ -1,3 +1,4 @@
+using System.Reflection;
 using com.selsario.services;
 using Xunit;
 
@@ -21,5 +22,27 @@ public class ServerTests
         Assert.Equal(LoginServiceResult.Success, loggedIn.LoginResult);
         Assert.Equal(registered.UUID, loggedIn.UUID);
         Assert.Equal(LoginServiceResult.NotCorrectUserNameOrPassword, refused.LoginResult);
+    }
+
+    // A refused connection is a connection error; a later failure of another kind (here, no connection
+    // open for the change) is a plain failure.
+    [Fact]
+    public void AFailureAfterARefusedConnectionIsAPlainFailure()
+    {
+        TestServer.Start();
+        JcLoginServiceWorker.LogOut();
+        JcLoginServiceManager.Init();
+        FieldInfo port = typeof(JcLoginServiceManagerAbstract).GetField("serverPort", BindingFlags.Static | BindingFlags.NonPublic);
+        object serverPort = port.GetValue(null);
+        port.SetValue(null, TestServer.FreePort());
+        try
+        {
+            Assert.Equal(LoginServiceResult.ConnectionError, JcLoginServiceManager.Login("racer@player.example", "secret").LoginResult);
+            Assert.Equal(LoginServiceResult.Fail, JcLoginServiceManager.ChangeUserNameOrPassword("new@player.example", "new", "secret", "Racer", "token").LoginResult);
+        }
+        finally
+        {
+            port.SetValue(null, serverPort);
+        }
     }
 }

@@ -613,6 +613,7 @@ public class Championship : MonoBehaviour
             TicketsCount = response.TicketsCount;
             // NextTicketTTL is in milliseconds and is converted to an absolute refresh time.
             TicketRefreshTime = UnbiasedTime.Instance.Now() + TimeSpan.FromMilliseconds(response.NextTicketTTL);
+            RefreshTicketsInfoOnNextTTl(response.NextTicketTTL);
         });
     }
 
@@ -637,6 +638,7 @@ public class Championship : MonoBehaviour
             }
             TicketsCount = response.TicketsCount;
             TicketRefreshTime = UnbiasedTime.Instance.Now() + TimeSpan.FromMilliseconds(response.NextTicketTTL);
+            RefreshTicketsInfoOnNextTTl(response.NextTicketTTL);
         });
     }
 

@@ -237,6 +237,9 @@ public class GooglePlay : SocialBase
                 yield break;
             }
         }
+        // A saved game that did not open takes no commit; the next settings save asks again.
+        if (game == null)
+            yield break;
         Settings.Instance.CheckOldVersionBeforeCloudSave();
         googleSave = Settings.Instance.CreateNetworkSave();
         yield return StartCoroutine(_SaveDataByMeta());

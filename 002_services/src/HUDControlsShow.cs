@@ -107,8 +107,7 @@ public class HUDControlsShow : MonoBehaviour
 
     private void Check()
     {
-        // Uses race before the null test inside the loop, so a missing Race.Instance throws here.
-        var mask = ControlInfo.MakeMask(race.enabledControls.GetList());
+        var mask = race != null ? ControlInfo.MakeMask(race.enabledControls.GetList()) : 0;
         foreach (var i in controls)
         {
             if (i.target != null && i.target.gameObject != null && race != null)

@@ -21,7 +21,7 @@ public class JcLoginServiceManagerAbstract
             return _X509Certificate;
         }
     }
-    protected static readonly LoginServiceResponse FailResponse = new LoginServiceResponse{LoginResult = LoginServiceResult.Fail};
+    protected static LoginServiceResponse FailResponse { get { return new LoginServiceResponse{LoginResult = LoginServiceResult.Fail}; } }
 
     protected static string serverAddress;
     protected static int serverPort;

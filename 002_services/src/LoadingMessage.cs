@@ -42,6 +42,8 @@ public class LoadingMessage : IScreen
 			if (!persistant) {
 				loadingMessage=null;
 			}
+		} else {
+			messageRoot.SetActive(false);
 		}
 	}
 

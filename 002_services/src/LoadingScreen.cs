@@ -227,7 +227,7 @@ public class LoadingScreen : MonoBehaviour
     /// <summary>
     /// Stall watchdog: every 100th call it compares progress with the previous sample. If nothing
     /// moved, it re-issues the same load through actionDelegate, copying over allowSceneActivation
-    /// and setting priority 1. checkC only advances inside the modulo branch.
+    /// and setting priority 1.
     /// </summary>
     private void DoCheck(ref AsyncOperation operation)
     {
@@ -245,8 +245,8 @@ public class LoadingScreen : MonoBehaviour
                 }
                 prevProgress = operation.progress;
             }
-            ++checkC;
         }
+        ++checkC;
     }
 
     private string checkOper = string.Empty;

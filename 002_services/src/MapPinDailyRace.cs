@@ -62,12 +62,9 @@ public class MapPinDailyRace : MapPin
 
     #region MonoBehaviours
 
-    /// <summary>
-    /// base.Awake is not called, so the toggle is not hooked up and the locator hiding set up there
-    /// is skipped.
-    /// </summary>
     protected override void Awake()
     {
+        base.Awake();
         timer = TimerEventsContainer.Get(TimerEvents.DailyRace);
     }
 

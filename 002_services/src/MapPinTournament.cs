@@ -74,7 +74,7 @@ public class MapPinTournament : MapPin
     {
         get
         {
-            return base.isAvailable && Championship.Instance.Started;
+            return base.isAvailable && Championship.Instance != null && Championship.Instance.Started;
         }
     }
 

@@ -194,7 +194,7 @@ public class PoliceAgent : CarController
 
     void OnCollision(Collision c) {
         // Only hits from the racer count; everything else is ignored.
-        if (c.contacts[0].otherCollider != outlow) {
+        if (c.contacts[0].otherCollider.GetComponentInParent<CarDragRace>() != outlow) {
             return;
         }
         if (collideInfo.collideAction == CollideAction.MoveToTarget) {
@@ -236,11 +236,14 @@ public class PoliceAgent : CarController
         RemoveObstacle();
         Obstacles.OnEnter(car.obstacle, track);
         prevTrack = track;
+        // Once Pursuit has enabled collisions, the car collides on its new lane too.
+        for (int i = 0; i < stuffing.Count; i++) {
+            stuffing[i].enabled = !initVisibility;
+        }
     }
 
     /// <summary>
-    /// Also turns stuffing off, so a car that leaves its lane cannot collide until SetTrack's
-    /// caller enables it again.
+    /// Also turns stuffing off; SetTrack turns it on again on the new lane.
     /// </summary>
     void RemoveObstacle() {
         for (int i = 0; i < stuffing.Count; i++) {

@@ -262,15 +262,14 @@ public class ShopMenu : IScreen {
             car1.CustomPresetInfo = new NetworkModel.CustomPaintInfo(visual.PaintId, visual.WheelPaintId, visual.DecalSetId, visual.Id);
             // Any race preset other than the custom one resets the custom decal layers and puts
             // the stock rim back, so the chosen preset is not covered by earlier custom work.
-            // These edits go to Settings.Instance.currentCar, not to the upgraded car.
             if (raceId != Settings.customPresetId) {
-                if (Settings.Instance.currentCar.CustomDecals != null) {
-                    Settings.Instance.currentCar.CustomDecals.LeftLayer.Clear();
-                    Settings.Instance.currentCar.CustomDecals.RightLayer.Clear();
-                    Settings.Instance.currentCar.CustomDecals.TopLayer.Clear();
+                if (car1.CustomDecals != null) {
+                    car1.CustomDecals.LeftLayer.Clear();
+                    car1.CustomDecals.RightLayer.Clear();
+                    car1.CustomDecals.TopLayer.Clear();
                 }
-                if (Settings.Instance.currentCar.CustomWheelPaint != null) {
-                    Settings.Instance.currentCar.CustomWheelPaint.RimId = CarWheels.StockRimId;
+                if (car1.CustomWheelPaint != null) {
+                    car1.CustomWheelPaint.RimId = CarWheels.StockRimId;
                 }
             }
             Settings.Instance.UpgradeCarToRace(car.name, raceId);

@@ -62,6 +62,7 @@ public class SloMoManager : MonoBehaviour
         // second stays the same, for example 0.02 * 0.5 = 0.01.
         Time.fixedDeltaTime = instance.defaultFixed * ts;
         Time.timeScale = ts;
+        instance.current = ts;
 
         Race.UpdatePitch();
 	}
@@ -128,13 +129,13 @@ public class SloMoManager : MonoBehaviour
 
 		Time.fixedDeltaTime = defaultFixed * minimalTimeScale;
 		Time.timeScale = minimalTimeScale;
+		current = minimalTimeScale;
 
 		Race.UpdatePitch();
 	}
 
 	void OnDestroy()
 	{
-		// current stays 1.0 in this class, so this branch does not run.
 		if (current < 1.0f)
 		{
 			Time.fixedDeltaTime = defaultFixed;

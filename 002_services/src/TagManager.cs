@@ -25,8 +25,8 @@ public class TagManager : SingletonMonoBehaviour<TagManager> {
         }
         if (dict == null)
         {
-            // All callers without a dictionary share this single static instance, so the userid
-            // written below stays in it for every later call.
+            // All callers without a dictionary share this single static instance, emptied for each call.
+            dictEmpty.Clear();
             dict = dictEmpty;
         }
 		if (JcLoginServiceWorker.GetUUID () != null) {

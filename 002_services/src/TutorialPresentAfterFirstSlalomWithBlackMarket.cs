@@ -98,6 +98,7 @@ public class TutorialPresentAfterFirstSlalomWithBlackMarket : TutorialBase {
 		while (pinBlackMarket == null || !pinBlackMarket.isAvailable)
 		{
 			yield return wait01;
+			pinBlackMarket = screenMap.blackMarketPin;
 		}
 		// Jumps to the first map page so the pin is on screen when the tip points at it.
 		screenMap.mapSelector.GotoPage(0, 0.1f);
