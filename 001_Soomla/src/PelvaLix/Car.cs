@@ -923,7 +923,7 @@ namespace PelvaLix
 			get { return m_car.brakeFrontBalance; }
             set
             {
-                m_car.brakeFrontBalance = value;
+                m_car.brakeFrontBalance = value * 0.01f;
                 m_carDesc.brakes.frontPercent = value;
             }
 		}
@@ -971,9 +971,8 @@ namespace PelvaLix
 			get { return m_car.ackerman; }
             set
             {
-                m_car.ackerman = value;
-                // The descriptor stores the raw percentage, but this setter passes the same value
-                // to native, while ApplyCarDesc passes it multiplied by 0.01.
+                // Native takes a fraction, as ApplyCarDesc sends it; the descriptor keeps the percentage.
+                m_car.ackerman = value * 0.01f;
                 m_carDesc.frontSuspension.ackerman = value;
                 ApplySuspDescToWheel(WheelIndex.FrontLeft, m_carDesc.frontSuspension);
                 ApplySuspDescToWheel(WheelIndex.FrontRight, m_carDesc.frontSuspension);
@@ -1373,10 +1372,11 @@ namespace PelvaLix
         public void SetGearRatio(int num, float val)
         {
             m_car.SetGearRatio(num, val);
-            // Here num indexes gearBox.gears directly, while ApplyCarDesc writes gears[i] to
-            // native slot i + 1. The same number therefore names different slots in the two
-            // places.
-            m_carDesc.gearBox.gears[num] = val;
+            // Native slot 0 is reverse and slot i + 1 is gears[i], as ApplyCarDesc writes them.
+            if (num == 0)
+                m_carDesc.gearBox.gearR = val;
+            else
+                m_carDesc.gearBox.gears[num - 1] = val;
         }
 
         /// <summary>
@@ -1575,11 +1575,11 @@ namespace PelvaLix
 		void OnDrawGizmos()
 		{
             Bounds bounds = m_carDesc.weight.bounds;
-			// Percentages run from the minimum corner of the bounds. For example, 50% puts the
-			// point at the centre of that axis.
-			float right = bounds.min.x + bounds.size.x * m_carDesc.weight.rightPercent * 0.01f;
-			float up = bounds.min.y + bounds.size.y * m_carDesc.weight.upPercent * 0.01f;
-			float front = bounds.min.z + bounds.size.z * m_carDesc.weight.frontPercent * 0.01f;
+			// Percentages run from the centre of the bounds: 0 is the middle, 100 the right, top or
+			// front edge and -100 the other one.
+			float right = bounds.center.x + bounds.extents.x * m_carDesc.weight.rightPercent * 0.01f;
+			float up = bounds.center.y + bounds.extents.y * m_carDesc.weight.upPercent * 0.01f;
+			float front = bounds.center.z + bounds.extents.z * m_carDesc.weight.frontPercent * 0.01f;
 			Gizmos.matrix = getTransform.localToWorldMatrix;
 			Gizmos.DrawWireSphere(new Vector3(right, up, front), 0.1f);
             Gizmos.DrawWireCube(bounds.center, bounds.size);
@@ -1607,13 +1607,19 @@ namespace PelvaLix
             m_car.rearStabSpringCoef = m_carDesc.rearSuspension.stabilizer;
             m_car.frontSuspensionType = m_carDesc.frontSuspension.suspType;
             m_car.rearSuspensionType = m_carDesc.rearSuspension.suspType;
-            // tyres
+            // tyres: the widths first, as the wheels' radius and mass are worked out from them
+            m_car.SetFrontTyreType(m_carDesc.frontTyre.tyreType, m_carDesc.frontTyre.width, m_carDesc.frontTyre.profile);
+            m_car.SetRearTyreType(m_carDesc.rearTyre.tyreType, m_carDesc.rearTyre.width, m_carDesc.rearTyre.profile);
+            m_car.SetRear1TyreType(m_carDesc.rear1Tyre.tyreType, m_carDesc.rear1Tyre.width, m_carDesc.rear1Tyre.profile);
+            m_car.SetRear2TyreType(m_carDesc.rear2Tyre.tyreType, m_carDesc.rear2Tyre.width, m_carDesc.rear2Tyre.profile);
             ApplyTyreDescToWheel(WheelIndex.FrontLeft, m_carDesc.frontTyre);
             ApplyTyreDescToWheel(WheelIndex.FrontRight, m_carDesc.frontTyre);
             ApplyTyreDescToWheel(WheelIndex.RearLeft, m_carDesc.rearTyre);
             ApplyTyreDescToWheel(WheelIndex.RearRight, m_carDesc.rearTyre);
-            m_car.SetFrontTyreType(m_carDesc.frontTyre.tyreType, m_carDesc.frontTyre.width, m_carDesc.frontTyre.profile);
-            m_car.SetRearTyreType(m_carDesc.rearTyre.tyreType, m_carDesc.rearTyre.width, m_carDesc.rearTyre.profile);
+            ApplyTyreDescToWheel(WheelIndex.Rear1Left, m_carDesc.rear1Tyre);
+            ApplyTyreDescToWheel(WheelIndex.Rear1Right, m_carDesc.rear1Tyre);
+            ApplyTyreDescToWheel(WheelIndex.Rear2Left, m_carDesc.rear2Tyre);
+            ApplyTyreDescToWheel(WheelIndex.Rear2Right, m_carDesc.rear2Tyre);
 			// brakes
             m_car.brakeFrontBalance = m_carDesc.brakes.frontPercent * 0.01f;
             m_car.brakeTorque = m_carDesc.brakes.maxTorque;
