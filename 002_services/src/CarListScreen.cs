@@ -35,6 +35,9 @@ public class CarListScreen : IScreen {
 			// With a controller the choice applies at once, because no swipe settles the list.
 			if (UICamera.currentScheme == UICamera.ControlScheme.Controller) {
 				OnCarChanged_impl();
+				if (OnCarChanged != null) {
+					OnCarChanged(carList.currentCar);
+				}
 				return;
 			}
 			StartCoroutine(WaitAndSelect());

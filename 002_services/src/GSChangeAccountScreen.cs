@@ -254,7 +254,7 @@ public class GSChangeAccountScreen : IScreen
         completed = false;
         LoginServiceResult registrationResult = LoginServiceResult.Fail;
         GSServerConnectionSceneManager.StopTrackDisconnect();
-        yield return JcConnectionHelper.Registration(tempLogin, tempPass, NickNameInputField.value, result =>
+        yield return JcConnectionHelper.Registration(tempLogin, tempPass, userName, result =>
                                       {
                                           registrationResult = result;
                                           completed = true;
@@ -383,12 +383,13 @@ public class GSChangeAccountScreen : IScreen
         bool completed = false;
         // The entered email and password are passed in to check them before they replace the
         // stored login.
+        string email = EmailInputField.value, password = PasswordInputField.value;
         yield return JcConnectionHelper.Login(result =>
                                       {
                                           if (result == LoginServiceResult.Success)
                                           {
                                               // change to new login and password 
-                                              JcConnectionHelper.ChangeLoginAndPassword(EmailInputField.value, PasswordInputField.value);
+                                              JcConnectionHelper.ChangeLoginAndPassword(email, password);
                                               SetWarningText();
 
                                               JcConnectionHelper.Disconnect();
@@ -404,7 +405,7 @@ public class GSChangeAccountScreen : IScreen
                                           }
                                           completed = true;
                                           HideLoading();
-                                      }, EmailInputField.value, PasswordInputField.value);
+                                      }, email, password);
         while (!completed)
         {
             yield return null;
@@ -523,6 +524,7 @@ public class GSChangeAccountScreen : IScreen
 
         LoadingContainer.gameObject.SetActive(false);
         TopLabel.SetActive(_isShowToplabel);
+        TopPanel.SetActive(_isShowTopPanel);
         // Enter is shown only when Cancel is hidden; Done and Cancel are shown or hidden together.
         ButtonEnter.gameObject.SetActive(!_isShowCancelButton);
         ButtonDone.gameObject.SetActive(_isShowCancelButton);

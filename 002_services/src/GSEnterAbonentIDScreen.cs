@@ -111,8 +111,8 @@ public class GSEnterAbonentIDScreen : IScreen
         ShowLoading(false);
         okStatusGO.SetActive(false);
         failStatusGO.SetActive(false);
-        // Clear does not reset alreadyActivatedStatusGO, so that status can still be visible on
-        // the next push.
+        if (alreadyActivatedStatusGO)
+            alreadyActivatedStatusGO.SetActive(false);
         idInput.value = string.Empty;
         sendButton.gameObject.SetActive(true);
         againButton.gameObject.SetActive(false);

@@ -36,6 +36,7 @@ public class GSResultTableScreen : IScreen
 
     public override void OnPush() {
         base.OnPush();
+        Clear();
         sendRequest();
     }
 
@@ -168,6 +169,7 @@ public class GSResultTableScreen : IScreen
     /// </summary>
     void Clear() {
         wasLoadedMyInfo = false;
+        wasLoadedMyLastInfo = false;
         wasLoadedOtherInfo = false;
 
         myPlaceLabel.text = string.Empty;

@@ -176,6 +176,7 @@ public class GarageMenu : IScreen {
 	{
 		base.OnLoseFocus();
 		
+		++requestId;
 		TvOsMenuButtonAsHomeButton.ResetAllowExit(true);
 	}
 

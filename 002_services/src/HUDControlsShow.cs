@@ -96,13 +96,11 @@ public class HUDControlsShow : MonoBehaviour
     {
         race = Race.Instance;
 
-        // Check runs here before Init, so this first pass compares against masks that are still
-        // zero and hides every isSpecificControl target for one frame.
-        Check();
         foreach (var i in controls)
         {
             i.Init();
         }
+        Check();
     }
 
     private void Check()

@@ -55,8 +55,7 @@ public class HudParts : IScreen
         if(go)
             go.RegisterDependency("Go");
 
-        // Parts register under their own names, as HudPartActivator expects; they are not
-        // unregistered in OnDestroy.
+        // Parts register under their own names, as HudPartActivator expects.
         for (int i = 0; i < parts.Count; i++)
             parts[i].RegisterDependency(parts[i].name);
         _screenController = ScreenController.instance;
@@ -77,6 +76,8 @@ public class HudParts : IScreen
 
         if(go)
             go.UnregisterDependency("Go");
+        for (int i = 0; i < parts.Count; i++)
+            parts[i].UnregisterDependency(parts[i].name);
     }
 
     public override void Activate()

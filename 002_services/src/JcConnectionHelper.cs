@@ -183,6 +183,7 @@ public class JcConnectionHelper : MonoBehaviour
     public static IEnumerator Registration(string userName, string password, string nickName, Action<LoginServiceResult> onLoginResult)
     {
         var loading = true;
+        string lastLogin = JcLogin.Login, lastPassword = JcLogin.Password;
         JcLogin.Login = userName;
         JcLogin.Password = password;
         var loginResult = LoginServiceResult.Fail;
@@ -195,6 +196,12 @@ public class JcConnectionHelper : MonoBehaviour
             yield return null;
         if (loginResult == LoginServiceResult.Success)
             JcLogin.Save();
+        else
+        {
+            // A refused registration leaves the login that was in use.
+            JcLogin.Login = lastLogin;
+            JcLogin.Password = lastPassword;
+        }
         onLoginResult.SafetyInvoke(loginResult);
     }
 

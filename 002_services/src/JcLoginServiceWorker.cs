@@ -85,7 +85,7 @@ public class JcLoginServiceWorker : JcLoginServiceWorkerAbstract
 
     public static void AddNickNameChangedListener(Action<string> onChanged)
     {
-        _instance.OnNickNameChanged += onChanged;
+        Instance.OnNickNameChanged += onChanged;
     }
 
 
@@ -395,13 +395,14 @@ public class JcLoginServiceWorker : JcLoginServiceWorkerAbstract
 
         _isPing = true;
 
+        // The token is listed before the work is queued, so a stop that comes first cancels it too.
+        var cancelationToken = new CancelationToken();
+        lock (_cancelationTokens)
+        {
+            _cancelationTokens.Add(cancelationToken);
+        }
         ThreadPool.QueueUserWorkItem((callback) =>
         {
-            var cancelationToken = new CancelationToken();
-            lock (_cancelationTokens)
-            {
-                _cancelationTokens.Add(cancelationToken);
-            }
             PingV2(cancelationToken);
         });
     }
@@ -461,6 +462,7 @@ public class JcLoginServiceWorker : JcLoginServiceWorkerAbstract
             {
                 Debug.LogError("Can't ping service " + e.Message);
                 response = null;
+                Disconnect();
             }
         } while (cancelationToken.IsActive && !_forceStopPing && response != null && response.Result == PingResult.SUCCESS);
 

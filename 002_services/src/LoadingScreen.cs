@@ -584,10 +584,8 @@ public class LoadingScreen : MonoBehaviour
         if (bkgDialogTex)
             bkgDialogTex.SetActive(false);
 
-        // Hides the left texture, not the right, when a right texture exists; the left one is
-        // shown again just below.
         if (personTexRight)
-            personTex.gameObject.SetActive(false);
+            personTexRight.gameObject.SetActive(false);
 
         if (personTex)
         {
@@ -773,14 +771,15 @@ public class LoadingScreen : MonoBehaviour
 
     private void SheduleDestroy()
     {
-        // Destroys at once for a zero delay or a connection-error case, but still arms the
-        // countdown. After the object is destroyed, Update no longer runs it.
+        // Destroys at once for a zero delay or a connection-error case; otherwise the countdown
+        // destroys it.
         if (framesBeforeDestroy == 0 || (GSServerConnectionSceneManager.ShowErrorDisconnectBeforeLoading
             && SceneManager.GetActiveScene().name == "ConnectToServer"))
         {
             _DestroyImpl();
         }
-        _framesBeforeDestroy = framesBeforeDestroy;
+        else
+            _framesBeforeDestroy = framesBeforeDestroy;
     }
 
     private void _DestroyImpl()

@@ -39,6 +39,7 @@ public class MailScreen : IScreen
     private int _currentEmailIndex;
     private IEnumerable<string> _mailIds;
     private Coroutine _showLoadingCircleAfterDelayRoutine;
+    private Coroutine _markAsReadRoutine;
 
     [SerializeField]
     private int _mailLoadStep = 100;
@@ -151,7 +152,9 @@ public class MailScreen : IScreen
         SetPageNumber(_currentEmailIndex + 1, _totalEmailsCount);
         // Marked read only after a short delay, so fast paging does not mark every mail it passes
         // through.
-        StartCoroutine(MarkMailAsReadedAfterDelayAsync(id));
+        if (_markAsReadRoutine != null)
+            StopCoroutine(_markAsReadRoutine);
+        _markAsReadRoutine = StartCoroutine(MarkMailAsReadedAfterDelayAsync(id));
         SetLoading(false);
     }
 

@@ -139,8 +139,7 @@ public class MenuTips : IScreen
             CarInfoDesk.Instance.bankButtonEnable = (type == TipType.Bank);
         }
 
-        // Throws when no MenuTips screen exists, since tips is null here.
-        return tips.GetComponent<MenuTips>();
+        return tips;
     }
 
     public static void MarkAsShown(TipType type)

@@ -23,8 +23,10 @@ public class NewFameLevel : IScreen
         if (sounds != null && sounds.Count > 0 && Settings.Instance.soundEnabled)
         {
             var clip = sounds[Random.Range(0, sounds.Count)];
-            // Adds a new AudioSource on every push; they are never removed.
-            var source = gameObject.AddComponent<AudioSource>();
+            // One AudioSource, added on the first push and played again on later ones.
+            var source = GetComponent<AudioSource>();
+            if (!source)
+                source = gameObject.AddComponent<AudioSource>();
             source.clip = clip;
             source.volume = 1.0f;
             source.pitch = 1.0f;

@@ -68,8 +68,10 @@ public class NitroButton : MonoBehaviour {
                 Reset();
             }
         } 
-        else if (GetComponent<Collider>().enabled != nitroEnabled)
+        else if (_appliedByButton || GetComponent<Collider>().enabled != nitroEnabled)
         {
+            // A charge that ended before its time also leaves the next one a full circle.
+            _appliedByButton = false;
             Reset();
         }
     }

@@ -182,8 +182,7 @@ public class PoliceAgent : CarController
                 }
                 collideInfo.collideAction = CollideAction.MoveToTarget;
                 collideInfo.timer = 1;
-                // SetTrackId takes an index into neigbours here, not a track id.
-                car.SetTrackId(outlowIdx);
+                car.SetTrackId(neigbours[outlowIdx]);
             }
             else {
                 yield return new WaitForSeconds(.2f);
@@ -201,14 +200,14 @@ public class PoliceAgent : CarController
             if (collideInfo.outlowNextTrack != -1) {
                 // Push the racer one lane over only if it has not already left the lanes involved
                 // in this move.
-                if (outlow.desiredTrack.trackId == collideInfo.outlowTrack || 
-                    outlow.desiredTrack.trackId == collideInfo.fromTrack) {
-                    outlow.SetTrackId(collideInfo.outlowNextTrack);
+                if (outlow.desiredTrack.trackId == neigbours[collideInfo.outlowTrack] || 
+                    outlow.desiredTrack.trackId == neigbours[collideInfo.fromTrack]) {
+                    outlow.SetTrackId(neigbours[collideInfo.outlowNextTrack]);
                 }
             }
             // After the hit, go back to the lane we came from and lock out a new move for one
             // second.
-            car.SetTrackId(collideInfo.fromTrack);
+            car.SetTrackId(neigbours[collideInfo.fromTrack]);
             collideInfo.collideAction = CollideAction.Collided;
             collideInfo.timer = 1;
         }

@@ -433,12 +433,14 @@ public class ShopDescription : MonoBehaviour {
   }
 
   public static void OnMarketPurchaseCanceled(PurchasableVirtualItem item) {
-    SendError(item.ID, ErrorReason.Canceled);
+    if (item != null)
+      SendError(item.ID, ErrorReason.Canceled);
     GameEvents.Push(GameEvents.Event.АddMoneyPackFail, "Package", item != null ? item.Name : "unknown", "Reason", "canceled", "Transition", BankScreen.Transition);
     Dictionary<string, string> gsData = new Dictionary<string, string>();
     gsData["Package"] = item != null ? item.Name : "unknown";
     gsData["Reason"] = "canceled";
     gsData["Transition"] = BankScreen.Transition;
+    NorviDexGameEvents.LogEventRich(GameEvents.Event.АddMoneyPackFail.ToString(), gsData);
   }
 
   private static IEnumerator ForcedMoneyUpdate() {

@@ -245,13 +245,12 @@ public class ShopMenu : IScreen {
         }
         // An upgrade to race is charged the full premium price of the car.
         Money price = new Money(0, car.info.pricePremium);
+        NetworkModel.Car car1 = Settings.Instance.GetMyCar(car.name);
+        // A car that is missing or already has the race mod is not upgraded, and nothing is spent.
+        if (car1 == null || car1.Upgrades.RaceMod) {
+            return;
+        }
         if (price.SpendIt(Money.SpendType.Car, GetEventPrefixForCar(car.name), 1)) {
-            NetworkModel.Car car1 = Settings.Instance.GetMyCar(car.name);
-            // Checked after spending: if the car is missing or already has the race mod, the
-            // method returns without writing anything further.
-            if (car1 == null || car1.Upgrades.RaceMod) {
-                return;
-            }
             var carData = CarVisualSettings.LoadSettingsByCarName(car.name, true) as CarVisualSettings;
             int raceId = GetPresetId(true);
             // A negative race preset id falls back to the car's current paint id.
@@ -786,8 +785,8 @@ public class ShopMenu : IScreen {
 
         // At most five race-only presets get toggles; the custom preset is added after them for an
         // owned car without the race mod, so the toggle list needs a sixth entry when five race
-        // presets exist.
-        for (int i = 0; i < 5; ++i) {
+        // presets exist; every toggle is hidden first.
+        for (int i = 0; i < carRacePreset.toggles.Count; ++i) {
             carRacePreset.toggles[i].gameObject.SetActive(false);
         }
         foreach (var p in carList.currentCar.paintData.Presets) {

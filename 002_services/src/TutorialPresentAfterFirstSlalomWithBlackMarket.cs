@@ -250,6 +250,7 @@ public class TutorialPresentAfterFirstSlalomWithBlackMarket : TutorialBase {
 		{
 			yield return null;
 		}
+		screen.btnComplete.RemoveOnClick(completeEventHandler);
 		BlackMarketScreen blackMarketScreen = ScreenController.instance.GetScreen<BlackMarketScreen>(true);
 		blackMarketScreen.forTutor = false;
 		screen.forTutor = false;

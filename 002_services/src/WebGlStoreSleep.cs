@@ -16,6 +16,7 @@ internal class WebGlStoreSleep : IEnumerator
 	public void StartDelay(float delaySeconds)
 	{
 		this._delaySeconds = delaySeconds;
+		_endDateTime = DateTime.Now + TimeSpan.FromSeconds((double)delaySeconds);
 	}
 
 	public object Current { get; private set; }
