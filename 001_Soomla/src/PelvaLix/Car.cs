@@ -173,8 +173,7 @@ namespace PelvaLix
         /// </summary>
         public Vector3 CalcInertia(float mass, float car_width, float car_height, float car_length)
         {
-            Inertia inertia = m_car.CalcInertia(mass, car_width, car_height, car_length);
-            return inertia;
+            return m_car.CalcInertia(mass, car_width, car_height, car_length);
         }
 
         /// <summary>
@@ -1702,8 +1701,8 @@ namespace PelvaLix
             // set, so each SetWheel calls SetRigidbody again.
             getRigidbody.centerOfMass = m_car.CalcCenterMassLocalSpace(m_carDesc.weight.rightPercent, m_carDesc.weight.calcRightCenterMassFromWheels,
                 m_carDesc.weight.frontPercent, m_carDesc.weight.calcFrontCenterMassFromWheels, m_carDesc.weight.upPercent, m_carDesc.weight.bounds);
-            Vector3 bind = m_carDesc.weight.bounds.size;
-            Inertia inertia = m_car.CalcInertia(m_carDesc.weight.mass, bind.x, bind.y, bind.z);
+            Vector3 boundsSize = m_carDesc.weight.bounds.size;
+            Inertia inertia = m_car.CalcInertia(m_carDesc.weight.mass, boundsSize.x, boundsSize.y, boundsSize.z);
             getRigidbody.inertiaTensor = inertia;
 
 			RigidBodyDesc rbd = new RigidBodyDesc();
@@ -1782,8 +1781,7 @@ namespace PelvaLix
                 m_car.SetRigidBody(ref rbd);
             }
 
-            int pCount = maxNumberOfWheels;
-            for (int i = 0; i < pCount; i++)
+            for (int i = 0; i < maxNumberOfWheels; i++)
             {
                 IWheel wheel = GetWheel((WheelIndex)i);
                 // Wheels without a transform stay disabled (see SetWheel) and take no ray trace.
