@@ -21,10 +21,10 @@ public class AchievementButton : MonoBehaviour
     {
         if (!cachedButtonGO) return;
 
-        var isAchievementButtonRestricted = SocialHelper.instance != null && SocialHelper.instance.isSignIn;
+        var isSignedIn = SocialHelper.instance != null && SocialHelper.instance.isSignIn;
         // SetActive is called only when the state differs, so it is not set again every frame.
-        if (isAchievementButtonRestricted != cachedButtonGO.activeSelf)
-            cachedButtonGO.SetActive(isAchievementButtonRestricted);
+        if (isSignedIn != cachedButtonGO.activeSelf)
+            cachedButtonGO.SetActive(isSignedIn);
     }
 
     void OpenAchievements()

@@ -180,15 +180,14 @@ public class CarInfoDesk : MonoBehaviour {
 
         if (carModel != null && raitingLabel != null) {
             // Splits the rating into whole part and first decimal digit, e.g. 7.46 gives 7 and 4.
-            int l1 = Mathf.FloorToInt((float)carModel.Rating);
-            int l2 = Mathf.FloorToInt(((float)carModel.Rating - l1) * 10);
+            int ratingWhole = Mathf.FloorToInt((float)carModel.Rating);
+            int ratingTenths = Mathf.FloorToInt(((float)carModel.Rating - ratingWhole) * 10);
 
-            SetRatingText(l1, l2);
+            SetRatingText(ratingWhole, ratingTenths);
         }
 
         var gas = InfoCarData.instance.gasData;
-        int gasAmount = gas.GetAmountInt();
-        gasCountTxt.text = string.Format("{0}/{1}", gasAmount, gas.maxGasAmount);
+        gasCountTxt.text = string.Format("{0}/{1}", gas.GetAmountInt(), gas.maxGasAmount);
 
         var fameLevel = Fame.instance == null ? 0 : Fame.instance.level;
         // On a level-up the bar runs to full at one unit per second, then resets to zero and the
@@ -265,9 +264,9 @@ public class CarInfoDesk : MonoBehaviour {
         bool isResult = screenController.IsTop<ResultScreen>();
         // Holds when the map screen is active anywhere, not only on top; the bank or gas popup on
         // top turns it off.
-        bool isGarageOrMap = screenController.ScreenIsActive<MapScreen>();
+        bool showBackToGarage = screenController.ScreenIsActive<MapScreen>();
 
-		isGarageOrMap &= !screenController.IsTop<BankScreen>() && !screenController.IsTop<GasPopup>();
+		showBackToGarage &= !screenController.IsTop<BankScreen>() && !screenController.IsTop<GasPopup>();
 
 		// Set whenever garage or map is on top.
 		showDoubleDrop = isGarage || isMap;
@@ -280,8 +279,8 @@ public class CarInfoDesk : MonoBehaviour {
 		backButtonVisiblity &= !isResult;
 		backButton.gameObject.SetActive(backButtonVisiblity);
 		backButton.isEnabled = backButtonVisiblity;
-		backTxt.gameObject.SetActive(!isGarageOrMap);
-		backToGarageTxt.gameObject.SetActive(isGarageOrMap);
+		backTxt.gameObject.SetActive(!showBackToGarage);
+		backToGarageTxt.gameObject.SetActive(showBackToGarage);
         
 
 		bool bankVisiblity = bankButtonEnable;
@@ -291,12 +290,10 @@ public class CarInfoDesk : MonoBehaviour {
 		ScreenInputSupport.SetInput(bankButton, bankVisiblity);
 		ScreenInputSupport.SetInput(bankCommonButton, bankVisiblity);
 
-		OptionsScreen optionsScreen = screenController.GetScreen<OptionsScreen>(false);
-		
-		bool optionsButtonVisibility = optionsScreen != null && screenController.IsTop<OptionsScreen>();
+		bool isOptionsOnTop = screenController.GetScreen<OptionsScreen>(false) != null && screenController.IsTop<OptionsScreen>();
 		// Options appears only on result or garage, with the bank allowed, when the back button is
 		// hidden and options is not already on top.
-		optionsButton.gameObject.SetActive( !optionsButtonVisibility && (isResult || isGarage) && bankButtonEnable && !backButtonVisiblity);
+		optionsButton.gameObject.SetActive( !isOptionsOnTop && (isResult || isGarage) && bankButtonEnable && !backButtonVisiblity);
         
 	}
 

@@ -102,9 +102,9 @@ public class CarListScreen : IScreen {
 		if (selectClassOnStart == InfoCarData.CarClass.Last || selectClassOnStart == InfoCarData.CarClass.Unknown) {
 			carName = Settings.Instance.profile.CurrentCar;
 		} else {
-			foreach(NetworkModel.Car player in Settings.Instance.profile.Cars) {
-				if(InfoCarData.CarClassByName (player.Model) == selectClassOnStart){
-					carName = player.Model;
+			foreach(NetworkModel.Car car in Settings.Instance.profile.Cars) {
+				if(InfoCarData.CarClassByName (car.Model) == selectClassOnStart){
+					carName = car.Model;
 					break;
 				}
 			}
@@ -144,8 +144,7 @@ public class CarListScreen : IScreen {
 		
 		CarList.CarData currentCar = carList.currentCar;
 		if (carShower != null && currentCar != null) {
-			int presetId = currentCar.presetId;
-			carShower.SetCarName(currentCar.name, presetId);
+			carShower.SetCarName(currentCar.name, currentCar.presetId);
 			Settings.Instance.profile.CurrentCar = carList.currentCar.name;
 		}
 	}

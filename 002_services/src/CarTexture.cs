@@ -10,8 +10,7 @@ public class CarTexture : MonoBehaviour
 	{
 		if(carNameTxt)
 		{
-			var carInfo = InfoCarData.instance.CarInfoByName(carID);
-			SetCarName(carInfo.fullName);
+			SetCarName(InfoCarData.instance.CarInfoByName(carID).fullName);
 		}
 	}
 

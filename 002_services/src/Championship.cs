@@ -148,13 +148,13 @@ public class Championship : MonoBehaviour
         return (InfoCarData.CarClass) ((int) proto - 1 + 11);
     }
     //////////
-    public static bool ByteArrayCompare(byte[] a1, byte[] a2)
+    public static bool ByteArrayCompare(byte[] first, byte[] second)
     {
-        if (a1.Length != a2.Length)
+        if (first.Length != second.Length)
             return false;
 
-        for (int i = 0; i < a1.Length; i++)
-            if (a1[i] != a2[i])
+        for (int i = 0; i < first.Length; i++)
+            if (first[i] != second[i])
                 return false;
 
         return true;
@@ -313,8 +313,7 @@ public class Championship : MonoBehaviour
         }
         else if (_status.__isset.id)
         {
-            float timeLeft = dayTimer.SecondsLeft();
-            if (timeLeft < 0)
+            if (dayTimer.SecondsLeft() < 0)
             {
                 if (timeout < 0)
                 {
@@ -755,9 +754,9 @@ public class Championship : MonoBehaviour
             {
                 AddResourceToPlayerCheckResponse response = null;
                 bool isLoading = true;
-                AddResourceToPlayerCheck(responseCallback =>
+                AddResourceToPlayerCheck(received =>
                 {
-                    response = responseCallback;
+                    response = received;
                     isLoading = false;
                 });
 
@@ -770,25 +769,23 @@ public class Championship : MonoBehaviour
                 {
                     for (int i = 0; i < response.ResourceList.Count; i++)
                     {
-                        AddingResource resources = response.ResourceList[i];
+                        AddingResource resource = response.ResourceList[i];
                         // HARD goes into the second Money argument and SOFT into the first. Other
                         // types are not credited.
-                        switch (resources.ResourceType)
+                        switch (resource.ResourceType)
                         {
                                 case ResourceType.HARD:
-                                    Money moneyHard = new Money(0, resources.Count);
-                                    moneyHard.AddIt();
+                                    new Money(0, resource.Count).AddIt();
                                     break;
                                 case ResourceType.SOFT:
-                                    Money moneySoft = new Money(resources.Count, 0);
-                                    moneySoft.AddIt();
+                                    new Money(resource.Count, 0).AddIt();
                                     break;
                         }
                     }
 
                     for (int i = 0; i < response.ResourceList.Count; i++)
                     {
-                        AddingResource resources = response.ResourceList[i];
+                        AddingResource resource = response.ResourceList[i];
                         // During a race the pause screen is pushed first, so the resource screen
                         // appears on top of a paused race.
                         if (Race.Instance && !(ScreenController.instance.current is PauseScreen))
@@ -801,7 +798,7 @@ public class Championship : MonoBehaviour
                         }
                         GSResourcesGettingScreen screen = ScreenController.instance.PushScreen<GSResourcesGettingScreen>(true);
 
-                        screen.SetResourcesInfo(resources);
+                        screen.SetResourcesInfo(resource);
                         // Waits for the player to close the screen before the next resource is
                         // shown.
                         while (screen.isCurrent)
@@ -888,8 +885,7 @@ public class Championship : MonoBehaviour
 
     private IEnumerator DeviceCodeActivationRequest(string code, Action<DeviceCodeActivationResponse> onResponse)
     {
-        string userId = SessionInfo.Instance.GetPlayerId().Uuid;
-        var request = new DeviceCodeActivationRequest(code, userId); 
+        var request = new DeviceCodeActivationRequest(code, SessionInfo.Instance.GetPlayerId().Uuid); 
         yield return Request<DeviceCodeActivationResult, DeviceCodeActivationResponse>(ServerAddr,
             () => DeviceCodeActivationWorker(ServerAddr, request), onResponse);
     }
@@ -1200,7 +1196,7 @@ public class Championship : MonoBehaviour
     {
         get
         {
-            return _status != null && _status.Rank <= 3;
+            return _status != null && _status.Rank <= TOP_PLACES;
         }
     }
 
@@ -1253,7 +1249,7 @@ public class Championship : MonoBehaviour
     }
 
     /// <summary>
-    /// Number of top places. isTopPlace uses the literal 3 rather than this value.
+    /// Number of top places.
     /// </summary>
     public static int TOP_PLACES = 3;
     

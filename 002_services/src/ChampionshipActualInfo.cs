@@ -24,7 +24,6 @@ public class ChampionshipActualInfo : MonoBehaviour {
 
 	void onStatusUpdate(){
 		// Uses unbiased time so a changed device clock does not alter the shown time.
-		System.DateTime serverTime = UnbiasedTime.Instance.Now();
-		timeTxt.text = serverTime.ToString("dd.MM.yyyy H:mm");
+		timeTxt.text = UnbiasedTime.Instance.Now().ToString("dd.MM.yyyy H:mm");
 	}
 }

@@ -33,8 +33,7 @@ public class ChampionshipCarPopUP : IScreen {
 	/// rules screen is refreshed and this popup popped.
 	/// </summary>
 	private void selectBtn_onclick () {
-		bool isRep = UpdateUnderground ();
-		if (!isRep) {
+		if (!UpdateUnderground ()) {
 			ChampionshipRulesScreen rulesScreen = ScreenController.instance.GetScreen<ChampionshipRulesScreen> (true);
 			if (rulesScreen != null) {
 				rulesScreen.Repaint ();
@@ -52,8 +51,7 @@ public class ChampionshipCarPopUP : IScreen {
 		Tournament.PrepareOpponents (Tournament.current, true);
 		if (ScreenController.instance.ScreenInStack<UndergroundScreen> ()) {
 			ScreenController.instance.PopScreenTo<UndergroundScreen> ();
-			UndergroundScreen underground = ScreenController.instance.current as UndergroundScreen;
-			underground.Repaint ();
+			(ScreenController.instance.current as UndergroundScreen).Repaint ();
 			return true;
 		}
 		return false;

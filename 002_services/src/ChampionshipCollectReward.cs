@@ -60,7 +60,7 @@ public class ChampionshipCollectReward : MonoBehaviour {
 			crateTxt.gameObject.SetActive(false);
 		}
 		// Hides the whole cash group through the label's parent, not just the label.
-		showCash(false);
+		SetCashGroupActive(false);
 	}
 
 	public void ShowCar(string carID){
@@ -76,7 +76,7 @@ public class ChampionshipCollectReward : MonoBehaviour {
 
 	public void ShowCash(int count){
 		if(cashTxt){
-			showCash(true);
+			SetCashGroupActive(true);
 			cashTxt.text = Money.ToStringCommon(count, true);
 		}
 	}
@@ -108,8 +108,7 @@ public class ChampionshipCollectReward : MonoBehaviour {
 			}
 		}
 		for(int i=count; i < crateList.Count; i++){
-			GameObject go = crateList [i];
-			go.SetActive(false);
+			crateList [i].SetActive(false);
 		}
 	}
 
@@ -123,7 +122,7 @@ public class ChampionshipCollectReward : MonoBehaviour {
 	/// <summary>
 	/// The cash label's parent holds the icon as well, so both toggle together.
 	/// </summary>
-	private void showCash(bool state){
+	private void SetCashGroupActive(bool state){
 		if(cashTxt){
 			cashTxt.transform.parent.gameObject.SetActive(state);
 		}
@@ -144,8 +143,7 @@ public class ChampionshipCollectReward : MonoBehaviour {
 			}
 		}
 		for(int i=categoryList.Count; i < silverModeList.Count; i++){
-			UpgradePart up = silverModeList [i];
-			up.gameObject.SetActive(false);
+			silverModeList [i].gameObject.SetActive(false);
 		}
 	}
 

@@ -24,11 +24,10 @@ public class ChampionshipPersonalPrizeScreen : IScreen {
 	}
 
 	private void SendEmail(){
-		string code = string.Format (body, this.code);
+		string mailBody = string.Format (body, this.code);
 		// Subject and body are URL-escaped with spaces as %20, since mail clients may show a plus
 		// sign literally.
-		string mailto = string.Format("mailto:{0}?subject={1}&body={2}", email, MyEscapeURL(subject), MyEscapeURL(code));
-		Application.OpenURL(mailto);
+		Application.OpenURL(string.Format("mailto:{0}?subject={1}&body={2}", email, MyEscapeURL(subject), MyEscapeURL(mailBody)));
 	}
 	
 	string MyEscapeURL (string url) {

@@ -350,25 +350,25 @@ public class CustomizationDecalsScreen : IScreen
 
     void Mirror()
     {
-        System.Collections.Generic.List<CarDecalDesc> dec = decalsList.GetDecals();
-        System.Collections.Generic.List<CarDecalDesc> newDesc = new System.Collections.Generic.List<CarDecalDesc>();
-        foreach (var dec1 in dec)
+        System.Collections.Generic.List<CarDecalDesc> sideDecals = decalsList.GetDecals();
+        System.Collections.Generic.List<CarDecalDesc> mirrored = new System.Collections.Generic.List<CarDecalDesc>();
+        foreach (var source in sideDecals)
         {
             CarDecalDesc decal = new CarDecalDesc();
-            decal.CopyFrom(dec1);
+            decal.CopyFrom(source);
             // Mirroring flips every decal except those from packs whose id contains "Logos", which
             // keep their orientation so they still read correctly.
-            decal.flipped = dec1.packId.IndexOf("Logos") < 0 ? !dec1.flipped : dec1.flipped;
+            decal.flipped = source.packId.IndexOf("Logos") < 0 ? !source.flipped : source.flipped;
             // Mirroring reflects the angle and the horizontal position, for example x 0.2 at 30°
             // becomes x 0.8 at 330°.
-            decal.angle = 360 - dec1.angle;
-            decal.x = 1f - dec1.x;
-            newDesc.Add(decal);
+            decal.angle = 360 - source.angle;
+            decal.x = 1f - source.x;
+            mirrored.Add(decal);
         }
         // The mirrored copy overwrites the opposite side: left goes to view 2 and right goes to
         // view 0. On the top view neither flag is active, so nothing is written.
-        if (leftDecalsFlag.activeInHierarchy) SetLayersForView(2, newDesc);
-        if (rightDecalsFlag.activeInHierarchy) SetLayersForView(0, newDesc);
+        if (leftDecalsFlag.activeInHierarchy) SetLayersForView(2, mirrored);
+        if (rightDecalsFlag.activeInHierarchy) SetLayersForView(0, mirrored);
         // Briefly shows the side that was overwritten, then returns to the original side.
         StartCoroutine(ShowAnotherSide());
         decalsList.isChanged = true;
@@ -498,10 +498,9 @@ public class CustomizationDecalsScreen : IScreen
         }
     }
 
-    void SetLayersForView(int view, System.Collections.Generic.List<CarDecalDesc> dec)
+    void SetLayersForView(int view, System.Collections.Generic.List<CarDecalDesc> layers)
     {
-        CarDecalLayers cdl = carShower.carVisual.settings.GetDecalSetById(Settings.customPresetId);
-        cdl.SetLayersForView(view, dec);
+        carShower.carVisual.settings.GetDecalSetById(Settings.customPresetId).SetLayersForView(view, layers);
     }
 
     /// <summary>
@@ -590,8 +589,7 @@ public class CustomizationDecalsScreen : IScreen
         Money price = GetPrice();
         // A zero price switches from the price and save labels to the centred save label.
         bool isEmpty = price == new Money(0, 0);
-        bool maxLimit = decalsList.Length >= ((LIMIT_DECALS_PER_SIDE)); 
-        buttonAddDecal.isEnabled = !maxLimit;
+        buttonAddDecal.isEnabled = decalsList.Length < LIMIT_DECALS_PER_SIDE;
         priceLabel.text = (price).ToStringPremium();
         coinIcon.gameObject.SetActive(!isEmpty);
         priceLabel.gameObject.SetActive(!isEmpty);
@@ -639,10 +637,9 @@ public class CustomizationDecalsScreen : IScreen
     void BuyIt()
     {
         Money price = GetPrice();
-        string eid = "decal";
         // If the spend fails, the design is not stored and the player is sent to the bank with
         // this price.
-        if (price.SpendIt(Money.SpendType.DesignExterior, eid, 1))
+        if (price.SpendIt(Money.SpendType.DesignExterior, "decal", 1))
         {
             System.Collections.Generic.List<NetworkModel.Decal> left = new System.Collections.Generic.List<NetworkModel.Decal>();
             CarDecalLayers carLayers = carShower.carVisual.settings.GetDecalSetById(Settings.customPresetId);
@@ -768,10 +765,10 @@ public class CustomizationDecalsScreen : IScreen
         selectedDecal = decalsList.selectedDecal;
         if (selectedDecal != null)
         {
-            Color32 st = colorPicker.color;
+            Color32 pickedColor = colorPicker.color;
             // A colour change in the picker is written into the selected decal and marks the list
             // as changed, which triggers a repaint and enables buying.
-            if (!st.Equals(decalsList.selectedDecal.decalDesc.color))
+            if (!pickedColor.Equals(decalsList.selectedDecal.decalDesc.color))
             {
                 decalsList.selectedDecal.decalDesc.color = colorPicker.color;
                 decalsList.isChanged = true;

@@ -161,8 +161,7 @@ public class GSChampionshipEndScreen : IScreen
 
     private void Repaint()
     {
-        var state = GetCurrentState();
-        DrawState(state);
+        DrawState(GetCurrentState());
     }
 
     public ScreenState GetCurrentState()

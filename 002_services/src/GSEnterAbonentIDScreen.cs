@@ -69,11 +69,8 @@ public class GSEnterAbonentIDScreen : IScreen
 
     bool IsInputCodeValid()
     {
-        bool isValid = true;        
         // Only emptiness is checked here; the code's format is left to the server.
-        isValid = !string.IsNullOrEmpty(idInput.value);
-
-        return isValid;
+        return !string.IsNullOrEmpty(idInput.value);
     }
 
     void ShowLoading(bool show)

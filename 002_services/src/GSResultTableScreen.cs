@@ -152,7 +152,7 @@ public class GSResultTableScreen : IScreen
             if (i < responseCount) {
                 item.gameObject.SetActive(true);
 
-                item.LoadInfo((ChampionshipLeaderboardPlayerInfo)response.PlayerInfoList[i]);
+                item.LoadInfo(response.PlayerInfoList[i]);
             } else {
                 item.gameObject.SetActive(false);
                 item.Clear();

@@ -85,8 +85,7 @@ public class GSServerConnectionSceneManager : MonoBehaviour
                     JcConnectionHelper.ShowNotCorrectUserNameOrPasswordErrorPopup();
                     break;
                 case LoginServiceResult.BANNED:
-                    var banInfo = JcConnectionHelper.BanInfo;
-                    JcConnectionHelper.ShowBannedPopup(banInfo);
+                    JcConnectionHelper.ShowBannedPopup(JcConnectionHelper.BanInfo);
                     break;
                 // Any other result offers a retry that reloads this same scene, which runs Start
                 // again.
@@ -190,11 +189,11 @@ public class GSServerConnectionSceneManager : MonoBehaviour
         }
         else
         {
-            if (aof == null)
+            if (reconnectAction == null)
             {
-                aof = () => Recconect();
+                reconnectAction = () => Recconect();
             }
-            JcConnectionHelper.ShowDisconnectErrorPopup(aof);
+            JcConnectionHelper.ShowDisconnectErrorPopup(reconnectAction);
         }
 
         Debug.LogError("Disconect from custom save service");
@@ -243,5 +242,5 @@ public class GSServerConnectionSceneManager : MonoBehaviour
         Recconect();
     }
 
-    static System.Action aof;
+    static System.Action reconnectAction;
 }

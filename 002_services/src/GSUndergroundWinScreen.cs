@@ -38,8 +38,7 @@ public class GSUndergroundWinScreen : IScreen
 				// The money reward is filled only for a win with a current tournament; otherwise
 				// the label keeps the "0" set in Awake or its last value.
 				if (isWin && Tournament.current) {
-						int m = Tournament.current.GetMoneyReward();
-						money.text = string.Format(moneyFormat, m);
+						money.text = string.Format(moneyFormat, Tournament.current.GetMoneyReward());
 				}
 
 				champPlaceResult.UpdatePlaceGroup(0);

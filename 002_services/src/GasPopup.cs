@@ -127,8 +127,8 @@ public class GasPopup : IScreen {
     }
 
     public void Update() {
-        int gasDataGetAmountInt = gasData.GetAmountInt();
-        bool isEmpty = (gasDataGetAmountInt == 0);
+        int amount = gasData.GetAmountInt();
+        bool isEmpty = (amount == 0);
 
         warningLabel.gameObject.SetActive(isEmpty);
         redIcon.gameObject.SetActive(isEmpty);
@@ -160,8 +160,8 @@ public class GasPopup : IScreen {
         redBkg.gameObject.SetActive(isEmpty);
 
         // Effects play only on a change that leaves fuel above zero.
-        if (lastAmount != gasDataGetAmountInt) {
-            lastAmount = gasDataGetAmountInt;
+        if (lastAmount != amount) {
+            lastAmount = amount;
             if (lastAmount > 0) {
                 PlayFx();
             }

@@ -61,17 +61,17 @@ public class GetFreeGasPopup : IScreen {
             processingObject.SetActive(true);
         }
 
-        Action<bool> result = (bool result2) => {
+        Action<bool> onResult = (bool success) => {
             input.inputAccept = true;
             if (processingObject) {
                 processingObject.SetActive(false);
             }
 
-            StartCoroutine(WaitAndCheckResult(result2));
+            StartCoroutine(WaitAndCheckResult(success));
         };
 
         // The result callback is invoked here directly with success.
-        result(true);
+        onResult(true);
     }
 
     IEnumerator WaitAndCheckResult(bool result) {

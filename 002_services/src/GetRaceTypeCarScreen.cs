@@ -12,10 +12,10 @@ public class GetRaceTypeCarScreen : IScreen {
 
 		// The car is looked up in the profile for its paint; the texture stays hidden until the
 		// thumbnail callback delivers it.
-		var player = Settings.Instance.profile.Cars.Find((Car a) => a.Model == carID);
+		var car = Settings.Instance.profile.Cars.Find((Car a) => a.Model == carID);
 		
 		carTexture.gameObject.SetActive(false);
-		InfoCarData.instance.carThumbnails.GetThumbnailForCar(carID, player.PaintId, res => {
+		InfoCarData.instance.carThumbnails.GetThumbnailForCar(carID, car.PaintId, res => {
 			carTexture.mainTexture = res;
 			carTexture.gameObject.SetActive(true);
 		});

@@ -17,7 +17,7 @@ public class GoogleAnalyticsEvents : MonoBehaviour
 	{
 		// Written on the prefab before Instantiate so that the copy inherits the version.
 		googleAnalyticPrefab.bundleVersion = JCSystemInfo.SystemInfo.Version;
-		googleAnalytic = (GoogleAnalyticsV4)Instantiate(googleAnalyticPrefab);
+		googleAnalytic = Instantiate(googleAnalyticPrefab);
 		// As a child, the tracker is destroyed along with this object.
 		googleAnalytic.transform.parent = transform;
 		StartCoroutine(WaitForUUID());

@@ -126,7 +126,6 @@ public class GooglePlay : SocialBase
             requestDone = true;
         };
 
-        ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
         // Reads from the network only; conflicting copies are resolved by keeping the one with the
         // longest playtime.
         savedGameClient.OpenWithAutomaticConflictResolution(saveName, DataSource.ReadNetworkOnly, ConflictResolutionStrategy.UseLongestPlaytime, onGameOpen);
@@ -156,8 +155,8 @@ public class GooglePlay : SocialBase
                 }
                 catch (Exception)
                 {
-                    NetworkModel.GoogleSaveLegacy googleSaveConverted = TMemoryBuffer.DeSerialize<NetworkModel.GoogleSaveLegacy>(data);
-                    googleSave = new NetworkModel.GoogleSave(googleSaveConverted.DeviceId, googleSaveConverted.CommonMoney, googleSaveConverted.PremiumMoney, Settings.ConvertProfile(googleSaveConverted.Profile));
+                    NetworkModel.GoogleSaveLegacy legacySave = TMemoryBuffer.DeSerialize<NetworkModel.GoogleSaveLegacy>(data);
+                    googleSave = new NetworkModel.GoogleSave(legacySave.DeviceId, legacySave.CommonMoney, legacySave.PremiumMoney, Settings.ConvertProfile(legacySave.Profile));
                     wasConverted = true;
                 }
             }
@@ -171,7 +170,6 @@ public class GooglePlay : SocialBase
         };
 
         wasConverted = false;
-        ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
         savedGameClient.ReadBinaryData(game, onLoad);
 
         while (!requestDone)

@@ -42,14 +42,14 @@ public class JackpotWidget : MonoBehaviour
 
     private IEnumerator UpdateLabelAsync ()
     {
-        var _WaitForSeconds = new WaitForSeconds (_updateTimeSeconds);
+        var waitForSeconds = new WaitForSeconds (_updateTimeSeconds);
 
         while (true) {
             // While disconnected the widget stays hidden and skips the label update until the next
             // tick.
             if (!Championship.Instance.Connected) {
                 _root.SetActive (false);
-                yield return _WaitForSeconds;
+                yield return waitForSeconds;
                 continue;
             }
 
@@ -64,7 +64,7 @@ public class JackpotWidget : MonoBehaviour
             // value is available.
             _root.SetActive (bigPrize != null && bigPrize.IsEnable);
 
-            yield return _WaitForSeconds;
+            yield return waitForSeconds;
         }
     }
 

@@ -43,8 +43,7 @@ public class JcConnectionHelper : MonoBehaviour
     {
         get
         {
-            var nickName = JcLoginServiceWorker.GetUserNickname();
-            return nickName;
+            return JcLoginServiceWorker.GetUserNickname();
         }
     }
     #endregion
@@ -96,7 +95,7 @@ public class JcConnectionHelper : MonoBehaviour
         JcLoginServiceWorker.OnBannedByPing += OnBannedByPingFromServer;
     }
     private bool _needInvokeDisconnect = false;
-    private bool _onDisconnectArgs = false;
+    private bool _needAutoReconnect = false;
     private bool _needInvokeConfirmLoginByPing = false;
     private bool _needInvokeBannedByPing = false;
     private bool _isTryToSwitchLoginToConfirmed = false;
@@ -112,9 +111,9 @@ public class JcConnectionHelper : MonoBehaviour
         if (_instnace == null)
             CreateInstance();
     }
-    private void OnDisconnectFromServer(bool onDisconnectArgs)
+    private void OnDisconnectFromServer(bool needAutoReconnect)
     {
-        _onDisconnectArgs = onDisconnectArgs;
+        _needAutoReconnect = needAutoReconnect;
         _needInvokeDisconnect = true;
     }
     private void OnLoginConfirmedByPingFromServer()
@@ -129,7 +128,7 @@ public class JcConnectionHelper : MonoBehaviour
     {
         if (_needInvokeDisconnect)
         {
-            OnDisconnect.Invoke(_onDisconnectArgs);
+            OnDisconnect.Invoke(_needAutoReconnect);
             _needInvokeDisconnect = false;
         }
         if (_needInvokeConfirmLoginByPing)
@@ -141,7 +140,7 @@ public class JcConnectionHelper : MonoBehaviour
         if (_needInvokeBannedByPing)
         {
             JcLogin.Save();
-            OnDisconnect.Invoke(_onDisconnectArgs);
+            OnDisconnect.Invoke(_needAutoReconnect);
             ShowBannedPopup();
             _needInvokeBannedByPing = false;
         }

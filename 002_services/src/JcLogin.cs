@@ -21,12 +21,12 @@ public class JcLogin
 
     public static JcLogin Load(string defaultLogin, string defaultPass)
     {
-        var coreConnectionHelper = new JcLogin();
+        var jcLogin = new JcLogin();
         string loginWithPassToConfirm = null;
         try
         {
-            coreConnectionHelper.Password = Soomla.KeyValueStorage.GetValue(PasswordKey);
-            coreConnectionHelper.Login = Soomla.KeyValueStorage.GetValue(LoginKey);
+            jcLogin.Password = Soomla.KeyValueStorage.GetValue(PasswordKey);
+            jcLogin.Login = Soomla.KeyValueStorage.GetValue(LoginKey);
             loginWithPassToConfirm = Soomla.KeyValueStorage.GetValue(LoginWithPassToConfirmKey);
         }
         catch (Exception)
@@ -35,22 +35,22 @@ public class JcLogin
 
         if (string.IsNullOrEmpty(loginWithPassToConfirm))
         {
-            coreConnectionHelper._loginWithPassToConfirm = new SerializableDictionary<string, string>();
+            jcLogin._loginWithPassToConfirm = new SerializableDictionary<string, string>();
         }
         else
         {
-            coreConnectionHelper._loginWithPassToConfirm = JsonUtility.FromJson<SerializableDictionary<string, string>>(loginWithPassToConfirm);
+            jcLogin._loginWithPassToConfirm = JsonUtility.FromJson<SerializableDictionary<string, string>>(loginWithPassToConfirm);
         }
 
-        if (string.IsNullOrEmpty(coreConnectionHelper.Login) ||
-            string.IsNullOrEmpty(coreConnectionHelper.Password))
+        if (string.IsNullOrEmpty(jcLogin.Login) ||
+            string.IsNullOrEmpty(jcLogin.Password))
         {
-            coreConnectionHelper.Login = defaultLogin;
-            coreConnectionHelper.Password = defaultPass;
-            coreConnectionHelper.Save();
+            jcLogin.Login = defaultLogin;
+            jcLogin.Password = defaultPass;
+            jcLogin.Save();
         }
 
-        return coreConnectionHelper;
+        return jcLogin;
     }
 
     public bool IsTempLogin()

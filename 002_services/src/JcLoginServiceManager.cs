@@ -77,7 +77,7 @@ public class JcLoginServiceManager : JcLoginServiceManagerAbstract
     /// </summary>
     public static LoginServiceResponse Registration(string userName, string password, string nickName)
     {
-        var idsp = ComputeHash(password);
+        var md5Password = ComputeHash(password);
         var response = FailResponse;
         try
         {
@@ -87,7 +87,7 @@ public class JcLoginServiceManager : JcLoginServiceManagerAbstract
         
             lock (client)
             {
-                response = client.Registration(userName, idsp, clientVersion, nickName);
+                response = client.Registration(userName, md5Password, clientVersion, nickName);
             }
         }
         catch (SocketException e)
@@ -106,7 +106,7 @@ public class JcLoginServiceManager : JcLoginServiceManagerAbstract
 
     public static LoginServiceResponse ReserveUserName(string userName, string password)
     {
-        var idsp = ComputeHash(password);
+        var md5Password = ComputeHash(password);
         var response = FailResponse;
         try
         {
@@ -116,7 +116,7 @@ public class JcLoginServiceManager : JcLoginServiceManagerAbstract
         
             lock (client)
             {
-                response = client.ReserveUserName(userName, idsp);
+                response = client.ReserveUserName(userName, md5Password);
             }
         }
         catch (SocketException e)
@@ -134,7 +134,7 @@ public class JcLoginServiceManager : JcLoginServiceManagerAbstract
     }
     public static LoginServiceResponse ReleaseUserName(string userName, string password)
     {
-        var idsp = ComputeHash(password);
+        var md5Password = ComputeHash(password);
         var response = FailResponse;
         try
         {
@@ -144,7 +144,7 @@ public class JcLoginServiceManager : JcLoginServiceManagerAbstract
 
             lock (client)
             {
-                response = client.ReleaseUserName(userName, idsp);
+                response = client.ReleaseUserName(userName, md5Password);
             }
         }
         catch (SocketException e)

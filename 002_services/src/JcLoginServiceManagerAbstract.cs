@@ -37,8 +37,7 @@ public class JcLoginServiceManagerAbstract
             return true;
 
         var cert = new X509Certificate2(Convert.FromBase64String(JcSaveServiceSettings.GetRSAB64PublicKey()));
-        bool equals = cert.Equals(certificate);
-        return equals;
+        return cert.Equals(certificate);
     }
     protected static LoginService.Client InitClient(TProtocol protocol)
     {

@@ -401,7 +401,7 @@ public class JcLoginServiceWorker : JcLoginServiceWorkerAbstract
         {
             _cancelationTokens.Add(cancelationToken);
         }
-        ThreadPool.QueueUserWorkItem((callback) =>
+        ThreadPool.QueueUserWorkItem((threadContext) =>
         {
             PingV2(cancelationToken);
         });

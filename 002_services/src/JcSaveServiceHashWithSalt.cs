@@ -20,9 +20,9 @@ public class JcSaveServiceHashWithSalt
         {
             plainTextWithSaltBytes[plainTextBytes.Length + i] = saltBytes[i];
         }
-        var s = new System.Security.Cryptography.MD5CryptoServiceProvider();
+        var md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
 
-        var hashBytes = s.ComputeHash(plainTextWithSaltBytes);
+        var hashBytes = md5.ComputeHash(plainTextWithSaltBytes);
 
         byte[] hashWithSaltBytes = new byte[hashBytes.Length + saltBytes.Length];
 
@@ -32,8 +32,6 @@ public class JcSaveServiceHashWithSalt
         for (int i = 0; i < saltBytes.Length; i++)
             hashWithSaltBytes[hashBytes.Length + i] = saltBytes[i];
 
-        string hashValue = Convert.ToBase64String(hashWithSaltBytes);
-
-        return hashValue;
+        return Convert.ToBase64String(hashWithSaltBytes);
     }
 }

@@ -30,8 +30,8 @@ public abstract class JcSaveServiceManagerAbstract
             return true;
         }
 
-        var rsaKey = new X509Certificate2(Convert.FromBase64String(JcSaveServiceSettings.GetRSAB64PublicKey()));
+        var trustedCertificate = new X509Certificate2(Convert.FromBase64String(JcSaveServiceSettings.GetRSAB64PublicKey()));
 
-        return rsaKey.Equals(certificate);
+        return trustedCertificate.Equals(certificate);
     }
 }

@@ -139,9 +139,9 @@ public abstract class JcMailServiceManageAbstract
             return true;
         }
 
-        var certificate2 = new X509Certificate2(System.Convert.FromBase64String(JcMailServiceSettings.GetRSAB64PublicKey()));
+        var trustedCertificate = new X509Certificate2(System.Convert.FromBase64String(JcMailServiceSettings.GetRSAB64PublicKey()));
 
-        return certificate2.Equals(certificate);
+        return trustedCertificate.Equals(certificate);
     }
 
     /// <summary>

@@ -62,8 +62,7 @@ public static class LoadingDialogsController
 
 	public static void LoadDialogFile()
 	{
-		var dialogFile = ResourcesLoader.Load<TextAsset>(LoadingDialogsController.FILE_NAME);
-		LoadCSVDialogs(dialogFile.text);
+		LoadCSVDialogs(ResourcesLoader.Load<TextAsset>(FILE_NAME).text);
 	}
 
 	public static void LoadFromXml(TextAsset asset)

@@ -214,12 +214,12 @@ public class LoadingScreen : MonoBehaviour
     }
 
     private StartAction actionDelegate;
-    private int checkC = 0;
+    private int checkCount = 0;
     private float prevProgress = 0;
     private AsyncOperation StartCheck(StartAction action)
     {
         this.actionDelegate = action;
-        checkC = 0;
+        checkCount = 0;
         prevProgress = 0;
         return action();
     }
@@ -231,22 +231,22 @@ public class LoadingScreen : MonoBehaviour
     /// </summary>
     private void DoCheck(ref AsyncOperation operation)
     {
-        if (checkC % 100 == 0)
+        if (checkCount % 100 == 0)
         {
-            if (checkC > 0)
+            if (checkCount > 0)
             {
                 if (operation.progress == prevProgress)
                 {
                     Debug.Log(string.Format("{0} % {1} pr {2} act {3}", checkOper, operation.progress, operation.priority, operation.allowSceneActivation));
-                    var b = operation.allowSceneActivation;
+                    var allowSceneActivation = operation.allowSceneActivation;
                     operation = actionDelegate();
                     operation.priority = 1;
-                    operation.allowSceneActivation = b;
+                    operation.allowSceneActivation = allowSceneActivation;
                 }
                 prevProgress = operation.progress;
             }
         }
-        ++checkC;
+        ++checkCount;
     }
 
     private string checkOper = string.Empty;
@@ -810,10 +810,9 @@ public class LoadingScreen : MonoBehaviour
 
     void CheckPostProcessor()
     {
-        var instance = PostProcessor.instance;
         // Enables the screen's own post processor only when no global one exists, for example
         // between scenes.
-        if (instance == null && postProcessor != null)
+        if (PostProcessor.instance == null && postProcessor != null)
         {
             postProcessor.enabled = true;
             return;

@@ -96,7 +96,7 @@ public class MailScreen : IScreen
     private IEnumerator InitAsync()
     {
         _noMailsMessageContaier.SetActive(false);
-        yield return LoadMail(0, true);
+        yield return LoadMail(StartEmailIndex, true);
     }
 
     private IEnumerator LoadMail(int index, bool forceLoadIds = false)
@@ -235,9 +235,8 @@ public class MailScreen : IScreen
     private string DateTimeToText(DateTime dateTime)
     {
         var localDateTime = dateTime.ToLocalTime();
-        string dateTimeText = string.Format(DateTextTemplate, localDateTime.Hour, localDateTime.Minute,
+        return string.Format(DateTextTemplate, localDateTime.Hour, localDateTime.Minute,
             localDateTime.Date.ToShortDateString());
-        return dateTimeText;
     }
 
     private void SetPageNumber(int number, int total)

@@ -30,10 +30,9 @@ public class MailWidget : MonoBehaviour
         if (count > 0)
         {
             _unreadedMailCounterContainer.SetActive(true);
-            string counterText = count <= _maxMailCountInCounter
+            _unreadedMailCounterLablel.text = count <= _maxMailCountInCounter
                 ? count.ToString()
                 : _counterOverflowText;
-            _unreadedMailCounterLablel.text = counterText;
         }
         else {
             _unreadedMailCounterContainer.SetActive(false);

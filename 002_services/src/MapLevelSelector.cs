@@ -35,7 +35,7 @@ public class MapLevelSelector : ToggleSelector
         get
         {
             // True when at least one pin is available; null entries are skipped.
-            for (int i = pins.Count, index = 0; index < i; index++)
+            for (int count = pins.Count, index = 0; index < count; index++)
             {
                 var pin = pins[index];
                 if (pin != null && pin.isAvailable)
@@ -161,14 +161,12 @@ public class MapLevelSelector : ToggleSelector
 
     public string MapId()
     {
-        var story = GetPinByMode(MapPin.GameMode.Story);
-        return story.levels.name;
+        return GetPinByMode(MapPin.GameMode.Story).levels.name;
     }
 
     public TournamentData GetCurrentTournament()
     {
-        var pin = GetPinByMode(MapPin.GameMode.Tournament);
-        return (pin as MapPinTournament).tournamentData;
+        return (GetPinByMode(MapPin.GameMode.Tournament) as MapPinTournament).tournamentData;
     }
     #endregion
 

@@ -137,8 +137,7 @@ public class MapPin : MonoBehaviour
 
     void SetVisible(bool activate)
     {
-        var items = GetComponentsInChildren<UIWidget>();
-        foreach (var item in items)
+        foreach (var item in GetComponentsInChildren<UIWidget>())
         {
             item.enabled = activate;
         }

@@ -22,8 +22,7 @@ public class MapPinSplitScreen : MapPin
         if (Settings.TvVersion)
         {
             var joysticksNames = Input.GetJoystickNames();
-            bool isControllerConnected = joysticksNames.Length >= 2;
-            if (!isControllerConnected)
+            if (joysticksNames.Length < 2)
             {
                 MsgBox.ShowMsgBox(errorMessageNoController);
                 return;

@@ -57,17 +57,17 @@ public class MapPinStreetRace : MapPin, IHaveRewards
     #region tournament progress
     float GetPoints()
     {
-        var puttChamp = Settings.Instance.profile.Stats;
+        var stats = Settings.Instance.profile.Stats;
         var points = 0f;
 
         foreach (var ld in levels.levelsSequence)
         {
             // Entries with Nothing difficulty are skipped; each win scores pointsByDifficulty for
             // the level's difficulty.
-            if (puttChamp.ContainsKey(ld.name) && ld.difficulty != LevelData.Difficulty.Nothing)
+            if (stats.ContainsKey(ld.name) && ld.difficulty != LevelData.Difficulty.Nothing)
             {
-                var champLS = puttChamp[ld.name];
-                points += champLS.WinCount * streetRaceData.pointsByDifficulty[ld.difficulty];
+                var levelStats = stats[ld.name];
+                points += levelStats.WinCount * streetRaceData.pointsByDifficulty[ld.difficulty];
             }
         }
         return points;

@@ -55,8 +55,7 @@ public class MapPinTournamentLocked : MapPin
 
     void Repaint()
     {
-        var newState = CurrentState();
-        DrawState(newState);
+        DrawState(CurrentState());
     }
 
     /// <summary>

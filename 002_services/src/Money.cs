@@ -421,20 +421,20 @@ public class Money
 
 		var m_bought = (Soomla.Store.VirtualCurrency)Soomla.Store.StoreInfo.GetItemByItemId(bought_key);
 		int real_bought = m_bought.GetBalance();
-		int spendRealPrem = Mathf.Min(real_bought, toSpend);
-		if (spendRealPrem > 0)
+		int spentFromBought = Mathf.Min(real_bought, toSpend);
+		if (spentFromBought > 0)
 		{
 			// This takes the full price from the bought balance, not just the part that was
 			// available.
 			m_bought.Take(toSpend, false);
 		}
 
-		if (spendRealPrem < toSpend)
+		if (spentFromBought < toSpend)
 		{
 			var m_ingame = (Soomla.Store.VirtualCurrency)Soomla.Store.StoreInfo.GetItemByItemId(ingame_key);
-			m_ingame.Take(toSpend - spendRealPrem, false);
+			m_ingame.Take(toSpend - spentFromBought, false);
 		}
-		return spendRealPrem;
+		return spentFromBought;
 	}
 
 	/// <summary>

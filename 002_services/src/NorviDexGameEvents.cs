@@ -19,9 +19,7 @@ public static class NorviDexGameEvents
 
 	private static void LogEvent(string eventName, string eventValue)
 	{
-		var dict = new Dictionary<string, string> {{"value", eventValue}};
-
-		LogEventRich(eventName, dict);
+		LogEventRich(eventName, new Dictionary<string, string> {{"value", eventValue}});
 	}
 
 	public static void LogEvent(string eventName, bool success = true)

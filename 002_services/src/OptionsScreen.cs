@@ -172,9 +172,8 @@ public class OptionsScreen : IScreen
 
 	public static string Version()
 	{
-		string version = GooglePlayDownloader.GetVersion().ToString ();
 		// Appends a fixed build suffix after a dot to the downloader version.
-		return string.Format("{0}{1}{2}.{3}", version, string.Empty, string.Empty, "17165");
+		return string.Format("{0}{1}{2}.{3}", GooglePlayDownloader.GetVersion().ToString (), string.Empty, string.Empty, "17165");
 	}
 
 	public static string GetVendorName(){
@@ -229,8 +228,7 @@ public class OptionsScreen : IScreen
 			// loop throws.
 			if (animator.isActiveAndEnabled)
 			{
-                string triggerNam = toggle.value ? "immediatelyOn" : "immediatelyOff";
-				animator.SetTrigger(triggerNam);
+				animator.SetTrigger(toggle.value ? "immediatelyOn" : "immediatelyOff");
 			}
 		}
 

@@ -68,10 +68,9 @@ public class PrefabLink : MonoBehaviour
 
     private GameObject GetOverridedPrefab()
     {
-        var AlternativePrefabsList = AlternativePrefabs;
         // An alternative tied to the Tricolor event replaces the default prefab whenever the list
         // holds one.
-        var found = AlternativePrefabsList.Find(alternative => alternative.AlternativeEvent == AlternativeEvent.Tricolor);
+        var found = AlternativePrefabs.Find(alternative => alternative.AlternativeEvent == AlternativeEvent.Tricolor);
 
         return found != null ? found.PrefabLink : _prefab;
     }
@@ -108,8 +107,7 @@ public class PrefabLink : MonoBehaviour
 			transform.localPosition    = Vector3.zero;
 			go.SetActive(true);
 
-			var psrs = GetComponentsInChildren<ParticleSystemRenderer>();
-			foreach (var psr in psrs)
+			foreach (var psr in GetComponentsInChildren<ParticleSystemRenderer>())
 			{
 				psr.gameObject.AddComponent<ParticleSystemOptimizer>();
 			}

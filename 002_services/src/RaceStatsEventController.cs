@@ -11,8 +11,8 @@ public class RaceStatsEventController : CarController {
     public GameEvents.Event exitEvt = GameEvents.Event.Last;
     public bool addShiftsNum = false;
     private bool raceStarted = false;
-    private bool _emit = false;
-    private bool _showOnActivate = false;
+    private bool _startEmitted = false;
+    private bool _emitOnActivate = false;
     private CarRpmInterpolator carRpm;
     private CarRpmInterpolator.ExtGrade launchGrade;
     private List<CarRpmInterpolator.ExtGrade> gearSwitches =
@@ -24,8 +24,8 @@ public class RaceStatsEventController : CarController {
     private bool loosePushed = false;
 
     public bool EmitOnActivate {
-        get { return _showOnActivate; }
-        set { _showOnActivate = value; }
+        get { return _emitOnActivate; }
+        set { _emitOnActivate = value; }
     }
 
     /// <summary>
@@ -97,12 +97,12 @@ public class RaceStatsEventController : CarController {
     }
 
     /// <summary>
-    /// Guarded by _emit so start events go out only once, whether triggered on activation or on
+    /// Guarded by _startEmitted so start events go out only once, whether triggered on activation or on
     /// race start.
     /// </summary>
     void EmitStart() {
-        if (_emit) return;
-        _emit = true;
+        if (_startEmitted) return;
+        _startEmitted = true;
         var we = Sequence();
         if(we) {
             GameEvents.Push(GameEvents.Event.RaceStartChapter, new string[] { "GameMode", we.mode.ToString(), "Chapter", we.chapter.ToString(),

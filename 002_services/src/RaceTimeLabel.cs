@@ -34,8 +34,8 @@ public class RaceTimeLabel : MonoBehaviour
 
         int m = Mathf.FloorToInt(t / 60);
         int s = Mathf.FloorToInt(t % 60);
-        // Fractional part scaled to hundredths, e.g. t = 83.47 gives m = 1, s = 23, ms = 47.
-        int ms = Mathf.FloorToInt(t % 1f * 100);
+        // Fractional part scaled to hundredths, e.g. t = 83.47 gives m = 1, s = 23, centiseconds = 47.
+        int centiseconds = Mathf.FloorToInt(t % 1f * 100);
 
         // Each digit gets its own label; minutes above 99 still show only their last two digits.
         minutesLblH.text = Mathf.FloorToInt(m / 10).ToString();
@@ -44,8 +44,8 @@ public class RaceTimeLabel : MonoBehaviour
         secondsLblH.text = Mathf.FloorToInt(s / 10).ToString();
         secondsLblL.text = Mathf.FloorToInt(s % 10).ToString();
 
-        centisecondsLblH.text = Mathf.FloorToInt(ms / 10).ToString();
-        centisecondsLblL.text = Mathf.FloorToInt(ms % 10).ToString();
+        centisecondsLblH.text = Mathf.FloorToInt(centiseconds / 10).ToString();
+        centisecondsLblL.text = Mathf.FloorToInt(centiseconds % 10).ToString();
 
         lastTime = t;
     }

@@ -311,9 +311,9 @@ public class SecondCarSelect : IScreen
             ScreenController.instance.ShowBank(ScreenController.Transition2Bank.EstafetaBuyCar, price);
     }
 
-    private void AddCar(SelectedCar car, string playerName1)
+    private void AddCar(SelectedCar car, string driverName)
     {
-        LevelData.OpponentCar c = new LevelData.OpponentCar("player", car.convertedInfo.Car, playerName1);
+        LevelData.OpponentCar c = new LevelData.OpponentCar("player", car.convertedInfo.Car, driverName);
         c.DefinePaint = true;
         c.PresetId = car.convertedInfo.PaintId;
         // Only the rental car has playerCar null, so every other car taken here must be in the

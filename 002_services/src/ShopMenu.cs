@@ -128,9 +128,9 @@ public class ShopMenu : IScreen {
         blueprintUpgradeRace.GetComponent<UIButton>().onClick.Add(new EventDelegate(BuyItPremium));
         blueprintGetStreet.GetComponent<UIButton>().onClick.Add(new EventDelegate(GetIt));
         
-        EventDelegate event1 = new EventDelegate(GotoMap);
-        raceButtonCommon.onClick.Add(event1);
-        raceButtonPremium.onClick.Add(event1);
+        EventDelegate gotoMapDelegate = new EventDelegate(GotoMap);
+        raceButtonCommon.onClick.Add(gotoMapDelegate);
+        raceButtonPremium.onClick.Add(gotoMapDelegate);
 
         classFilter.AddListener(() => OnFilter());
         var currentClass = InfoCarData.CurrentCarClass();
@@ -229,8 +229,8 @@ public class ShopMenu : IScreen {
         bool hasCar = currentCar != null && Settings.Instance.HasCar(currentCar.name);
         // True when the street version is owned but the race mod is not; in that case the premium
         // button upgrades the owned car instead of buying a new one.
-        bool hasRace = hasCar && !Settings.Instance.GetMyCar(currentCar.name).Upgrades.RaceMod;
-        if (hasRace) {
+        bool canUpgradeToRace = hasCar && !Settings.Instance.GetMyCar(currentCar.name).Upgrades.RaceMod;
+        if (canUpgradeToRace) {
             UpgradeIt();
         } else {
             BuyIt(Money.Type.Premium, true);
@@ -245,30 +245,30 @@ public class ShopMenu : IScreen {
         }
         // An upgrade to race is charged the full premium price of the car.
         Money price = new Money(0, car.info.pricePremium);
-        NetworkModel.Car car1 = Settings.Instance.GetMyCar(car.name);
+        NetworkModel.Car ownedCar = Settings.Instance.GetMyCar(car.name);
         // A car that is missing or already has the race mod is not upgraded, and nothing is spent.
-        if (car1 == null || car1.Upgrades.RaceMod) {
+        if (ownedCar == null || ownedCar.Upgrades.RaceMod) {
             return;
         }
         if (price.SpendIt(Money.SpendType.Car, GetEventPrefixForCar(car.name), 1)) {
-            var carData = CarVisualSettings.LoadSettingsByCarName(car.name, true) as CarVisualSettings;
+            var carData = CarVisualSettings.LoadSettingsByCarName(car.name, true);
             int raceId = GetPresetId(true);
             // A negative race preset id falls back to the car's current paint id.
             if (raceId < 0) {
-                raceId = car1.PaintId;
+                raceId = ownedCar.PaintId;
             }
             var visual = carData.GetPresetById(raceId);
-            car1.CustomPresetInfo = new NetworkModel.CustomPaintInfo(visual.PaintId, visual.WheelPaintId, visual.DecalSetId, visual.Id);
+            ownedCar.CustomPresetInfo = new NetworkModel.CustomPaintInfo(visual.PaintId, visual.WheelPaintId, visual.DecalSetId, visual.Id);
             // Any race preset other than the custom one resets the custom decal layers and puts
             // the stock rim back, so the chosen preset is not covered by earlier custom work.
             if (raceId != Settings.customPresetId) {
-                if (car1.CustomDecals != null) {
-                    car1.CustomDecals.LeftLayer.Clear();
-                    car1.CustomDecals.RightLayer.Clear();
-                    car1.CustomDecals.TopLayer.Clear();
+                if (ownedCar.CustomDecals != null) {
+                    ownedCar.CustomDecals.LeftLayer.Clear();
+                    ownedCar.CustomDecals.RightLayer.Clear();
+                    ownedCar.CustomDecals.TopLayer.Clear();
                 }
-                if (car1.CustomWheelPaint != null) {
-                    car1.CustomWheelPaint.RimId = CarWheels.StockRimId;
+                if (ownedCar.CustomWheelPaint != null) {
+                    ownedCar.CustomWheelPaint.RimId = CarWheels.StockRimId;
                 }
             }
             Settings.Instance.UpgradeCarToRace(car.name, raceId);
@@ -320,9 +320,9 @@ public class ShopMenu : IScreen {
         // purchase.
         if (!WarningAnotherCarClass.isPopUpShowed) {
             var hasAvailableTrack = ScreenController.instance.GetScreen<MapScreen>(true).mapSelector.maxAvailableMap > 0;
-            var byHasCarChapter2 = (Settings.Instance.profile.Cars.Find(c => InfoCarData.CarClassByName(c.Model) == InfoCarData.CarClass.Chapter2) != null);
+            var hasChapter2Car = (Settings.Instance.profile.Cars.Find(c => InfoCarData.CarClassByName(c.Model) == InfoCarData.CarClass.Chapter2) != null);
             var inChapter2 = (InfoCarData.CarClassByName(car.name) == InfoCarData.CarClass.Chapter2);
-            if (hasAvailableTrack && !byHasCarChapter2 && !inChapter2) {
+            if (hasAvailableTrack && !hasChapter2Car && !inChapter2) {
                 var warningPopUp = ScreenController.instance.PushPopup<WarningAnotherCarClass>();
                 warningPopUp.OnResult = (result) => {
                     if (result) {
@@ -362,7 +362,7 @@ public class ShopMenu : IScreen {
             Settings.Instance.profile.CurrentCar = car.name;
 
 
-            var carData = CarVisualSettings.LoadSettingsByCarName(car.name, true) as CarVisualSettings;
+            var carData = CarVisualSettings.LoadSettingsByCarName(car.name, true);
             var currentPreset = carData.GetPresetById(presetId);
             Settings.Instance.currentCar.CustomPresetInfo = new NetworkModel.CustomPaintInfo(currentPreset.PaintId,
                 currentPreset.WheelPaintId, currentPreset.DecalSetId, currentPreset.Id);
@@ -392,35 +392,35 @@ public class ShopMenu : IScreen {
     /// only the first event.
     /// </summary>
     private void EmitFlurryEvents() {
-        var v1 = new List<Tuple<string, string>> {
+        var eventParams = new List<Tuple<string, string>> {
             new Tuple<string, string>("Car", Settings.Instance.profile.CurrentCar),
             new Tuple<string, string>("Lvl", Fame.instance.level.ToString()),
             new Tuple<string, string>("StoryRace", Career.currentChapter.ToString() + "_" + Career.CurrentProgress(LevelsSequence.RaceEventMode.Story)),
             new Tuple<string, string>("DivisionRace", Career.currentChapter.ToString() + "_" + Career.CurrentProgress(LevelsSequence.RaceEventMode.Division)),
         };
-        GameEvents.Push(GameEvents.Event.BuyCar, v1);
+        GameEvents.Push(GameEvents.Event.BuyCar, eventParams);
         // The first list is cleared after Push and a new list is built for the second event, so
         // Push must not keep the list for later use.
-        v1.Clear();
+        eventParams.Clear();
 
-        v1 = new List<Tuple<string, string>> {
+        eventParams = new List<Tuple<string, string>> {
             new Tuple<string, string>("Car", Settings.Instance.profile.CurrentCar),
             new Tuple<string, string>("Lvl", Fame.instance.level.ToString()),
             new Tuple<string, string>("StoryRace", Career.currentChapter.ToString() + "_" + Career.CurrentProgress(LevelsSequence.RaceEventMode.Story)),
         };
 
         if (carList.currentCar.info.carClass == InfoCarData.CarClass.Chapter1) {
-            GameEvents.Push(GameEvents.Event.BuyCarC_FT, v1, true);
+            GameEvents.Push(GameEvents.Event.BuyCarC_FT, eventParams, true);
         } else if (carList.currentCar.info.carClass == InfoCarData.CarClass.Chapter2) {
-            GameEvents.Push(GameEvents.Event.BuyCarB_FT, v1, true);
+            GameEvents.Push(GameEvents.Event.BuyCarB_FT, eventParams, true);
         } else if (carList.currentCar.info.carClass == InfoCarData.CarClass.Chapter3) {
-            GameEvents.Push(GameEvents.Event.BuyCarA_FT, v1, true);
+            GameEvents.Push(GameEvents.Event.BuyCarA_FT, eventParams, true);
         } else if (carList.currentCar.info.carClass == InfoCarData.CarClass.Chapter4) {
-            GameEvents.Push(GameEvents.Event.BuyCarM_FT, v1, true);
+            GameEvents.Push(GameEvents.Event.BuyCarM_FT, eventParams, true);
         } else if (carList.currentCar.info.carClass == InfoCarData.CarClass.Chapter5) {
-            GameEvents.Push(GameEvents.Event.BuyCarS_FT, v1, true);
+            GameEvents.Push(GameEvents.Event.BuyCarS_FT, eventParams, true);
         } else if (carList.currentCar.info.carClass == InfoCarData.CarClass.Chapter6) {
-            GameEvents.Push(GameEvents.Event.BuyCarE_FT, v1, true);
+            GameEvents.Push(GameEvents.Event.BuyCarE_FT, eventParams, true);
         }
     }
 
@@ -447,7 +447,7 @@ public class ShopMenu : IScreen {
         foreach (var car in InfoCarData.instance.carInfo) {
             if (car.carClass == carClass || carClass == InfoCarData.CarClass.All) {
                 // Only cars with a price in either currency are listed.
-                if ((float)car.priceCommon > 0 || car.pricePremium > 0) {
+                if (car.priceCommon > 0 || car.pricePremium > 0) {
                     cars.Add(new CarList.CarData(car.id));
                 }
             }
@@ -692,7 +692,7 @@ public class ShopMenu : IScreen {
     private void UpdateInfo() {
         bool hasSelectedCar = !(currentCar == null);
         bool hasCar = hasSelectedCar && HasCurrentCar;
-        bool hasRaceCar = hasCar && !HasRaceModCurrentCar;
+        bool lacksRaceMod = hasCar && !HasRaceModCurrentCar;
 
         carColor.gameObject.SetActive(hasSelectedCar);
         
@@ -710,13 +710,13 @@ public class ShopMenu : IScreen {
             }
 
             if (ownedLabelCommon) {
-                ownedLabelCommon.gameObject.SetActive(hasCar && hasRaceCar);
+                ownedLabelCommon.gameObject.SetActive(hasCar && lacksRaceMod);
             }
             if (ownedLabelPremium) {
-                ownedLabelPremium.gameObject.SetActive(hasCar && !hasRaceCar);
+                ownedLabelPremium.gameObject.SetActive(hasCar && !lacksRaceMod);
             }
 
-            var presetsData = (CarVisualSettings)CarVisualSettings.LoadSettingsByCarName(currentCar.name, true);
+            var presetsData = CarVisualSettings.LoadSettingsByCarName(currentCar.name, true);
             int presetIdx = 0;
             specialStreetPresets.Clear();
 
@@ -855,8 +855,7 @@ public class ShopMenu : IScreen {
     }
 
     public void SelectCarClass(InfoCarData.CarClass carClass) {
-        int i = carClasses.FindIndex(a => a.carClass == carClass);
-        classFilter.selected = i;
+        classFilter.selected = carClasses.FindIndex(a => a.carClass == carClass);
     }
 
 

@@ -7,20 +7,16 @@ public static class SocialPlatformFactory
     /// </summary>
     public static SocialBase AddPlatform(GameObject root)
     {
-        SocialBase platform = null;
-        platform = AddForTricolor(root);
-        return platform;
+        return AddForTricolor(root);
     }
 
     static SocialBase AddForTricolor(GameObject root)
     {
-        var platform = root.AddComponent<GooglePlayTricolor>();
-        return platform;
+        return root.AddComponent<GooglePlayTricolor>();
     }
     
     static SocialBase Add(GameObject root)
     {
-        var platform = root.AddComponent<GooglePlay>();
-        return platform;
+        return root.AddComponent<GooglePlay>();
     }
 }

@@ -31,8 +31,7 @@ public class SupportRequest
         }
         byte[] sid = Protection.Instance.Encrypt(Settings.Instance.profile.Version.OnlineUid);
         MessageWrap messageWrap = new MessageWrap(sid, oppType);
-        GoogleSave value = Settings.Instance.CreateNetworkSave();
-        messageWrap.Profile = new UserProfile(TMemoryBuffer.SerializeCompact(value));
+        messageWrap.Profile = new UserProfile(TMemoryBuffer.SerializeCompact(Settings.Instance.CreateNetworkSave()));
         messageWrap.Profile.DeviceId = SocialHelper.instance.deviceId;
         messageWrap.Profile.Name = SocialHelper.instance.userName;
         messageWrap.Profile.SocialId = SessionInfo.Instance.SocialId();
@@ -125,23 +124,22 @@ public class SupportRequest
         Money fund = Settings.Instance.fund;
         double common = fund.common;
         double premium = fund.premium;
-        bool flag = false;
+        bool needsStatusCheck = false;
         if (common > 2000000.0 || premium > 20000.0)
         {
-            flag = true;
+            needsStatusCheck = true;
         }
         else if (profile.Cars.Count > 7)
         {
-            flag = true;
+            needsStatusCheck = true;
         }
         else if (BlueprintCars(profile.Cars) > 2)
         {
-            flag = true;
+            needsStatusCheck = true;
         }
-        if (flag)
+        if (needsStatusCheck)
         {
-            TcpRequest.OnResponse onResponse = new TcpRequest.OnResponse(OnValidateAnswer);
-            OnSendRequest(ServiceOpp.StatusCheck, 0, onResponse);
+            OnSendRequest(ServiceOpp.StatusCheck, 0, OnValidateAnswer);
         }
     }
 
@@ -154,8 +152,7 @@ public class SupportRequest
             // from being reported again.
             if (supportRequestAnswer.Uid != null)
             {
-                ServiceData serviceData = Settings.Instance.profile.ServiceData;
-                serviceData.ProfileCheck = true;
+                Settings.Instance.profile.ServiceData.ProfileCheck = true;
                 Settings.Instance.SaveProfile();
             }
         }
@@ -189,15 +186,15 @@ public class SupportRequest
 
     private static int BlueprintCars(List<Car> cars)
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < cars.Count; i++)
         {
             if (CarBlueprints.BlueprintsOnlyCar(cars[i].Model))
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     private static void OnSupportSolution(byte[] data, Protection.ProtectionInfo protection)
@@ -310,17 +307,13 @@ public class SupportRequest
         }
         else if (solution.Actions != null)
         {
-            using (List<SolutionAction>.Enumerator enumerator = solution.Actions.GetEnumerator())
+            foreach (SolutionAction act in solution.Actions)
             {
-                while (enumerator.MoveNext())
-                {
-                    SolutionAction act = enumerator.Current;
-                    AddCar(act);
-                    DelCar(act);
-                    AddUpgrade(act);
-                    UpdMoney(act);
-                    UpdExt(act);
-                }
+                AddCar(act);
+                DelCar(act);
+                AddUpgrade(act);
+                UpdMoney(act);
+                UpdExt(act);
             }
             Settings.Instance.SaveProfile();
         }
@@ -332,22 +325,22 @@ public class SupportRequest
         {
             return;
         }
-        string text = act.AddCar.Model;
-        if (!Settings.Instance.HasCar(text))
+        string model = act.AddCar.Model;
+        if (!Settings.Instance.HasCar(model))
         {
-            int num = 0;
-            CarVisualSettings carVisualSettings = CarVisualSettings.LoadSettingsByCarName(text, true);
+            int presetId = 0;
+            CarVisualSettings carVisualSettings = CarVisualSettings.LoadSettingsByCarName(model, true);
             bool isRaceMod = act.AddCar.Race;
             // Picks the first preset whose RaceOnly matches the Race flag. If no preset matches,
             // Find returns null and reading Id throws.
-            num = carVisualSettings.Presets.Find(delegate (CarVisualPreset p)
+            presetId = carVisualSettings.Presets.Find(delegate (CarVisualPreset p)
             {
                 return p.RaceOnly == isRaceMod;
             }).Id;
-            Settings.Instance.AddCar(text, num, UpgradeData2.UpgradeGrade.Nothing, false);
+            Settings.Instance.AddCar(model, presetId, UpgradeData2.UpgradeGrade.Nothing, false);
             if (isRaceMod)
             {
-                CarBlueprints.FillAllBlueprintParts(text);
+                CarBlueprints.FillAllBlueprintParts(model);
             }
         }
     }

@@ -18,8 +18,7 @@ public class SupportRequestButton : MonoBehaviour
 
     private void OnEnable()
     {
-        ServiceData sdata = Settings.Instance.profile.ServiceData;
-        SupportRequestButton.OnServiceData(sdata);
+        SupportRequestButton.OnServiceData(Settings.Instance.profile.ServiceData);
     }
 
     /// <summary>

@@ -26,10 +26,10 @@ public class TournamentData : MonoBehaviour
 
 		public float minTime;
 
-		public OpponentTime(float t1, float t2)
+		public OpponentTime(float maxTime, float minTime)
 		{
-			maxTime = t1;
-			minTime = t2;
+			this.maxTime = maxTime;
+			this.minTime = minTime;
 		}
 	}
 
@@ -137,7 +137,7 @@ public class TournamentData : MonoBehaviour
 
 	private List<UpgradeData2.UpgradeCategory> Categories()
 	{
-		List<UpgradeData2.UpgradeCategory> list = new List<UpgradeData2.UpgradeCategory>
+		return new List<UpgradeData2.UpgradeCategory>
 		{
 			UpgradeData2.UpgradeCategory.Engine,
 			UpgradeData2.UpgradeCategory.Induction,
@@ -146,37 +146,36 @@ public class TournamentData : MonoBehaviour
 			UpgradeData2.UpgradeCategory.Tires,
 			UpgradeData2.UpgradeCategory.Weight,
 			UpgradeData2.UpgradeCategory.Nitro
-		};
-		return list.Shuffle();
+		}.Shuffle();
 	}
 
 	public List<Reward> GetRandomCardRewards(int count)
 	{
-		List<Reward> list = new List<Reward>();
+		List<Reward> pool = new List<Reward>();
 		// Only as many special rewards as the shorter of the category and grade lists are built;
 		// extra entries in the longer list are ignored.
-		int num = Mathf.Min(cardRewardSpecial.category.Count, cardRewardSpecial.grade.Count);
+		int specialCount = Mathf.Min(cardRewardSpecial.category.Count, cardRewardSpecial.grade.Count);
 		// Categories are shuffled but grades keep their order, so each grade slot is paired with a
 		// random category.
-		List<UpgradeData2.UpgradeCategory> list2 = cardRewardSpecial.category.Shuffle();
-		List<UpgradeData2.UpgradeGrade> list3 = cardRewardSpecial.grade;
-		List<int> list4 = cardRewardSpecial.priority;
+		List<UpgradeData2.UpgradeCategory> specialCategories = cardRewardSpecial.category.Shuffle();
+		List<UpgradeData2.UpgradeGrade> specialGrades = cardRewardSpecial.grade;
+		List<int> specialPriorities = cardRewardSpecial.priority;
 		// Pads the configured priority list in place with zeros so it can be indexed as far as the
 		// grade list reaches; the padding stays on the serialized object.
-		while (list4.Count < list3.Count)
+		while (specialPriorities.Count < specialGrades.Count)
 		{
-			list4.Add(0);
+			specialPriorities.Add(0);
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < specialCount; i++)
 		{
 			Reward reward = new Reward(Reward.Type.UpgradeCard);
 			reward.carClass = cardRewardSpecial.carClass;
-			reward.upgradeCategory = list2[i];
-			reward.upgradeGrade = list3[i];
-			reward.priority = list4[i];
-			list.Add(reward);
+			reward.upgradeCategory = specialCategories[i];
+			reward.upgradeGrade = specialGrades[i];
+			reward.priority = specialPriorities[i];
+			pool.Add(reward);
 		}
-		List<UpgradeData2.UpgradeCategory> list5 = Categories();
+		List<UpgradeData2.UpgradeCategory> categoryPool = Categories();
 		// Each card reward is added once per unit of weight, so weight acts as its number of
 		// tickets in the draw; a weight of zero or less adds nothing.
 		foreach (CardReward cardReward in cardRewards)
@@ -185,51 +184,51 @@ public class TournamentData : MonoBehaviour
 			{
 				if (cardReward.reward.type == Reward.Type.UpgradeCardRandom)
 				{
-					Reward reward2 = new Reward(Reward.Type.UpgradeCardRandom);
-					reward2.carClass = cardReward.reward.carClass;
-					reward2.priority = cardReward.priority;
-					list.Add(reward2.randomUpgradeCard);
+					Reward randomCard = new Reward(Reward.Type.UpgradeCardRandom);
+					randomCard.carClass = cardReward.reward.carClass;
+					randomCard.priority = cardReward.priority;
+					pool.Add(randomCard.randomUpgradeCard);
 				}
 				else if (cardReward.reward.type == Reward.Type.UpgradeCardRandomCategory)
 				{
-					Reward reward3 = new Reward(Reward.Type.UpgradeCard);
+					Reward categoryCard = new Reward(Reward.Type.UpgradeCard);
 					// Categories are drawn without repetition from a shuffled pool of seven and
 					// the pool is refilled only once it is empty, so up to seven random-category
 					// cards in a row get distinct categories.
-					if (list5.Count == 0)
+					if (categoryPool.Count == 0)
 					{
-						list5 = Categories();
+						categoryPool = Categories();
 					}
-					reward3.carClass = cardReward.reward.carClass;
-					reward3.upgradeCategory = list5[list5.Count - 1];
-					reward3.upgradeGrade = cardReward.reward.upgradeGrade;
-					list5.RemoveAt(list5.Count - 1);
-					reward3.priority = cardReward.priority;
-					list.Add(reward3);
+					categoryCard.carClass = cardReward.reward.carClass;
+					categoryCard.upgradeCategory = categoryPool[categoryPool.Count - 1];
+					categoryCard.upgradeGrade = cardReward.reward.upgradeGrade;
+					categoryPool.RemoveAt(categoryPool.Count - 1);
+					categoryCard.priority = cardReward.priority;
+					pool.Add(categoryCard);
 				}
 				else
 				{
 					// Fixed rewards are added by reference, so every weighted copy is the same
 					// object and the priority is written onto the configured reward itself.
 					cardReward.reward.priority = cardReward.priority;
-					list.Add(cardReward.reward);
+					pool.Add(cardReward.reward);
 				}
 			}
 		}
-		List<int> list6 = new List<int>();
-		for (int k = 0; k < list.Count; k++)
+		List<int> indices = new List<int>();
+		for (int k = 0; k < pool.Count; k++)
 		{
-			list6.Add(k);
+			indices.Add(k);
 		}
 		// Shuffling indices and taking the first count gives a draw without replacement from the
 		// weighted pool. If count exceeds the pool size this throws ArgumentOutOfRangeException.
-		list6 = list6.Shuffle();
-		List<Reward> list7 = new List<Reward>();
+		indices = indices.Shuffle();
+		List<Reward> drawn = new List<Reward>();
 		for (int l = 0; l < count; l++)
 		{
-			list7.Add(list[list6[l]]);
+			drawn.Add(pool[indices[l]]);
 		}
-		return list7;
+		return drawn;
 	}
 
 	public Money GetTournamentPrice()

@@ -42,15 +42,15 @@ public class TutorialBase : MonoBehaviour
 
 	protected static int TipShowedCount(string tipTypeStr)
 	{
-		int num = 0;
+		int count = 0;
 		foreach (string item in Settings.Instance.profile.CareerData.TipsShowed)
 		{
 			if (item == tipTypeStr)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -95,7 +95,7 @@ public class TutorialBase : MonoBehaviour
 
 	public static bool IsScreen(string screenName)
 	{
-		return (bool)ScreenController.instance && ScreenController.instance.currentScreen == screenName;
+		return ScreenController.instance && ScreenController.instance.currentScreen == screenName;
 	}
 
 	public static void ClearScreensCache()
@@ -125,17 +125,17 @@ public class TutorialBase : MonoBehaviour
 		{
 			return false;
 		}
-		int instanceID = ((UnityEngine.Object)current).GetInstanceID();
+		int instanceID = current.GetInstanceID();
 		if (!cache.ContainsKey(instanceID))
 		{
 			cache.Add(instanceID, new Dictionary<Type, bool>());
 		}
-		Type typeFromHandle = typeof(T);
-		if (!cache[instanceID].ContainsKey(typeFromHandle))
+		Type screenType = typeof(T);
+		if (!cache[instanceID].ContainsKey(screenType))
 		{
-			cache[instanceID].Add(typeFromHandle, ((Component)current).GetComponent(typeFromHandle) != null);
+			cache[instanceID].Add(screenType, current.GetComponent(screenType) != null);
 		}
-		return cache[instanceID][typeFromHandle];
+		return cache[instanceID][screenType];
 	}
 
 	public static bool IsAnotherScreen<T>() where T : IScreen

@@ -24,30 +24,30 @@ public class TutorialBurnout : TutorialBase
 			}
 			// The hint is shown only for quarter-mile races outside a tournament; otherwise the
 			// loop polls once per second.
-			if ((bool)Settings.Instance.levelData && Settings.Instance.levelData.raceType == LevelData.RaceType.RACE_1_4_MILE && Tournament.current == null)
+			if (Settings.Instance.levelData && Settings.Instance.levelData.raceType == LevelData.RaceType.RACE_1_4_MILE && Tournament.current == null)
 			{
 				MenuTips tipMenu = MenuTips.ShowMenuTip(MenuTips.TipType.WheelHeating);
 				HudParts hud = ScreenController.instance.GetScreen<HudParts>();
-				((Component)hud).GetComponent<ScreenController.ScreenInput>().inputAccept = true;
+				hud.GetComponent<ScreenController.ScreenInput>().inputAccept = true;
 				GameEvents.Push(GameEvents.Event.TutorialBurnoutHint);
 				yield return StartCoroutine(WaitForStage<RaceStage>());
-				if ((bool)tipMenu)
+				if (tipMenu)
 				{
 					// The tip screen is removed once the race stage begins, whether or not the
 					// burnout succeeded.
-					ScreenController.instance.RemoveScreenFromStack(((Object)tipMenu).name);
+					ScreenController.instance.RemoveScreenFromStack(tipMenu.name);
 				}
-				CarDragRace playerCar = (CarDragRace)CarDragRace.holder.Resolve("player");
+				CarDragRace playerCar = CarDragRace.holder.Resolve("player");
 				if (!playerCar)
 				{
 					// Without a player car this attempt is not counted, and the loop waits for the
 					// next Welcome stage.
 					continue;
 				}
-				FakeCarPhysic fakeCarPhys = ((Component)playerCar).GetComponent<FakeCarPhysic>();
+				FakeCarPhysic fakeCarPhys = playerCar.GetComponent<FakeCarPhysic>();
 				// The burnout counts only when the wheel term reaches at least minTerm at the
 				// moment the race stage starts.
-				if ((bool)fakeCarPhys && fakeCarPhys.wheelTerm >= minTerm)
+				if (fakeCarPhys && fakeCarPhys.wheelTerm >= minTerm)
 				{
 					Settings.Instance.profile.CareerData.TipsShowed.Add(wheelBurned);
 					Settings.Instance.SaveProfile();

@@ -19,7 +19,7 @@ public class TutorialCustomization : TutorialBase
 	{
 		// The tutorial stays idle until the configured level is complete, checking once per
 		// second.
-		while (!LevelsSequence.LevelIsComplete(((Object)completedLevel).name))
+		while (!LevelsSequence.LevelIsComplete(completedLevel.name))
 		{
 			yield return _waitForSecond;
 		}
@@ -47,7 +47,7 @@ public class TutorialCustomization : TutorialBase
 			// map tip is not recorded as shown before the next pass.
 			Money.AddIt(new Money(common, premium));
 			MenuTips.ShowMenuTip(MenuTips.TipType.CustomizationMap);
-			ScreenController.ScreenInput.SetInput(((Component)CarInfoDesk.Instance.backButton).gameObject, true);
+			ScreenController.ScreenInput.SetInput(CarInfoDesk.Instance.backButton.gameObject, true);
 			if (Settings.TvVersion)
 			{
 				yield return SelectControlOnScreenTVOS(mapScreen, CarInfoDesk.Instance.backButton);
@@ -73,7 +73,7 @@ public class TutorialCustomization : TutorialBase
 			yield return WaitForScreen<GarageMenu>();
 			MenuTips.ShowMenuTip(MenuTips.TipType.CustomizationGarage);
 			GarageMenu screen = ScreenController.instance.GetScreen<GarageMenu>();
-			ScreenController.ScreenInput.SetInput(((Component)screen.customButton).gameObject, true);
+			ScreenController.ScreenInput.SetInput(screen.customButton.gameObject, true);
 			if (Settings.TvVersion)
 			{
 				yield return SelectControlOnScreenTVOS(screen, screen.customButton);
@@ -103,8 +103,8 @@ public class TutorialCustomization : TutorialBase
 			yield return WaitForScreen<CustomizationStockScreen>();
 			MenuTips.ShowMenuTip(MenuTips.TipType.CustomizationStock);
 			CustomizationStockScreen customizationScreen = ScreenController.instance.GetScreen<CustomizationStockScreen>();
-			ScreenController.ScreenInput.SetInput(((Component)customizationScreen.carColor).gameObject, true);
-			ScreenController.ScreenInput.SetInput(((Component)customizationScreen.buyButton).gameObject, true);
+			ScreenController.ScreenInput.SetInput(customizationScreen.carColor.gameObject, true);
+			ScreenController.ScreenInput.SetInput(customizationScreen.buyButton.gameObject, true);
 			if (Settings.TvVersion)
 			{
 				yield return SelectControlOnScreenTVOS(customizationScreen, customizationScreen.buyButton);
@@ -155,9 +155,9 @@ public class TutorialCustomization : TutorialBase
 			customizationScreen.buttonShowLeft.AddOnClick(clickHandle);
 			customizationScreen.buttonShowRight.AddOnClick(clickHandle);
 			customizationScreen.buttonShowTop.AddOnClick(clickHandle);
-			ScreenController.ScreenInput.SetInput(((Component)customizationScreen.buttonShowLeft).gameObject, true);
-			ScreenController.ScreenInput.SetInput(((Component)customizationScreen.buttonShowRight).gameObject, true);
-			ScreenController.ScreenInput.SetInput(((Component)customizationScreen.buttonShowTop).gameObject, true);
+			ScreenController.ScreenInput.SetInput(customizationScreen.buttonShowLeft.gameObject, true);
+			ScreenController.ScreenInput.SetInput(customizationScreen.buttonShowRight.gameObject, true);
+			ScreenController.ScreenInput.SetInput(customizationScreen.buttonShowTop.gameObject, true);
 			while (!wasClicked)
 			{
 				yield return null;
@@ -177,14 +177,14 @@ public class TutorialCustomization : TutorialBase
 		{
 			yield return WaitForScreen<CustomizationDecalsScreen>();
 			MenuTips.ShowMenuTip(MenuTips.TipType.CustomizationDecalButtonClick);
-			CustomizationDecalsScreen customizationScreen2 = ScreenController.instance.GetScreen<CustomizationDecalsScreen>();
-			ScreenController.ScreenInput.SetInput(((Component)customizationScreen2.buttonAddDecal).gameObject, true);
-			ScreenController.ScreenInput.SetInput(((Component)customizationScreen2.buttonShowLeft).gameObject, true);
-			ScreenController.ScreenInput.SetInput(((Component)customizationScreen2.buttonShowRight).gameObject, true);
-			ScreenController.ScreenInput.SetInput(((Component)customizationScreen2.buttonShowTop).gameObject, true);
+			CustomizationDecalsScreen decalsScreen = ScreenController.instance.GetScreen<CustomizationDecalsScreen>();
+			ScreenController.ScreenInput.SetInput(decalsScreen.buttonAddDecal.gameObject, true);
+			ScreenController.ScreenInput.SetInput(decalsScreen.buttonShowLeft.gameObject, true);
+			ScreenController.ScreenInput.SetInput(decalsScreen.buttonShowRight.gameObject, true);
+			ScreenController.ScreenInput.SetInput(decalsScreen.buttonShowTop.gameObject, true);
 			if (Settings.TvVersion)
 			{
-				yield return SelectControlOnScreenTVOS(customizationScreen2, customizationScreen2.buttonAddDecal);
+				yield return SelectControlOnScreenTVOS(decalsScreen, decalsScreen.buttonAddDecal);
 			}
 			yield return WaitForScreen<DecalSelestionScreen>();
 			MenuTips.ShowMenuTip(MenuTips.TipType.CustomizationDecalSelect);
@@ -197,12 +197,12 @@ public class TutorialCustomization : TutorialBase
 			for (int i = 0; i < decalSelectionScreen.decalIcons.Count; i++)
 			{
 				decalSelectionScreen.decalIcons[i].OnClickElement += clickHandler;
-				ScreenController.ScreenInput.SetInput(((Component)decalSelectionScreen.decalIcons[i]).gameObject, true);
+				ScreenController.ScreenInput.SetInput(decalSelectionScreen.decalIcons[i].gameObject, true);
 			}
 			if (Settings.TvVersion)
 			{
 				// Assumes at least one decal icon exists.
-				yield return SelectControlOnScreenTVOS(decalSelectionScreen, ((Component)decalSelectionScreen.decalIcons[0]).gameObject);
+				yield return SelectControlOnScreenTVOS(decalSelectionScreen, decalSelectionScreen.decalIcons[0].gameObject);
 			}
 			yield return WaitForScreen<CustomizationDecalsScreen>();
 			for (int j = 0; j < decalSelectionScreen.decalIcons.Count; j++)
@@ -221,7 +221,7 @@ public class TutorialCustomization : TutorialBase
 			});
 			UIButton buyButton = customizationScreen.buyButton;
 			buyButton.AddOnClick(clickHandle);
-			ScreenController.ScreenInput.SetInput(((Component)buyButton).gameObject, true);
+			ScreenController.ScreenInput.SetInput(buyButton.gameObject, true);
 			ScreenController.ScreenInput.SetInput(customizationScreen.carTapZone, true);
 			if (Settings.TvVersion)
 			{

@@ -49,8 +49,7 @@ public class TutorialFirst : TutorialBase
 		{
 			while (!firstTutorialCompleted())
 			{
-				Scene currentScene = SceneManager.GetActiveScene();
-				var currentSceneName = currentScene.name;
+				var currentSceneName = SceneManager.GetActiveScene().name;
 				// Static, so the first lesson is requested once only, even though the loop keeps
 				// running every frame until the level is won.
 				if(!loadRequested)

@@ -5,7 +5,6 @@ using UnityEngine;
 
 public class TutorialNextMap : TutorialBase
 {
-	#region implemented abstract members of TutorialBase
 
 	/// <summary>
 	/// Static, so progress lasts across activations. -1 means unset; it then starts at the highest
@@ -64,6 +63,5 @@ public class TutorialNextMap : TutorialBase
 		}
 	}
 
-	#endregion
 	
 }

@@ -10,11 +10,11 @@ public class TutorialReactionTime : TutorialBase {
 			yield return StartCoroutine(WaitForScreen<ResultScreen>());
 			ResultScreen screen = ScreenController.instance.GetScreen<ResultScreen>(true);
 			// Only acts on a lost race with a launch phase inside a tournament.
-			if (!screen.raceResult && screen.activated && screen.isLaunch && (bool)Tournament.current)
+			if (!screen.raceResult && screen.activated && screen.isLaunch && Tournament.current)
 			{
                 // With no free restarts the tip could not help, so it is marked shown without
                 // being displayed.
-                if ((bool)Tournament.current && Tournament.current.tournamentData.freeRestart == 0)
+                if (Tournament.current && Tournament.current.tournamentData.freeRestart == 0)
                 {
                     MenuTips.MarkAsShown(MenuTips.TipType.ReactionTime);
                     yield break;

@@ -49,7 +49,7 @@ public class TutorialUnderground : TutorialBase
             // enabled below.
             screen.GetComponent<ScreenController.ScreenInput>().inputAccept = false;
             // Opponents may not be ready yet. In that case the loop waits for the screen again.
-            if ((bool)Tournament.current && Tournament.current.opponentsRedy)
+            if (Tournament.current && Tournament.current.opponentsRedy)
             {
                 MenuTips.ShowMenuTip(MenuTips.TipType.UnderGroundSelect);
                 screen.raceButton.SetInput(true);
@@ -93,9 +93,9 @@ public class TutorialUnderground : TutorialBase
             yield return StartCoroutine(WaitForAnotherScreen<UndergroundVsScreen>());
         }
 
-		System.Action<GameObject, string, bool> setState = delegate(GameObject obj, string childName, bool isVisible)
+		System.Action<GameObject, string, bool> setState = delegate(GameObject parent, string childName, bool isVisible)
 		{
-			Transform t = obj.transform.FindChild(childName);
+			Transform t = parent.transform.FindChild(childName);
 			if (t)
 			{
 				t.gameObject.SetActive(isVisible);

@@ -76,12 +76,12 @@ public class WebGlServerSettings : ScriptableObject {
     private void Load() {
         delaySecondsByTypeDict = new Dictionary<SoomlaStoreWebGlLoaderCircleUpdateDelay, float>();
         // Throws if the serialized list is null, as it is on an instance made by CreateInstance.
-        foreach (WebGlDelaySecondsByType obj in delaySecondsByTypeList) {
+        foreach (WebGlDelaySecondsByType entry in delaySecondsByTypeList) {
             // If a type appears twice, the first row wins and later ones are ignored.
-            if (delaySecondsByTypeDict.ContainsKey(obj.delayType)) {
+            if (delaySecondsByTypeDict.ContainsKey(entry.delayType)) {
                 continue;
             }
-            delaySecondsByTypeDict.Add(obj.delayType, obj.seconds);
+            delaySecondsByTypeDict.Add(entry.delayType, entry.seconds);
         }
     }
 }
